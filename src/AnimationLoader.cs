@@ -1,0 +1,172 @@
+using System.IO;
+using Fendavio;
+using OpenTK;
+
+internal sealed class AnimationLoader
+{
+    /// <summary>
+    /// Parses an animation into a bone tree and per-frame root positions and bone rotations.
+    /// Missing files and the three listed ids return null.
+    /// </summary>
+    internal static Animation LoadAnimation(int id)
+    {
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Animation, out string path))
+        {
+            Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118833398), string.Format(StringDecoder.LookupString(-1118833381), id.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118833196), 27);
+            return null;
+        }
+
+        // These ids return null before their file is read.
+        if (id is 305 or 10401 or 2915)
+            return null;
+        
+        byte[] array = File.ReadAllBytes(path);
+        ApplyAnimationFixes(id, array);
+
+        Animation animation = new Animation(id);
+        // Frame count
+        int num = (array[1] << 8) + array[0];
+        // Bone count
+        int num2 = (array[3] << 8) + array[2];
+        // Header: 4 bytes, then per bone 4 bytes of child counts and a 2-byte child list region,
+        // then 4-byte rotation offsets; root positions follow at num3.
+        int i = num2 * 6 + 4;
+        int num3 = i + (num2 * 4);
+        int[] array2 = new int[num2];
+        int[] array3 = new int[num2 + 1];
+        animation.BoneRotations = new Quaternion[num2, num];
+
+        try
+        {
+            int j = 4;
+            for (int k = 0; k < num2; k++)
+            {
+                array2[k] = array[j] + (array[j + 1] << 8);
+                j += 4;
+            }
+
+            // Bone 0 is always the root; children are attached by index, so a parent must be added
+            // before its children.
+            Animation.AnimationBone rootBone = new Animation.AnimationBone(0, num);
+            animation.Bones.Add(0, rootBone);
+            j += 2;
+            if (num2 > 1)
+            {
+                for (int k = 0; k < array2.Length; k++)
+                {
+                    if (array2[k] != 0)
+                    {
+                        for (int l = 0; l < array2[k]; l++)
+                        {
+                            // Bone being affected
+                            int num4 = array[j + (l * 2)] + (array[j + (l * 2) + 1] << 8);
+                            Animation.AnimationBone bone = new Animation.AnimationBone(num4, num);
+                            bone.Parent = animation.Bones[k];
+                            animation.Bones.Add(num4, bone);
+                        }
+                        j += array2[k] * 2;
+                    }
+                }
+            }
+
+            // Making sense of the frame positions for each bone
+            j = num2 * 6 + 4;
+            for (int i2 = 0; i2 < num2; i2++)
+            {
+                // Rotation-block offsets are 24-bit values relative to i; the extra entry marks
+                // the file end as the last block's limit.
+                array3[i2] = i + array[j++] + (array[j++] << 8) + (array[j++] << 16);
+                j++;
+            }
+            array3[num2] = array.Length;
+
+            // Loads every vertex reference for this animation
+            animation.RootPositions = new float[num, 3];
+            j = num3;
+            for (int i3 = 0; i3 < num; i3++)
+            {
+                for (int m = 0; m < 3; m++)
+                {
+                    animation.RootPositions[i3, m] = System.BitConverter.ToSingle(array, j + (m * 4));
+                }
+                
+                // The 13th byte of a root record is a repeat count that fills following frames
+                // with the same position; counts overrunning the frame count throw.
+                int num5 = array[j + 12];
+                // If the frame has multiple frame uses of data, repeat the same vertex over and over in the array
+                while (num5-- > 1)
+                {
+                    for (int m = 0; m < 3; m++)
+                    {
+                        animation.RootPositions[i3 + 1, m] = animation.RootPositions[i3, m];
+                    }
+                    i3++;
+                }
+                j += 13;
+            }
+
+            // Bone movement throughout frames
+            for (int i4 = 0; i4 < num2; i4++)
+            {
+                int num6 = 0;
+                while (j < array3[i4 + 1])
+                {
+                    float[] array4 = new float[4];
+                    for (int num7 = 0; num7 < 4; num7++)
+                    {
+                        array4[num7] = System.BitConverter.ToSingle(array, j + (num7 * 4));
+                    }
+                    // X, Y and Z are negated to flip handedness; W is kept.
+                    animation.BoneRotations[i4, num6] = new Quaternion(-array4[0], -array4[1], -array4[2], array4[3]);
+                    int num8 = 1;
+                    int num9 = num6;
+                    // The 17th byte repeats the rotation over that many frames, so records can be
+                    // fewer than frames.
+                    while (num8 < array[j + 16])
+                    {
+                        animation.BoneRotations[i4, ++num6] = animation.BoneRotations[i4, num9];
+                        num8++;
+                    }
+                    j += 17;
+                    num6++;
+                }
+            }
+        }
+        catch
+        {
+            throw;
+        }
+        return animation;
+    }
+
+    /// <summary>
+    /// Overwrites child counts and child lists in three animations whose bone tables are patched on
+    /// load.
+    /// </summary>
+    private static void ApplyAnimationFixes(int id, byte[] data)
+    {
+        if (id is 1720 or 1725 or 1760)
+        {
+            byte[] array =
+            [
+                7, 0,
+                1, 0, 1, 0, 8, 0, 1, 0, 9, 0, 0, 0, 10, 0, 1, 0, 10, 0, 1, 0, 11, 0, 0, 0, 12, 0, 1, 0, 12, 0, 1, 0, 13, 0
+            ];
+            for (int i = 0; i < array.Length; i++)
+            {
+                // Patched child counts start at byte 4, the first 4-byte bone entry.
+                data[4 + i] = array[i];
+            }
+            array =
+            [
+                10, 0,
+                13, 0, 16, 0, 25, 0, 2, 0, 3, 0, 5, 0, 6, 0, 8, 0, 9, 0
+            ];
+            for (int j = 0; j < array.Length; j++)
+            {
+                data[148 + j] = array[j];
+            }
+            return;
+        }
+    }
+}

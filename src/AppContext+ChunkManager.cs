@@ -1,0 +1,43 @@
+using System;
+using System.Xml.Serialization;
+using System.IO.Compression;
+
+using OpenTK.Graphics.OpenGL;
+
+public sealed partial class AppContext
+{
+    public sealed partial class ChunkManager
+    {
+        /// <summary>
+        /// Two flags per chunk slot, 4,194,304 entries each; the index from the map callback must
+        /// stay within that range.
+        /// </summary>
+        public bool[]                                                   ChunkLoaded = new bool[4194304],
+                                                                        ChunkDirty  = new bool[4194304];
+        public AppContext.WorldMap                                      World;
+        private static float[][]                                        tables;
+
+        public ChunkManager(AppContext.WorldMap map)
+        {
+            // Registers with the map before World is set, so the callback must not read World
+            // while it is being registered.
+            map.bps(new WorldMap.IndexCallback(this.bnk));
+            this.World = map;
+        }
+
+        /// <summary>
+        /// Fills one float table for each of the 16 indices once per process, before any
+        /// ChunkManager is created.
+        /// </summary>
+        static ChunkManager()
+        {
+            ChunkManager.tables = new float[16][];
+
+            for (int i = 0; i < 16; i++)
+            {
+                ChunkManager.bnk(ref ChunkManager.tables[ i ], i);
+            }
+        }
+
+    }
+}

@@ -1,0 +1,346 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Diagnostics;
+
+using OpenTK;
+using OpenTK.Graphics.OpenGL;
+
+using SharpDX.DirectSound;
+
+public sealed partial class AppContext
+{
+    static public       string                      CurrentLabel;
+    static public       HudScreen                   MainPanel;
+
+    public Localization Localization;
+
+    #region PlayerVars
+
+    #region Static
+
+    /// <summary>
+    /// Created eagerly by the static initializer, so GetInstance never returns null, but its host,
+    /// state, session and options fields stay null until their setters run.
+    /// </summary>
+    private static    AppContext                  instance      = new AppContext();
+
+    #endregion
+    #endregion
+    #region Vars
+
+    public static      string Buffer = string.Empty;
+    /// <summary>
+    /// Key-binding table handed out by SelectKeySet; it starts empty and nothing in this file fills
+    /// it.
+    /// </summary>
+    public static      Dictionary<string, bool>                               ActiveKeys    = new Dictionary<string, bool>();
+    public static      Dictionary<string, bool>                               ExpandedKeys  = new Dictionary<string, bool>();
+    public static      Dictionary<string, bool>                               VisibleKeys   = new Dictionary<string, bool>();
+    public static      Dictionary<string, bool>                               EnabledKeys   = new Dictionary<string, bool>();
+
+    public static      Stopwatch                  FrameTimer    = new Stopwatch();
+    public static      bool IsRunning     = false;
+    private            MovementController         session;
+    private            ViewerState                            host;
+    private            ViewerSettings state;
+
+    private OptionsData options;
+
+    /// <summary>
+    /// Minus one in SelectedIndex means nothing is selected.
+    /// </summary>
+    public static      int                                                   FrameCount    = 0,
+                                                                               SelectedIndex = -1;
+
+    public static      ResourceLoader                   ActiveScene = null;
+    #endregion
+
+    #region Skins
+
+    #region Vars
+
+    /// <summary>
+    /// Keyed by PanelId, so Dictionary.Add throws ArgumentException if BuildPanels runs a second
+    /// time without clearing this table.
+    /// </summary>
+    public static      Dictionary<PanelId, DialogScreen>  Panels = new Dictionary<PanelId, DialogScreen>();
+    /// <summary>
+    /// Built by the static initializer; the WorldMap constructor also creates its ChunkManager,
+    /// which registers a callback on the map.
+    /// </summary>
+    public static      WorldMap Map          = new WorldMap();
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// Private so that the static instance field is the only AppContext.
+    /// </summary>
+    private AppContext()
+    {
+    }
+
+    /// <summary>
+    /// Order matters here: BuildPanels reads GetHost() and Localization, so both must already be
+    /// set on the instance before Start is called, or the first panel registration throws
+    /// NullReferenceException.
+    /// </summary>
+    public static void Start()
+    {
+        Display.ckn();
+        BuildPanels();
+        // The session is created only after the panels exist, from the two sprites held by
+        // ResourceCache.
+        GetInstance().SetSession(new MovementController(  ResourceCache.PrimarySprite, ResourceCache.SecondarySprite ));
+        // The new store is not kept in any field here.
+        new SceneStateStore(String.Empty);
+        GetInstance().SetOptions(new OptionsData());
+    }
+
+    /// <summary>
+    /// Each panel is added to Panels under its own id, and each id is used once, so a repeated call
+    /// fails on the first Add.
+    /// </summary>
+    public static void BuildPanels()
+    {
+        // The main HUD is sized against an 800 by 600 base, the same height used below to place
+        // the login dialog.
+        MainPanel = new HudScreen(PanelId.Hud, new Size(800, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        MainPanel.isDraggable = false;
+        // Only the HUD, login, texture editor and attribute panels put their ContentPanel on the
+        // host Viewer's controls; the others are only registered in Panels.
+        GetInstance().GetHost().Viewer.Controls.Add(MainPanel.ContentPanel);
+        Panels.Add(PanelId.Hud, MainPanel);
+
+        DialogScreen confirm = new DialogScreen(PanelId.Help, new Size(400, 350), MessageBoxButtons.OK, DockMode.Floating);
+
+        confirm.Title = StringDecoder.LookupString(-1118845849);
+        confirm.ScaleWithViewport = true;
+        // The array holds exactly 15 entries; the last one joins two strings around CursorSet.bha.
+        confirm.Footnotes = new String[15] { StringDecoder.LookupString(-1118845844), StringDecoder.LookupString(-1118845831), StringDecoder.LookupString(-1118845891), StringDecoder.LookupString(-1118845719), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845777), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845083), StringDecoder.LookupString(-1118845071), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845101), StringDecoder.LookupString(-1118845150), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845172), StringDecoder.LookupString(-1118844981) + (CursorSet.bha) + StringDecoder.LookupString(-1118845022) };
+
+        Panels.Add(PanelId.Help, confirm);
+        DialogScreen debugInfo = new DialogScreen(PanelId.DebugInfo, new Size(200, 250), MessageBoxButtons.YesNo, DockMode.Floating);
+
+        debugInfo.Title = GetInstance().Localization.car[StringDecoder.LookupString(-1118845014)].cbi();
+        debugInfo.IsPinned = true;
+        // Each key is an integer formatted with one shared format string; the chosen keys are 1,
+        // 2, 3, 6, 17, 16, 13 and 14, in that display order.
+        debugInfo.Options = new String[8] { GetInstance().Localization.cat[1.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[2.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[3.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[6.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[17.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[16.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[13.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[14.ToString(StringDecoder.LookupString(-1118840505))].cbi() };
+        debugInfo.Sync.chn(Fendavio.Utl.TextAlignment.Right);
+        debugInfo.BaseOffset = 2;
+        debugInfo.ExtraOffset = 2;
+        debugInfo.ScaleWithViewport = true;
+        Panels.Add(PanelId.DebugInfo, debugInfo);
+
+        SidePanel equipment = new SidePanel(PanelId.Equipment, new Size(100, 434), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        // Makes one entry for each key 0 through 27, so the localization table must contain all 28
+        // keys or the indexer throws KeyNotFoundException.
+        equipment.Options = new String[28];
+        {
+            for (int i = 0; i < 28; i++)
+            {
+                equipment.Options[i] = GetInstance().Localization.cas[i.ToString(StringDecoder.LookupString(-1118840505))].cbi();
+            }
+        }
+        equipment.Margin = 1;
+        equipment.BaseOffset = 1;
+        equipment.isDraggable = false;
+        // With Relative anchoring to the bottom right, this offset positions the panel relative to
+        // that corner.
+        equipment.Offset = new Point(142, 116);
+        equipment.Anchoring = AnchorMode.Relative;
+        equipment.ScaleWithViewport = true;
+        equipment.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        // A new builder replaces the default Sync before alignment is set, while debugInfo above
+        // changes its existing Sync in place.
+        equipment.Sync = new Fendavio.Utl.TextBuilder();
+        equipment.Sync.chn(Fendavio.Utl.TextAlignment.Left);
+        Panels.Add(PanelId.Equipment, equipment);
+
+        ConfirmDialog iis = new ConfirmDialog(PanelId.Confirm, new Size(236, 150), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        iis.Caption = GetInstance().Localization.car[StringDecoder.LookupString(-1118844993)].cbi();
+        iis.ScaleWithViewport = true;
+        iis.isInteractive = true;
+        Panels.Add(PanelId.Confirm, iis);
+        PlacementScreen lp = new PlacementScreen(PanelId.Placement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        lp.isDraggable = false;
+        lp.Offset = new Point(300, 0);
+        lp.Anchoring = AnchorMode.Relative;
+        lp.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        lp.ScaleWithViewport = true;
+        Panels.Add(PanelId.Placement, lp);
+        // Panels placed on the HUD get pointer input forwarded from MainPanel; chat, login and the
+        // editors are not forwarded.
+        MainPanel.ForwardPointerInput(lp);
+        ItemPlacementScene rp = new ItemPlacementScene(PanelId.ItemPlacement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        rp.isDraggable = false;
+        rp.Offset = new Point(0, 0);
+        rp.Anchoring = AnchorMode.Relative;
+        rp.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        rp.ScaleWithViewport = true;
+        Panels.Add(PanelId.ItemPlacement, rp);
+        MainPanel.ForwardPointerInput(rp);
+        SplashScreen lpc = new SplashScreen(PanelId.Splash, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        lpc.isDraggable = false;
+        lpc.Offset = new Point(300, 0);
+        lpc.Anchoring = AnchorMode.Relative;
+        lpc.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        lpc.ScaleWithViewport = true;
+        Panels.Add(PanelId.Splash, lpc);
+        ItemListScreen rpc = new ItemListScreen(PanelId.ItemList, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        rpc.isDraggable = false;
+        rpc.Offset = new Point(0, 0);
+        rpc.Anchoring = AnchorMode.Relative;
+        rpc.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        rpc.ScaleWithViewport = true;
+        Panels.Add(PanelId.ItemList, rpc);
+        MainPanel.ForwardPointerInput(rpc);
+        SilentDialogScreen chat = new SilentDialogScreen(PanelId.Chat, new Size(1067, 110), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        chat.isDraggable = false;
+        chat.SetEnabled(true);
+        chat.Anchoring = AnchorMode.Relative;
+        chat.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+
+        // Chat is enabled but hidden, so it exists before anything shows it.
+        chat.IsVisible = false;
+        chat.ScaleWithViewport = true;
+        Panels.Add(PanelId.Chat, chat);
+        EquipmentBar quickBar = new EquipmentBar(PanelId.QuickBar, new Size(138, 36), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        quickBar.isDraggable = false;
+        quickBar.SetEnabled(true);
+        quickBar.Offset = new Point(0, 72);
+        quickBar.Anchoring = AnchorMode.Relative;
+        quickBar.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        quickBar.ScaleWithViewport = true;
+        Panels.Add(PanelId.QuickBar, quickBar);
+        MainPanel.ForwardPointerInput(quickBar);
+        // The two targeting panels are Detached and keep their default settings.
+        DialogScreen blockTargeting = new DialogScreen(PanelId.BlockTargeting, new Size(280, 586), MessageBoxButtons.AbortRetryIgnore, DockMode.Detached);
+
+        Panels.Add(PanelId.BlockTargeting, blockTargeting);
+        DialogScreen chunkTargeting = new DialogScreen(PanelId.ChunkTargeting, new Size(280, 456), MessageBoxButtons.AbortRetryIgnore, DockMode.Detached);
+
+        Panels.Add(PanelId.ChunkTargeting, chunkTargeting);
+        LoginDialog paint = new LoginDialog(PanelId.Login, new Size(251, 241), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        paint.ScaleWithViewport = true;
+        paint.isDraggable = false;
+        // Gives vertical centring as a fraction of the 600 base height; for a 241-pixel-high view
+        // this is 120.5 / 600, about 0.2.
+        paint.AnchorPoint.Y = ((float)paint.ViewBounds.Height / 2f) / 600f;
+        paint.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        GetInstance().GetHost().Viewer.Controls.Add(paint.ContentPanel);
+        Panels.Add(PanelId.Login, paint);
+        TileSelectionPanel create = new TileSelectionPanel(PanelId.TileSelection, new Size(351, 362), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        create.ScaleWithViewport = true;
+        create.isDraggable = true;
+        create.isInteractive = true;
+        Panels.Add(PanelId.TileSelection, create);
+        TextureEditorScreen paps = new TextureEditorScreen(PanelId.TextureEditor, new Size(351, 301), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        paps.ScaleWithViewport = true;
+        paps.isDraggable = false;
+        GetInstance().GetHost().Viewer.Controls.Add(paps.ContentPanel);
+        Panels.Add(PanelId.TextureEditor, paps);
+        AttributePointsScene srp = new AttributePointsScene(PanelId.AttributePoints, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+
+        srp.ScaleWithViewport = true;
+        srp.isDraggable = false;
+        srp.Offset = new Point(0, 0);
+        srp.Anchoring = AnchorMode.Relative;
+        srp.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        GetInstance().GetHost().Viewer.Controls.Add(srp.ContentPanel);
+        Panels.Add(PanelId.AttributePoints, srp);
+        CandidateListScreen cab = new CandidateListScreen(PanelId.CandidateList, new Size(150, 250), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+
+        cab.ScaleWithViewport = true;
+        cab.isDraggable = false;
+        cab.isInteractive = true;
+        Panels.Add(PanelId.CandidateList, cab);
+    }
+
+    #endregion
+
+    #region Culture-specific
+
+    /// <summary>
+    /// Gives ActiveKeys only for three device-type strings and null for any other value, including
+    /// a null DeviceType; callers must check for null.
+    /// </summary>
+    public static Dictionary<string, bool> SelectKeySet()
+    {
+        // Throws NullReferenceException if SetState has not been called.
+        string deviceType = GetInstance().GetState().DeviceType;
+
+        if (deviceType == StringDecoder.LookupString(-1118842518)
+            || deviceType == StringDecoder.LookupString(-1118845052)
+            || deviceType == StringDecoder.LookupString(-1118845045))
+        {
+            return ActiveKeys;
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// This is the only way to reach the single instance.
+    /// </summary>
+    public static AppContext GetInstance()
+    {
+        return instance;
+    }
+
+    public MovementController GetSession()
+    {
+        return this.session;
+    }
+
+    public void SetSession(MovementController value)
+    {
+        this.session = value;
+    }
+
+    public ViewerState GetHost()
+    {
+        return this.host;
+    }
+
+    public void SetHost(ViewerState value)
+    {
+        this.host = value;
+    }
+
+    public ViewerSettings GetState()
+    {
+        return this.state;
+    }
+
+    public void SetState(ViewerSettings value)
+    {
+        this.state = value;
+    }
+
+    public OptionsData GetOptions()
+    {
+        return this.options;
+    }
+    public void SetOptions(OptionsData value)
+    {
+        this.options = value;
+    }
+    #endregion
+    #endregion
+}

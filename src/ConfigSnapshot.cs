@@ -1,0 +1,61 @@
+public sealed partial class ConfigSnapshot
+{
+    public readonly ConfigFormat Format;
+    public readonly int Width;
+    public readonly int Height;
+    public readonly int Depth;
+    public readonly int MipLevels;
+    public readonly int Flags;
+    public readonly int Usage;
+    public readonly int Stride;
+    public readonly int Offset;
+    public readonly int Count;
+    public readonly int Capacity;
+    public readonly int Priority;
+    public readonly int Timeout;
+    public readonly int Version;
+    public string Label = string.Empty;
+
+    /// <summary>
+    /// Copies every builder field once, so later changes to the builder do not reach the snapshot;
+    /// Label is not copied and stays empty.
+    /// </summary>
+    public ConfigSnapshot(ConfigBuilder ritual)
+    {
+        Format = ritual.Format;
+        Width = ritual.Width;
+        Height = ritual.Height;
+        Depth = ritual.Depth;
+        MipLevels = ritual.MipLevels;
+        Flags = ritual.Flags;
+        Usage = ritual.Usage;
+        Stride = ritual.Stride;
+        Offset = ritual.Offset;
+        Count = ritual.Count;
+        Capacity = ritual.Capacity;
+        Priority = ritual.Priority;
+        Timeout = ritual.Timeout;
+        Version = ritual.Version;
+    }
+
+    /// <summary>
+    /// Mutable fields filled in before a ConfigSnapshot is made from it.
+    /// </summary>
+    public sealed class ConfigBuilder
+    {
+        public ConfigFormat Format;
+        public int Width;
+        public int Height;
+        public int Depth;
+        public int MipLevels;
+        public int Flags;
+        public int Usage;
+        public int Stride;
+        public int Offset;
+        public int Count;
+        public int Capacity;
+        public int Priority;
+        public int Timeout;
+        public int Version;
+    }
+}

@@ -1,0 +1,45 @@
+using OpenTK;
+
+internal sealed class CountdownActor : ActorBase {
+    public CountdownActor(WorldObject Spell, Vector3 averageOriginPosition,
+        Vector3 averageMinTargetPosition,
+        Vector3 averageMaxOriginPosition,
+        Vector3 averageTargetPosition) : base(Spell, averageOriginPosition,
+        averageMinTargetPosition, averageMaxOriginPosition,
+        averageTargetPosition) {
+        Initialize();
+    }
+
+    /// <summary>
+    ///     Initializes the animation system.
+    /// </summary>
+    public override void Initialize() {
+        base.Initialize();
+        this.Segments = new hp[1];
+        Segments[0] = new hp();
+    }
+
+    /// <summary>
+    /// Progress counts up until it equals the step count, and the final tick marks done without
+    /// advancing the frame.
+    /// </summary>
+    public override void OnTick() {
+        this.Progress++;
+
+        if (Progress == GetStepCount()) {
+            base.SetDone(true);
+        } else {
+            Advance();
+        }
+    }
+
+    private void Advance() {
+        // Each tick moves the single segment's frame by the model's FrameStep.
+        this.Segments[0].Frame += Owner.Model.FrameStep;
+    }
+
+    /// <summary>
+    ///     True, if can continue.
+    /// </summary>
+    private bool CanContinue(){ return true; }
+}

@@ -1,0 +1,169 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using OpenTK;
+using OpenTK.Graphics.OpenGL;
+using Fendavio;
+
+/// <summary>
+/// Dialog that draws nothing and ignores mouse presses. It still runs the base setup and click
+/// handling through its buttons.
+/// </summary>
+public sealed class SilentDialogScreen : DialogScreen
+{
+    public SilentDialogScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
+      : base(world, strRes, button, sect)
+    {
+    }
+
+    public override void OnRender(ViewerState view, float alpha)
+    {
+    }
+
+    public override void HandleMouseDown(MouseButtons button, Point pos)
+    {
+    }
+}
+
+/// <summary>
+/// Input-method candidate list drawn beside the text cursor of a TextEditor, with the selected
+/// entry highlighted.
+/// </summary>
+public sealed class CandidateListScreen : DialogScreen
+{
+    private int _SelIndex;
+    private int _ListMax;
+    private string str = string.Empty;
+
+    public CandidateListScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
+      : base(world, strRes, button, sect)
+    {
+        // Sync is replaced by a plain builder with zero line spacing. The per-row height computed
+        // in OnRender depends on this even spacing.
+        this.Sync = new Utl.TextBuilder();
+        this.Sync.LineSize = 0;
+        this.Sync.SetAlignment(Utl.TextAlignment.Left);
+    }
+
+    public void OnCandidatesChanged(object sender, Utl.myTextBox.ImeCandidateEventArgs e)
+    {
+        if (sender == null)
+            return;
+        // Throws if the sender is not a TextEditor.
+        TextEditor editor = (TextEditor)sender;
+        this._SelIndex = e.SeletedIndex;
+        // _ListMax is used as a divisor in OnRender. An empty candidate list would make it zero
+        // while the dialog is still enabled.
+        this._ListMax = e.candidates.Length;
+        this.str = string.Empty;
+        for (int index = 0; index < e.candidates.Length; ++index)
+            this.str = this.str + (index + 1).ToString() + StringDecoder.LookupString(-1118858426) + e.candidates[index] + (index != e.candidates.Length - 1 ? StringDecoder.LookupString(-1118832287) : string.Empty);
+        this.Sync.SetFontSize(9f);
+        // The text is measured at size 9, unscaled, to size the box. The box has 10 pixels of
+        // margin on each side and 30 extra in height.
+        Size size = Utl.DrawText(this.str, this.Sync);
+        this.ViewBounds.Width = 20 + size.Width;
+        this.ViewBounds.Height = 30 + size.Height;
+        // Positioning needs the new ViewBounds, so it must come after sizing.
+        this.PositionCandidateWindow(editor);
+        this.SetEnabled(true);
+    }
+
+    public void PositionCandidateWindow(TextEditor mi)
+    {
+        int num1 = 0;
+        // Sums the widths of the characters before the caret to get its horizontal offset.
+        for (int index = 0; index < mi.GetTextBox().SelectionStart; ++index)
+            num1 += mi.CharWidths[index];
+        int num2 = mi.Theme.ContentBounds.X + (int)((mi.bounds.X + mi.LeftPadding + mi.LeftInset - 10f - 18f) * AppContext.Map.UiScale) + num1;
+        // Y counts from the bottom. The list goes below the edit box, and if that would fall below
+        // the client area it is moved up by the box height plus the list height.
+        int num3 = mi.Theme.ContentBounds.Y + mi.Theme.ContentBounds.Height - (int)((mi.bounds.Bottom + this.ViewBounds.Height) * AppContext.Map.UiScale);
+        if (num3 < 0)
+            num3 += (int)((mi.bounds.Height + this.ViewBounds.Height) * AppContext.Map.UiScale);
+        // The anchor is the list's centre as a fraction of the client size, followed by a
+        // relayout.
+        this.AnchorPoint.X = (num2 + this.ViewBounds.Width * AppContext.Map.UiScale / 2f) / AppContext.Map.ClientSize.Width;
+        this.AnchorPoint.Y = (num3 + this.ViewBounds.Height * AppContext.Map.UiScale / 2f) / AppContext.Map.ClientSize.Height;
+        base.OnResize(AppContext.Map.ClientSize.Width, AppContext.Map.ClientSize.Height);
+    }
+
+    public void OnCandidateListClosed(object sender, Utl.myTextBox.ImeCandidateEventArgs e)
+    {
+        this.SetEnabled(false);
+    }
+
+    public override void OnRender(ViewerState view, float alpha)
+    {
+        base.OnRender(view, alpha);
+        this.Sync.Position = new Vector3(-1f + (int)(10f * AppContext.Map.UiScale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.UiScale) * this.ContentNormalizeY, 0.0f);
+        this.Sync.SetScaleX(this.ContentNormalizeX);
+        this.Sync.SetScaleY(this.ContentNormalizeY);
+        this.Sync.SetFontSize((float)(int)(9f * AppContext.Map.UiScale));
+        this.Sync.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
+        Size winsize = Utl.DrawText(this.str, this.Sync);
+        // Each row's height is the measured text height divided by the number of candidates. The
+        // highlight quad spans from row _SelIndex to the next row, shaded from the top colour to
+        // the bottom colour.
+        int num1 = winsize.Height / this._ListMax;
+        int num2 = 20 + this.Sync.Padding;
+        GL.Disable(EnableCap.Texture2D);
+        GL.Begin(PrimitiveType.Quads);
+        GL.Color4(0.19921875, 0.1328125, 0.06640625, 0.6);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
+        GL.Color4(0.46484375, 0.19921875, 0.0, 0.6);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + this._SelIndex * num1) * this.ContentNormalizeY);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + this._SelIndex * num1) * this.ContentNormalizeY);
+        GL.End();
+        GL.Color4(1f, 1f, 1f, 1f);
+        GL.Enable(EnableCap.Texture2D);
+        // The text is drawn after the highlight so the highlight does not cover it. The earlier
+        // DrawText call without textures only measures.
+        Utl.DrawText(this.str, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+    }
+}
+
+/// <summary>
+/// Splash image with a skip button that switches to the main menu.
+/// </summary>
+public sealed class SplashScreen : DialogScreen
+{
+    private ButtonControl skipWindow;
+
+    public SplashScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
+      : base(world, strRes, button, sect)
+    {
+        this.skipWindow = new ButtonControl(StringDecoder.LookupString(-1118859193), string.Empty, new RectangleF(252.8428f, 449.74957f, 39.130436f, 39.06511f), this, new ButtonControl.ClickHandler(this.skipWindow_Selected), null);
+        this.skipWindow.AddAnimatedRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, TextureAtlas.TextureSlot.NewWinBMes02, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
+        this.Items.Add((UiElement)this.skipWindow);
+    }
+
+    private void skipWindow_Selected(ButtonControl win)
+    {
+        string winId = win.caption;
+        // Only the button created with the skip caption triggers this.
+        if (!(winId == StringDecoder.LookupString(-1118859193)))
+            return;
+        AppContext.MainPanel.ShowPanel(PanelId.MainMenu);
+    }
+
+    public override void OnRender(ViewerState view, float alpha)
+    {
+        RenderState.BindTexture(TextureAtlas.TextureSlot.NewWinBMes02);
+        GL.Viewport(this.ContentBounds);
+        GL.Begin(PrimitiveType.Quads);
+        // The texture coordinates select a 598x1198 texel area of a 1024x2048 sheet, inset by one
+        // texel. This avoids bleeding from neighbouring texels.
+        GL.TexCoord2(1.0 / 1024.0, 1199.0 / 2048.0);
+        GL.Vertex2(-1, -1);
+        GL.TexCoord2(599f / 1024f, 1199f / 2048f);
+        GL.Vertex2(1, -1);
+        GL.TexCoord2(599f / 1024f, 1f / 2048f);
+        GL.Vertex2(1, 1);
+        GL.TexCoord2(1f / 1024f, 1f / 2048f);
+        GL.Vertex2(-1, 1);
+        GL.End();
+        this.skipWindow.Draw(this.NormalizeX, this.NormalizeY, 1f);
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+
+public sealed class EntryTable
+{
+    // NESTED CLASSES
+    public sealed class TileData
+    {
+        // VARIABLES
+        public TileData(int major, int minor)
+        {
+            Major = major;
+            Minor = minor;
+        }
+
+        public string Label = string.Empty;
+        public int Major;
+        public int Minor;
+        /// <summary>
+        /// Capacity 5 is only a starting size; the list grows past it.
+        /// </summary>
+        public List<TileData.SubEntry> Children = new List<TileData.SubEntry>(5);
+
+        // NESTED CLASSES
+        public sealed class SubEntry
+        {
+            public SubEntry(int subId, string subLabel)
+            {
+                SubId = subId;
+                SubLabel = subLabel;
+            }
+
+            public int SubId;
+            public string SubLabel = string.Empty;
+        }
+    }
+    /// <summary>
+    /// Built every time an EntryTable is constructed, since its field initializer creates one; the
+    /// loader fills both dictionaries through out parameters.
+    /// </summary>
+    public sealed class EntryIndexes
+    {
+        // CONSTRUCTORS
+        public EntryIndexes() { ModelLoader2.LoadEntryTables(out this.tiles, out this.subEntries); }
+
+        // VARIABLES
+        private Dictionary<int, TileData.SubEntry> subEntries;
+        private Dictionary<int, TileData> tiles;
+    }
+
+    // CONSTRUCTORS
+    public EntryTable() { }
+
+    // VARIABLES
+    public EntryTable.EntryIndexes Index = new EntryTable.EntryIndexes();
+}

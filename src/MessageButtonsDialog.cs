@@ -1,0 +1,181 @@
+using OpenTK.Graphics.OpenGL;
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+
+/// <summary>
+/// Dialog that shows OK or Yes/No buttons at the bottom edge and, when Options is set, a vertical
+/// list of clickable text rows.
+/// </summary>
+public sealed class MessageButtonsDialog : DialogScreen
+{
+    private ButtonControl[] dialogButtons;
+    private ButtonControl[] optionButtons;
+
+
+    public MessageButtonsDialog(PanelId o, Size size, MessageBoxButtons buttons, DockMode a)
+        : base(o, size, buttons, a)
+    { }
+
+
+    /// <summary>
+    /// Buttons are built here rather than in the constructor, so ButtonSet, Options and ViewBounds
+    /// are read at initialize time.
+    /// </summary>
+    public override void OnInitialize()
+    {
+        switch (ButtonSet)
+        {
+            case MessageBoxButtons.OK:
+            dialogButtons = new ButtonControl[1];
+            // Centred horizontally: (Width - 64) / 2, and 20 px above the bottom for a 32 px tall
+            // button.
+            dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), String.Empty, new RectangleF((ViewBounds.Width - 64) / 2, ViewBounds.Height - 32 - 20, 64, 32), this, OnButtonClick, null);
+            dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96, 0, 64, 32), 256, 256);
+            dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62400, new RectangleF(160, 0, 64, 32), 256, 256);
+            Items.Add(dialogButtons[0]);
+            break;
+            case MessageBoxButtons.YesNo:
+            dialogButtons = new ButtonControl[2];
+            // The pair spans 150 px: Yes at (Width - 150) / 2 and No 100 px further right, leaving
+            // a 36 px gap between two 64 px buttons.
+            dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((ViewBounds.Width - 150) / 2, ViewBounds.Height - 32 - 20, 64, 32), this, OnButtonClick, null);
+            dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96, 0, 64, 32), 256, 256);
+            dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62400, new RectangleF(160, 0, 64, 32), 256, 256);
+            Items.Add(dialogButtons[0]);
+            dialogButtons[1] = new ButtonControl(StringDecoder.LookupString(-1118859182), string.Empty, new RectangleF((ViewBounds.Width - 150) / 2 + 100, ViewBounds.Height - 32 - 20, 64, 32), this, OnButtonClick, null);
+            dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96, 32, 64, 32), 256, 256);
+            dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62400, new RectangleF(160, 32, 64, 32), 256, 256);
+            Items.Add(dialogButtons[1]);
+            break;
+        }
+
+        if (Options != null)
+        {
+            optionButtons = new ButtonControl[Options.Length];
+
+            Fendavio.Utl.TextBuilder mes = new Fendavio.Utl.TextBuilder();
+            mes.SetFontSize((int)(ScaleWithViewport ? 9f * Zoom : 10f));
+            mes.SetColor(new OpenTK.Vector4(1.0f, 1.0f, 1.0f, 0.8f));
+            mes.SetStyle(0);
+            mes.SetMargin(Margin);
+            mes.SetAlignment(Sync != null ? Sync.GetAlignment() : Fendavio.Utl.TextAlignment.Center);
+            mes.SetNormalizeX(ContentNormalizeX);
+            mes.SetNormalizeY(ContentNormalizeY);
+            mes.SetWordWrap(true);
+            mes.SetShadow(true);
+
+            // Half the text width, used to centre each row: addx = Width / 2 - Width(k) / 2.
+            float master = 0.5f;
+
+            int addy = 0;
+
+            // Each row sits below the previous one by that row's texture height, so the rows stack
+            // without overlap; an empty option adds no height.
+            for (int i = 0; i < optionButtons.Length; i++)
+            {
+                string fstr = string.Format(StringDecoder.LookupString(-1118859227), mes.GetFontSize(), mes.GetStyle());
+                // The previous row's texture is looked up by font-size/style key plus its text, so
+                // BuildTextTexture must have stored it under the same key.
+                if (i != 0 && Options[i - 1] != string.Empty)
+                    addy += (int)(AppContext.GetInstance().GetHost().Textures[fstr + Options[i - 1]].Height + 0.5f);
+
+                Fendavio.Utl.TextureInfo k = Fendavio.Utl.BuildTextTexture(Options[i], mes, AppContext.GetInstance().GetHost().Textures);
+
+                int addx = mes.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(k.Width * master) : 0;
+
+                // For SnapConfirm the whole option array is passed in as a group, so the buttons
+                // can act together; other hosts pass null.
+                optionButtons[i] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), i.ToString(StringDecoder.LookupString(-1118840505))), string.Empty,
+                    new RectangleF(addx, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + addy), k.Width, k.Height), this, OnButtonClick, Host == PanelId.SnapConfirm ? optionButtons : null);
+
+                // The text texture holds three stacked copies of the row: Normal at 0, Hover at
+                // one height, Pressed at two heights; Selected reuses the Pressed strip.
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, k, new RectangleF(0, 0, k.Width, k.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Hover, k, new RectangleF(0, k.Height, k.Width, k.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, k, new RectangleF(0, k.Height * 2, k.Width, k.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Selected, ButtonControl.ButtonState.Normal, k, new RectangleF(0, k.Height * 2, k.Width, k.Height));
+
+                optionButtons[i].ClickSound = AudioManager.SoundId.MenuSelect;
+
+                Items.Add(optionButtons[i]);
+            }
+        }
+    }
+
+
+    /// <summary>
+    /// Option captions carry a two-digit index from character 4 on; a caption that parses sets the
+    /// selected page before the host-specific handling runs.
+    /// </summary>
+    private void OnButtonClick(ButtonControl o)
+    {
+        int magic = 0;
+        bool drum = false;
+
+        if (o.caption.StartsWith(StringDecoder.LookupString(-1118859260)) && int.TryParse(o.caption.Substring(4, 2), out magic))
+        {
+            SelectedPageIndex = magic;
+            drum = true;
+        }
+
+        switch(Host)
+        {
+            case PanelId.SnapConfirm:
+                // dialogButtons is read here, so a SnapConfirm dialog needs the Yes/No set; with
+                // OK only, index 1 is out of range.
+                if (o == dialogButtons[0])
+                {
+                    AppContext.GetInstance().GetHost().IsSnapEnabled = true;
+                    SetEnabled(false);
+                }
+                else if (o == dialogButtons[1])
+                {
+                    SetEnabled(false);
+                }
+                break;
+            case PanelId.MotionMenu:
+                if (drum)
+                    AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, magic, false, -1);
+                break;
+            // Any other host closes on any click.
+            default:
+                SetEnabled(false);
+                break;
+        }
+    }
+
+
+}
+public class UiElement
+{
+    public string caption = string.Empty;
+    private bool hovered;
+    public System.Drawing.RectangleF bounds;
+    public bool visible = true;
+
+
+    public UiElement(string text, RectangleF area)
+    {
+        caption = text;
+        bounds = area;
+    }
+
+    public bool IsHovered()
+    {
+        return hovered;
+    }
+
+
+    public virtual void OnMouseUp(MouseButtons mb) { }
+    public virtual void OnMouseDown(MouseButtons mb, Point md) { }
+    public virtual void OnMouseMove(MouseButtons mb, Point md) { }
+    public virtual void OnMouseEnter() { }
+    public virtual void OnMouseLeave() { }
+    public virtual void OnEnter() { hovered = true; }
+    public virtual void OnLeave() { hovered = false; }
+    public virtual void OnUpdate() { }
+    public virtual void Draw(float scaleX, float scaleY, float alpha) { }
+}

@@ -1,0 +1,455 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Text;
+using OpenTK;
+
+internal sealed class ParticleEmitter : ActorBase
+{
+	public ParticleEmitter(WorldObject hs, Vector3 retbiasxyz, Vector3 retdir, Vector3 boxflyv, Vector3 effscale) : base(hs, retbiasxyz, retdir, boxflyv, effscale)
+	{
+		Initialize();
+	}
+
+	/// <summary>
+	/// Emits a number of particles each call equal to the integer part of Params[7]. The fractional
+	/// part gives a chance of one extra, compared against Rng.Next(11). Example: 2.3 emits 2, or 3
+	/// when 3 &gt; Next(11).
+	/// </summary>
+	public void EmitPending()
+	{
+		if (AppContext.GetInstance().GetHost().IsFiltered() && AppContext.GetInstance().GetHost().GetActiveVariant() != Owner.Variant)
+		{
+			return;
+		}
+		if (this.Progress < base.GetStepCount())
+		{
+			if (this.Segments.Length > this.nextIndex)
+			{
+				int num = (int)Owner.Model.Params[7] + this.nextIndex;
+				if ((int)((Owner.Model.Params[7] - (int)Owner.Model.Params[7]) * 10f) > AppContext.GetInstance().GetHost().Rng.Next(11))
+				{
+					num++;
+				}
+				if (num - this.nextIndex != 0)
+				{
+					// Emission stops at the end of the Segments array.
+					if (num <= this.Segments.Length)
+					{
+						for (int i = this.nextIndex; i < num; i++)
+						{
+							this.skillAnalizeEffect(i);
+						}
+						this.nextIndex = num;
+						return;
+					}
+					for (int j = this.nextIndex; j < this.Segments.Length; j++)
+					{
+						this.skillAnalizeEffect(j);
+					}
+					this.nextIndex = this.Segments.Length;
+					return;
+				}
+			}
+			else if (this.Segments.Length == this.nextIndex && Owner.Model.Loops && this.Segments[0].Age >= Owner.Model.Lifetime)
+			{
+				this.tickCount = 0;
+				this.nextIndex = 0;
+				this.EmitPending();
+			}
+		}
+	}
+
+	private void skillAnalizeEffect(int flgslot)
+	{
+		this.spawnedCount++;
+		this.Segments[flgslot].Age = 0;
+		this.Segments[flgslot].Frame = AppContext.GetInstance().GetHost().Rng.Next(3);
+		Vector3 vector = Vector3.Zero;
+		if (Owner.Model.Jitter != 0f)
+		{
+			// Random divisors range over -5..5 with 0 replaced by 1, so the division can never be
+			// by zero and 1 is twice as likely.
+			int num = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			if (num == 0)
+			{
+				num = 1;
+			}
+			int num2 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			if (num2 == 0)
+			{
+				num2 = 1;
+			}
+			int num3 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			if (num3 == 0)
+			{
+				num3 = 1;
+			}
+			vector.X += Owner.Model.Jitter / (float)num / 2f;
+			vector.Y += Owner.Model.Jitter / (float)num2 / 2f;
+			vector.Z += Owner.Model.Jitter / (float)num3 / 2f;
+		}
+		if (Owner.Shape == WorldObject.PartShape.DISPERSE)
+		{
+			this.Segments[flgslot].Location = this.StartWorld + vector + base.GetPlan().Direction * (float)this.Progress;
+			this.Segments[flgslot].Velocity = base.GetPlan().Direction / 100f;
+		}
+		else
+		{
+			switch (Owner.PrimaryKind)
+			{
+			case WorldObject.PartKind.START:
+				this.Segments[flgslot].Location = this.StartWorld + vector;
+				if (Owner.Shape == WorldObject.PartShape.LINE)
+				{
+					this.Segments[flgslot].Location = this.StartWorld + vector;
+				}
+				else
+				{
+					this.Segments[flgslot].Location = this.StartWorld + vector;
+				}
+				break;
+			case WorldObject.PartKind.TARGET_POINT:
+				this.Segments[flgslot].Location = Owner.Position + vector;
+				break;
+			case WorldObject.PartKind.MIDDLE_POINT:
+				this.Segments[flgslot].Location = Owner.Position + vector;
+				break;
+			}
+			if (Owner.Model.Modes[4] == 2)
+			{
+				int num4 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				if (num4 == 0)
+				{
+					num4 = 1;
+				}
+				int num5 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				if (num5 == 0)
+				{
+					num5 = 1;
+				}
+				// Spread angles below 180 are halved; those at 180 or more are reduced by 180
+				// before the sine.
+				int num6 = (Owner.Model.Spread.X < 180f) ? ((int)Owner.Model.Spread.X / 2) : ((int)Owner.Model.Spread.X - 180);
+				int num7 = (Owner.Model.Spread.Z < 180f) ? ((int)Owner.Model.Spread.Z / 2) : ((int)Owner.Model.Spread.Z - 180);
+				float num8 = Owner.Model.Spread.Y * Display.Trig.Sine(num6) / (float)num4;
+				float num9 = Owner.Model.Spread.Y * Display.Trig.Sine(num7) / (float)num5;
+				this.Segments[flgslot].Velocity = new Vector3(num8, Owner.Model.Spread.Y, num9) / 2f;
+			}
+			else if (Owner.Model.Modes[4] == 3)
+			{
+				int num10 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				if (num10 == 0)
+				{
+					num10 = 1;
+				}
+				int num11 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				if (num11 == 0)
+				{
+					num11 = 1;
+				}
+				int num12 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				if (num12 == 0)
+				{
+					num12 = 1;
+				}
+				float num13 = Owner.Model.Spread.X / (float)num10;
+				float num14 = Owner.Model.Spread.Y / (float)num11;
+				float num15 = Owner.Model.Spread.Z / (float)num12;
+				this.Segments[flgslot].Velocity = new Vector3(num13, num14, num15);
+			}
+			else
+			{
+				this.Segments[flgslot].Velocity = Owner.Model.Spread;
+			}
+			// START particles get velocity rotated by the start transform with translation
+			// cleared, except in mode 2.
+			if (Owner.PrimaryKind == WorldObject.PartKind.START && Owner.Model.Modes[4] != 2)
+			{
+				this.Segments[flgslot].Velocity = Vector3.Transform(this.Segments[flgslot].Velocity, base.GetStartState().GetTransform().ClearTranslation());
+			}
+		}
+		this.Segments[flgslot].RenderVelocity = this.Segments[flgslot].Velocity;
+	}
+
+	public override void Initialize()
+	{
+		base.Initialize();
+		this.Segments = new Particle[Owner.Model.ParticleCount];
+		for (int i = 0; i < Owner.Model.ParticleCount; i++)
+		{
+			this.Segments[i] = new Particle();
+		}
+	}
+
+	public override void OnTick()
+	{
+		this.Progress++;
+		this.tickCount++;
+		// The effect ends once it has faded for Lifetime ticks past the final step.
+		if (this.fadeTicks == Owner.Model.Lifetime)
+		{
+			base.SetDone(true);
+			this.inflationAndDepressionEffect2();
+			return;
+		}
+		int? num = base.GetPlan()?.EndStep;
+		int num2 = this.Progress;
+		// At the plan's end step, an owner with positive depth is marked active and this tick's
+		// motion update is skipped.
+		if (num.GetValueOrDefault() == num2 && num.HasValue && Owner.Depth > 0)
+		{
+			this.IsActive = true;
+			return;
+		}
+		this.inflationAndDepressionEffect();
+	}
+
+	private void inflationAndDepressionEffect()
+	{
+		// Only particles spawned so far move, capped at the array length.
+		int num = (this.spawnedCount < this.Segments.Length) ? this.spawnedCount : this.Segments.Length;
+		Vector3 vector = new Vector3(AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread());
+		for (int i = 0; i < num; i++)
+		{
+			if (Owner.Model.UsesGravity)
+			{
+				int age = this.Segments[i].Age;
+				this.Segments[i].Location += this.Segments[i].Velocity * vector;
+				// The summed (2*age+1) steps give gravity*age² in total, matching
+				// RenderVelocity.Y's 2*gravity*age slope.
+				this.Segments[i].Location.Y += AppContext.GetInstance().GetHost().Gravity() * (age + age + 1);
+				this.Segments[i].RenderVelocity.Y = 2f * AppContext.GetInstance().GetHost().Gravity() * age + this.Segments[i].Velocity.Y * vector.Y;
+			}
+			else
+			{
+				this.Segments[i].Location += this.Segments[i].Velocity;
+			}
+			this.Segments[i].Age++;
+		}
+		if (this.Progress >= base.GetStepCount())
+		{
+			this.fadeTicks++;
+		}
+	}
+
+	private void inflationAndDepressionEffect2()
+	{
+	}
+
+	private int fadeTicks;
+
+	public int spawnedCount;
+
+	private int nextIndex;
+
+	private int tickCount;
+}
+
+internal sealed class ItemTableLoader : XorKeyBase
+{
+	public ItemTableLoader()
+	{
+	}
+
+	/// <summary>
+	/// Throws FileNotFoundException when the table path cannot be resolved, and rethrows on a
+	/// duplicate or invalid record after logging it.
+	/// </summary>
+	public static Dictionary<int, TextureRegion> LoadItemTable()
+	{
+		string tablePath;
+		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118843841), out tablePath))
+		{
+			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843893), string.Format(StringDecoder.LookupString(-1118843466), (object)StringDecoder.LookupString(-1118843841)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 37);
+			throw new FileNotFoundException();
+		}
+		byte[] data = File.ReadAllBytes(tablePath);
+
+		string encodingName = StringDecoder.LookupString(-1118843722);
+		string language = AppContext.GetInstance().GetState().Language;
+		if (language == StringDecoder.LookupString(-1118845052))
+		{
+			encodingName = StringDecoder.LookupString(-1118843722);
+		}
+		else if (language == StringDecoder.LookupString(-1118842518))
+		{
+			encodingName = StringDecoder.LookupString(-1118843770);
+		}
+		else if (language == StringDecoder.LookupString(-1118845045))
+		{
+			encodingName = StringDecoder.LookupString(-1118843764);
+		}
+
+		Dictionary<int, TextureRegion> table = new Dictionary<int, TextureRegion>();
+		// These header bytes are overwritten before the XOR pass, so their file values are
+		// ignored.
+		data[4] = 226;
+		data[6] = 121;
+		data[7] = 189;
+		for (int idx = 0; idx < data.Length; idx++)
+		{
+			data[idx] = (byte)(data[idx] ^ XorKey[idx & 7]);
+		}
+
+		// Records begin after a 4-byte header. Each holds a 2-byte id, 2 more bytes, a name ending
+		// in 0, then a tail of 12 bytes, or 20 for categories 30-34.
+		int pos = 4;
+		while (pos < data.Length)
+		{
+			// Incomplete trailing records are dropped silently.
+			if (pos + 4 >= data.Length)
+			{
+				break;
+			}
+			int category = data[pos + 1];
+			int id = data[pos] + (data[pos + 1] << 8);
+			string name = null;
+			int value1 = 0;
+			int value2 = 0;
+			int value3 = 0;
+			int value4 = 0;
+			int value5 = 0;
+			pos += 4;
+			int nameStart = pos;
+			do
+			{
+				// Name bytes take a second XOR, and the loop stops at the decoded zero terminator.
+				data[pos] ^= 116;
+				pos++;
+			}
+			while (data[pos - 1] != 0 && pos < data.Length);
+			int nameLength = pos - nameStart - 1;
+			name = Encoding.GetEncoding(encodingName).GetString(data, nameStart, nameLength);
+
+			// The tail covers categories 30-34, but the extra fields are read only for 30-33, so
+			// category 34 skips its last 8 bytes.
+			int tailLength = category >= 30 && category < 35 ? 20 : 12;
+			if (pos + tailLength >= data.Length)
+			{
+				break;
+			}
+
+			// The >> 8 on a single byte always yields 0, so each dimension is just its first byte.
+			Size cellSize = new Size(data[pos++] + (data[pos++] >> 8), data[pos++] + (data[pos++] >> 8));
+			int sheetId = 60100 + data[pos++] + (data[pos++] << 8);
+			if (id == 25600)
+			{
+				sheetId = 60100;
+			}
+			// The row is counted from the bottom of an 8-row grid. Example: column 2, height 1,
+			// byte 3 gives 2 + (7-3)*8 = 34.
+			int row = data[pos++] + (7 - (cellSize.Height - 1 + data[pos++])) * 8;
+			SpriteSheetInfo sheet = new SpriteSheetInfo(sheetId, row, cellSize);
+			value1 = data[pos++] + (data[pos++] << 8);
+			pos += 2;
+			if (category >= 30 && category <= 33)
+			{
+				value2 = data[pos++] + (data[pos++] << 8);
+				value4 = data[pos++] + (data[pos++] << 8);
+				value3 = data[pos++] + (data[pos++] << 8);
+				value5 = data[pos++] + (data[pos++] << 8);
+			}
+			try
+			{
+				TextureRegion region = new TextureRegion(id, name, sheet, value1, value2, value3, value4, value5);
+				table.Add(id, region);
+			}
+			catch (Exception exception)
+			{
+				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843745), string.Format(StringDecoder.LookupString(-1118843040), (object)StringDecoder.LookupString(-1118843841), (object)id.ToString(StringDecoder.LookupString(-1118842046))), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 129);
+				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843745), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 130);
+				throw;
+			}
+		}
+		return table;
+	}
+}
+
+internal sealed class SpeciesTableLoader : XorKeyBase
+{
+	public SpeciesTableLoader()
+	{
+	}
+
+	/// <summary>
+	/// Parses whitespace-separated lines. Nine fields give key field0*10+field1; eight fields give
+	/// key field1*10. Other counts are skipped.
+	/// </summary>
+	public static Dictionary<int, NameLookup> LoadSpeciesTable()
+	{
+		string tablePath;
+		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118843051), out tablePath))
+		{
+			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843103), string.Format(StringDecoder.LookupString(-1118843466), (object)StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 19);
+			throw new FileNotFoundException();
+		}
+		byte[] data = File.ReadAllBytes(tablePath);
+		Dictionary<int, NameLookup> table = new Dictionary<int, NameLookup>();
+		for (int idx = 0; idx < data.Length; idx++)
+		{
+			data[idx] = (byte)(data[idx] ^ XorKey[idx & 7]);
+		}
+		char[] separators = new char[] { ' ', '\t' };
+		MemoryStream memory = new MemoryStream(data);
+		StreamReader reader = new StreamReader(memory, Encoding.GetEncoding(StringDecoder.LookupString(-1118843567)));
+		while (!reader.EndOfStream)
+		{
+			string line = reader.ReadLine();
+			if (!string.IsNullOrEmpty(line))
+			{
+				string[] fields = line.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+				int key;
+				int value;
+				int extra = 0;
+				int tag = 0;
+				try
+				{
+					if (fields.Length == 9)
+					{
+						key = int.Parse(fields[0]) * 10 + int.Parse(fields[1]);
+						value = int.Parse(fields[2]);
+						extra = int.Parse(fields[3]);
+						// Entries with extra 50454 are forced to value 16200.
+						if (extra == 50454 && value != 16200)
+						{
+							value = 16200;
+						}
+						tag = int.Parse(fields[7]);
+					}
+					else if (fields.Length == 8)
+					{
+						key = int.Parse(fields[1]) * 10;
+						value = int.Parse(fields[2]);
+					}
+					else
+					{
+						continue;
+					}
+				}
+				catch (Exception exception)
+				{
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842932), string.Format(StringDecoder.LookupString(-1118842915), (object)StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 78);
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842932), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 79);
+					throw;
+				}
+				// Duplicate keys are logged and skipped, unlike parse errors, which abort the
+				// load.
+				try
+				{
+					NameLookup entry = new NameLookup(key, value, extra, new TagInfo(), tag);
+					table.Add(key, entry);
+				}
+				catch (Exception exception2)
+				{
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843006), string.Format(StringDecoder.LookupString(-1118843040), (object)StringDecoder.LookupString(-1118843051), (object)key.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 94);
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843006), exception2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 95);
+				}
+			}
+		}
+		reader.Close();
+		memory.Close();
+		return table;
+	}
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+public sealed class ObjectRegistry
+{
+    /// <summary>
+    /// Item models keyed by number; each number maps to one model.
+    /// </summary>
+    private Dictionary<int, ItemModel> items = new Dictionary<int, ItemModel>();
+
+    public ObjectRegistry()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+/// <summary>
+/// Marker with no data, allowed once on a parameter.
+/// </summary>
+[AttributeUsage(AttributeTargets.Parameter, AllowMultiple=false, Inherited=false)]
+public sealed class ParameterFlagAttribute : Attribute
+{
+    public ParameterFlagAttribute() {}
+}

@@ -1,0 +1,860 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using Fendavio.Utl;
+using OpenTK.Graphics.OpenGL;
+
+public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, ActionTarget
+{
+    /// <summary>
+    /// The four left-hand variants all map to the single Left slot, so equality tests against one
+    /// flag would miss the others; tests against this mask use a bitwise AND instead.
+    /// </summary>
+    private const ActorFlags LeftFlags = ActorFlags.LeftA | ActorFlags.LeftB | ActorFlags.LeftC | ActorFlags.LeftD;
+    /// <summary>
+    /// Any flag in this mask has an equipment slot. QuickMove only discards a piece when none of
+    /// these bits are set and the equip attempt failed.
+    /// </summary>
+    private const ActorFlags SlottedFlags = ActorFlags.Right | LeftFlags | ActorFlags.Middle | ActorFlags.Top
+        | ActorFlags.TopRight | ActorFlags.TopLeft | ActorFlags.Paired;
+
+    /// <summary>
+    /// Maps a layer number to the pieces on it, keyed by an int order.
+    /// </summary>
+    public Dictionary<int, SortedDictionary<int, CursorState>> piecesByLayer;
+    private ButtonControl toggleButton = null;
+
+    /// <summary>
+    /// Selects which of the three grid pages is shown and edited. Grid collision and hit tests only
+    /// consider pieces whose kind equals this value.
+    /// </summary>
+    public CursorState.PlacementMode currentSide = CursorState.PlacementMode.Layer1;
+
+    public List<CursorState> pieces = new List<CursorState>();
+
+    private Rectangle buttonBounds = new Rectangle(8, 448, 42, 42);
+    private Rectangle firstTabBounds = new Rectangle(5, 255, 47, 14);
+    private Rectangle secondTabBounds = new Rectangle(52, 255, 48, 14);
+    private Rectangle thirdTabBounds = new Rectangle(100, 255, 48, 14);
+
+    /// <summary>
+    /// Panel space is 300 by 600 in panel pixels. Points outside it are treated as being off the
+    /// panel.
+    /// </summary>
+    private static readonly Rectangle screenArea = new Rectangle(0, 0, 300, 600);
+    private static readonly Rectangle buttonHitArea = new Rectangle(9, 449, 42, 42);
+    public static BoardLayout Layout = new BoardLayout();
+    /// <summary>
+    /// SlotAt tests the slots in this order and returns the first hit, so order matters if slot
+    /// rectangles ever overlap.
+    /// </summary>
+    private static readonly SlotFlag[] allSlots = new SlotFlag[]
+    {
+        SlotFlag.Top, SlotFlag.Middle, SlotFlag.Left, SlotFlag.Right,
+        SlotFlag.TopRight, SlotFlag.TopLeft, SlotFlag.BottomLeft, SlotFlag.BottomRight
+    };
+
+    public PlacementScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+        : base(id, size, buttons, dock)
+    {
+        toggleButton = new ButtonControl(StringDecoder.LookupString(-1118859193), string.Empty,
+            new RectangleF(8.026756f, 450.75125f, 39.130436f, 39.06511f), this,
+            new ButtonControl.ClickHandler(OnToggleButtonClick), null);
+        toggleButton.AddAnimatedRegion(ButtonControl.RegionLayer.Background, ButtonControl.ButtonState.Any,
+            TextureAtlas.TextureSlot.PlacementPanel, new RectangleF(40.5f, 666.5f, 39f, 39f), 512, 1024);
+        Items.Add(toggleButton);
+    }
+
+    public void Attach(CursorState piece)
+    {
+        pieces.Add(piece);
+    }
+
+    public void Detach(CursorState piece)
+    {
+        pieces.Remove(piece);
+    }
+
+    private void OnToggleButtonClick(ButtonControl button)
+    {
+        string action = button.caption;
+
+        if (action == StringDecoder.LookupString(-1118859193))
+        {
+            AppContext.MainPanel.cms(PanelId.Placement);
+        }
+    }
+
+    public override bool IsEnabled()
+    {
+        return base.IsEnabled();
+    }
+
+    /// <summary>
+    /// Clears every piece's selection mark before the panel changes state, so no piece stays
+    /// highlighted while the panel is shown or hidden.
+    /// </summary>
+    public override void SetEnabled(bool value)
+    {
+        foreach (CursorState piece in pieces)
+        {
+            if (piece.isSelected)
+            {
+                piece.isSelected = false;
+            }
+        }
+
+        base.SetEnabled(value);
+    }
+
+    /// <summary>
+    /// Places a piece's label in normalized device space. x runs from -1 at the left, so the
+    /// horizontal centre of the piece is scaled by Zoom and aspect and shifted by -1.
+    /// </summary>
+    MouseSelectionHandler.LabelLayout IPieceHighlighter.GetLabelLayout(CursorState piece, float aspect, float scale)
+    {
+        float x = -1f + (ViewBounds.X + (piece.bounds.Right + piece.bounds.X) / 2) * Zoom * aspect;
+        float y;
+        DropResult anchor;
+
+        // An equipped (hovered) piece is labelled under its equipment slot rectangle rather than
+        // under its own bounds.
+        if (piece.isHovered)
+        {
+            int bottom = 0;
+
+            bottom = Layout[SlotForFlag(piece.Unit.bra.aog)].Bottom;
+
+            // The cast truncates to whole pixels before scaling, which keeps label rows
+            // pixel-aligned. The 4 px and 8 px offsets push the label below the slot or the piece
+            // top.
+            y = 1f - (int)((bottom + 4) * Zoom) * scale;
+            anchor = DropResult.Slot;
+        }
+        else
+        {
+            y = 1f - (int)((piece.bounds.Y + 8) * Zoom) * scale;
+            anchor = DropResult.Grid;
+        }
+
+        return new MouseSelectionHandler.LabelLayout(x, y, anchor);
+    }
+
+    Rectangle ActionTarget.GetDropArea()
+    {
+        return BoardLayout.BoardArea;
+    }
+
+    /// <summary>
+    /// Fills targets and returns how many were written, so the caller's array must hold every
+    /// overlapping grid piece.
+    /// </summary>
+    int ActionTarget.CollectTargets(Point point, CursorState dragged, Rectangle area, CursorState[] targets)
+    {
+        int count = 0;
+
+        if (screenArea.Contains(point))
+        {
+            SlotFlag slot = SlotAt(point);
+
+            // Over an occupied equipment slot, the only target is the piece in that slot, and grid
+            // pieces are never collected.
+            if (slot != SlotFlag.None
+             && AppContext.GetInstance().GetSession().btn.bwa(slot) != null)
+            {
+                count = 1;
+                targets[0] = AppContext.GetInstance().GetSession().btn.bwa(slot);
+            }
+            else
+            {
+                List<CursorState> list = pieces;
+
+                for (int i = 0; i < list.Count; i++)
+                    if (list[i] != dragged
+                        && list[i].kind == ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide
+                        && list[i].bounds.IntersectsWith(area))
+                    {
+                        targets[count] = list[i];
+                        count++;
+                    }
+            }
+        }
+
+        return count;
+    }
+
+    /// <summary>
+    /// The checks run in a fixed order. First a matching equipment slot, then special or flagged
+    /// pieces onto the four large slots or the Left slot, and last the grid.
+    /// </summary>
+    bool ActionTarget.CanDrop(Point point, CursorState piece, Rectangle area, int targetCount)
+    {
+        if (!screenArea.Contains(point))
+            return false;
+
+        SlotFlag slotAtPoint = SlotAt(point);
+        SlotFlag pieceSlot = SlotForFlag(piece.Unit.bra.aog);
+
+        // SlotForFlag returns both bottom bits for Paired pieces, so the AND matches either bottom
+        // slot.
+        if (pieceSlot != SlotFlag.None
+            && (slotAtPoint & pieceSlot) > 0) //match
+            return true;
+
+        if ((HitResolver.FlagFromCode(piece.Unit.bra.qo) & HitResolver.PieceFlagMask.Special) != 0)
+        {
+            if ((slotAtPoint & (SlotFlag.Top | SlotFlag.Middle | SlotFlag.Left | SlotFlag.Right)) > 0)
+                return true;
+        }
+        else if (CombatRules.ToFlag(piece.Unit.bra.qo) != 0 && (slotAtPoint & SlotFlag.Left) > 0)
+            return true;
+
+        // A grid drop is allowed only when the whole piece area fits the board and it overlaps at
+        // most one piece, which can then be swapped.
+        if (BoardLayout.BoardArea.Contains(area) && targetCount <= 1)
+            return true;
+
+        return false;
+    }
+
+    /// <summary>
+    /// Every piece under the point gets selected, but selection[0] is overwritten on each hit, so
+    /// it holds the last match in list order while the count can exceed 1.
+    /// </summary>
+    int IPieceHighlighter.HighlightAt(Point point, CursorState[] selection)
+    {
+        int count = 0;
+
+        List<CursorState> list = pieces;
+
+        for (int i = 0; i < list.Count; i++)
+        {
+            // Equipped pieces are hit-tested on every page, while grid pieces are hit-tested only
+            // on the current page.
+            if (list[i].bounds.Contains(point) && (list[i].isHovered || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentSide))
+            {
+                list[i].isSelected = true;
+                selection[0] = list[i];
+                count++;
+            }
+            else
+            {
+                list[i].isSelected = false;
+            }
+        }
+
+        return count;
+    }
+
+    bool ActionTarget.ReleasePiece(CursorState piece)
+    {
+        if (piece.isHovered)
+        {
+            AppContext.GetInstance().GetSession().bto(piece);
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// A successful drop attaches the piece only when the handler's last state is not Host.
+    /// </summary>
+    bool ActionTarget.Drop(Point point, CursorState piece)
+    {
+        if (TryAutoPlace(piece, point))
+        {
+            if (AppContext.MainPanel.axl.lastState != Host)
+            {
+                Attach(piece);
+            }
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Dropping onto a special or flagged target never moves anything. It may open the confirm
+    /// dialog, and it returns false so the drag is not completed as a move.
+    /// </summary>
+    bool ActionTarget.DropOnto(Point point, Point cursor, CursorState target, CursorState source)
+    {
+        MouseSelectionHandler handler = AppContext.MainPanel.axl;
+        if ((HitResolver.FlagFromCode(target.Unit.bra.qo) & HitResolver.PieceFlagMask.Special) != 0)
+        {
+            if (HitResolver.ResolveHit(source.Unit, target.Unit) == HitResolver.PieceFlagResult.Allowed)
+                ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(source, target);
+            return false;
+        }
+        else if (CombatRules.ToFlag(target.Unit.bra.qo) != 0)
+        {
+            if (CombatRules.ResolveHit(source.Unit, target.Unit) == CombatRules.ActionResult.Allowed)
+                ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(source, target);
+            return false;
+        }
+        // Read before CompleteMove runs, so the attach check below uses the state from the moment
+        // of the drop.
+        PanelId lastState = AppContext.MainPanel.axl.lastState;
+
+        handler.CompleteMove(cursor, source, target);
+
+        if (TryAutoPlace(target, point) && lastState != Host)
+        {
+            Attach(target);
+        }
+
+        return true;
+    }
+
+    void ActionTarget.RemovePiece(CursorState piece)
+    {
+        Discard(piece);
+    }
+
+    public static SlotFlag SlotAt(Point point)
+    {
+        foreach (SlotFlag slot in allSlots)
+            if (Layout[slot].Contains(point))
+                return slot;
+
+        return SlotFlag.None;
+    }
+
+    public override void HandleMouseDown(MouseButtons button, Point point)
+    {
+        base.HandleMouseDown(button, point);
+
+        if (button == MouseButtons.Left)
+        {
+            if (!IsEnabled())
+                return;
+
+            if (firstTabBounds.Contains(point))
+            {
+                currentSide = CursorState.PlacementMode.Layer1; return;
+            }
+            else if (secondTabBounds.Contains(point))
+            {
+                currentSide = CursorState.PlacementMode.Layer2; return;
+            }
+            else if (thirdTabBounds.Contains(point))
+            {
+                currentSide = CursorState.PlacementMode.Layer3; return;
+            }
+        }
+    }
+
+    /// <summary>
+    /// This is a one-click move. An equipped piece goes to the first free grid cell. A grid piece
+    /// goes into its equipment slot, or is discarded when it has no slot and cpk allows it.
+    /// </summary>
+    public void QuickMove(Point point)
+    {
+        if (!screenArea.Contains(point))
+            return;
+
+        MouseSelectionHandler handler = AppContext.MainPanel.axl;
+
+        // Does nothing while a selection drag is in progress.
+        if (handler.IsSelecting())
+            return;
+
+        CursorState piece = handler.candidates[0];
+
+        if (piece != null)
+        {
+            if (piece.isHovered)
+            {
+                Point spot;
+                CursorState.PlacementMode mode;
+                if (FindFreeSpot(piece, null, out spot, out mode))
+                {
+                    AppContext.GetInstance().GetSession().bto(piece);
+                    PlaceAt(piece, spot.X, spot.Y, mode, true, null);
+                    AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                    return;
+                }
+            }
+            else
+            {
+                bool equipped = false;
+
+                // Paired pieces fill BottomLeft first, then BottomRight.
+                if (piece.Unit.bra.aog == ActorFlags.Paired)
+                {
+                    if (AppContext.GetInstance().GetSession().btn.bwe() == null)
+                    {
+                        equipped = AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomLeft);
+                    }
+                    else if (AppContext.GetInstance().GetSession().btn.bwf() == null)
+                    {
+                        equipped = AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
+                    }
+                    else
+                    {
+                        AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
+                        AppContext.GetInstance().GetSession().cpw();
+                    }
+                }
+                else
+                {
+                    equipped = AppContext.GetInstance().GetSession().bto(piece, SlotForFlag(piece.Unit.bra.aog));
+                }
+
+                if (equipped)
+                {
+                    AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                    return;
+                }
+                else if ((piece.Unit.bra.aog & SlottedFlags) == 0 && piece.Unit.cpk())
+                {
+                    Discard(piece);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Paired pieces return both bottom slot bits. Flags outside the switch return None, which
+    /// callers treat as "no equipment slot".
+    /// </summary>
+    public static SlotFlag SlotForFlag(ActorFlags flag)
+    {
+        switch (flag)
+        {
+            case ActorFlags.Right: return SlotFlag.Right;
+            case ActorFlags.LeftA: case ActorFlags.LeftB: case ActorFlags.LeftC: case ActorFlags.LeftD: return SlotFlag.Left;
+            case ActorFlags.Middle: return SlotFlag.Middle;
+            case ActorFlags.Top: return SlotFlag.Top;
+            case ActorFlags.TopRight: return SlotFlag.TopRight;
+            case ActorFlags.TopLeft: return SlotFlag.TopLeft;
+            case ActorFlags.Paired: return SlotFlag.BottomLeft | SlotFlag.BottomRight;
+            default: { return SlotFlag.None; }
+        }
+    }
+
+    /// <summary>
+    /// Grid cells are 32 px, so BoardArea's 288 by 160 gives 9 columns and 5 rows. For example,
+    /// column 2, row 1 places the top-left corner at (9+64, 275+32) = (73, 307).
+    /// </summary>
+    public bool PlaceAt(CursorState piece, int column, int row, CursorState.PlacementMode mode, bool apply, CursorState ignored)
+    {
+        Rectangle target = new Rectangle(BoardLayout.BoardArea.X + column * 32, BoardLayout.BoardArea.Y + row * 32, piece.bounds.Width, piece.bounds.Height);
+
+        // The piece's full width and height must lie inside the board, so larger pieces have fewer
+        // valid cells.
+        if (!BoardLayout.BoardArea.Contains(target))
+            return false;
+
+        foreach (CursorState other in pieces)
+        {
+            // The piece itself, the unit held by the cursor and the ignored piece are never
+            // obstacles. Only pieces on the target page can block.
+            if (other != piece && other != AppContext.MainPanel.axl.GetSelectedUnit() && other != ignored
+                && other.kind == mode && other.bounds.IntersectsWith(target))
+                return false;
+        }
+
+        piece.bounds.X = BoardLayout.BoardArea.X + column * 32;
+        piece.bounds.Y = BoardLayout.BoardArea.Y + row * 32;
+        piece.position.X = column;
+        piece.position.Y = row;
+        piece.kind = mode;
+
+        // With apply set, the panel switches to the page the piece landed on, so the piece stays
+        // visible.
+        if (apply && mode != currentSide)
+        {
+            ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide = mode;
+        }
+        return true;
+    }
+
+    public void Discard(CursorState piece)
+    {
+        Detach(piece);
+
+        if (piece.isHovered)
+            AppContext.GetInstance().GetSession().bto(piece);
+    }
+
+    public void Reset()
+    { }
+
+    public void Unlink(CursorState piece)
+    {
+        Detach(piece);
+    }
+
+    /// <summary>
+    /// Returns true when the drop was handled. Dropped outside the panel and not over any other
+    /// enabled panel, the piece counts as handled and an equipped piece is unequipped. Over another
+    /// enabled panel it returns false.
+    /// </summary>
+    public bool TryAutoPlace(CursorState piece, Point point)
+    {
+        if (!screenArea.Contains(point))
+        {
+            bool overOtherPanel = false;
+            foreach (KeyValuePair<PanelId, DialogScreen> entry in AppContext.Panels)
+                if (entry.Value.IsEnabled() && entry.Value.ContainsPoint(AppContext.GetInstance().GetHost().PanOffset))
+                {
+                    overOtherPanel = true;
+                    break;
+                }
+
+            if (!overOtherPanel)
+            {
+                if (piece.isHovered)
+                    AppContext.GetInstance().GetSession().bto(piece);
+                return true;
+            }
+            return false;
+        }
+
+        if (BoardLayout.BoardArea.Contains(point))
+        {
+            // Converts the cursor, which sits at the piece centre, to the nearest cell for the
+            // top-left corner. Half the size is subtracted, and 16 (half a cell) is added before
+            // the integer division rounds. Example: a piece 64 wide at X=100 gives
+            // (100-32+16-9)/32 = 2.
+            Point cell = new Point((point.X - piece.bounds.Width / 2 + 16 - BoardLayout.BoardArea.X) / 32, (point.Y - piece.bounds.Height / 2 + 16 - BoardLayout.BoardArea.Y) / 32);
+
+            return PlaceAt(piece, cell.X, cell.Y, ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide, false, null);
+        }
+        else if (BoardLayout.MiddleSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Middle)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Middle);
+        }
+        else if (BoardLayout.TopSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Top)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Top);
+        }
+        else if (BoardLayout.LeftSlot.Contains(point) && (piece.Unit.bra.aog & LeftFlags) != 0)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Left);
+        }
+        else if (BoardLayout.RightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Right)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Right);
+        }
+        else if (BoardLayout.TopRightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.TopRight)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.TopRight);
+        }
+        else if (BoardLayout.TopLeftSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.TopLeft)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.TopLeft);
+        }
+        else if (BoardLayout.BottomLeftSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Paired)
+        {
+            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomLeft);
+        }
+        return BoardLayout.BottomRightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Paired
+            && AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
+    }
+
+    /// <summary>
+    /// Unlike PlaceAt, this checks collisions against the current page only and does not exclude
+    /// the cursor's unit.
+    /// </summary>
+    public bool CanPlaceAt(CursorState piece, CursorState ignored, Point cell)
+    {
+        Rectangle target = new Rectangle(BoardLayout.BoardArea.X + cell.X * 32, BoardLayout.BoardArea.Y + cell.Y * 32, piece.bounds.Width, piece.bounds.Height);
+
+        if (!BoardLayout.BoardArea.Contains(target))
+            return false;
+
+        foreach (CursorState other in pieces)
+            if (other != piece && other != ignored
+                && other.kind == currentSide
+                && other.bounds.IntersectsWith(target))
+                return false;
+
+        return true;
+    }
+
+    /// <summary>
+    /// Searches the current page first, then the other two in ascending order. Within a page it
+    /// scans 45 cells column by column. cellIndex 7 gives column 1, row 2.
+    /// </summary>
+    public bool FindFreeSpot(CursorState piece, CursorState ignored, out Point cell, out CursorState.PlacementMode foundMode)
+    {
+        int column = 0, row = 0;
+
+        // The out values keep these defaults when nothing is found, so callers must check the
+        // return value.
+        cell = new Point();
+        foundMode = CursorState.PlacementMode.Layer1;
+
+        CursorState.PlacementMode[] searchOrder;
+        switch (currentSide)
+        {
+            case CursorState.PlacementMode.Layer1:
+                searchOrder = new CursorState.PlacementMode[] { CursorState.PlacementMode.Layer1, CursorState.PlacementMode.Layer2, CursorState.PlacementMode.Layer3 }; break;
+            case CursorState.PlacementMode.Layer2:
+                searchOrder = new CursorState.PlacementMode[] { CursorState.PlacementMode.Layer2, CursorState.PlacementMode.Layer1, CursorState.PlacementMode.Layer3 }; break;
+            case CursorState.PlacementMode.Layer3:
+                searchOrder = new CursorState.PlacementMode[] { CursorState.PlacementMode.Layer3, CursorState.PlacementMode.Layer1, CursorState.PlacementMode.Layer2 }; break;
+            default:
+                searchOrder = new CursorState.PlacementMode[] { CursorState.PlacementMode.Layer1, CursorState.PlacementMode.Layer2, CursorState.PlacementMode.Layer3 }; break;
+        }
+
+        for (int modeIndex = 0; modeIndex <= 2; modeIndex++)
+        {
+            for (int cellIndex = 0; cellIndex < 45; cellIndex++)
+            {
+                column = cellIndex / 5;
+                row = cellIndex % 5;
+
+                Rectangle candidate = new Rectangle(BoardLayout.BoardArea.X + column * 32, BoardLayout.BoardArea.Y + row * 32, piece.bounds.Width, piece.bounds.Height);
+                bool occupied;
+                // Cells where the piece would overhang the board are skipped, so the scan needs no
+                // size-specific bounds.
+                if (BoardLayout.BoardArea.Contains(candidate))
+                {
+                    occupied = false;
+
+                    foreach (CursorState other in pieces)
+                    {
+                        if (other.kind == searchOrder[modeIndex])
+                            if (ignored == null || other != ignored)
+                                if (other.bounds.IntersectsWith(candidate))
+                                {
+                                    occupied = true; break;
+                                }
+                    }
+
+                    if (!occupied)
+                    {
+                        cell.X = column;
+                        cell.Y = row;
+                        foundMode = searchOrder[modeIndex];
+                        return true;
+                    }
+                }
+            }
+        }
+
+        // When every page is full, the user gets a chat overlay message and nothing moves.
+        ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118858419) + piece.Unit.bra.__n849de6767dd20160d28c63ad()
+                + StringDecoder.LookupString(-1118858436), DateTime.Now);
+        message.ccs = StringDecoder.LookupString(-1118846054);
+        AppContext.GetInstance().GetHost().Overlays.Add(message);
+        return false;
+    }
+
+    public bool MoveTo(CursorState piece, CursorState ignored, bool attach)
+    {
+        Point cell;
+
+        CursorState.PlacementMode foundMode = CursorState.PlacementMode.Layer1;
+        bool found = FindFreeSpot(piece, ignored, out cell, out foundMode);
+        if (found)
+        {
+            piece.bounds.X = BoardLayout.BoardArea.X + cell.X * 32;
+            piece.bounds.Y = BoardLayout.BoardArea.Y + cell.Y * 32;
+            piece.position.X = cell.X;
+            piece.position.Y = cell.Y;
+            piece.kind = foundMode;
+
+            // Switches to the page the piece landed on so the moved piece is shown.
+            if (foundMode != currentSide)
+            {
+                ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide = foundMode;
+            }
+
+            if (attach)
+                Attach(piece);
+            return true;
+        }
+        return false;
+    }
+
+    public void DiscardIfNotNull(CursorState piece)
+    {
+        if (piece != null)
+            Attach(piece);
+    }
+
+    /// <summary>
+    /// Draws in normalized device coordinates over ContentBounds. Panel pixels map through -1 +
+    /// x*NormalizeX, and y is flipped with 1 - y*NormalizeY because panel y grows downward.
+    /// </summary>
+    public override void OnRender(ViewerState state, float delta)
+    {
+        GL.Viewport(ContentBounds);
+
+        RenderState.apy(TextureAtlas.TextureSlot.PlacementPanel);
+        GL.Begin(PrimitiveType.Quads);
+        GL.TexCoord2(0.0009765625f, 0.5854492f);
+        GL.Vertex2(-1, -1);
+        GL.TexCoord2(0.58496094f, 0.5854492f);
+        GL.Vertex2(1, -1);
+        GL.TexCoord2(0.58496094f, 0.00048828125f);
+        GL.Vertex2(1, 1);
+        GL.TexCoord2(0.0009765625f, 0.00048828125f);
+        GL.Vertex2(-1, 1);
+        GL.End();
+
+        // Overlays the highlighted tab sprite for the active page over the panel background.
+        switch (currentSide)
+        {
+            case CursorState.PlacementMode.Layer1:
+                GL.Begin(PrimitiveType.Quads);
+                GL.TexCoord2(0.0009765625f, 0.8354492f);
+                GL.Vertex2(-1 + 5.016722f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.09082031f, 0.8354492f);
+                GL.Vertex2(-1 + 51.17057f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.09082031f, 0.81884766f);
+                GL.Vertex2(-1 + 51.17057f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.TexCoord2(0.0009765625f, 0.81884766f);
+                GL.Vertex2(-1 + 5.016722f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.End();
+                break;
+            case CursorState.PlacementMode.Layer2:
+                GL.Begin(PrimitiveType.Quads);
+                GL.TexCoord2(0.09277344f, 0.8354492f);
+                GL.Vertex2(-1 + 52.173912f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.18457031f, 0.8354492f);
+                GL.Vertex2(-1 + 99.3311f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.18457031f, 0.81884766f);
+                GL.Vertex2(-1 + 99.3311f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.TexCoord2(0.09277344f, 0.81884766f);
+                GL.Vertex2(-1 + 52.173912f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.End();
+                break;
+            case CursorState.PlacementMode.Layer3:
+                GL.Begin(PrimitiveType.Quads);
+                GL.TexCoord2(0.18652344f, 0.8354492f);
+                GL.Vertex2(-1 + 100.33445f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.2783203f, 0.8354492f);
+                GL.Vertex2(-1 + 147.49164f * NormalizeX, 1 - 272.4541f * NormalizeY);
+                GL.TexCoord2(0.2783203f, 0.81884766f);
+                GL.Vertex2(-1 + 147.49164f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.TexCoord2(0.18652344f, 0.81884766f);
+                GL.Vertex2(-1 + 100.33445f * NormalizeX, 1 - 255.4257f * NormalizeY);
+                GL.End();
+                break;
+        }
+
+        // An empty-slot silhouette is drawn only while that slot holds nothing.
+        if (AppContext.GetInstance().GetSession().btn.bwa() == null)
+        {
+            GL.Begin(PrimitiveType.Quads);
+            GL.TexCoord2(0.29003906f, 0.80908203f);
+            GL.Vertex2(-1 + 119.397995f * NormalizeX, 1 - 104.17362f * NormalizeY);
+            GL.TexCoord2(0.4111328f, 0.80908203f);
+            GL.Vertex2(-1 + 181.60535f * NormalizeX, 1 - 104.17362f * NormalizeY);
+            GL.TexCoord2(0.4111328f, 0.7495117f);
+            GL.Vertex2(-1 + 181.60535f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.TexCoord2(0.29003906f, 0.7495117f);
+            GL.Vertex2(-1 + 119.397995f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.End();
+        }
+        if (AppContext.GetInstance().GetSession().btn.bwb() == null)
+        {
+            GL.Begin(PrimitiveType.Quads);
+            GL.TexCoord2(0.040039062f, 0.81396484f);
+            GL.Vertex2(-1 + 118.394646f * NormalizeX, 1 - 235.39232f * NormalizeY);
+            GL.TexCoord2(0.16308594f, 0.81396484f);
+            GL.Vertex2(-1 + 181.60535f * NormalizeX, 1 - 235.39232f * NormalizeY);
+            GL.TexCoord2(0.16308594f, 0.6899414f);
+            GL.Vertex2(-1 + 181.60535f * NormalizeX, 1 - 108.1803f * NormalizeY);
+            GL.TexCoord2(0.040039062f, 0.6899414f);
+            GL.Vertex2(-1 + 118.394646f * NormalizeX, 1 - 108.1803f * NormalizeY);
+            GL.End();
+        }
+        if (AppContext.GetInstance().GetSession().btn.bwc() == null)
+        {
+            GL.Begin(PrimitiveType.Quads);
+            GL.TexCoord2(0.3798828125, 0.74169921875); GL.Vertex2(-1 + 13.043478f * NormalizeX, 1 - 202.33723f * NormalizeY);
+            GL.TexCoord2(0.49902344f, 0.7416992f);
+            GL.Vertex2(-1 + 74.24749f * NormalizeX, 1 - 202.33723f * NormalizeY);
+            GL.TexCoord2(0.49902344f, 0.5864258f);
+            GL.Vertex2(-1 + 74.24749f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.TexCoord2(0.3798828125, 0.58642578125); GL.Vertex2(-1 + 13.043478f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.End();
+        }
+        if (AppContext.GetInstance().GetSession().btn.bwd() == null)
+        {
+            GL.Begin(PrimitiveType.Quads);
+            GL.TexCoord2(0.1650390625, 0.80615234375); GL.Vertex2(-1 + 225.7525f * NormalizeX, 1 - 202.33723f * NormalizeY);
+            GL.TexCoord2(0.2861328f, 0.80615234f);
+            GL.Vertex2(-1 + 287.95987f * NormalizeX, 1 - 202.33723f * NormalizeY);
+            GL.TexCoord2(0.2861328f, 0.6508789f);
+            GL.Vertex2(-1 + 287.95987f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.TexCoord2(0.1650390625, 0.65087890625); GL.Vertex2(-1 + 225.7525f * NormalizeX, 1 - 43.071785f * NormalizeY);
+            GL.End();
+        }
+
+        toggleButton.Draw(NormalizeX, NormalizeY, 1);
+
+        DrawPieces(state);
+    }
+
+    private void DrawPieces(ViewerState state)
+    {
+        foreach (CursorState piece in pieces)
+            if (AppContext.MainPanel.axl.GetSelectedUnit() != piece && piece.isVisible)
+                if (piece.isHovered || piece.kind == currentSide)
+                {
+                    double u = 0, v = 0;
+
+                    // 0.00390625 is 1/256, so a 32 px icon cell spans 0.125 of the atlas and a row
+                    // holds 8 icons. Example: aup 10 gives u = 2*0.125 = 0.25 and v = 1*0.125 =
+                    // 0.125.
+                    u = piece.Unit.bra.aoe.aup % 8 * 32 * 0.00390625f;
+                    v = piece.Unit.bra.aoe.aup / 8 * 32 * 0.00390625f;
+
+                    RenderState.apy(piece.Unit.bra.aoe.auo, false, true, false);
+
+                    ConfirmDialog dialog = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
+
+                    // The confirm dialog's source piece fades as time scale rises (alpha 1 -
+                    // t*0.5). Modulate mode applies that alpha, and Replace is restored after the
+                    // quad so later draws are unaffected.
+                    if (AppContext.Panels[PanelId.Confirm].IsEnabled() && piece == dialog.SourceUnit)
+                    {
+                        GL.Color4(1f, 1f, 1f, 1f - state.GetTimeScale() * 0.5f);
+                        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Modulate);
+                    }
+                    GL.Begin(PrimitiveType.Quads);
+                    GL.TexCoord2(u, v);
+                    GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
+
+                    GL.TexCoord2(u + (float)piece.Unit.bra.aoe.auq.Width * 32 * 0.00390625f, v);
+                    GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
+
+                    GL.TexCoord2(u + (float)piece.Unit.bra.aoe.auq.Width * 32 * 0.00390625f, v + (float)piece.Unit.bra.aoe.auq.Height * 32 * 0.00390625f);
+                    GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
+
+                    GL.TexCoord2(u, v + (float)piece.Unit.bra.aoe.auq.Height * 32 * 0.00390625f);
+                    GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
+
+                    GL.End();
+
+                    if (AppContext.Panels[PanelId.Confirm].IsEnabled() && piece == dialog.SourceUnit)
+                    {
+                        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
+                    }
+                }
+    }
+
+    public sealed partial class BoardLayout
+    {
+        /// <summary>
+        /// 288 by 160 holds exactly 9 by 5 cells of 32 px. The grid math elsewhere assumes this
+        /// size and origin.
+        /// </summary>
+        public static readonly Rectangle BoardArea = new Rectangle(9, 275, 288, 160);
+
+        public static readonly Rectangle TopSlot = new Rectangle(118, 41, 64, 64);
+        public static readonly Rectangle MiddleSlot = new Rectangle(118, 108, 64, 128);
+        public static readonly Rectangle LeftSlot = new Rectangle(11, 43, 64, 160);
+        public static readonly Rectangle RightSlot = new Rectangle(224, 43, 64, 160);
+        public static readonly Rectangle TopRightSlot = new Rectangle(187, 52, 32, 32);
+        public static readonly Rectangle TopLeftSlot = new Rectangle(81, 81, 32, 32);
+        public static readonly Rectangle BottomLeftSlot = new Rectangle(28, 211, 32, 32);
+        public static readonly Rectangle BottomRightSlot = new Rectangle(243, 211, 32, 32);
+    }
+}

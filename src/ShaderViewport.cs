@@ -1,0 +1,587 @@
+using System;
+using System.Drawing;
+using System.Collections.Generic;
+using OpenTK;
+using System.Collections;
+using OpenTK.Input;
+using OpenTK.Graphics.OpenGL;
+using System.Diagnostics;
+using Fendavio;
+using Dilmun.Data;
+
+public sealed class ShaderViewport : GLControl
+{
+// フィールド
+private Stopwatch timer = new Stopwatch();
+public int PassIndex = 0;
+public int[] SavedViewport = new int[4];
+public int LightCount;
+public Vector3 CameraPosition = new Vector3(0f, 0f, 0f);
+public Vector3 CameraTarget = new Vector3(0f, 0f, 0f);
+public bool LoggingEnabled = false;
+public Utl.RandomSource DebugOverlay = new Utl.RandomSource();
+private IntPtr quadric;
+public Hashtable ResourceTable = new Hashtable();
+public int SliceCount = 6;
+// コンストラクタ
+public ShaderViewport(OpenTK.Graphics.GraphicsMode gmode)
+: base(gmode, 2, 1, 0)
+{
+}
+
+public ShaderViewport(OpenTK.Graphics.GraphicsMode gmode, OpenTK.Graphics.GraphicsContextFlags gcf)
+: base(gmode, 2, 1, gcf)
+{
+}
+public ShaderViewport()
+: base(OpenTK.Graphics.GraphicsMode.Default, 2, 1, 0)
+{
+}
+// メソッド
+public Bitmap CaptureFramebuffer(int width, int height, object D, ViewerState MDL)
+{
+// An offscreen framebuffer with a color texture and a 24-bit depth buffer is built at the
+// requested size, read back, then deleted before return.
+int adw = 0;
+int adx = 0;
+int ady = 0;
+GL.GenTextures(1, out adw);
+GL.BindTexture(TextureTarget.Texture2D, adw);
+GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9728);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9728);
+GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, width, height, 0, PixelFormat.Rgba, PixelType.UnsignedByte, IntPtr.Zero);
+GL.GenFramebuffers(1, out adx);
+GL.BindFramebuffer(FramebufferTarget.Framebuffer, adx);
+GL.FramebufferTexture2D(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2D, adw, 0);
+GL.GenRenderbuffers(1, out ady);
+GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, ady);
+GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.DepthComponent24, width, height);
+GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, ady);
+Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+System.Drawing.Imaging.BitmapData bitmapData = (null);
+bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+GL.ReadBuffer(ReadBufferMode.ColorAttachment0);
+GL.PixelStore(PixelStoreParameter.PackAlignment, 4);
+// Pixels are read as BGRA straight into the bitmap memory, which matches the byte order of 32bpp
+// ARGB; rows arrive bottom-up, so the bitmap is vertically flipped.
+GL.ReadPixels(0, 0, width, height, PixelFormat.Bgra, PixelType.UnsignedByte, bitmapData.Scan0);
+bitmap.UnlockBits(bitmapData);
+bitmapData = null;
+// The default framebuffer is bound again before the objects are deleted so later drawing goes to
+// the window.
+GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
+GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
+GL.DeleteTexture(adw);
+GL.DeleteFramebuffers(1, ref adx);
+GL.DeleteRenderbuffers(1, ref ady);
+return bitmap;}
+
+public void RenderFrame(ViewerState D)
+{
+// A new quadric is created on every call to RenderFrame and replaces the stored handle.
+quadric = OpenTK.Graphics.Glu.NewQuadric();
+OpenTK.Graphics.Glu.QuadricDrawStyle(quadric, OpenTK.Graphics.QuadricDrawStyle.Line);
+RenderState.cmk();
+StageObject stage;
+if (ResourceCache.TryGetPage(471, out stage))
+{
+stage.Owner.bbz[EnumMotionType.ATACK][0].bcn = SectionReader.LoadSection(301);
+}
+StageObject reloaded;
+ResourceCache.ReloadPage(470, out reloaded);
+Display.oh().ApplyRenderState(63002, true, false);
+Display.oh().ApplyRenderState(61500, true, false);
+Display.oh().ApplyRenderState(61501, true, false);
+Display.oh().ApplyRenderState(61502, true, false);
+Display.oh().ApplyRenderState(61503, true, false);
+Display.oh().ApplyRenderState(61504, true, false);
+Display.oh().ApplyRenderState(61505, true, false);
+Display.oh().ApplyRenderState(61506, true, false);
+Display.oh().ApplyRenderState(60002, false, false);
+Display.oh().ApplyRenderState(62002, true, true);
+Display.oh().ApplyRenderState(62004, true, true);
+Display.oh().ApplyRenderState(62006, true, true);
+Display.oh().ApplyRenderState(62007, true, true);
+Display.oh().ApplyRenderState(62008, true, true);
+Display.oh().ApplyRenderState(62200, true, false);
+Display.oh().ApplyRenderState(62400, true, false);
+Display.oh().ApplyRenderState(60200, true, true);
+Display.oh().ApplyRenderState(62000, true, true);
+Display.oh().ApplyRenderState(62001, true, true);
+Display.oh().ApplyRenderState(61499, true, true);
+Display.oh().ApplyRenderState(61001, true, false);
+Display.oh().ApplyRenderState(61002, true, false);
+Display.oh().ApplyRenderState(61003, true, false);
+Display.oh().ApplyRenderState(61004, true, false);
+Display.oh().ApplyRenderState(61005, true, false);
+Display.oh().ApplyRenderState(61006, true, false);
+Display.oh().ApplyRenderState(61007, true, false);
+Display.oh().ApplyRenderState(61008, true, false);
+Display.oh().ApplyRenderState(61009, true, false);
+Display.oh().ApplyRenderState(61010, true, false);
+Display.oh().ApplyRenderState(61011, true, false);
+Display.oh().ApplyRenderState(61012, true, false);
+Display.oh().ApplyRenderState(61013, true, false);
+Display.oh().ApplyRenderState(61014, true, false);
+Display.oh().ApplyRenderState(61015, true, false);
+Display.oh().ApplyRenderState(61016, true, false);
+Display.oh().ApplyRenderState(61017, true, false);
+Display.oh().ApplyRenderState(61018, true, false);
+Display.oh().ApplyRenderState(61019, true, false);
+Display.oh().ApplyRenderState(61020, true, false);
+Display.oh().ApplyRenderState(61021, true, false);
+Display.oh().ApplyRenderState(61022, true, false);
+Display.oh().ApplyRenderState(61023, true, false);
+Display.oh().ApplyRenderState(61024, true, false);
+Display.oh().ApplyRenderState(61025, true, false);
+Display.oh().ApplyRenderState(61026, true, false);
+Display.oh().ApplyRenderState(61027, true, false);
+Display.oh().ApplyRenderState(61028, true, false);
+Display.oh().ApplyRenderState(61029, true, false);
+Display.oh().ApplyRenderState(61032, true, false);
+Display.oh().ApplyRenderState(61033, true, false);
+Display.oh().ApplyRenderState(61035, true, false);
+Display.oh().AddCharMappingAlt((int)59998);
+Display.oh().LoadAtlasTextures();
+int width = base.Width;
+int height = base.Height;
+// The width is capped at a 16 by 9 ratio before panels are resized; a 1920 by 900 control gives a
+// panel width of 1600.
+if ((float)width / (float)height > 1.77778f)
+{
+width = (int)((float)height * 1.77778f);
+}
+foreach (KeyValuePair<PanelId, DialogScreen> adb in AppContext.Panels)
+{
+adb.Value.OnResize(width, height);
+}
+}
+
+public void RenderScene(ViewerState D, bool adc)
+{
+// Utl.cgb rounds the viewport width to a texture size that is then capped at 2048, so texture
+// coordinates below can exceed one only when the viewport is wider than the cap.
+int adk = Utl.cgb(AppContext.Display.bov.Width);
+if (adk > 2048)
+{
+adk = 2048;
+}
+int adl = Utl.cgb(AppContext.Display.bov.Height);
+if (adl > 2048)
+{
+adl = 2048;
+}
+GL.Viewport(AppContext.Display.bov);
+GL.ClearColor(Color.Black);
+GL.Clear(ClearBufferMask.ColorBufferBit);
+// When adc is true the depth buffer is cleared and models are drawn; otherwise only the cached
+// preview texture is redrawn as a full-screen quad, so the models are only rendered into that
+// texture on the adc pass.
+if (adc)
+{
+GL.Clear(ClearBufferMask.DepthBufferBit);
+}
+else
+{
+if (D.GetInitialized())
+{
+GL.Enable(EnableCap.Texture2D);
+}
+TextureAtlas.BindTextureHandle((int)D.GetTextureCache()["mdlPreview"], 0);
+GL.Begin(BeginMode.Quads);
+GL.TexCoord2(0, 0);
+GL.Vertex2(-1f, -1f);
+// Texture coordinates are scaled by viewport size over texture size so only the copied region
+// shows; for example, a width of 800 in a texture of 1024 gives 0.78125.
+GL.TexCoord2((float)AppContext.Display.bov.Width / (float)adk, 0f);
+GL.Vertex2(1f, -1f);
+GL.TexCoord2((float)AppContext.Display.bov.Width / (float)adk, (float)AppContext.Display.bov.Height / (float)adl);
+GL.Vertex2(1f, 1f);
+GL.TexCoord2(0f, (float)AppContext.Display.bov.Height / (float)adl);
+GL.Vertex2(-1f, 1f);
+GL.End();
+if (D.GetInitialized())
+{
+GL.Disable(EnableCap.Texture2D);
+}
+}
+GL.MatrixMode(MatrixMode.Projection);
+GL.LoadIdentity();
+OpenTK.Graphics.Glu.Perspective(45d, (double)AppContext.Display.box, 20.0, 2000.0);
+GL.MatrixMode(MatrixMode.Modelview);
+GL.LoadIdentity();
+OpenTK.Graphics.Glu.LookAt(30.0, 113.0, 230.0, 30.0, 15.0, 30.0, 0.0, 1.0, 0.0);
+GL.FrontFace(FrontFaceDirection.Cw);
+GL.PolygonMode(MaterialFace.Back, PolygonMode.Fill);
+if (D.IsVisible)
+{
+GL.Enable(EnableCap.Blend);
+GL.Enable(EnableCap.AlphaTest);
+GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
+GL.AlphaFunc(AlphaFunction.Greater, 0f);
+}
+if (D.IsLocked)
+{
+GL.PolygonMode(MaterialFace.Back, PolygonMode.Line);
+}
+GL.Enable(EnableCap.Fog);
+GL.Fog(FogParameter.FogColor, new[] { 1f, 0.6f, 0.4f, 1f });
+GL.Fog(FogParameter.FogMode, 9729);
+GL.Hint(HintTarget.FogHint, HintMode.Nicest);
+GL.Fog(FogParameter.FogStart, 0f);
+GL.Fog(FogParameter.FogEnd, 650f);
+float adm = 0.25f;
+GL.Enable(EnableCap.Light0);
+GL.Light(LightName.Light0, LightParameter.Position, new[] { 0f, 1f, 0f, 0f });
+GL.Light(LightName.Light0, LightParameter.Diffuse, new[] { 0.6f * adm + 0.1f, 0.6f * adm + 0.1f, 0.6f * adm + 0.5f, 1f });
+GL.Light(LightName.Light0, LightParameter.Ambient, new[] { adm, adm, adm, 1f });
+GL.Enable(EnableCap.Light1);
+GL.Light(LightName.Light1, LightParameter.Position, new[] { 0f, 0f, 1f, 0f });
+GL.Light(LightName.Light1, LightParameter.Ambient, new[] { 0f, 0f, 0f, 1f });
+GL.Light(LightName.Light1, LightParameter.Diffuse, new[] { 0.2f, 0.2f, 0.4f, 1f });
+GL.Light(LightName.Light1, LightParameter.SpotCutoff, 180);
+GL.Light(LightName.Light1, LightParameter.SpotDirection, new[] { 0f, -1f, 0f });
+GL.Light(LightName.Light1, LightParameter.SpotExponent, 0f);
+if (D.GetCaptureMouse())
+{
+// Values 16386 to 16391 are the enum values for Light2 through Light7, so only Light0 and Light1
+// stay on when the mouse is captured.
+for (int n = 16386; n <= 16391; n++)
+{
+GL.Disable((EnableCap)n);
+}
+}
+GL.PushMatrix();
+GL.Enable(EnableCap.DepthTest);
+GL.Enable(EnableCap.Lighting);
+if (D.GetInitialized())
+{
+GL.Enable(EnableCap.Texture2D);
+}
+var adn = D.Nodes;
+// Parts are grouped by weight so each secondary texture is bound once per group when drawing.
+var ado = new Dictionary<int, List<ModelPart>>();
+for (int n = 0; n < adn.Count; ++n)
+{
+if (adn[n] != null)
+{
+if (D.GetInitialized())
+{
+foreach (Fendavio.ModelPart adp in adn[n].Parts)
+{
+// A secondary map entry is created on first use of each weight and kept for later frames.
+if (!Display.oh().CharMapSecondary.ContainsKey(adp.GetWeight()))
+{
+Display.oh().CharMapSecondary.Add(adp.GetWeight(), Utl.cfz(adp.GetWeight(), true, false));
+}
+List<Fendavio.ModelPart> adq;
+if (!ado.TryGetValue(adp.GetWeight(), out adq))
+{
+adq = new List<Fendavio.ModelPart>();
+ado.Add(adp.GetWeight(), adq);
+}
+adp.SetTag(adn[n]);
+adq.Add(adp);
+}
+}}}
+GL.Material(MaterialFace.Front, MaterialParameter.Ambient, new Vector4(0.2f, 0.2f, 0.2f, 1f));
+GL.Material(MaterialFace.Front, MaterialParameter.Diffuse, new Vector4(0.8f, 0.8f, 0.8f, 1f));
+GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0f, 0f, 0f, 0f));
+if (adc)
+{
+foreach(var adf in ado){
+if (D.GetInitialized())
+{
+TextureAtlas.BindTextureHandle(Display.oh().CharMapSecondary[adf.Key], 0);
+}
+foreach (ModelPart adr in adf.Value)
+{
+ItemModel mdl = (ItemModel)adr.GetTag();
+// A display list is compiled once per part label and kept in D.displayLists, so later frames only
+// replay it; a changed part with the same label keeps its old geometry.
+if (!D.displayLists.Contains(adr.GetLabel()))
+{
+int ads = GL.GenLists(1);
+GL.NewList(ads, ListMode.Compile);
+// The index grid has three columns, so Length divided by three is the triangle count.
+for (int i = 0; i < adr.GetIndexGrid().Length / 3; i++)
+{
+int v1 = adr.GetIndexGrid()[i, 0];
+int v2 = adr.GetIndexGrid()[i, 1];
+int v3 = adr.GetIndexGrid()[i, 2];
+GL.Begin(BeginMode.Triangles);
+// In wireframe mode the normal is the vertex position shifted up by one, not the skin position.
+if (D.GetWireframe())
+{
+GL.Normal3(mdl.GetVertices()[v1] + new Vector3(0f, 1f, 0f));
+}
+else
+{
+GL.Normal3(mdl.GetSkinPositions()[v1]);
+}
+GL.TexCoord2(mdl.GetUvs()[v1].X, mdl.GetUvs()[v1].Y);
+GL.Vertex3(mdl.GetVertices()[v1]);
+if (D.GetWireframe())
+{
+GL.Normal3(mdl.GetVertices()[v2] + new Vector3(0f, 1f, 0f));
+}
+else
+{
+GL.Normal3(mdl.GetSkinPositions()[v2]);
+}
+GL.TexCoord2(mdl.GetUvs()[v2].X, mdl.GetUvs()[v2].Y);
+GL.Vertex3(mdl.GetVertices()[v2]);
+if (D.GetWireframe())
+{
+GL.Normal3(mdl.GetVertices()[v3] + new Vector3(0f, 1f, 0f));
+}
+else
+{
+GL.Normal3(mdl.GetSkinPositions()[v3]);
+}
+GL.TexCoord2(mdl.GetUvs()[v3].X, mdl.GetUvs()[v3].Y);
+GL.Vertex3(mdl.GetVertices()[v3]);
+GL.End();
+
+}
+// The label is recorded before GL.EndList, while the list is still being compiled.
+D.displayLists.Add(adr.GetLabel(), ads);
+GL.EndList();
+}
+GL.PushMatrix();
+GL.Translate(mdl.GetPosition() + new Vector3(2f, 0f, 0f));
+GL.Scale(mdl.GetRotation());
+GL.CallList((int)D.displayLists[adr.GetLabel()]);
+GL.PopMatrix();
+}
+}
+// The previous preview texture is deleted before the new copy so the texture cache holds one
+// handle under "mdlPreview".
+if (D.GetTextureCache().ContainsKey("mdlPreview"))
+{
+GL.DeleteTexture((int)D.GetTextureCache()["mdlPreview"]);
+D.GetTextureCache().Remove("mdlPreview");
+}
+{
+int adt;
+GL.GenTextures(1, out adt);
+// The texture is a copy of the framebuffer region of the viewport, sized up to the clamped sizes
+// adk by adl, and RenderScene draws it as the backdrop on the next call with adc false.
+GL.BindTexture(TextureTarget.Texture2D, adt);
+GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
+GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Display.bov.X, 0, adk, adl, 0);
+D.GetTextureCache().Add("mdlPreview", adt);
+}
+}
+if (D.GetInitialized())
+{
+GL.Disable(EnableCap.Texture2D);
+}
+GL.DepthMask(false);
+D.ahw++;
+if (D.GetInitialized())
+{
+GL.Enable(EnableCap.Texture2D);
+}
+GL.Enable(EnableCap.TextureGenS);
+GL.Enable(EnableCap.TextureGenT);
+RenderState.apy(59998, false, true, false);
+int adu = 20;
+int adv = 32;
+int adw = 28;
+GL.Material(MaterialFace.Front, MaterialParameter.AmbientAndDiffuse, new Vector4(1f, 1f, 1f, 0.7f));
+GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0.4f, 0.4f, 0.4f, 1f));
+// The water grid has adu plus three points per side; for adu of 20 that is 23 by 23, spaced 3.2 in
+// X and 4 in Y.
+Vector3[] adx = new Vector3[(0 + (adu + 3)) * (0 + (adu + 3))];
+for (int i = 0; i < (int)adu + 3; i++)
+{
+for (int j = 0; j < (int)adu + 3; j++)
+{
+// Height is a sine ripple of the distance from the point (adv, adw) with a wavelength of 14 units,
+// amplitude 6, and phase advanced by 0.12 per frame through D.ahw.
+float ady = (float)Math.Sin((float)Math.Sqrt(Math.Abs((adv - j * 3.2f) * (adv - j * 3.2f)) + Math.Abs((adw - i * 3.2f) * (adw - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.ahw * 0.12f)) * 6f;
+adx[j + i * ((int)adu + 3)] = new Vector3((float)j * 3.2f, (float)i * 4f, ady);
+}
+}
+// Two face normals are stored per grid cell, one for each triangle of the cell.
+Vector3[] adz = new Vector3[(0 + (adu + 2)) * (0 + (adu + 2)) * 2];
+for (int i = 0; i < (int)adu + 2; i++)
+{
+for (int j = 0; j < (int)adu + 2; j++)
+{
+adz[j * 2 + i * ((0 + (adu + 2)) * 2)] = Utl.cfz(adx[j + 1 + i * ((int)adu + 3)], adx[j + i * ((int)adu + 3)], adx[j + (i + 1) * ((int)adu + 3)]);
+adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)] = Utl.cfz(adx[j + (i + 1) * ((int)adu + 3)], adx[j + 1 + (i + 1) * ((int)adu + 3)], adx[j + 1 + i * ((int)adu + 3)]);
+}
+}
+// Heights are flattened by a third and raised by 15 only after face normals are taken, so the
+// normals keep the steeper unscaled ripple.
+for (int n = 0; n < (int)adu + 3; n++)
+{
+for (int i = 0; i < (int)adu + 3; i++)
+{
+adx[i + n * ((int)adu + 3)].Z = adx[i + n * ((int)adu + 3)].Z / 3f + 15f;
+}
+}
+// Each vertex normal sums the six face normals around it and is then normalized; the grid is one
+// cell smaller per side than the face grid so every neighbour exists.
+Vector3[] aeh = new Vector3[(0 + (adu + 1)) * (0 + (adu + 1))];
+for (int i = 0; i < (int)adu + 1; i++)
+{
+for (int j = 0; j < (int)adu + 1; j++)
+{
+aeh[j + i * ((int)adu + 1)] += adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + i * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + 1 + i * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)] += adz[j * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)] += adz[j * 2 + 1 + (i + 1) * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
+aeh[j + i * ((int)adu + 1)].Normalize();
+// The normal is turned by 15 about the Z axis through Utl.cfz, with an identity scale.
+Matrix4 aer = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), Utl.cfz(15.0)) * Matrix4.CreateScale(1f, 1f, 1f);
+aeh[j + i * ((int)adu + 1)] = Vector3.TransformVector(aeh[j + i * ((int)adu + 1)], aer);
+}
+}
+// Only adu by adu cells are drawn, each as two triangles, leaving the outer border rows used
+// solely for normals.
+for (int n = 0; n < (int)adu; n++)
+{
+GL.Begin(BeginMode.Triangles);
+for (int i = 0; i < (int)adu; i++)
+{
+GL.Normal3(aeh[i + 1 + (n + 1) * ((int)adu + 1)]);
+GL.Vertex3(adx[i + 1 + (n + 1) * ((int)adu + 3)]);
+GL.Normal3(aeh[i + 1 + n * ((int)adu + 1)]);
+GL.Vertex3(adx[i + 1 + n * ((int)adu + 3)]);
+GL.Normal3(aeh[i + n * ((int)adu + 1)]);
+GL.Vertex3(adx[i + n * ((int)adu + 3)]);
+GL.Normal3(aeh[i + n * ((int)adu + 1)]);
+GL.Vertex3(adx[i + n * ((int)adu + 3)]);
+GL.Normal3(aeh[i + (n + 1) * ((int)adu + 1)]);
+GL.Vertex3(adx[i + (n + 1) * ((int)adu + 3)]);
+GL.Normal3(aeh[i + 1 + (n + 1) * ((int)adu + 1)]);
+GL.Vertex3(adx[i + 1 + (n + 1) * ((int)adu + 3)]);
+}
+GL.End();
+}
+GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0f, 0f, 0f, 1f));
+GL.Disable(EnableCap.TextureGenS);
+GL.Disable(EnableCap.TextureGenT);
+GL.DepthMask(true);
+GL.Disable(EnableCap.Lighting);
+GL.Disable(EnableCap.DepthTest);
+GL.PopMatrix();
+GL.MatrixMode(MatrixMode.Projection);
+GL.LoadIdentity();
+GL.MatrixMode(MatrixMode.Modelview);
+GL.LoadIdentity();
+if (AppContext.GetInstance().GetState().ben == "blacksmithUnit" && Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
+{
+int mesX = 0;
+TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
+GL.Begin(BeginMode.Quads);
+GL.TexCoord2(0, 1);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Display.bpd, 1f - (float)512 * AppContext.Display.bpe);
+GL.TexCoord2(1, 1);
+GL.Vertex2((float)(364 + mesX) * AppContext.Display.bpd, 1f - (float)512 * AppContext.Display.bpe);
+GL.TexCoord2(1, 0);
+GL.Vertex2((float)(364 + mesX) * AppContext.Display.bpd, 1f);
+GL.TexCoord2(0, 0);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Display.bpd, 1f);
+GL.End();
+}
+else
+{
+int mesX = -10;
+TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Default], 0);
+GL.Begin(BeginMode.Quads);
+GL.TexCoord2(0, 1);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Display.bpd), 0.91 - (float)512 * AppContext.Display.bpe);
+GL.TexCoord2(1, 1);
+GL.Vertex2((double)((310 + mesX) * AppContext.Display.bpd), 0.91 - (float)512 * AppContext.Display.bpe);
+GL.TexCoord2(1, 0);
+GL.Vertex2((double)((310 + mesX) * AppContext.Display.bpd), 0.91);
+GL.TexCoord2(0, 0);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Display.bpd), 0.91);
+GL.End();
+}
+SavedViewport[0] = AppContext.Display.bov.X;
+SavedViewport[1] = AppContext.Display.bov.Y;
+SavedViewport[2] = AppContext.Display.bov.Width;
+SavedViewport[3] = AppContext.Display.bov.Height;
+// The panels are drawn with texture mode replace, then modulate is restored after them.
+GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 7681.0f);
+AppContext.Panels[PanelId.AT_MDL].OnRender(D, 1f);
+if (((ViewportScreen)AppContext.Panels[PanelId.AT_MDLSKYBOX]).IsEnabled())
+{
+AppContext.Panels[PanelId.AT_MDLSKYBOX].OnRender(D, 1f);
+}
+GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
+GL.MatrixMode(MatrixMode.Projection);
+if (D.IsLocked)
+{
+GL.PolygonMode(MaterialFace.Back, PolygonMode.Fill);
+}
+if (D.GetInitialized())
+{
+GL.Disable(EnableCap.Texture2D);
+}
+if (D.IsVisible)
+{
+GL.Disable(EnableCap.Blend);
+GL.Disable(EnableCap.AlphaTest);
+}
+// The auto-save flag is cleared once it has been seen in a rendered frame.
+if (D.IsAutoSave)
+{
+D.IsAutoSave = false;
+}
+GL.Disable(EnableCap.Fog);
+GL.Disable(EnableCap.Light1);
+GL.Disable(EnableCap.Light0);
+GL.Flush();
+}
+
+public void RenderOverlay(ViewerState D)
+{
+GL.Viewport(AppContext.Display.bov);
+GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
+GL.ClearColor(Color.Black);
+// These are the size of one pixel in normalized device coordinates, where the viewport spans two
+// units.
+float adg = 1f / (float)AppContext.Display.bov.Width * 2f;
+float adh = 1f / (float)AppContext.Display.bov.Height * 2f;
+Utl.TextBuilder adi = new Utl.TextBuilder("ff");
+adi.chn(24f);
+adi.chn(new Vector4(0.9f, 0.8f, 0f, 1f));
+adi.chn(0);
+adi.chn(Utl.TextAlignment.Center);
+adi.cho(adg);
+adi.chp(adh);
+adi.chd = new Vector3(0f, 50f * adh, 0f);
+adi.chn(new Vector4(1f, 1f, 1f, 1f));
+GL.Enable(EnableCap.Texture2D);
+Utl.cqw(AppContext.GetInstance().Localization.car["ff"].cbi(), adi, D.Textures);
+adi.chn(16f);
+adi.chd = new Vector3(0f, 0f, 0f);
+Utl.cfz(new string[] { string.Empty, "Now Loading..." }, adi, D.Textures);
+GL.Disable(EnableCap.Texture2D);
+GL.Flush();
+}
+private void LogMessage(string adj)
+{
+if (LoggingEnabled)
+{
+Logger.GetInstance().Write(Logger.LogLevel.INFORMATION, "info", adj, "ok", "closeMsg", 700);
+}
+}
+
+private void RestartTimer(string adj)
+{
+timer.Reset();
+timer.Start();
+}
+}

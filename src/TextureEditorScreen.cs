@@ -1,0 +1,296 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using Fendavio.Utl;
+using Fendavio.Utl.myTextBox;
+using OpenTK.Graphics.OpenGL;
+
+/// <summary>
+/// Palette editor. The 16×16 grid at PixelBounds picks a colour by index. The 160×160 area at
+/// PaletteBounds paints 10-pixel cells of a 16×16 palette mirrored in two textures.
+/// </summary>
+public sealed class TextureEditorScreen : DialogScreen
+{
+    private System.Drawing.Color iColor;
+    private int iIndexY;
+    private int tmpX, tmpY;
+    private int[] iPalette;
+    /// <summary>
+    /// RGBA copy of the painted 16×16 palette: 16 × 16 × 4 = 1024 bytes.
+    /// </summary>
+    byte[] iData;
+
+    RectangleF pal;
+    RectangleF prev;
+    RectangleF defPal;
+    public TextEditor iTextBoxTest;
+    public ButtonControl SaveButton;
+    public ButtonControl ReloadButton;
+
+    /// <summary>
+    /// Bounds are in base-screen pixels, the same space used by SelectPixel, PaintCell and the clip
+    /// conversions in OnResize.
+    /// </summary>
+    private Rectangle PixelBounds = new Rectangle(205, 72, 128, 128);
+    private Rectangle DefaultPaletteBounds = new Rectangle(23, 73, 16, 16);
+    private Rectangle PaletteBounds = new Rectangle(19, 86, 160, 160);
+    private Rectangle PreviewBounds = new Rectangle(212, 239, 29, 29);
+    System.Drawing.ColorConverter colorConverter = new System.Drawing.ColorConverter();
+    public TextureEditorScreen(PanelId host, System.Drawing.Size dimensions, MessageBoxButtons iButtons, DockMode context)
+        : base(host, dimensions, iButtons, context)
+    {
+        iTextBoxTest = new TextEditor("TestTextbox", string.Empty, new Rectangle(46, 55, 135, 20), 2, false, this);
+        iTextBoxTest.GetTextBox().MaxLength = 10;
+
+        SaveButton = new ButtonControl("DuplicatePalette", string.Empty, new Rectangle(60, 260, 80, 35), this, new ButtonControl.ClickHandler(OnSaveClick), null);
+        ReloadButton = new ButtonControl("ExportPalette", string.Empty, new Rectangle(212, 260, 80, 35), this, new ButtonControl.ClickHandler(OnReloadClick), null);
+
+        Items.Add(iTextBoxTest);
+        Items.Add(SaveButton);
+        Items.Add(ReloadButton);
+
+        ContentPanel = new System.Windows.Forms.Panel();
+        ContentPanel.Controls.Add(iTextBoxTest.GetTextBox());
+
+        iPalette = ModelLoader2.LoadPaletteTable();
+        // The initial selection is palette entry 0, since iIndexY starts at 0.
+        iColor = System.Drawing.Color.FromArgb(iPalette[iIndexY]);
+        iData = new byte[1024];
+    }
+
+    public override void OnInitialize()
+    {
+        iTextBoxTest.SetText(AppContext.GetInstance().GetSession().PaletteName);
+        SaveButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 64301, new Rectangle(95, 135, 80, 35), 256, 256);
+        SaveButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 135, 80, 35), 256, 256);
+        ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 64301, new Rectangle(95, 172, 80, 35), 256, 256);
+        ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 172, 80, 35), 256, 256);
+        iTextBoxTest.GetTextBox().AddCandidateChangedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        iTextBoxTest.GetTextBox().AddCandidateClosedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        TextureAtlas.LoadIconBitmap();
+    }
+
+    private void OnReloadClick(ButtonControl iButton)
+    {
+        // Input stays disabled after a reload, because nothing in this method enables it again.
+        SetEnabled(false);
+        if (!TextureAtlas.LoadIconBitmap())
+        {
+            // Zero-filled buffer sized for 256×256 RGBA (262144 bytes), which also covers the
+            // 16×16 upload.
+            byte[] iPalette16 = new byte[262144];
+
+            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
+            GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 16, 16, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
+
+            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
+            GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 256, 256, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
+        }
+
+        iTextBoxTest.SetText(AppContext.GetInstance().GetSession().PaletteName);
+    }
+
+    private void OnSaveClick(ButtonControl iButton)
+    {
+        Bitmap testBitmap = new Bitmap(16, 16, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+        // The 32bppArgb layout is B, G, R, A in memory, which is why the texture is read back as
+        // Bgra just below.
+        System.Drawing.Imaging.BitmapData testBitmapData = testBitmap.LockBits(new Rectangle(0, 0, testBitmap.Width, testBitmap.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+
+        RenderState.BindTexture(TextureAtlas.TextureSlot.PaletteTest);
+        GL.GetTexImage(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, testBitmapData.Scan0);
+        testBitmap.UnlockBits(testBitmapData);
+        testBitmap.Save("customizations\\palettes\\materialDefault.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+        testBitmapData = null;
+        testBitmap.Dispose();
+        // The typed name is only stored in the session. The bitmap is always written to the same
+        // fixed file name.
+        AppContext.GetInstance().GetSession().PaletteName = iTextBoxTest.Content;
+        CommandRouter.SendSource(CommandRouter.CommandSource.PaletteChanged);
+    }
+
+    private void SelectPixel(Point iPos)
+    {
+        // Each picker cell is 8 pixels, so the offset (20, 9) selects column 2, row 1, index 18.
+        int column = (iPos.X - PixelBounds.X) / 8;
+        int row = (iPos.Y - PixelBounds.Y) / 8;
+        iIndexY = column + row * 16;
+
+        iColor = System.Drawing.Color.FromArgb(iPalette[iIndexY]);
+        tmpX = column;
+        tmpY = row;
+    }
+
+    private void PaintCell(Point iPos)
+    {
+        // Each palette cell is 10 pixels. The byte offset is column*4 + row*64, because each row
+        // holds 16 RGBA pixels of 4 bytes.
+        int column = (iPos.X - PaletteBounds.X) / 10;
+        int row = (iPos.Y - PaletteBounds.Y) / 10;
+
+        byte[] iBytes = new byte[4];
+        // Splits the ARGB int into R, G, B, A bytes in that order, so the byte order matches the
+        // Rgba uploads.
+        iBytes[0] = iData[column * 4 + row * 64] =     (byte)((iPalette[iIndexY] & 0x00FF0000) >> 16);
+        iBytes[1] = iData[column * 4 + row * 64 + 1] = (byte)((iPalette[iIndexY] & 0x0000FF00) >> 8);
+        iBytes[2] = iData[column * 4 + row * 64 + 2] = (byte)((iPalette[iIndexY] & 0x000000FF));
+        iBytes[3] = iData[column * 4 + row * 64 + 3] = (byte)((iPalette[iIndexY] & 0xFF000000) >> 24);
+
+        // A 9×9 block of one colour, 81 pixels × 4 = 324 bytes. It leaves a one-pixel gap between
+        // the 10-pixel cells.
+        byte[] tmpDefaultData = new byte[324];
+
+        for (int i = 0; i < 81; i++)
+        {
+            Array.Copy(iBytes, 0, tmpDefaultData, i * 4, 4);
+        }
+
+        // The same colour goes to both textures: one texel in the 16×16 palette, and the matching
+        // block in the enlarged view.
+        RenderState.BindTexture(TextureAtlas.TextureSlot.PaletteTest);
+        GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, column, row, 1, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iBytes);
+        RenderState.BindTexture(TextureAtlas.TextureSlot.ColorPalette);
+        GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, column * 10, row * 10, 9, 9, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, tmpDefaultData);
+    }
+
+    public override void HandleMouseDown(MouseButtons iButtons, Point iPos)
+    {
+        // Child items see the press first and receive it even while this screen is disabled,
+        // because the base class checks enablement itself.
+        base.HandleMouseDown(iButtons, iPos);
+        if (iButtons == System.Windows.Forms.MouseButtons.Left)
+        {
+            if (!this.IsEnabled())
+            {
+                return;
+            }
+
+            // The picker is tested first and returns, so a point in both regions only selects and
+            // never paints.
+            if (PixelBounds.Contains(iPos))
+            {
+                SelectPixel(iPos);
+                return;
+            }
+
+            if (PaletteBounds.Contains(iPos))
+            {
+                PaintCell(iPos);
+            }
+        }
+    }
+    public override void HandleMouseMove(MouseButtons iButtons, Point iPos, int iDeltaX, int iDeltaY)
+    {
+        base.HandleMouseMove(iButtons, iPos, iDeltaX, iDeltaY);
+
+        if (!this.IsEnabled())
+        {
+            return;
+        }
+
+        // The left button held during a drag keeps selecting or painting, so dragging paints each
+        // cell the cursor crosses.
+        if ((iButtons & System.Windows.Forms.MouseButtons.Left) != 0)
+        {
+            if (PixelBounds.Contains(iPos))
+            {
+                SelectPixel(iPos);
+                return;
+            }
+
+            if (PaletteBounds.Contains(iPos))
+            {
+                PaintCell(iPos);
+            }
+        }
+    }
+    public override void OnResize(int iWidth, int iHeight)
+    {
+        base.OnResize(iWidth, iHeight);
+        // Converts pixel bounds to clip space, where Y is flipped: the top-left pixel becomes (-1,
+        // 1).
+        prev.X = -1.0f + (PreviewBounds.X * NormalizeX);
+        prev.Y = 1.0f - (PreviewBounds.Y * NormalizeY);
+        prev.Width = PreviewBounds.Width * NormalizeX;
+        prev.Height = PreviewBounds.Height * NormalizeY;
+
+        pal.X = -1.0f + (PaletteBounds.X * NormalizeX);
+        // Uses Bottom, so pal.Y is the lower clip edge and pal.Height extends upward.
+        pal.Y = 1.0f - (PaletteBounds.Bottom * NormalizeY);
+        pal.Width = PaletteBounds.Width * NormalizeX;
+        pal.Height = PaletteBounds.Height * NormalizeY;
+
+        defPal.X = -1.0f + (DefaultPaletteBounds.X * NormalizeX);
+        defPal.Y = 1.0f - (DefaultPaletteBounds.Y * NormalizeY);
+        defPal.Width = DefaultPaletteBounds.Width * NormalizeX;
+        defPal.Height = DefaultPaletteBounds.Height * NormalizeY;
+    }
+
+    public override void OnRender(ViewerState iState, float iScaleChange)
+    {
+        // All drawing below is in clip space relative to ContentBounds, so it follows the resized
+        // layout.
+        GL.Viewport(ContentBounds);
+
+        RenderState.BindTexture(TextureAtlas.TextureSlot.EditorBackground);
+        GL.Begin(PrimitiveType.Quads);
+        GL.TexCoord2(0.0f, (602.0f / 1024.0f));
+        GL.Vertex2(-1, -1);
+        GL.TexCoord2((702.0f / 1024.0f), (602.0f / 1024.0f));
+        GL.Vertex2( 1, -1);
+        GL.TexCoord2((702.0f / 1024.0f), 0.0f);
+        GL.Vertex2( 1,  1);
+        GL.TexCoord2(0, 0);
+        GL.Vertex2(-1,  1);
+        GL.End();
+
+        RenderState.BindTexture(TextureAtlas.TextureSlot.ColorPalette);
+        GL.Begin(PrimitiveType.Quads);
+        GL.TexCoord2(0.0f,      (636.0f / 1024.0f));
+        GL.Vertex2(pal.X,       pal.Y);
+        GL.TexCoord2((636.0f / 1024.0f), (636.0f / 1024.0f));
+        GL.Vertex2(pal.Right,   pal.Y);
+        GL.TexCoord2((636.0f / 1024.0f), 0.0f);
+        GL.Vertex2(pal.Right,   pal.Bottom);
+        GL.TexCoord2(0, 0);
+        GL.Vertex2(pal.X,       pal.Bottom);
+        GL.End();
+
+        RenderState.BindTexture(TextureAtlas.TextureSlot.PaletteTest);
+        GL.Begin(PrimitiveType.Quads);
+        GL.TexCoord2(0.0f, 1.0f);
+        GL.Vertex2(defPal.X, defPal.Y);
+        GL.TexCoord2(1.0f, 1.0f);
+        GL.Vertex2(defPal.Right, defPal.Y);
+        GL.TexCoord2(1.0f, 0.0f);
+        GL.Vertex2(defPal.Right, defPal.Bottom);
+        GL.TexCoord2(0, 0);
+        GL.Vertex2(defPal.X, defPal.Bottom);
+        GL.End();
+
+        // Texturing is off so the preview rectangle and the outline draw in plain colour. It is
+        // turned back on before the controls draw.
+        GL.Disable(EnableCap.Texture2D);
+
+        GL.Color4(iColor);
+        GL.Rect(prev);
+
+        GL.Color4(1.0f, 1.0f, 1.0f, 0.8f);
+        GL.LineWidth(1.0f * AppContext.Map.WidthFactor);
+        GL.Begin(PrimitiveType.LineLoop);
+        // Outline around the selected 8-pixel picker cell at (tmpX, tmpY). The -1 and -2 insets
+        // keep it inside the neighbouring cells.
+        GL.Vertex2(-1.0f + (PixelBounds.X       + 8 *  tmpX)        * NormalizeX, 1.0f - (PixelBounds.Y + 8 * (tmpY + 1)  - 2) * NormalizeY);
+        GL.Vertex2(-1.0f + (PixelBounds.X       + 8 * (tmpX + 1) - 1) * NormalizeX, 1.0f - (PixelBounds.Y + 8 * (tmpY + 1)  - 2) * NormalizeY);
+        GL.Vertex2(-1.0f + (PixelBounds.X       + 8 * (tmpX + 1) - 1) * NormalizeX, 1.0f - (PixelBounds.Y + 8 * tmpY          - 1) * NormalizeY);
+        GL.Vertex2(-1.0f + (PixelBounds.X       + 8 *  tmpX)        * NormalizeX, 1.0f - (PixelBounds.Y + 8 * tmpY          - 1) * NormalizeY);
+        GL.End();
+
+        GL.LineWidth(1.0f);
+        GL.Color4(1.0f, 1.0f, 1.0f, 1.0f);
+        GL.Enable(EnableCap.Texture2D);
+        SaveButton.Draw(ViewScaleX, ViewScaleY, 1.0f);
+        ReloadButton.Draw(ViewScaleX, ViewScaleY, 1.0f);
+        iTextBoxTest.Draw(ContentNormalizeX, ContentNormalizeY, 1.0f);
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using OpenTK;
+using Dilmun.Data;
+
+/// <summary>
+/// キャラクター複合
+/// </summary>
+public sealed class VariantEntry : PlacedPiece
+{
+    private readonly MeshData primaryMesh;
+    private readonly MeshData secondaryMesh;
+
+    /// <summary>
+    /// キャラクター複合を生成します。
+    /// </summary>
+    public VariantEntry(int __one, string __two, MeshData __three, SpriteSheetInfo __four, ConfigSnapshot __five, EntryFlags __six, MeshData __seven, MeshData __eight)
+        : base(__one, __two, __three, __four, __five, __six)
+    {
+        this.primaryMesh = __seven;
+        this.secondaryMesh = __eight;
+    }
+
+    /// <summary>
+    /// Only WALK_PORTRAIT_SMALL returns the first mesh. Every other variant gets the second.
+    /// </summary>
+    public MeshData SelectVariant(ItemVariant variant)
+    {
+        if (variant == ItemVariant.WALK_PORTRAIT_SMALL)
+        {
+            return primaryMesh;
+        }
+        return secondaryMesh;
+    }
+
+    public MeshData GetVariant()
+    {
+        // Picks the mesh using the session's current variant, so the result can change between
+        // calls.
+        return SelectVariant(AppContext.GetInstance().GetSession().GetItemVariant());
+    }
+}

@@ -1,0 +1,95 @@
+using System;
+using System.Xml;
+using OpenTK;
+using System.Globalization;
+
+static class XmlAttributes
+{
+    public static bool GetBool(XmlNode xn, string attributeName, bool defaultValue)
+    {
+        // The cast throws if the node is not an element.
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        // Only the exact lowercase "yes" reads as true; "Yes", "true" or "1" read as false.
+        if (!s.Equals("yes")) { return false; }
+
+        return true;
+    }
+    public static Vector3 GetVector3(XmlNode xn, string attributeName, Vector3 defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s.Length < 3) { return defaultValue; }
+        // Drops the first and last characters, so "(1,2,3)" becomes "1,2,3" before splitting on
+        // commas.
+        s = s.Substring(1, s.Length - 2);
+        string[] ss = s.Split(',');
+
+        Vector3 v = new Vector3();
+        if (float.TryParse(ss[0], out v.X) &&
+            float.TryParse(ss[1], out v.Y) &&
+            float.TryParse(ss[2], out v.Z))
+        {
+            return v;
+        }
+
+        return defaultValue;
+    }
+
+    public static void SetBool(XmlElement xn, string attributeName, bool value)
+    {
+        xn.SetAttribute(attributeName, value ? "yes" : "no");
+    }
+
+    public static void SetInt(XmlElement xn, string attributeName, int value)
+    {
+        xn.SetAttribute(attributeName, value.ToString());
+    }
+
+    public static string GetString(XmlNode xn, string attributeName, string defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        return s;
+    }
+
+    public static int GetHexInt(XmlNode xn, string attributeName, int defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        int i = 0;
+        // Takes bare hex digits without a "0x" prefix, so "ff" gives 255; unparseable text gives 0
+        // rather than the default.
+        int.TryParse(s, NumberStyles.HexNumber, null, out i);
+        return i;
+    }
+
+    public static int GetInt(XmlNode xn, string attributeName, int defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        int i = 0;
+        int.TryParse(s, out i);
+        return i;
+    }
+
+    public static uint GetUInt(XmlNode xn, string attributeName, uint defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        uint i = 0;
+        // Negative or malformed text gives 0 rather than the default.
+        uint.TryParse(s, out i);
+        return i;
+    }
+
+    public static float GetFloat(XmlNode xn, string attributeName, float defaultValue)
+    {
+        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        if (s == null || s == String.Empty) { return defaultValue; }
+        float i = defaultValue;
+        // Text that does not parse as a number yields 0, not the default, because TryParse
+        // overwrites the out value on failure.
+        float.TryParse(s, out i);
+        return i;
+    }
+}

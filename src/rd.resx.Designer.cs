@@ -1,0 +1,4 @@
+internal sealed class Placeholder3 {
+    public Placeholder3() {
+    }
+}
