@@ -10,7 +10,7 @@ internal sealed class AnimationLoader
     /// </summary>
     internal static Animation LoadAnimation(int id)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Animation, out string path))
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.モーションMTN, out string path))
         {
             Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118833398), string.Format(StringDecoder.LookupString(-1118833381), id.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118833196), 27);
             return null;

@@ -125,18 +125,18 @@ public sealed partial class AppContext
         Panels.Add(PanelId.Help, confirm);
         DialogScreen debugInfo = new DialogScreen(PanelId.DebugInfo, new Size(200, 250), MessageBoxButtons.YesNo, DockMode.Floating);
 
-        debugInfo.Title = GetInstance().Localization.car[StringDecoder.LookupString(-1118845014)].cbi();
+        debugInfo.Title = GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845014)].GetText();
         debugInfo.IsPinned = true;
         // Each key is an integer formatted with one shared format string; the chosen keys are 1,
         // 2, 3, 6, 17, 16, 13 and 14, in that display order.
-        debugInfo.Options = new String[8] { GetInstance().Localization.cat[1.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[2.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[3.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[6.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[17.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[16.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[13.ToString(StringDecoder.LookupString(-1118840505))].cbi(), GetInstance().Localization.cat[14.ToString(StringDecoder.LookupString(-1118840505))].cbi() };
-        debugInfo.Sync.chn(Fendavio.Utl.TextAlignment.Right);
+        debugInfo.Options = new String[8] { GetInstance().Localization.cat[1.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[2.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[3.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[6.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[17.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[16.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[13.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[14.ToString(StringDecoder.LookupString(-1118840505))].GetText() };
+        debugInfo.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Right);
         debugInfo.BaseOffset = 2;
         debugInfo.ExtraOffset = 2;
         debugInfo.ScaleWithViewport = true;
         Panels.Add(PanelId.DebugInfo, debugInfo);
 
-        SidePanel equipment = new SidePanel(PanelId.Equipment, new Size(100, 434), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+        EmptyPanel equipment = new EmptyPanel(PanelId.Equipment, new Size(100, 434), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
         // Makes one entry for each key 0 through 27, so the localization table must contain all 28
         // keys or the indexer throws KeyNotFoundException.
@@ -144,7 +144,7 @@ public sealed partial class AppContext
         {
             for (int i = 0; i < 28; i++)
             {
-                equipment.Options[i] = GetInstance().Localization.cas[i.ToString(StringDecoder.LookupString(-1118840505))].cbi();
+                equipment.Options[i] = GetInstance().Localization.cas[i.ToString(StringDecoder.LookupString(-1118840505))].GetText();
             }
         }
         equipment.Margin = 1;
@@ -159,12 +159,12 @@ public sealed partial class AppContext
         // A new builder replaces the default Sync before alignment is set, while debugInfo above
         // changes its existing Sync in place.
         equipment.Sync = new Fendavio.Utl.TextBuilder();
-        equipment.Sync.chn(Fendavio.Utl.TextAlignment.Left);
+        equipment.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Left);
         Panels.Add(PanelId.Equipment, equipment);
 
         ConfirmDialog iis = new ConfirmDialog(PanelId.Confirm, new Size(236, 150), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
-        iis.Caption = GetInstance().Localization.car[StringDecoder.LookupString(-1118844993)].cbi();
+        iis.Caption = GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText();
         iis.ScaleWithViewport = true;
         iis.isInteractive = true;
         Panels.Add(PanelId.Confirm, iis);

@@ -60,10 +60,10 @@ public sealed class AttributePointsScene : DialogScreen {
         this.BackButton.AddAnimatedRegion(ButtonControl.RegionLayer.Background, ButtonControl.ButtonState.Hover, TextureAtlas.TextureSlot.AttributeScreen, new Rectangle(0, 600, 40, 40), 512, 1024);
         this.Items.Add(this.BackButton);
         // One text builder is reused for every label drawn in OnRender; each draw sets its own
-        // position and scale before calling DrawStrings.
+        // position and scale before calling DrawText.
         this.Sync = new Utl.TextBuilder();
-        this.Sync.Set(Utl.TextAlignment.Right);
-        this.Sync.Set(Utl.DropResult.Centered);
+        this.Sync.SetAlignment(Utl.TextAlignment.Right);
+        this.Sync.SetDrop(Utl.DropResult.Centered);
         this.Items.Add(this.ASpinner);
         this.Items.Add(this.BSpinner);
         this.Items.Add(this.CSpinner);
@@ -106,11 +106,11 @@ public sealed class AttributePointsScene : DialogScreen {
         // When reading the session attributes throws, all five spinners fall back to 5 each, 25 in
         // total.
         try {
-            this.ASpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Attributes.A;
-            this.BSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Attributes.B;
-            this.CSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Attributes.C;
-            this.DSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Attributes.D;
-            this.ESpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Attributes.E;
+            this.ASpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Power;
+            this.BSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Defense;
+            this.CSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Speed;
+            this.DSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Skill;
+            this.ESpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Luck;
         } catch {
             this.ASpinner.valueBox.Value = new decimal(5); this.BSpinner.valueBox.Value = new decimal(5);
             this.CSpinner.valueBox.Value = new decimal(5); this.DSpinner.valueBox.Value = new decimal(5);
@@ -158,22 +158,22 @@ public sealed class AttributePointsScene : DialogScreen {
         }
         // Level is 1 up to a sum of 30 and then goes up one for every 3 points: sum 31 gives level
         // 2, sum 34 gives level 3. Example: sum 40 gives (9 / 3) + 2 = 5.
-        AppContext.GetInstance().GetSession().Attributes.Level = sum > 30 ? ((sum - 31) / 3) + 2 : 1;
+        AppContext.GetInstance().GetSession().Stats.Level = sum > 30 ? ((sum - 31) / 3) + 2 : 1;
         // Points still needed to reach the next level: sum 31 needs 2, sum 32 needs 1, sum 33
         // needs 0, and the cycle repeats every 3. Up to a sum of 30 it shows 0.
-        AppContext.GetInstance().GetSession().Attributes.PointsToNextLevel = sum > 30 ? 2 - ((sum - 31) % 3) : 0;
+        AppContext.GetInstance().GetSession().Stats.PointsToNextLevel = sum > 30 ? 2 - ((sum - 31) % 3) : 0;
         // A null sender means a refresh only, as called from OnInitialize; no spinner value is
         // stored.
         if (sender == null) return;
         string caption = sender.caption;
-        if (caption == StringDecoder.LookupString(-1118858637)) AppContext.GetInstance().GetSession().Attributes.A = (int)sender.valueBox.Value;
-        else if (caption == StringDecoder.LookupString(-1118858166)) AppContext.GetInstance().GetSession().Attributes.B = (int)sender.valueBox.Value;
-        else if (caption == StringDecoder.LookupString(-1118858160)) AppContext.GetInstance().GetSession().Attributes.C = (int)sender.valueBox.Value;
-        else if (caption == StringDecoder.LookupString(-1118858202)) AppContext.GetInstance().GetSession().Attributes.D = (int)sender.valueBox.Value;
-        else if (caption == StringDecoder.LookupString(-1118858196)) AppContext.GetInstance().GetSession().Attributes.E = (int)sender.valueBox.Value;
+        if (caption == StringDecoder.LookupString(-1118858637)) AppContext.GetInstance().GetSession().Stats.Power = (int)sender.valueBox.Value;
+        else if (caption == StringDecoder.LookupString(-1118858166)) AppContext.GetInstance().GetSession().Stats.Defense = (int)sender.valueBox.Value;
+        else if (caption == StringDecoder.LookupString(-1118858160)) AppContext.GetInstance().GetSession().Stats.Speed = (int)sender.valueBox.Value;
+        else if (caption == StringDecoder.LookupString(-1118858202)) AppContext.GetInstance().GetSession().Stats.Skill = (int)sender.valueBox.Value;
+        else if (caption == StringDecoder.LookupString(-1118858196)) AppContext.GetInstance().GetSession().Stats.Luck = (int)sender.valueBox.Value;
     }
     void Back_Click(ButtonControl sender) {
-        AppContext.MainPanel.ShowScreen(PanelId.Overview);
+        AppContext.MainPanel.ShowPanel(PanelId.AttributePoints);
     }
     /// <summary>
     /// Draws the background with blending on; the portrait is drawn with blend and alpha test
@@ -230,34 +230,34 @@ public sealed class AttributePointsScene : DialogScreen {
 
         this.Sync.SetScaleX(this.ContentNormalizeX);
         this.Sync.SetScaleY(this.ContentNormalizeY);
-        this.Sync.Set((int)(9f * AppContext.Map.Scale));
+        this.Sync.SetFontSize((int)(9f * AppContext.Map.Scale));
 
         var session = AppContext.GetInstance().GetSession();
         var font = AppContext.GetInstance().GetHost().Textures;
-        // Text positions are read from Display.Trig.Values by index and then scaled into content
+        // Text positions are read from Display.Trig.Weights by index and then scaled into content
         // space.
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[209] * this.ContentNormalizeX, 1f - Display.Trig.Values[110] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.HeroName, this.Sync, font, false);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[209] * this.ContentNormalizeX, 1f - Display.Trig.Weights[110] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.PlayerName, this.Sync, font, false);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[81] * this.ContentNormalizeX, 1f - Display.Trig.Values[228] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.Level.ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[228] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.Level.ToString(), this.Sync, font);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[81] * this.ContentNormalizeX, 1f - Display.Trig.Values[250] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.PointsToNextLevel.ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[250] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.PointsToNextLevel.ToString(), this.Sync, font);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[298] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetAttack().ToString() + StringDecoder.LookupString(-1118858190) + session.Attributes.GetAttack().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[321] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetDefense().ToString() + StringDecoder.LookupString(-1118858190) + session.Attributes.GetDefense().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[344] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.Armor.ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[368] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetMinDamage().ToString() + StringDecoder.LookupString(-1118858184) + session.Attributes.GetMaxDamage().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[392] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetHealth().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[416] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetMana().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Values[246] * this.ContentNormalizeX, 1f - Display.Trig.Values[440] * this.ContentNormalizeY, 0f);
-        Utl.DrawStrings(session.Attributes.GetSpeed().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[298] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetAttack().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetAttack().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[321] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetDefense().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetDefense().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[344] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.Armor.ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[368] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetMinDamage().ToString() + StringDecoder.LookupString(-1118858184) + session.Stats.GetMaxDamage().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[392] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetHealth().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[416] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetMana().ToString(), this.Sync, font);
+        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[440] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetSpeed().ToString(), this.Sync, font);
     }
 }

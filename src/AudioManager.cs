@@ -114,7 +114,7 @@ public sealed partial class AudioManager {
     public static void PlaySound(int id) {
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
-            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
+            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (var soundStreamm = new SoundStream(fileStream)) {
@@ -160,7 +160,7 @@ public sealed partial class AudioManager {
     public static void PlaySound3D(int id, Vector3 position, int maxDistance, int volume) {
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
-            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
+            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (var soundStreamm = new SoundStream(fileStream)) {

@@ -31,9 +31,9 @@ public sealed class SpriteFrame
         this.TintTop = shift;
         this.TintBottom = lightShift;
         this.Mode = som;
-        // Opaque and Masked frames use one cell width, other modes two; only Opaque uses one cell
+        // Opaque and Blended frames use one cell width, other modes two; only Opaque uses one cell
         // height.
-        int w = (this.Mode == AlphaMode.Opaque || this.Mode == AlphaMode.Masked) ? 1 : 2;
+        int w = (this.Mode == AlphaMode.Opaque || this.Mode == AlphaMode.Blended) ? 1 : 2;
         int h = (this.Mode == AlphaMode.Opaque) ? 1 : 2;
         // Converts the grid cell (somX, sompart) to normalized UVs on a 256-pixel sheet: cell 1
         // gives (1/8*255+0.5)/256 ≈ 0.1265; size is w/8 minus one texel.
@@ -46,8 +46,8 @@ public sealed class SpriteFrame
         // Values must hold at least 12 entries; indices 3–5, 7, 8, 9 and 11 are read.
         this.Offset = new OpenTK.Vector3(posBegun[3], posBegun[4], posBegun[5]);
         this.Category = (int)posBegun[8];
-        // Only Indexed frames may have category zero; any other format with zero throws.
-        if(this.Category == 0 && kind != ColorFormat.Indexed)
+        // Only Secondary (line) frames may have category zero; any other format with zero throws.
+        if(this.Category == 0 && kind != ColorFormat.Secondary)
         {
             throw new System.Exception();
         }

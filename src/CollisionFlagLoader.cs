@@ -9,7 +9,7 @@ internal sealed class CollisionFlagLoader
     /// </summary>
     internal static bool[] LoadCollisionFlags(int id)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Collision, out string path))
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.モーションファイルだけ検証MTO, out string path))
         {
             Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118833879), string.Format(StringDecoder.LookupString(-1118833862), id.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118833675), 18);
             throw new FileNotFoundException();

@@ -213,7 +213,7 @@ internal sealed partial class CombatRules
 		{
 			ChatMessage message = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845038)].GetText(), System.DateTime.Now);
 			message.Sender = StringDecoder.LookupString(-1118846054);
-			AppContext.GetInstance().GetHost().Messages.Add(message);
+			AppContext.GetInstance().GetHost().Overlays.Add(message);
 			return CombatRules.ActionResult.Rejected;
 		}
 		// Stack limits only apply when the skill's element matches the current one; a different
@@ -225,21 +225,21 @@ internal sealed partial class CombatRules
 			{
 				ChatMessage firstTierMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845337)].GetText(), System.DateTime.Now);
 				firstTierMessage.Sender = StringDecoder.LookupString(-1118846054);
-				AppContext.GetInstance().GetHost().Messages.Add(firstTierMessage);
+				AppContext.GetInstance().GetHost().Overlays.Add(firstTierMessage);
 				return CombatRules.ActionResult.Rejected;
 			}
 			if (tooltip.CategoryIndex >= 5 && (flags & SecondTierMask) != CombatRules.SkillFlags.None)
 			{
 				ChatMessage secondTierMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845332)].GetText(), System.DateTime.Now);
 				secondTierMessage.Sender = StringDecoder.LookupString(-1118846054);
-				AppContext.GetInstance().GetHost().Messages.Add(secondTierMessage);
+				AppContext.GetInstance().GetHost().Overlays.Add(secondTierMessage);
 				return CombatRules.ActionResult.Rejected;
 			}
 			if (tooltip.CategoryIndex >= 7)
 			{
 				ChatMessage limitMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845327)].GetText(), System.DateTime.Now);
 				limitMessage.Sender = StringDecoder.LookupString(-1118846054);
-				AppContext.GetInstance().GetHost().Messages.Add(limitMessage);
+				AppContext.GetInstance().GetHost().Overlays.Add(limitMessage);
 				return CombatRules.ActionResult.Rejected;
 			}
 		}

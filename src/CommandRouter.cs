@@ -345,7 +345,7 @@ public sealed partial class CommandRouter
 				{
 					// Both thresholds must hold, level 80 or more and rank 30 or more; otherwise
 					// the name falls back to showing tile 19.
-					if (AppContext.GetInstance().GetSession().Progress.Level >= 80 && AppContext.GetInstance().GetSession().Progress.Rank >= 30)
+					if (AppContext.GetInstance().GetSession().Stats.Level >= 80 && AppContext.GetInstance().GetSession().Stats.Rank >= 30)
 					{
 						command.Kind = CommandKind.OpenEditor;
 					}
@@ -381,7 +381,7 @@ public sealed partial class CommandRouter
 					// From level 10 the unlocked codes end in 5 (55, 65, 75) in place of 52, 62,
 					// 72, and the placement scene is marked dirty, so a later name from the group
 					// above opens placement.
-					if (AppContext.GetInstance().GetSession().Progress.Level >= 10)
+					if (AppContext.GetInstance().GetSession().Stats.Level >= 10)
 					{
 						if (text == StringDecoder.LookupString(-1118844511))
 						{
@@ -433,7 +433,7 @@ public sealed partial class CommandRouter
 	public static bool TryWarpToZone(int x, int y)
 	{
 		int zone = AppContext.Map.GetZone();
-		string mode = AppContext.GetInstance().GetState().Mode;
+		string mode = AppContext.GetInstance().GetState().Culture;
 		foreach (WarpRegion region in WarpRegions)
 		{
 			// Restricted regions take part only in one view mode; in any other mode they are
@@ -497,12 +497,12 @@ public sealed partial class CommandRouter
 			}
 			else if (option == StringDecoder.LookupString(-1118843939))
 			{
-				AppContext.Panels[PanelId.Info].SetEnabled(true);
+				AppContext.Panels[PanelId.Help].SetEnabled(true);
 			}
 		}
 		if (line.StartsWith(StringDecoder.LookupString(-1118843985)))
 		{
-			AppContext.Panels[PanelId.Info].SetEnabled(true);
+			AppContext.Panels[PanelId.Help].SetEnabled(true);
 		}
 		if (line.StartsWith(StringDecoder.LookupString(-1118843984)))
 		{
@@ -521,13 +521,13 @@ public sealed partial class CommandRouter
 			}
 			else if (option == StringDecoder.LookupString(-1118843939))
 			{
-				AppContext.Panels[PanelId.Info].SetEnabled(false);
+				AppContext.Panels[PanelId.Help].SetEnabled(false);
 			}
 		}
 		if (line.StartsWith(StringDecoder.LookupString(-1118844029)))
 		{
 			viewer.IsHighlighted = true;
-			AppContext.Panels[PanelId.Highlight].SetEnabled(true);
+			AppContext.Panels[PanelId.DebugInfo].SetEnabled(true);
 		}
 		if (line.StartsWith(StringDecoder.LookupString(-1118844009)))
 		{
@@ -538,7 +538,7 @@ public sealed partial class CommandRouter
 				return;
 			}
 			string title = line.Substring(9).Trim();
-			AppContext.GetInstance().GetSession().CustomTitle = title;
+			AppContext.GetInstance().GetSession().ShortName = title;
 		}
 		// Exact match rather than a prefix, so trailing text stops the toggle.
 		if (line == StringDecoder.LookupString(-1118844008))

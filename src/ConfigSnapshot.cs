@@ -41,7 +41,7 @@ public sealed partial class ConfigSnapshot
     /// <summary>
     /// Mutable fields filled in before a ConfigSnapshot is made from it.
     /// </summary>
-    public sealed class ConfigBuilder
+    public sealed partial class ConfigBuilder
     {
         public ConfigFormat Format;
         public int Width;

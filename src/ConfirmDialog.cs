@@ -56,7 +56,7 @@ public sealed class ConfirmDialog : DialogScreen
         Sync = new Utl.TextBuilder();
         Sync.SetColor(new Vector4(1f, 1f, 1f, 1f));
         Sync.SetAlignment(Utl.TextAlignment.Center);
-        Sync.SetFont(2);
+        Sync.SetStyle(2);
     }
 
     public override void OnInitialize()
@@ -76,7 +76,7 @@ public sealed class ConfirmDialog : DialogScreen
         {
             // Hit operations roll an outcome, and a consumed source piece is removed from the
             // panel that owns it, found from its placement kind.
-            HitResolver.PieceFlagResult result = HitResolver.RollOutcome(SourceUnit.Unit, HitResolver.FlagFromCode(target.Unit.Definition.Code));
+            HitResolver.PieceFlagResult result = HitResolver.RollOutcome(SourceUnit.Unit, HitResolver.FlagFromCode(target.Unit.Source.Id));
             if (result == HitResolver.PieceFlagResult.Consumed)
             {
                 (AppContext.Panels[MouseSelectionHandler.GetOwnerForKind(SourceUnit)] as ActionTarget).RemovePiece(SourceUnit);
@@ -84,12 +84,12 @@ public sealed class ConfirmDialog : DialogScreen
         }
         else
         {
-            CombatRules.RollEffect(SourceUnit.Unit, CombatRules.ToFlag(target.Unit.Definition.Code));
+            CombatRules.RollEffect(SourceUnit.Unit, CombatRules.ToFlag(target.Unit.Source.Id));
         }
 
         // The main panel's selection is confirmed after either operation, so the source piece is
         // removed from the panel the drag came from.
-        AppContext.MainPanel.Selection.ConfirmSelection();
+        AppContext.MainPanel.Mouse.ConfirmSelection();
         SetEnabled(false);
         // Clearing the host context releases the input focus that StartAction gave to this dialog.
         AppContext.GetInstance().GetHost().Context = PanelId.None;
@@ -118,11 +118,11 @@ public sealed class ConfirmDialog : DialogScreen
         target = targetPiece;
         target.isVisible = false;
         // The hit flag is checked first, so a code that maps to both kinds is treated as a hit.
-        if (HitResolver.FlagFromCode(targetPiece.Unit.Definition.Code) != 0)
+        if (HitResolver.FlagFromCode(targetPiece.Unit.Source.Id) != 0)
         {
             type = Operation.Hit;
         }
-        else if (CombatRules.ToFlag(targetPiece.Unit.Definition.Code) != 0)
+        else if (CombatRules.ToFlag(targetPiece.Unit.Source.Id) != 0)
         {
             type = Operation.Effect;
         }
@@ -151,11 +151,11 @@ public sealed class ConfirmDialog : DialogScreen
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText(), Sync, state.Textures, false);
         }
-        else if (SourceUnit.Unit.Damage == 0)
+        else if (SourceUnit.Unit.CategoryIndex == 0)
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858617)].GetText(), Sync, state.Textures, false);
         }
-        else if (SourceUnit.Unit.DamageType == CombatRules.ClassOf(CombatRules.ToFlag(target.Unit.Definition.Code)))
+        else if (SourceUnit.Unit.Category == CombatRules.ClassOf(CombatRules.ToFlag(target.Unit.Source.Id)))
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858612)].GetText(), Sync, state.Textures, false);
         }

@@ -34,8 +34,8 @@ internal sealed class CountdownActor : ActorBase {
     }
 
     private void Advance() {
-        // Each tick moves the single segment's frame by the model's FrameStep.
-        this.Segments[0].Frame += Owner.Model.FrameStep;
+        // Each tick moves the single segment's frame by the model's Speed.
+        this.Segments[0].Frame += Owner.Model.Speed;
     }
 
     /// <summary>

@@ -31,10 +31,10 @@ public sealed partial class CursorState {
 
         // Without a footprint the bounds stay empty; otherwise each footprint cell is 32 pixels,
         // so 2 by 3 cells gives 64 by 96.
-        if (mob.Source.Footprint != null) {
+        if (mob.Source.Behavior != null) {
             this.bounds = new System.Drawing.Rectangle(0, 0,
-                mob.Source.Footprint.Size.Width * 32,
-                mob.Source.Footprint.Size.Height * 32);
+                mob.Source.Behavior.CellSize.Width * 32,
+                mob.Source.Behavior.CellSize.Height * 32);
         }
     }
 }

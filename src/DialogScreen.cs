@@ -66,14 +66,14 @@ public class DialogScreen : ViewportScreen
             this.SelectedPageIndex = result;
             flag = true;
         }
-        // The Ending host turns on snapping for the first button and closes for the second. A
-        // Puzzle host only jumps when a page number was parsed and otherwise stays open. Every
-        // other host closes on any click.
+        // The DebugInfo host turns on snapping for the first button and closes for the second. The
+        // Equipment option menu only jumps when a page number was parsed and otherwise stays open.
+        // Every other host closes on any click.
         switch (this.Host)
         {
-            case PanelId.Ending:
+            case PanelId.DebugInfo:
                 // DialogButtonWindow is null unless ButtonSet is OK or YesNo, so this comparison
-                // needs one of those sets on an Ending dialog.
+                // needs one of those sets on a DebugInfo dialog.
                 if (win == this.DialogButtonWindow[0])
                 {
                     AppContext.GetInstance().GetHost().IsSnapEnabled = true;
@@ -86,10 +86,10 @@ public class DialogScreen : ViewportScreen
                     break;
                 }
                 break;
-            case PanelId.Puzzle:
+            case PanelId.Equipment:
                 if (flag)
                 {
-                    AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionMode.PageJump, result, false, -1);
+                    AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, result, false, -1);
                     break;
                 }
                 break;
@@ -143,9 +143,9 @@ public class DialogScreen : ViewportScreen
         int num2 = 12 + this.BaseOffset + this.ExtraOffset;
         for (int index1 = 0; index1 < this.dialogButtonWindows.Length; ++index1)
         {
-            // The Ending host passes the array itself as the button group, so those option buttons
+            // The DebugInfo host passes the array itself as the button group, so those option buttons
             // share one group. The row index is formatted into the button's name.
-            this.dialogButtonWindows[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), (object)index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), (object)this.Options[index1]), new RectangleF((float)x, (float)(y + index), (float)width, (float)num2), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), this.Host == PanelId.Ending ? this.dialogButtonWindows : null);
+            this.dialogButtonWindows[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), (object)index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), (object)this.Options[index1]), new RectangleF((float)x, (float)(y + index), (float)width, (float)num2), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), this.Host == PanelId.DebugInfo ? this.dialogButtonWindows : null);
             this.dialogButtonWindows[index1].ClickSound = AudioManager.SoundId.MenuSelect;
             this.dialogButtonWindows[index1].TextPlacement = ButtonControl.TextPlacement2.Center;
             this.dialogButtonWindows[index1].SetAlignment(this.Sync.GetAlignment());
@@ -227,7 +227,7 @@ public class DialogScreen : ViewportScreen
         Utl.TextBuilder effective = new Utl.TextBuilder();
         // The size is truncated to whole points. At zoom 1.5 the result is (int)13.5 = 13.
         effective.SetFontSize((float)(int)(this.ScaleWithViewport ? 9f * this.Zoom : 10f));
-        effective.SetColorLayer(0);
+        effective.SetStyle(0);
         effective.SetMargin(this.Margin);
         effective.SetScaleX(this.ContentNormalizeX);
         effective.SetScaleY(this.ContentNormalizeY);
@@ -238,7 +238,7 @@ public class DialogScreen : ViewportScreen
             // The title is centred horizontally, 30 zoomed pixels below the top. ContentNormalize
             // converts pixels into the -1..1 range, with one pixel equal to 2 / size.
             effective.Position = new Vector3(-1f + (float)(this.ContentBounds.Width / 2) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
-            Utl.DrawHeading(this.Title, effective, view.Textures);
+            Utl.DrawText(this.Title, effective, view.Textures);
         }
         if (this.Options != null)
         {

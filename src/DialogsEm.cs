@@ -61,7 +61,7 @@ public sealed class CandidateListScreen : DialogScreen
         this.Sync.SetFontSize(9f);
         // The text is measured at size 9, unscaled, to size the box. The box has 10 pixels of
         // margin on each side and 30 extra in height.
-        Size size = Utl.DrawText(this.str, this.Sync);
+        Size size = Utl.MeasureText(this.str, this.Sync);
         this.ViewBounds.Width = 20 + size.Width;
         this.ViewBounds.Height = 30 + size.Height;
         // Positioning needs the new ViewBounds, so it must come after sizing.
@@ -75,16 +75,16 @@ public sealed class CandidateListScreen : DialogScreen
         // Sums the widths of the characters before the caret to get its horizontal offset.
         for (int index = 0; index < mi.GetTextBox().SelectionStart; ++index)
             num1 += mi.CharWidths[index];
-        int num2 = mi.Theme.ContentBounds.X + (int)((mi.bounds.X + mi.LeftPadding + mi.LeftInset - 10f - 18f) * AppContext.Map.UiScale) + num1;
+        int num2 = mi.Theme.ContentBounds.X + (int)((mi.bounds.X + mi.LeftPadding + mi.LeftInset - 10f - 18f) * AppContext.Map.Scale) + num1;
         // Y counts from the bottom. The list goes below the edit box, and if that would fall below
         // the client area it is moved up by the box height plus the list height.
-        int num3 = mi.Theme.ContentBounds.Y + mi.Theme.ContentBounds.Height - (int)((mi.bounds.Bottom + this.ViewBounds.Height) * AppContext.Map.UiScale);
+        int num3 = mi.Theme.ContentBounds.Y + mi.Theme.ContentBounds.Height - (int)((mi.bounds.Bottom + this.ViewBounds.Height) * AppContext.Map.Scale);
         if (num3 < 0)
-            num3 += (int)((mi.bounds.Height + this.ViewBounds.Height) * AppContext.Map.UiScale);
+            num3 += (int)((mi.bounds.Height + this.ViewBounds.Height) * AppContext.Map.Scale);
         // The anchor is the list's centre as a fraction of the client size, followed by a
         // relayout.
-        this.AnchorPoint.X = (num2 + this.ViewBounds.Width * AppContext.Map.UiScale / 2f) / AppContext.Map.ClientSize.Width;
-        this.AnchorPoint.Y = (num3 + this.ViewBounds.Height * AppContext.Map.UiScale / 2f) / AppContext.Map.ClientSize.Height;
+        this.AnchorPoint.X = (num2 + this.ViewBounds.Width * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Width;
+        this.AnchorPoint.Y = (num3 + this.ViewBounds.Height * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Height;
         base.OnResize(AppContext.Map.ClientSize.Width, AppContext.Map.ClientSize.Height);
     }
 
@@ -96,12 +96,12 @@ public sealed class CandidateListScreen : DialogScreen
     public override void OnRender(ViewerState view, float alpha)
     {
         base.OnRender(view, alpha);
-        this.Sync.Position = new Vector3(-1f + (int)(10f * AppContext.Map.UiScale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.UiScale) * this.ContentNormalizeY, 0.0f);
+        this.Sync.Position = new Vector3(-1f + (int)(10f * AppContext.Map.Scale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.Scale) * this.ContentNormalizeY, 0.0f);
         this.Sync.SetScaleX(this.ContentNormalizeX);
         this.Sync.SetScaleY(this.ContentNormalizeY);
-        this.Sync.SetFontSize((float)(int)(9f * AppContext.Map.UiScale));
+        this.Sync.SetFontSize((float)(int)(9f * AppContext.Map.Scale));
         this.Sync.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
-        Size winsize = Utl.DrawText(this.str, this.Sync);
+        Size winsize = Utl.MeasureText(this.str, this.Sync);
         // Each row's height is the measured text height divided by the number of candidates. The
         // highlight quad spans from row _SelIndex to the next row, shaded from the top colour to
         // the bottom colour.
@@ -110,11 +110,11 @@ public sealed class CandidateListScreen : DialogScreen
         GL.Disable(EnableCap.Texture2D);
         GL.Begin(PrimitiveType.Quads);
         GL.Color4(0.19921875, 0.1328125, 0.06640625, 0.6);
-        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
-        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
         GL.Color4(0.46484375, 0.19921875, 0.0, 0.6);
-        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + this._SelIndex * num1) * this.ContentNormalizeY);
-        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.UiScale + this._SelIndex * num1) * this.ContentNormalizeY);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + this._SelIndex * num1) * this.ContentNormalizeY);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + this._SelIndex * num1) * this.ContentNormalizeY);
         GL.End();
         GL.Color4(1f, 1f, 1f, 1f);
         GL.Enable(EnableCap.Texture2D);
@@ -145,7 +145,7 @@ public sealed class SplashScreen : DialogScreen
         // Only the button created with the skip caption triggers this.
         if (!(winId == StringDecoder.LookupString(-1118859193)))
             return;
-        AppContext.MainPanel.ShowPanel(PanelId.MainMenu);
+        AppContext.MainPanel.ShowPanel(PanelId.ItemPlacement);
     }
 
     public override void OnRender(ViewerState view, float alpha)

@@ -1,7 +1,7 @@
 using System;
 using OpenTK;
 
-public sealed class Display
+public sealed partial class Display
 {
     // VARIABLES
     public static Vector3 DefaultTint = new Vector3(1, 1, 1);
@@ -10,7 +10,7 @@ public sealed class Display
     private Display() { }
 
     // NESTED CLASSES
-    public static class Trig
+    public static partial class Trig
     {
         // VARIABLES
         public static float[] SinDegrees;

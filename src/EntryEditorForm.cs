@@ -320,7 +320,7 @@ public sealed class EntryEditorForm : Form
         // Closing only hides the window, so it can be reopened, and the matching panel menu check
         // is cleared.
         e.Cancel = true;
-        AppContext.Panels[PanelId.SmallItems].SetChecked(false);
+        AppContext.Panels[PanelId.ChunkTargeting].SetEnabled(false);
         Hide();
     }
 
@@ -361,8 +361,8 @@ public sealed class EntryEditorForm : Form
             bool pixel = pixelCheckBox.Checked;
 
             WanderingActor.ActorDefinition definition = new WanderingActor.ActorDefinition((string)animationComboBox.SelectedItem,
-                AppContext.Map.GetLayer(),
-                AppContext.Map.GetCursorPosition(), spriteCode,
+                AppContext.Map.GetZone(),
+                AppContext.Map.Position, spriteCode,
                 AppContext.GetInstance().GetHost().ZoomLevel,
                 visible,
                 wait,
@@ -370,10 +370,10 @@ public sealed class EntryEditorForm : Form
 
             WanderingActor actor = new WanderingActor(page, definition);
             actor.Placement = new SpatialState();
-            actor.Placement.Layer = AppContext.Map.GetLayer();
+            actor.Placement.Layer = AppContext.Map.GetZone();
             // Offsets the actor 25 units along the facing X and Z from the cursor.
             float offsetX = AppContext.GetInstance().GetSession().GetFacing().X * 25f; float offsetZ = AppContext.GetInstance().GetSession().GetFacing().Z * 25f;
-            actor.Placement.Position = AppContext.Map.GetCursorPosition() + new Vector3(offsetX, 0f, offsetZ);
+            actor.Placement.Position = AppContext.Map.Position + new Vector3(offsetX, 0f, offsetZ);
             actor.PathNodes = AppContext.ChunkManager.GetCell(actor.Placement.Position);
             // The Y velocity is the zoom level plus 180.
             actor.Placement.Velocity = new Vector3(0f, host.ZoomLevel + 180f, 0f);
@@ -392,16 +392,16 @@ public sealed class EntryEditorForm : Form
         // picked. Ties keep the first match.
         int nearest = 400;
 
-        for (int i = 0; i < AppContext.Map.ActorGroup.Actors.Count; i++)
+        for (int i = 0; i < AppContext.Map.Registry.Entries.Count; i++)
         {
-            int dx = AppContext.Map.ActorGroup.Actors[i].PathNodes[0] - AppContext.Map.GetCursorCell()[0];
-            int dz = AppContext.Map.ActorGroup.Actors[i].PathNodes[2] - AppContext.Map.GetCursorCell()[2];
+            int dx = AppContext.Map.Registry.Entries[i].PathNodes[0] - AppContext.Map.GetCell()[0];
+            int dz = AppContext.Map.Registry.Entries[i].PathNodes[2] - AppContext.Map.GetCell()[2];
             int distance = (dx * dx) + (dz * dz);
 
             if (nearest > distance)
             {
                 nearest = distance;
-                nearestActor = AppContext.Map.ActorGroup.Actors[i];
+                nearestActor = AppContext.Map.Registry.Entries[i];
             }
         }
 
@@ -415,7 +415,7 @@ public sealed class EntryEditorForm : Form
             }
             else
             {
-                AppContext.Map.ActorGroup.Actors.Remove(nearestActor);
+                AppContext.Map.Registry.Entries.Remove(nearestActor);
             }
         }
     }
@@ -443,10 +443,10 @@ public sealed class EntryEditorForm : Form
             bool pixel = pixelCheckBox.Checked;
             string animation = (string)animationComboBox.SelectedItem;
 
-            WanderingActor.ActorDefinition definition = new WanderingActor.ActorDefinition(animation, AppContext.Map.GetLayer(),
-                AppContext.Map.GetCursorPosition(), spriteCode, AppContext.GetInstance().GetHost().ZoomLevel, visible, wait, pixel);
-            PlacedObjectStore.AddObject(animation, AppContext.Map.GetLayer(),
-                AppContext.Map.GetCursorPosition(), spriteCode, AppContext.GetInstance().GetHost().ZoomLevel, visible, wait, pixel);
+            WanderingActor.ActorDefinition definition = new WanderingActor.ActorDefinition(animation, AppContext.Map.GetZone(),
+                AppContext.Map.Position, spriteCode, AppContext.GetInstance().GetHost().ZoomLevel, visible, wait, pixel);
+            PlacedObjectStore.AddObject(animation, AppContext.Map.GetZone(),
+                AppContext.Map.Position, spriteCode, AppContext.GetInstance().GetHost().ZoomLevel, visible, wait, pixel);
 
             WanderingActor actor = new WanderingActor(page, definition);
             AppContext.Map.AddActor(actor);
@@ -459,16 +459,16 @@ public sealed class EntryEditorForm : Form
         WanderingActor nearestActor = null;
         int nearest = 400;
 
-        for (int i = 0; i < AppContext.Map.ActorGroup.Actors.Count; i++)
+        for (int i = 0; i < AppContext.Map.Registry.Entries.Count; i++)
         {
-            int dx = AppContext.Map.ActorGroup.Actors[i].PathNodes[0] - AppContext.Map.GetCursorCell()[0];
-            int dz = AppContext.Map.ActorGroup.Actors[i].PathNodes[2] - AppContext.Map.GetCursorCell()[2];
+            int dx = AppContext.Map.Registry.Entries[i].PathNodes[0] - AppContext.Map.GetCell()[0];
+            int dz = AppContext.Map.Registry.Entries[i].PathNodes[2] - AppContext.Map.GetCell()[2];
             int distance = (dx * dx) + (dz * dz);
 
             if (nearest > distance)
             {
                 nearest = distance;
-                nearestActor = AppContext.Map.ActorGroup.Actors[i];
+                nearestActor = AppContext.Map.Registry.Entries[i];
             }
         }
 
@@ -483,7 +483,7 @@ public sealed class EntryEditorForm : Form
             }
             else
             {
-                AppContext.Map.ActorGroup.Actors.Remove(nearestActor);
+                AppContext.Map.Registry.Entries.Remove(nearestActor);
             }
         }
     }

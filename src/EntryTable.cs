@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-public sealed class EntryTable
+public sealed partial class EntryTable
 {
     // NESTED CLASSES
     public sealed class TileData
@@ -38,7 +38,7 @@ public sealed class EntryTable
     /// Built every time an EntryTable is constructed, since its field initializer creates one; the
     /// loader fills both dictionaries through out parameters.
     /// </summary>
-    public sealed class EntryIndexes
+    public sealed partial class EntryIndexes
     {
         // CONSTRUCTORS
         public EntryIndexes() { ModelLoader2.LoadEntryTables(out this.tiles, out this.subEntries); }

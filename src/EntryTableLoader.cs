@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 
 internal sealed class EntryTableLoader : XorKeyBase {
 	public static Dictionary<int, FrameSet> LoadEntries() {
 		string text;
 		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118842989), out text)) {
-			Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843294), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 19);
+			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843294), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 19);
 			throw new FileNotFoundException();
 		}
 		byte[] array = File.ReadAllBytes(text);
@@ -38,8 +38,8 @@ internal sealed class EntryTableLoader : XorKeyBase {
 					num = int.Parse(array2[0]);
 					num2 = int.Parse(array2[1]);
 				} catch (Exception value) {
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 61);
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843392), value.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 62);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 61);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), value.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 62);
 					throw;
 				}
 				FrameSet value2 = SectionReader.LoadSection(num2);

@@ -46,7 +46,7 @@ public sealed class FrameSet :IdentifiedItem {
 	/// </summary>
 	public static FrameSet CreateIdleFrames() {
 		SpriteFrame material = MaterialLoader.LoadMaterial(2);
-		SpriteFrame frame = new SpriteFrame(1002, ColorFormat.Solid
+		SpriteFrame frame = new SpriteFrame(1002, ColorFormat.Primary
 			, new float[] { 0f, 0f, 0f, 1f, 0f, 0f, 2f, 0.5f, 6f, 0f, 0f, 28f, 7f, 1f, 0f, 1f, 0f }
 			, new int[] { 4, 0, 0, 3, 0, 0 }
 			, new Color4(1f, 0.5450981f, 0.6f, 0.2039216f), default(Color4)
@@ -65,7 +65,7 @@ public sealed class FrameSet :IdentifiedItem {
 	}
 
 	public static FrameSet CreateWalkFrames() {
-		SpriteFrame baseFrame = new SpriteFrame(1003, ColorFormat.Solid
+		SpriteFrame baseFrame = new SpriteFrame(1003, ColorFormat.Primary
 			, new float[] { 0f, 0f, 0f, 1f, 0f, 0f, 2f, 0.5f, 6f, 0f, 0f, 28f, 7f, 1f, 0f, 1f, 0f }
 			, new int[] { 4, 0, 0, 3, 0, 0 }
 			, new Color4(1f, 0.5450981f, 0.6f, 0.2039216f), default(Color4)
@@ -80,12 +80,12 @@ public sealed class FrameSet :IdentifiedItem {
 		new WorldObject(1003, baseFrame, 0, 0, WorldObject.PartKind.Body
 			, new Vector3(15f, 21.5f, 0f), WorldObject.PartShape.Billboard, 0f, 0
 			, WorldObject.PartKind.Body, Vector3.Zero, 14, 0, 0, 0, baseFrame.Phase + 1, 0f, 3077);
-		SpriteFrame frame = new SpriteFrame(1003, ColorFormat.Gradient
+		SpriteFrame frame = new SpriteFrame(1003, ColorFormat.Secondary
 			, new float[] { 0f, 0f, 0f, 0f, 0f, 0f, 2f, 2f, 0.5f, 8f, 8f, 8f, 5f }
 			, new int[] { 4, 0, 0, 0, 0, 0 }
 			, new Color4(1f, 1f, 1f, 1f), new Color4(1f, 1f, 1f, 1f)
-			, 4, AlphaMode.Blend, 0, 0
-			, CreateUvRects(794688, AlphaMode.Blend)
+			, 4, AlphaMode.Blended, 0, 0
+			, CreateUvRects(794688, AlphaMode.Blended)
 			, 64100);
 		// The effect part that is returned. It plays a fixed 11 frames, independent of any
 		// material phase.
@@ -102,7 +102,7 @@ public sealed class FrameSet :IdentifiedItem {
 	private static RectangleF[] CreateUvRects(int packedCells, AlphaMode mode) {
 		// Opaque and Blend cells are one unit wide and other modes two. Only Opaque is one unit
 		// high.
-		int width = mode == AlphaMode.Opaque || mode == AlphaMode.Blend ? 1 : 2;
+		int width = mode == AlphaMode.Opaque || mode == AlphaMode.Blended ? 1 : 2;
 		int height = mode == AlphaMode.Opaque ? 1 : 2;
 		RectangleF[] rects = new RectangleF[5];
 		for (int i = 0; i < 5; i++) {

@@ -199,7 +199,7 @@ public sealed partial class GeometryUtil
         return;
       default:
         // An unrecognised order is logged and rejected. result is left partly written.
-        Logger.GetInstance().Write(Logger.LogLevel.FATAL, StringDecoder.LookupString(-1118861569), StringDecoder.LookupString(-1118861631), StringDecoder.LookupString(-1118861664), StringDecoder.LookupString(-1118861688), 213);
+        Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118861569), StringDecoder.LookupString(-1118861631), StringDecoder.LookupString(-1118861664), StringDecoder.LookupString(-1118861688), 213);
         throw new InvalidEnumArgumentException();
     }
   }
@@ -271,7 +271,7 @@ public sealed partial class GeometryUtil
   /// <summary>
   /// Camera volume data.
   /// </summary>
-  public struct Camera
+  public partial struct Camera
   {
     private Vector3[] nearPoints;
     private Vector3[] farPoints;

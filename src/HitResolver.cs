@@ -45,7 +45,7 @@ public sealed partial class HitResolver {
         if ((item.Source.Flags & (WeaponKinds | ArmorKinds)) == 0) {
             ChatMessage message = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845370)].GetText(), System.DateTime.Now);
             message.Sender = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return HitResolver.PieceFlagResult.Rejected;
         }
         // A weapon stone on armor, or an armor stone on a weapon, is rejected; the notice text
@@ -53,7 +53,7 @@ public sealed partial class HitResolver {
         if ((item.Source.Flags & WeaponKinds) != 0 && (mask & (HitResolver.PieceFlagMask.ArmorLow | HitResolver.PieceFlagMask.ArmorMid | HitResolver.PieceFlagMask.ArmorHigh)) != 0 || (item.Source.Flags & ArmorKinds) != 0 && (mask & (HitResolver.PieceFlagMask.WeaponLow | HitResolver.PieceFlagMask.WeaponMid | HitResolver.PieceFlagMask.WeaponHigh)) != 0) {
             ChatMessage message = new ChatMessage((mask & (HitResolver.PieceFlagMask.WeaponLow | HitResolver.PieceFlagMask.WeaponMid | HitResolver.PieceFlagMask.WeaponHigh)) != 0 ? AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845360)].GetText() : AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845365)].GetText(), System.DateTime.Now);
             message.Sender = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return HitResolver.PieceFlagResult.Rejected;
         }
         // Low stones stop working at level 4, mid stones at level 8, and every stone at level 12,
@@ -61,19 +61,19 @@ public sealed partial class HitResolver {
         if (item.LevelOffset >= 4 && (mask & (HitResolver.PieceFlagMask.ArmorLow | HitResolver.PieceFlagMask.WeaponLow)) != 0) {
             ChatMessage message = new ChatMessage(mask == HitResolver.PieceFlagMask.WeaponLow ? AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845398)].GetText() : AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845403)].GetText(), System.DateTime.Now);
             message.Sender = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return HitResolver.PieceFlagResult.Rejected;
         }
         if (item.LevelOffset >= 8 && (mask & (HitResolver.PieceFlagMask.ArmorMid | HitResolver.PieceFlagMask.WeaponMid)) != 0) {
             ChatMessage message = new ChatMessage(mask == HitResolver.PieceFlagMask.WeaponMid ? AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845436)].GetText() : AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845377)].GetText(), System.DateTime.Now);
             message.Sender = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return HitResolver.PieceFlagResult.Rejected;
         }
         if (item.LevelOffset >= 12) {
             ChatMessage message = new ChatMessage(mask == HitResolver.PieceFlagMask.WeaponHigh ? AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845410)].GetText() : AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845431)].GetText(), System.DateTime.Now);
             message.Sender = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return HitResolver.PieceFlagResult.Rejected;
         }
         return HitResolver.PieceFlagResult.Accepted;
@@ -157,15 +157,15 @@ public sealed partial class HitResolver {
                 item.BuildText();
                 return HitResolver.PieceFlagResult.Decreased;
             }
-            // Levels 8 to 11 only; a failure here leaves the level as it is instead of lowering
-            // it.
+            // Levels 8 to 11 only; a failure here does not lower the level but consumes the item,
+            // which the confirm dialog then removes.
             int topRate = highChances[item.LevelOffset];
             if (random.Next(100) < topRate) {
                 item.LevelOffset++;
                 item.BuildText();
                 return HitResolver.PieceFlagResult.RaisedOne;
             }
-            return HitResolver.PieceFlagResult.Unchanged;
+            return HitResolver.PieceFlagResult.Consumed;
         }
         return HitResolver.PieceFlagResult.RaisedOne;
     }

@@ -30,8 +30,8 @@ public sealed class HudScreen : DialogScreen
   public HudScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock) : base(id, size, buttons, dock)
   {
     textBuilder = new Utl.TextBuilder();
-    textBuilder.chp(true);
-    textBuilder.chn(Utl.TextAlignment.Center);
+    textBuilder.SetShadow(true);
+    textBuilder.SetAlignment(Utl.TextAlignment.Center);
 
     ToggleButton = new ButtonControl(StringDecoder.LookupString(-1118858287), string.Empty, new RectangleF(115.45098f, 540.528f, 25.09804f, 29.232f), this, new ButtonControl.ClickHandler(HandleButtonClick), null);
     ToggleButton.AddAnimatedRegion(ButtonControl.RegionLayer.Overlay, ButtonControl.ButtonState.Normal, TextureAtlas.TextureSlot.Hud, new RectangleF(486.5f, 373.5f, 25f, 29f), 512, 512);
@@ -91,10 +91,10 @@ public sealed class HudScreen : DialogScreen
 
     if (caption == StringDecoder.LookupString(-1118858287))
     {
-      // While Binder.buk() holds and neither stepForward nor stepBackward is set in the current
+      // While Binder.buk() holds and neither Attack nor Skill is set in the current
       // motion, the click goes to the session and the button's own toggle state stays as it is. In
       // any other case only the button flips.
-      if (AppContext.GetInstance().GetSession().Binder.buk() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.io.stepForward | MotionController.io.stepBackward)) == 0)
+      if (AppContext.GetInstance().GetSession().Binder.buk() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
       {
         AppContext.GetInstance().GetSession().ToggleActiveState();
         return;
@@ -109,22 +109,22 @@ public sealed class HudScreen : DialogScreen
     }
     else if (caption == StringDecoder.LookupString(-1118858315))
     {
-      // The cast assumes the Viewport panel is a ViewportScreen. Any other type throws
+      // The cast assumes the item list panel is a ViewportScreen. Any other type throws
       // InvalidCastException.
-      DialogScreen viewport = AppContext.Panels[PanelId.Viewport];
+      DialogScreen viewport = AppContext.Panels[PanelId.ItemList];
       viewport.SetEnabled(!((ViewportScreen)viewport).IsEnabled());
     }
     else if (caption == StringDecoder.LookupString(-1118858361))
     {
-      ShowPanel(PanelId.Menu);
+      ShowPanel(PanelId.ItemPlacement);
     }
     else if (caption == StringDecoder.LookupString(-1118858338))
     {
-      ShowPanel(PanelId.Options);
+      ShowPanel(PanelId.Placement);
     }
     else if (caption == StringDecoder.LookupString(-1118858653))
     {
-      ShowPanel(PanelId.Settings);
+      ShowPanel(PanelId.Splash);
     }
   }
 
@@ -160,7 +160,7 @@ public sealed class HudScreen : DialogScreen
     // The base handler and the selection handler run before the compass test, so a left click on
     // the compass still reaches area selection.
     base.HandleMouseDown(button, mouseCords);
-    Mouse.HandleMouseDown(button, CursorSet.bhj().bhe);
+    Mouse.HandleMouseDown(button, CursorSet.GetInstance().bhe);
     if (button == MouseButtons.Left)
     {
       // mouseCords is a struct copy, so this shift only changes the local value used for the
@@ -169,10 +169,10 @@ public sealed class HudScreen : DialogScreen
       mouseCords.Y += borderOffset;
       if (compassArea.Contains(mouseCords))
       {
-        // A click on the compass resets the camera value through cai(0) and clears cag, which the
-        // needle rotation in DrawMinimap reads.
-        AppContext.GetInstance().GetHost().Camera.cai(0f);
-        AppContext.GetInstance().GetHost().Camera.cag = 0;
+        // A click on the compass resets the camera heading through SetDegrees(0), which the
+        // needle rotation in DrawMinimap reads, and clears the camera's tilt (Turns).
+        AppContext.GetInstance().GetHost().Camera.SetDegrees(0f);
+        AppContext.GetInstance().GetHost().Camera.Turns = 0;
       }
     }
   }
@@ -205,12 +205,12 @@ public sealed class HudScreen : DialogScreen
 
   public override void HandleMouseMove(MouseButtons button, Point mouseCords, Int32 x, Int32 y)
   {
-    Mouse.HandleMouseMove(CursorSet.bhj().bhe, x, y);
+    Mouse.HandleMouseMove(CursorSet.GetInstance().bhe, x, y);
   }
 
   public void ForwardMouseMove(Point mouseCords, Int32 z)
   {
-    Mouse.HandleHover(CursorSet.bhj().bhe, z);
+    Mouse.HandleHover(CursorSet.GetInstance().bhe, z);
   }
 
   /// <summary>
@@ -234,8 +234,8 @@ public sealed class HudScreen : DialogScreen
   {
     switch (panelId)
     {
-      case PanelId.Settings:
-      case PanelId.Options:
+      case PanelId.Splash:
+      case PanelId.Placement:
         if (ActiveRightPanel != null)
         {
           ActiveRightPanel.SetEnabled(false);
@@ -243,9 +243,9 @@ public sealed class HudScreen : DialogScreen
         ActiveRightPanel = AppContext.Panels[panelId];
         ActiveRightPanel.SetEnabled(true);
         break;
-      case PanelId.Inventory:
-      case PanelId.Menu:
-      case PanelId.Journal:
+      case PanelId.AttributePoints:
+      case PanelId.ItemPlacement:
+      case PanelId.ItemList:
         if (ActiveLeftPanel != null)
         {
           ActiveLeftPanel.SetEnabled(false);
@@ -264,8 +264,8 @@ public sealed class HudScreen : DialogScreen
   {
     switch (panelId)
     {
-      case PanelId.Settings:
-      case PanelId.Options:
+      case PanelId.Splash:
+      case PanelId.Placement:
         if (ActiveRightPanel == AppContext.Panels[panelId])
         {
           // The right panel stays open while a mouse selection is in progress. The false result
@@ -279,9 +279,9 @@ public sealed class HudScreen : DialogScreen
           return true;
         }
         break;
-      case PanelId.Inventory:
-      case PanelId.Menu:
-      case PanelId.Journal:
+      case PanelId.AttributePoints:
+      case PanelId.ItemPlacement:
+      case PanelId.ItemList:
         if (ActiveLeftPanel == AppContext.Panels[panelId])
         {
           ActiveLeftPanel.SetEnabled(false);
@@ -329,7 +329,7 @@ public sealed class HudScreen : DialogScreen
     HelpButton.Draw(ViewScaleX, ViewScaleY, 1f);
     CloseButton.Draw(ViewScaleX, ViewScaleY, 1f);
     DrawHudText();
-    ((EquipmentBar)(object)AppContext.Panels[PanelId.Equipment]).OnRender(state, elapsed);
+    ((EquipmentBar)(object)AppContext.Panels[PanelId.QuickBar]).OnRender(state, elapsed);
     // The selection rectangle draws last so it stays above everything else in the HUD.
     Mouse.DrawSelection();
   }
@@ -343,33 +343,33 @@ public sealed class HudScreen : DialogScreen
       return;
     }
     GL.PushMatrix();
-    GL.Translate(1f - (20 + Display.Trig.ccc[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[51]) * AppContext.Map.Gain, 0f);
+    GL.Translate(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[51]) * AppContext.Map.Gain, 0f);
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.6962890625, 0.6689453125);
-    GL.Vertex2(-Display.Trig.ccc[41] * AppContext.Map.Ratio, -Display.Trig.ccc[42] * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.Ratio, -Display.Trig.Buckets[42] * AppContext.Map.Gain);
     GL.TexCoord2(0.8525390625, 0.6689453125);
-    GL.Vertex2(Display.Trig.ccc[40] * AppContext.Map.Ratio, -Display.Trig.ccc[42] * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.Ratio, -Display.Trig.Buckets[42] * AppContext.Map.Gain);
     GL.TexCoord2(0.8525390625, 0.5009765625);
-    GL.Vertex2(Display.Trig.ccc[40] * AppContext.Map.Ratio, Display.Trig.ccc[45] * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.Ratio, Display.Trig.Buckets[45] * AppContext.Map.Gain);
     GL.TexCoord2(0.6962890625, 0.5009765625);
-    GL.Vertex2(-Display.Trig.ccc[41] * AppContext.Map.Ratio, Display.Trig.ccc[45] * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.Ratio, Display.Trig.Buckets[45] * AppContext.Map.Gain);
     GL.End();
     // Scaling by box, rotating, then scaling by 1 / box keeps the rotated needle from being
     // stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
     GL.Scale(1f, AppContext.Map.box, 1f);
-    GL.Rotate((double)AppContext.GetInstance().GetHost().Camera.cai(), new Vector3d(0d, 0d, 1d));
+    GL.Rotate((double)AppContext.GetInstance().GetHost().Camera.GetDegrees(), new Vector3d(0d, 0d, 1d));
     GL.Scale(1f, 1f / AppContext.Map.box, 1f);
     // The needle length follows Map.Offset; with Offset 2 it is 103 units before the Gain scale.
     float needleLength = 51.5f * AppContext.Map.Offset;
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.50097656f, 0.7001953f);
-    GL.Vertex2(-Display.Trig.ccc[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
     GL.TexCoord2(0.69433594f, 0.7001953f);
-    GL.Vertex2(Display.Trig.ccc[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
     GL.TexCoord2(0.69433594f, 0.50097656f);
-    GL.Vertex2(Display.Trig.ccc[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
     GL.TexCoord2(0.50097656f, 0.50097656f);
-    GL.Vertex2(-Display.Trig.ccc[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
     GL.End();
     GL.PopMatrix();
   }
@@ -383,19 +383,19 @@ public sealed class HudScreen : DialogScreen
     }
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.8066406f, 0.4375f);
-    GL.Vertex2(-1f + 20f * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[96]) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + 20f * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.Gain);
     GL.TexCoord2(0.9941406f, 0.4375f);
-    GL.Vertex2(-1f + (20 + Display.Trig.ccc[96]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[96]) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.Gain);
     GL.TexCoord2(0.9941406f, 0.25f);
-    GL.Vertex2(-1f + (20 + Display.Trig.ccc[96]) * AppContext.Map.Ratio, 1f - 20f * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.Ratio, 1f - 20f * AppContext.Map.Gain);
     GL.TexCoord2(0.8066406f, 0.25f);
     GL.Vertex2(-1f + 20f * AppContext.Map.Ratio, 1f - 20f * AppContext.Map.Gain);
     GL.End();
     // The per-tool subtractions below shift the map position into the texture window. DrawHudText
     // keeps a similar table for the printed coordinates, and some of its values differ by one, so
     // editing one table does not update the other.
-    int tileX = map.cpd()[0] - 152;
-    int tileY = map.cpd()[2] - 152;
+    int tileX = map.GetCell()[0] - 152;
+    int tileY = map.GetCell()[2] - 152;
     switch (AppContext.GetInstance().GetHost().Tool)
     {
       case EditTool.Scale:
@@ -512,7 +512,7 @@ public sealed class HudScreen : DialogScreen
     GL.End();
     GL.PushMatrix();
     float markerSize = 4.5f * AppContext.Map.Offset;
-    GL.Translate(-1f + (20 + Display.Trig.ccc[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[48]) * AppContext.Map.Gain, 0f);
+    GL.Translate(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Gain, 0f);
     GL.Scale(1f, AppContext.Map.box, 1f);
     // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same box scale pair as
     // the needle to avoid shear.
@@ -541,34 +541,34 @@ public sealed class HudScreen : DialogScreen
     GL.TexCoord2(0.0009765625, 0.2451171875);
     GL.Vertex2(-1, -1);
     GL.TexCoord2(0.4990234375, 0.2451171875);
-    GL.Vertex2(-1f + Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
     GL.TexCoord2(0.4990234375, 0.0009765625);
-    GL.Vertex2(-1f + Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f + Display.Trig.ccd[126] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[126] * AppContext.Map.Gain);
     GL.TexCoord2(0.0009765625, 0.0009765625);
-    GL.Vertex2(-1f, -1f + Display.Trig.ccd[126] * AppContext.Map.Gain);
+    GL.Vertex2(-1f, -1f + Display.Trig.Weights[126] * AppContext.Map.Gain);
     GL.End();
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.0009765625, 0.4541015625);
-    GL.Vertex2(-1f + Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
     GL.TexCoord2(0.4990234375, 0.4541015625);
-    GL.Vertex2(1f - Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
     GL.TexCoord2(0.4990234375, 0.2470703125);
-    GL.Vertex2(1f - Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f + Display.Trig.ccd[107] * AppContext.Map.Gain);
+    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[107] * AppContext.Map.Gain);
     GL.TexCoord2(0.0009765625, 0.2470703125);
-    GL.Vertex2(-1f + Display.Trig.ccd[256] * AppContext.Map.Ratio, -1f + Display.Trig.ccd[107] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[107] * AppContext.Map.Gain);
     GL.End();
     // This additive blend lights up the middle overlay. The standard alpha blend is restored right
     // after, and later HUD drawing expects it.
     GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcColor);
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.5927734375, 0.3642578125);
-    GL.Vertex2(-1f + Display.Trig.ccc[5] * AppContext.Map.Ratio, -1f + Display.Trig.ccc[17] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[17] * AppContext.Map.Gain);
     GL.TexCoord2(0.8037109375, 0.3642578125);
-    GL.Vertex2(-1f + Display.Trig.ccc[114] * AppContext.Map.Ratio, -1f + Display.Trig.ccc[17] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[17] * AppContext.Map.Gain);
     GL.TexCoord2(0.8037109375, 0.2568359375);
-    GL.Vertex2(-1f + Display.Trig.ccc[114] * AppContext.Map.Ratio, -1f + Display.Trig.ccc[73] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[73] * AppContext.Map.Gain);
     GL.TexCoord2(0.5927734375, 0.2568359375);
-    GL.Vertex2(-1f + Display.Trig.ccc[5] * AppContext.Map.Ratio, -1f + Display.Trig.ccc[73] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[73] * AppContext.Map.Gain);
     GL.End();
     GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
     GL.Begin(PrimitiveType.Quads);
@@ -595,9 +595,9 @@ public sealed class HudScreen : DialogScreen
 
   public void DrawHudText()
   {
-    textBuilder.cho(AppContext.Map.Ratio);
-    textBuilder.chp(AppContext.Map.Gain);
-    textBuilder.chn((float)Display.Trig.ccc[9]);
+    textBuilder.SetScaleX(AppContext.Map.Ratio);
+    textBuilder.SetScaleY(AppContext.Map.Gain);
+    textBuilder.SetFontSize((float)Display.Trig.Buckets[9]);
     // Coordinates show only while no right panel is open and fog is on. Tools missing from the
     // switch keep a zero offset.
     if (ActiveRightPanel == null && AppContext.GetInstance().GetHost().GetUseFog())
@@ -681,21 +681,21 @@ public sealed class HudScreen : DialogScreen
           offsetX = -1024;
           break;
       }
-      textBuilder.chd = new Vector3(1f - (20 + Display.Trig.ccc[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[63]) * AppContext.Map.Gain, 0f);
-      textBuilder.chn(new Vector4(1f, 0.9f, 0.8f, 0.65f));
-      textBuilder.chq(new Vector4(0f, 0f, 0f, 0.35f));
-      textBuilder.chn(0);
-      Utl.cfz((AppContext.Map.cpd()[0] + offsetX).ToString(StringDecoder.LookupString(-1118859021)) + StringDecoder.LookupString(-1118858426) + (AppContext.Map.cpd()[2] + offsetY).ToString(StringDecoder.LookupString(-1118859021)), textBuilder, AppContext.GetInstance().GetHost().Textures);
+      textBuilder.Position = new Vector3(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[63]) * AppContext.Map.Gain, 0f);
+      textBuilder.SetColor(new Vector4(1f, 0.9f, 0.8f, 0.65f));
+      textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 0.35f));
+      textBuilder.SetStyle(0);
+      Utl.DrawText((AppContext.Map.GetCell()[0] + offsetX).ToString(StringDecoder.LookupString(-1118859021)) + StringDecoder.LookupString(-1118858426) + (AppContext.Map.GetCell()[2] + offsetY).ToString(StringDecoder.LookupString(-1118859021)), textBuilder, AppContext.GetInstance().GetHost().Textures);
     }
     if (ActiveLeftPanel == null && AppContext.GetInstance().GetHost().GetUseLighting())
     {
-      textBuilder.chd = new Vector3(-1f + (20 + Display.Trig.ccc[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.ccc[98]) * AppContext.Map.Gain, 0f);
-      textBuilder.chn(new Vector4(1f, 1f, 1f, 1f));
-      textBuilder.chq(new Vector4(0f, 0f, 0f, 1f));
-      textBuilder.chn(1);
+      textBuilder.Position = new Vector3(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[98]) * AppContext.Map.Gain, 0f);
+      textBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
+      textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
+      textBuilder.SetStyle(1);
       // This looks up the current tool's numeric id as a key in cat. An id missing from cat throws
       // KeyNotFoundException.
-      Utl.cqw(AppContext.GetInstance().Localization.cat[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].cbi(), textBuilder, AppContext.GetInstance().GetHost().Textures);
+      Utl.DrawText(AppContext.GetInstance().Localization.cat[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText(), textBuilder, AppContext.GetInstance().GetHost().Textures);
     }
   }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 
 internal sealed class IndexMapLoader : XorKeyBase {
 	/// <summary>
@@ -11,7 +11,7 @@ internal sealed class IndexMapLoader : XorKeyBase {
 	public static Dictionary<int, int> LoadIndexMap() {
 		string text;
 		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118843196), out text)) {
-			Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843177), string.Format(StringDecoder.LookupString(-1118843466), StringDecoder.LookupString(-1118843196)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 19);
+			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843177), string.Format(StringDecoder.LookupString(-1118843466), StringDecoder.LookupString(-1118843196)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 19);
 			throw new FileNotFoundException();
 		}
 		byte[] array = File.ReadAllBytes(text);
@@ -39,8 +39,8 @@ internal sealed class IndexMapLoader : XorKeyBase {
 					key = int.Parse(array2[0]);
 					value = int.Parse(array2[1]);
 				} catch (Exception value2) {
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118834327), string.Format(StringDecoder.LookupString(-1118842915), StringDecoder.LookupString(-1118843196)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 61);
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118834327), value2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 62);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834327), string.Format(StringDecoder.LookupString(-1118842915), StringDecoder.LookupString(-1118843196)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 61);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834327), value2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843176), 62);
 					throw;
 				}
 				// Duplicate keys throw here, unlike the offset map, which keeps the last value.

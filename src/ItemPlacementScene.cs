@@ -21,9 +21,9 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         this.BackButton.AddAnimatedRegion(ButtonControl.RegionLayer.Background, ButtonControl.ButtonState.Hover, TextureAtlas.TextureSlot.PlacementScreen, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
         this.Items.Add(this.BackButton);
 
-        this.Sync.Set(new Vector4(1f, 1f, 1f, 1f));
-        this.Sync.SetBackColor(new Vector4(0f, 0f, 0f, 1f));
-        this.Sync.Set(Utl.DropResult.None);
+        this.Sync.SetColor(new Vector4(1f, 1f, 1f, 1f));
+        this.Sync.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
+        this.Sync.SetDrop(Utl.DropResult.None);
     }
     /// <summary>
     /// MapWindowBounds is the whole window; drops outside it are rejected straight away, and drops
@@ -40,11 +40,11 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         float y = 1 - ((int)((item.bounds.Y - 8) * this.Zoom)) * stepY;
         return new MouseSelectionHandler.LabelLayout(x, y, Utl.DropResult.Centered);
     }
-    Rectangle ActionTarget.GetBounds()
+    Rectangle ActionTarget.GetGridBounds()
     {
         return PlayAreaBounds;
     }
-    bool ActionTarget.CanAccept(CursorState item)
+    bool ActionTarget.ReleasePiece(CursorState item)
     {
         return true;
     }
@@ -52,37 +52,37 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     /// An item is added to PlacedItems only when it came from another host. A drop from this same
     /// screen only moves an item already in the list, so it is not added twice.
     /// </summary>
-    bool ActionTarget.TryDrop(Point location, CursorState item)
+    bool ActionTarget.TryPlace(Point location, CursorState item)
     {
         if (this.TryPlaceAt(item, location))
         {
-            if (AppContext.MainPanel.Selection.lastState != this.Host)
+            if (AppContext.MainPanel.Mouse.lastState != this.Host)
                 this.PlacedItems.Add(item);
             return true;
         }
         return false;
     }
-    bool ActionTarget.TryMove(Point dropPoint, Point origin, CursorState item, CursorState target)
+    bool ActionTarget.TrySwap(Point dropPoint, Point origin, CursorState item, CursorState target)
     {
-        MouseSelectionHandler selection = AppContext.MainPanel.Selection;
+        MouseSelectionHandler selection = AppContext.MainPanel.Mouse;
         // Restricted items, or items with a combat flag, are never moved here. When the hit
-        // resolves to Confirm, a confirm dialog opens instead, and false is returned in every such
+        // resolves to Accepted, a confirm dialog opens instead, and false is returned in every such
         // case.
-        if ((HitResolver.FlagFromCode(item.Unit.Definition.Code) & HitResolver.PieceFlagMask.Restricted) != 0)
+        if ((HitResolver.FlagFromCode(item.Unit.Source.Id) & HitResolver.PieceFlagMask.Restricted) != 0)
         {
-            if (HitResolver.ResolveHit(target.Unit, item.Unit) == HitResolver.PieceFlagResult.Confirm)
+            if (HitResolver.ResolveHit(target.Unit, item.Unit) == HitResolver.PieceFlagResult.Accepted)
                 ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(target, item);
             return false;
         }
-        if (CombatRules.ToFlag(item.Unit.Definition.Code) != 0)
+        if (CombatRules.ToFlag(item.Unit.Source.Id) != 0)
         {
-            if (CombatRules.ResolveHit(target.Unit, item.Unit) == CombatRules.ActionResult.Confirm)
+            if (CombatRules.ResolveHit(target.Unit, item.Unit) == CombatRules.ActionResult.Accepted)
                 ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(target, item);
             return false;
         }
         // The previous state is read before CompleteMove runs, since that call may change
         // lastState.
-        PanelId previousState = AppContext.MainPanel.Selection.lastState;
+        PanelId previousState = AppContext.MainPanel.Mouse.lastState;
         selection.CompleteMove(origin, target, item);
         // The move returns true even when placing the item fails; in that case the item is simply
         // not added to the list.
@@ -90,14 +90,14 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
             this.PlacedItems.Add(item);
         return true;
     }
-    void ActionTarget.Release(CursorState item)
+    void ActionTarget.RemovePiece(CursorState item)
     {
         RemoveItem(item);
     }
     void Back_Click(ButtonControl sender)
     {
         if (sender.caption == StringDecoder.LookupString(-1118859193))
-            AppContext.MainPanel.ShowScreen(PanelId.MainMenu);
+            AppContext.MainPanel.ShowPanel(PanelId.ItemPlacement);
     }
     bool TryPlaceAt(CursorState item, Point location)
     {
@@ -136,7 +136,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         if (!ItemPlacementScene.PlayAreaBounds.Contains(nextLocation)) return false;
         foreach (CursorState other in this.PlacedItems)
         {
-            if (other != item && other != AppContext.MainPanel.Selection.GetSelectedUnit() && other != ignoredItem && other.bounds.IntersectsWith(nextLocation))
+            if (other != item && other != AppContext.MainPanel.Mouse.GetSelectedUnit() && other != ignoredItem && other.bounds.IntersectsWith(nextLocation))
                 return false;
         }
         item.bounds.X = ItemPlacementScene.PlayAreaBounds.X + (column * 32);
@@ -178,13 +178,13 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         float stepX = 2f / this.ContentBounds.Width; float stepY = 2f / this.ContentBounds.Height;
         foreach (CursorState item in this.PlacedItems)
         {
-            if (AppContext.MainPanel.Selection.GetSelectedUnit() != item && item.isVisible)
+            if (AppContext.MainPanel.Mouse.GetSelectedUnit() != item && item.isVisible)
             {
                 // The sprite sheet is 8 tiles of 32 pixels across, 256 pixels wide. Example: Index
                 // 10 gives column 2 and row 1, so u = 0.25 and v = 0.125.
-                double leftHCoord = (item.Unit.Definition.Sprite.Index % 8) * 32 * (1f / 256);
-                double topVCoord = (item.Unit.Definition.Sprite.Index / 8) * 32 * (1f / 256);
-                RenderState.BindTexture(item.Unit.Definition.Sprite.TextureId, false, true, false);
+                double leftHCoord = (item.Unit.Source.Behavior.Rows % 8) * 32 * (1f / 256);
+                double topVCoord = (item.Unit.Source.Behavior.Rows / 8) * 32 * (1f / 256);
+                RenderState.BindTexture(item.Unit.Source.Behavior.Columns, false, true, false);
 
                 ConfirmDialog confirm = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
                 // While the confirm dialog is open, its source item is drawn faded by the time
@@ -199,11 +199,11 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
 
                 GL.TexCoord2(leftHCoord, topVCoord);
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Definition.Sprite.Size.Width * 32 * (1f / 256)), topVCoord);
+                GL.TexCoord2(leftHCoord + (item.Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256)), topVCoord);
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Definition.Sprite.Size.Width * 32 * (1f / 256)), topVCoord + (item.Unit.Definition.Sprite.Size.Height * 32 * (1f / 256)));
+                GL.TexCoord2(leftHCoord + (item.Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256)), topVCoord + (item.Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
-                GL.TexCoord2(leftHCoord, topVCoord + (item.Unit.Definition.Sprite.Size.Height * 32 * (1f / 256)));
+                GL.TexCoord2(leftHCoord, topVCoord + (item.Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
 
                 GL.End();
@@ -213,53 +213,53 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                     GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
                 }
                 string damageLabel = string.Empty;
-                // The damage label stays empty unless DamageAmount is above 0 and the type is one
+                // The damage label stays empty unless CategoryIndex is above 0 and the type is one
                 // of the four listed kinds.
-                if (item.Unit.DamageAmount > 0)
+                if (item.Unit.CategoryIndex > 0)
                 {
-                    switch (item.Unit.DamageType)
+                    switch (item.Unit.Category)
                     {
-                        case DamageKind.Physical: damageLabel = string.Format(StringDecoder.LookupString(-1118858226), item.Unit.DamageAmount); break;
-                        case DamageKind.Fire: damageLabel = string.Format(StringDecoder.LookupString(-1118858224), item.Unit.DamageAmount); break;
-                        case DamageKind.Cold: damageLabel = string.Format(StringDecoder.LookupString(-1118858014), item.Unit.DamageAmount); break;
-                        case DamageKind.Lightning: damageLabel = string.Format(StringDecoder.LookupString(-1118857996), item.Unit.DamageAmount); break;
+                        case DamageKind.Physical: damageLabel = string.Format(StringDecoder.LookupString(-1118858226), item.Unit.CategoryIndex); break;
+                        case DamageKind.Fire: damageLabel = string.Format(StringDecoder.LookupString(-1118858224), item.Unit.CategoryIndex); break;
+                        case DamageKind.Cold: damageLabel = string.Format(StringDecoder.LookupString(-1118858014), item.Unit.CategoryIndex); break;
+                        case DamageKind.Lightning: damageLabel = string.Format(StringDecoder.LookupString(-1118857996), item.Unit.CategoryIndex); break;
                     }
                 }
                 // When there is a quantity, it is drawn together with the damage label; with no
                 // quantity, only the damage label is drawn, and only if there is damage.
                 if (item.Unit.Quantity > 0)
                 {
-                    this.Sync.Set((int)(10f * this.Zoom));
+                    this.Sync.SetFontSize((int)(10f * this.Zoom));
                     this.Sync.SetScaleX(stepX);
                     this.Sync.SetScaleY(stepY);
                     this.Sync.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
-                    Utl.DrawStrings(StringDecoder.LookupString(-1118858042) + item.Unit.Quantity.ToString() + StringDecoder.LookupString(-1118832287) + damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+                    Utl.DrawText(StringDecoder.LookupString(-1118858042) + item.Unit.Quantity.ToString() + StringDecoder.LookupString(-1118832287) + damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
                 }
-                else if (item.Unit.DamageAmount > 0)
+                else if (item.Unit.CategoryIndex > 0)
                 {
-                    this.Sync.Set((int)(10f * this.Zoom));
+                    this.Sync.SetFontSize((int)(10f * this.Zoom));
                     this.Sync.SetScaleX(stepX);
                     this.Sync.SetScaleY(stepY);
                     this.Sync.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
-                    Utl.DrawStrings(damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+                    Utl.DrawText(damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
                 }
             }
         }
 
-        this.Sync.Set((int)(10f * this.Zoom));
+        this.Sync.SetFontSize((int)(10f * this.Zoom));
         this.Sync.SetScaleX(stepX);
         this.Sync.SetScaleY(stepY);
         this.Sync.Position = new Vector3(-1 + ((int)(108f * this.Zoom)) * stepX, 1 - ((int)(408f * this.Zoom)) * stepY, 0f);
-        Utl.DrawStrings(StringDecoder.LookupString(-1118840026), this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+        Utl.DrawText(StringDecoder.LookupString(-1118840026), this.Sync, AppContext.GetInstance().GetHost().Textures, false);
     }
     internal void OpenPanels(string name)
     {
-        AppContext.MainPanel.OpenPanel(PanelId.MainMenu);
-        AppContext.MainPanel.OpenPanel(PanelId.Inventory);
+        AppContext.MainPanel.SwitchPanel(PanelId.ItemPlacement);
+        AppContext.MainPanel.SwitchPanel(PanelId.Placement);
     }
     public void ReturnToMenu()
     {
-        AppContext.MainPanel.ShowScreen(PanelId.MainMenu);
+        AppContext.MainPanel.ShowPanel(PanelId.ItemPlacement);
     }
     /// <summary>
     /// Fills found with placed items, other than the dragged one, that intersect area. found must
@@ -295,7 +295,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     /// found[0] is ever written, so with stacked hits it holds the last one while count still
     /// counts them all.
     /// </summary>
-    int IPieceHighlighter.SelectAt(Point location, CursorState[] found)
+    int IPieceHighlighter.FindPiecesAt(Point location, CursorState[] found)
     {
         int count = 0;
         List<CursorState> items = this.PlacedItems;

@@ -48,7 +48,7 @@ public sealed class LoginDialog : DialogScreen
     public override void OnInitialize()
     {
         // The name field starts with the session's current label.
-        usernameBox.SetText(AppContext.GetInstance().GetSession().Label);
+        usernameBox.SetText(AppContext.GetInstance().GetSession().PlayerName);
         confirmButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62102, new Rectangle(86, 0, 86, 38), 256, 256);
         cancelButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62102, new Rectangle(0, 0, 86, 38), 256, 256);
         usernameLabel.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62102, new Rectangle(0, 38, 189, 30), 256, 256);

@@ -14,7 +14,7 @@ internal sealed class MaterialLoader
         byte[] array = null;
         try
         {
-            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Material, out string path);
+            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情リップシンク表情瞬き用拡張, out string path);
             array = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)

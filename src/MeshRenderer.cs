@@ -41,18 +41,18 @@ internal static class MeshRenderer {
 			return;
 		}
 		Matrix4 rotation;
-		GeometryUtil.QuaternionToMatrix(ref preInfo.Rotations[0, currentMotionFrame], out rotation);
-		Matrix4[] array = new Matrix4[preInfo.Joints.Count];
-		finalMatrix = new Matrix4[preInfo.Joints.Count];
+		GeometryUtil.QuaternionToMatrix(ref preInfo.BoneRotations[0, currentMotionFrame], out rotation);
+		Matrix4[] array = new Matrix4[preInfo.Bones.Count];
+		finalMatrix = new Matrix4[preInfo.Bones.Count];
 		Matrix4.Mult(ref rotation, ref model.Transforms[0], out array[0]);
 		Matrix4.Mult(ref model.GetBoneMatrices()[0], ref array[0], out finalMatrix[0]);
-		for (int i = 1; i < preInfo.Joints.Count; i++) {
+		for (int i = 1; i < preInfo.Bones.Count; i++) {
 			// Writes the parent-relative bind matrix back into the shared joint, so this changes
 			// the Animation object itself.
-			Matrix4.Mult(ref model.Transforms[i], ref model.GetBoneMatrices()[preInfo.Joints[i].Parent.Index], out preInfo.Joints[i].BindMatrix);
-			GeometryUtil.QuaternionToMatrix(ref preInfo.Rotations[i, currentMotionFrame], out rotation);
-			Matrix4.Mult(ref rotation, ref preInfo.Joints[i].BindMatrix, out array[i]);
-			Matrix4.Mult(ref array[i], ref array[preInfo.Joints[i].Parent.Index], out array[i]);
+			Matrix4.Mult(ref model.Transforms[i], ref model.GetBoneMatrices()[preInfo.Bones[i].Parent.Index], out preInfo.Bones[i].BindMatrix);
+			GeometryUtil.QuaternionToMatrix(ref preInfo.BoneRotations[i, currentMotionFrame], out rotation);
+			Matrix4.Mult(ref rotation, ref preInfo.Bones[i].BindMatrix, out array[i]);
+			Matrix4.Mult(ref array[i], ref array[preInfo.Bones[i].Parent.Index], out array[i]);
 			Matrix4.Mult(ref model.GetBoneMatrices()[i], ref array[i], out finalMatrix[i]);
 		}
 		if (!ResourceCache.KeyVisibility.ContainsKey(num)) {
@@ -84,17 +84,17 @@ internal static class MeshRenderer {
 		blendFinalMatrix = new Matrix4[bound];
 		float num = 1f / blendFrame;
 		for (int i = 0; i < bound; i++) {
-			Quaternion rotation2 = Quaternion.Slerp(preInfo.Rotations[0, prevMotFrame - 1], preInfo.Rotations[0, prevMotFrame], (i + 1) * num);
+			Quaternion rotation2 = Quaternion.Slerp(preInfo.BoneRotations[0, prevMotFrame - 1], preInfo.BoneRotations[0, prevMotFrame], (i + 1) * num);
 			GeometryUtil.QuaternionToMatrix(ref rotation2, out rotation);
 			Matrix4.Mult(ref rotation, ref model.Transforms[0], out blendJointMatrix[0][i]);
 		}
 		for (int j = 1; j <= currentMotFrame; j++) {
-			Matrix4.Mult(ref model.Transforms[j], ref model.GetBoneMatrices()[preInfo.Joints[j].Parent.Index], out preInfo.Joints[j].BindMatrix);
+			Matrix4.Mult(ref model.Transforms[j], ref model.GetBoneMatrices()[preInfo.Bones[j].Parent.Index], out preInfo.Bones[j].BindMatrix);
 			for (int i = 0; i < bound; i++) {
-				Quaternion rotation3 = Quaternion.Slerp(preInfo.Rotations[j, prevMotFrame - 1], preInfo.Rotations[j, prevMotFrame], (i + 1) * num);
+				Quaternion rotation3 = Quaternion.Slerp(preInfo.BoneRotations[j, prevMotFrame - 1], preInfo.BoneRotations[j, prevMotFrame], (i + 1) * num);
 				GeometryUtil.QuaternionToMatrix(ref rotation3, out rotation);
-				Matrix4.Mult(ref rotation, ref preInfo.Joints[j].BindMatrix, out blendJointMatrix[j][i]);
-				Matrix4.Mult(ref blendJointMatrix[j][i], ref blendJointMatrix[preInfo.Joints[j].Parent.Index][i], out blendJointMatrix[j][i]);
+				Matrix4.Mult(ref rotation, ref preInfo.Bones[j].BindMatrix, out blendJointMatrix[j][i]);
+				Matrix4.Mult(ref blendJointMatrix[j][i], ref blendJointMatrix[preInfo.Bones[j].Parent.Index][i], out blendJointMatrix[j][i]);
 				if (j == currentMotFrame) {
 					Matrix4.Mult(ref model.GetBoneMatrices()[j], ref blendJointMatrix[j][i], out blendFinalMatrix[i]);
 				}
@@ -109,7 +109,7 @@ internal static class MeshRenderer {
 	/// </summary>
 	public static void DrawCachedMeshLists(MeshData model, Animation preInfo, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight, bool isCalledFromInLoopObjectPosition) {
 		for (int i = 0; i < model.Submeshes.Length; i++) {
-			long num = MakeCacheKey(model.GetCacheId(), i, preInfo.Id, currentMotionFrame);
+			long num = MakeCacheKey(model.GetSize(), i, preInfo.Id, currentMotionFrame);
 			if (modelLight != 0 && (model.Submeshes[i].GetFlags() & MeshFlags.NoLighting) != MeshFlags.NoLighting) {
 				GlAttributeGuard.Apply(modelLight);
 			}
@@ -176,22 +176,20 @@ internal static class MeshRenderer {
 	public static void DrawCachedSkinnedLists(ExtendedPiece modelParts, Animation preInfo, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight) {
 		MeshData mesh = modelParts.Texture;
 		for (int i = 0; i < mesh.Submeshes.Length; i++) {
-			long num = MakeCacheKey(mesh.GetCacheId(), i, preInfo.Id, currentMotionFrame);
+			long num = MakeCacheKey(mesh.GetSize(), i, preInfo.Id, currentMotionFrame);
 			if (modelLight != 0) {
 				GlAttributeGuard.Apply(modelLight);
 			}
 			if (ResourceCache.KeyIndex.TryGetValue(num, out var value)) {
 				GL.CallList(value);
-				// Unlike DrawCachedMeshLists, this passes the texture ID directly instead of going
-				// through PageIndex.
-				RenderState.RestoreTexture(mesh.Submeshes[mesh.Submeshes.Length - 1].GetTextureId());
+				RenderState.RestoreTexture(ResourceCache.PageIndex[mesh.Submeshes[mesh.Submeshes.Length - 1].GetTextureId()]);
 			} else {
 				value = GL.GenLists(1);
 				GL.NewList(value, ListMode.CompileAndExecute);
 				RenderState.BindTexture(mesh.Submeshes[i].GetTextureId(), i == 0, true, false);
 				GlAttributeGuard.Apply(mesh.Submeshes[i].GetFlags());
-				Matrix4 subject = finalMatrix[modelParts.Extra.GetJointIndex()];
-				Matrix4 matrix = modelParts.Extra.GetMatrix();
+				Matrix4 subject = finalMatrix[modelParts.Extra.GetVertexCount()];
+				Matrix4 matrix = modelParts.Extra.GetTransform();
 				ClearTranslation(ref matrix);
 				Matrix4 matrix2 = subject;
 				ClearTranslation(ref matrix2);
@@ -199,13 +197,13 @@ internal static class MeshRenderer {
 					GL.Begin(PrimitiveType.Triangles);
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][0]]);
 					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][0]], matrix), matrix2));
-					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][0]], modelParts.Extra.GetMatrix()), subject));
+					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][0]], modelParts.Extra.GetTransform()), subject));
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][1]]);
 					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][1]], matrix), matrix2));
-					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][1]], modelParts.Extra.GetMatrix()), subject));
+					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][1]], modelParts.Extra.GetTransform()), subject));
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][2]]);
 					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][2]], matrix), matrix2));
-					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][2]], modelParts.Extra.GetMatrix()), subject));
+					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][2]], modelParts.Extra.GetTransform()), subject));
 					GL.End();
 				}
 				GlAttributeGuard.Revert(mesh.Submeshes[i].GetFlags());

@@ -62,8 +62,8 @@ public sealed class MessageButtonsDialog : DialogScreen
             mes.SetStyle(0);
             mes.SetMargin(Margin);
             mes.SetAlignment(Sync != null ? Sync.GetAlignment() : Fendavio.Utl.TextAlignment.Center);
-            mes.SetNormalizeX(ContentNormalizeX);
-            mes.SetNormalizeY(ContentNormalizeY);
+            mes.SetScaleX(ContentNormalizeX);
+            mes.SetScaleY(ContentNormalizeY);
             mes.SetWordWrap(true);
             mes.SetShadow(true);
 
@@ -86,10 +86,10 @@ public sealed class MessageButtonsDialog : DialogScreen
 
                 int addx = mes.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(k.Width * master) : 0;
 
-                // For SnapConfirm the whole option array is passed in as a group, so the buttons
+                // For DebugInfo the whole option array is passed in as a group, so the buttons
                 // can act together; other hosts pass null.
                 optionButtons[i] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), i.ToString(StringDecoder.LookupString(-1118840505))), string.Empty,
-                    new RectangleF(addx, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + addy), k.Width, k.Height), this, OnButtonClick, Host == PanelId.SnapConfirm ? optionButtons : null);
+                    new RectangleF(addx, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + addy), k.Width, k.Height), this, OnButtonClick, Host == PanelId.DebugInfo ? optionButtons : null);
 
                 // The text texture holds three stacked copies of the row: Normal at 0, Hover at
                 // one height, Pressed at two heights; Selected reuses the Pressed strip.
@@ -123,8 +123,8 @@ public sealed class MessageButtonsDialog : DialogScreen
 
         switch(Host)
         {
-            case PanelId.SnapConfirm:
-                // dialogButtons is read here, so a SnapConfirm dialog needs the Yes/No set; with
+            case PanelId.DebugInfo:
+                // dialogButtons is read here, so a DebugInfo dialog needs the Yes/No set; with
                 // OK only, index 1 is out of range.
                 if (o == dialogButtons[0])
                 {
@@ -136,7 +136,7 @@ public sealed class MessageButtonsDialog : DialogScreen
                     SetEnabled(false);
                 }
                 break;
-            case PanelId.MotionMenu:
+            case PanelId.Equipment:
                 if (drum)
                     AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, magic, false, -1);
                 break;

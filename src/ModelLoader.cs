@@ -19,7 +19,7 @@ internal static class ModelLoader
         {
             // The resolver's result is ignored; a missing file surfaces as FileNotFoundException
             // from ReadAllBytes, which is logged and rethrown.
-            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Model, out string path);
+            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.基本BD, out string path);
             array = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
@@ -134,7 +134,7 @@ internal static class ModelLoader
             i += 4;
             mesh.Translations = new Vector3[num4];
             mesh.Transforms = new Matrix4[num4];
-            mesh.SetBindTransforms(new Matrix4[num4]);
+            mesh.SetBoneMatrices(new Matrix4[num4]);
             // Each bone is 16 bytes: three translation floats and 4 skipped bytes; the transform
             // is rebuilt after every read.
             for (int num5 = 0; num5 < num4; num5++)

@@ -43,7 +43,7 @@ public sealed class MouseSelectionHandler
         // Flips y from window coordinates, with y pointing down, to the viewport's y-up space
         // before hit-testing; the first enabled target containing the point wins, in registration
         // order.
-        point.Y = AppContext.Map.Viewport.Height - point.Y;
+        point.Y = AppContext.Map.Bounds.Height - point.Y;
         foreach (IPieceHighlighter target in targets)
         {
             // Every registered target must also be a ViewportScreen, because the result of this
@@ -148,8 +148,8 @@ public sealed class MouseSelectionHandler
     {
         // Sprite sizes are counted in 32-pixel cells, so shifting left by 5 converts them to
         // pixels, for example 2x3 cells gives a 64x96 rectangle.
-        placementRect.Width = GetSelectedUnit().Unit.Definition.Sprite.Size.Width << 5;
-        placementRect.Height = GetSelectedUnit().Unit.Definition.Sprite.Size.Height << 5;
+        placementRect.Width = GetSelectedUnit().Unit.Source.Behavior.CellSize.Width << 5;
+        placementRect.Height = GetSelectedUnit().Unit.Source.Behavior.CellSize.Height << 5;
         SnapPlacement(point);
     }
 
@@ -201,7 +201,7 @@ public sealed class MouseSelectionHandler
                             return;
                         }
                     }
-                    else if (candidateCount == 1 && actionTarget.RemovePiece(candidates[0]))
+                    else if (candidateCount == 1 && actionTarget.ReleasePiece(candidates[0]))
                     {
                         AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
                         BeginSelection(absolute, candidates[0]);
@@ -248,10 +248,10 @@ public sealed class MouseSelectionHandler
                     IsPlacementValid = actionTarget.CanPlace(local, GetSelectedUnit(), placementRect, candidateCount);
                     // While dragging, the target piece's label is shown only for labelled hit
                     // pieces or effect pieces that overlap exactly one piece.
-                    if (((HitResolver.FlagFromCode(GetSelectedUnit().Unit.Definition.Code) & HitResolver.PieceFlagMask.Labeled) != 0
-                        || CombatRules.ToFlag(GetSelectedUnit().Unit.Definition.Code) != 0) && candidateCount == 1)
+                    if (((HitResolver.FlagFromCode(GetSelectedUnit().Unit.Source.Id) & HitResolver.PieceFlagMask.Labeled) != 0
+                        || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != 0) && candidateCount == 1)
                     {
-                        labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
+                        labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
                         return;
                     }
                 }
@@ -261,7 +261,7 @@ public sealed class MouseSelectionHandler
                 candidateCount = hoveredTarget.FindPiecesAt(local, candidates);
                 if (candidateCount == 1)
                 {
-                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
+                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
                     return;
                 }
             }
@@ -282,7 +282,7 @@ public sealed class MouseSelectionHandler
                 candidateCount = hoveredTarget.FindPiecesAt(local, candidates);
                 if (candidateCount == 1)
                 {
-                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
+                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
                 }
             }
         }
@@ -300,11 +300,11 @@ public sealed class MouseSelectionHandler
             case CursorState.PlacementMode.Floor:
             case CursorState.PlacementMode.Wall:
             case CursorState.PlacementMode.Ceiling:
-                return PanelId.Inventory;
+                return PanelId.Placement;
             case CursorState.PlacementMode.Storage:
-                return PanelId.Storage;
+                return PanelId.ItemPlacement;
             case CursorState.PlacementMode.Shop:
-                return PanelId.Shop;
+                return PanelId.ItemList;
             default:
                 throw new Exception();
         }
@@ -313,9 +313,9 @@ public sealed class MouseSelectionHandler
     public void DrawSelection()
     {
         float scale = AppContext.Map.Scale;
-        float pixelX = AppContext.Map.PixelSizeX;
-        float pixelY = AppContext.Map.PixelSizeY;
-        GL.Viewport(AppContext.Map.Viewport);
+        float pixelX = AppContext.Map.Ratio;
+        float pixelY = AppContext.Map.Gain;
+        GL.Viewport(AppContext.Map.Bounds);
         // The label is drawn before the dragged piece, so the piece draws on top of it.
         DrawLabel(scale, pixelX, pixelY);
         DrawDraggedPiece(scale, pixelX, pixelY);
@@ -329,13 +329,13 @@ public sealed class MouseSelectionHandler
 
             // Sprite sheets are 8 cells of 32 pixels per row in a 256-pixel texture, for example
             // frame 10 gives column 2 and row 1, so u = 0.25 and v = 0.125.
-            float u = GetSelectedUnit().Unit.Definition.Sprite.Frame % 8 * 32 * (1f / 256f);
-            float v = GetSelectedUnit().Unit.Definition.Sprite.Frame / 8 * 32 * (1f / 256f);
-            float width = GetSelectedUnit().Unit.Definition.Sprite.Size.Width * 32 * (1f / 256f);
-            float height = GetSelectedUnit().Unit.Definition.Sprite.Size.Height * 32 * (1f / 256f);
+            float u = GetSelectedUnit().Unit.Source.Behavior.Rows % 8 * 32 * (1f / 256f);
+            float v = GetSelectedUnit().Unit.Source.Behavior.Rows / 8 * 32 * (1f / 256f);
+            float width = GetSelectedUnit().Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256f);
+            float height = GetSelectedUnit().Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256f);
 
             GL.Enable(EnableCap.Texture2D);
-            RenderState.BindTexture(GetSelectedUnit().Unit.Definition.Sprite.TextureId, false, true, false);
+            RenderState.BindTexture(GetSelectedUnit().Unit.Source.Behavior.Columns, false, true, false);
 
             GL.Begin(PrimitiveType.Quads);
 
@@ -397,8 +397,8 @@ public sealed class MouseSelectionHandler
         // While dragging, the label appears only for the kinds of piece that also set labelLayout
         // in HandleMouseMove.
         if (!IsSelecting()
-            || (HitResolver.FlagFromCode(GetSelectedUnit().Unit.Definition.Code) & HitResolver.PieceFlagMask.Labeled) != 0
-            || CombatRules.ToFlag(GetSelectedUnit().Unit.Definition.Code) != 0)
+            || (HitResolver.FlagFromCode(GetSelectedUnit().Unit.Source.Id) & HitResolver.PieceFlagMask.Labeled) != 0
+            || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != 0)
         {
             if (candidateCount == 1)
             {
@@ -419,31 +419,31 @@ public sealed class MouseSelectionHandler
                 if (piece.Unit.Description != string.Empty)
                 {
                     string damage = string.Empty;
-                    if (piece.Unit.Damage > 0)
+                    if (piece.Unit.CategoryIndex > 0)
                     {
-                        switch (piece.Unit.DamageType)
+                        switch (piece.Unit.Category)
                         {
                             case DamageKind.Physical:
-                                damage = string.Format(StringDecoder.LookupString(-1118858746), piece.Unit.Damage);
+                                damage = string.Format(StringDecoder.LookupString(-1118858746), piece.Unit.CategoryIndex);
                                 break;
                             case DamageKind.Fire:
-                                damage = string.Format(StringDecoder.LookupString(-1118858731), piece.Unit.Damage);
+                                damage = string.Format(StringDecoder.LookupString(-1118858731), piece.Unit.CategoryIndex);
                                 break;
                             case DamageKind.Ice:
-                                damage = string.Format(StringDecoder.LookupString(-1118858524), piece.Unit.Damage);
+                                damage = string.Format(StringDecoder.LookupString(-1118858524), piece.Unit.CategoryIndex);
                                 break;
                             case DamageKind.Lightning:
-                                damage = string.Format(StringDecoder.LookupString(-1118858509), piece.Unit.Damage);
+                                damage = string.Format(StringDecoder.LookupString(-1118858509), piece.Unit.CategoryIndex);
                                 break;
                         }
                     }
-                    label = piece.Unit.Definition.GetName()
-                        + (piece.Unit.Level > 0 ? StringDecoder.LookupString(-1118858558) + piece.Unit.Level.ToString() : string.Empty)
+                    label = piece.Unit.Source.GetName()
+                        + (piece.Unit.LevelOffset > 0 ? StringDecoder.LookupString(-1118858558) + piece.Unit.LevelOffset.ToString() : string.Empty)
                         + damage + StringDecoder.LookupString(-1118858539) + piece.Unit.Description;
                 }
                 else
                 {
-                    label = piece.Unit.Definition.GetName();
+                    label = piece.Unit.Source.GetName();
                 }
 
                 Size size = Utl.MeasureText(label, text);

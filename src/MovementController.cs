@@ -29,8 +29,8 @@ public sealed partial class MovementController : MotionController
             float distance;
             // When a secondary actor is set it becomes the primary one, and the host heading is
             // turned toward it before the phase is handled.
-            AppContext.Map.Chunks.Locate(SecondaryActor.Placement.Origin, AppContext.Map.GetCenter(), out location, out facing, out distance);
-            AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref facing);
+            AppContext.Map.Chunks.Locate(SecondaryActor.Placement.Position, AppContext.Map.Position, out location, out facing, out distance);
+            AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref facing);
         }
 
         // Phases 0-3 play skill motions 0-3 only with an active item state and a main-hand item.
@@ -113,12 +113,12 @@ public sealed partial class MovementController : MotionController
     {
         PrimaryActor = actor;
         AppContext.WorldMap map = AppContext.Map;
-        Vector3 offset = Vector3.Subtract(actor.Placement.Origin, AppContext.Map.GetCenter());
-        AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref offset);
+        Vector3 offset = Vector3.Subtract(actor.Placement.Position, AppContext.Map.Position);
+        AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref offset);
 
         if (push)
         {
-            if (actor.GetDefinition().IsGroup)
+            if (actor.GetDefinition().Interactable)
             {
                 // With push set, phases 4 and above skip the range check and go straight to the
                 // phase handler.
@@ -141,9 +141,9 @@ public sealed partial class MovementController : MotionController
                         return;
                     }
                     Vector3 groupTarget;
-                    int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().Heading, MoveConfig.GetRange());
-                    map.Chunks.Locate(groupPath, map.GetCenter(), out Position, out groupTarget);
-                    AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref groupTarget);
+                    int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
+                    map.Chunks.Locate(groupPath, map.Position, out Position, out groupTarget);
+                    AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref groupTarget);
                     SetCurrentPosition(groupTarget);
                     AppContext.GetInstance().GetHost().AutoFollow = false;
                     SetMotion(MotionKind.Walk, 0, true, -1);
@@ -167,9 +167,9 @@ public sealed partial class MovementController : MotionController
                 return;
             }
             Vector3 target;
-            int[] path = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().Heading, 5);
-            map.Chunks.Locate(path, map.GetCenter(), out Position, out target);
-            AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref target);
+            int[] path = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, 5);
+            map.Chunks.Locate(path, map.Position, out Position, out target);
+            AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref target);
             SetCurrentPosition(target);
             AppContext.GetInstance().GetHost().AutoFollow = false;
             SetMotion(MotionKind.Walk, 0, true, -1);
@@ -178,7 +178,7 @@ public sealed partial class MovementController : MotionController
 
         // Without push, a group actor forces the item state to active whether it is in range or
         // walking toward the actor.
-        if (actor.GetDefinition().IsGroup)
+        if (actor.GetDefinition().Interactable)
         {
             if (map.Chunks.Locate(actor.PathNodes, map.GetCell(), MoveConfig.GetRange()))
             {
@@ -205,9 +205,9 @@ public sealed partial class MovementController : MotionController
                 ToggleActiveState();
             }
             Vector3 groupTarget;
-            int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().Heading, MoveConfig.GetRange());
-            map.Chunks.Locate(groupPath, map.GetCenter(), out Position, out groupTarget);
-            AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref groupTarget);
+            int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
+            map.Chunks.Locate(groupPath, map.Position, out Position, out groupTarget);
+            AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref groupTarget);
             SetCurrentPosition(groupTarget);
             AppContext.GetInstance().GetHost().AutoFollow = false;
             SetMotion(MotionKind.Walk, 0, true, -1);
@@ -224,9 +224,9 @@ public sealed partial class MovementController : MotionController
             return;
         }
         Vector3 newPos;
-        int[] newPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().Heading, 5);
-        map.Chunks.Locate(newPath, map.GetCenter(), out Position, out newPos);
-        AppContext.GetInstance().GetHost().Heading = GeometryUtil.GetAngleAroundY(ref newPos);
+        int[] newPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, 5);
+        map.Chunks.Locate(newPath, map.Position, out Position, out newPos);
+        AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref newPos);
         SetCurrentPosition(newPos);
         AppContext.GetInstance().GetHost().AutoFollow = false;
         SetMotion(MotionKind.Walk, 0, true, -1);
@@ -260,17 +260,17 @@ public sealed partial class MovementController : MotionController
     public long ComputeStateCode()
     {
         long code = 0L;
-        int primaryId = GetActiveRecord().GetVariant().GetId();
+        int primaryId = GetActiveRecord().GetVariant().GetSize();
         code += primaryId < 54500 ? primaryId - 54000 : primaryId - 54500 + 128;
 
         if ((GetFlags() & ActorFlags.Secondary) != 0)
         {
-            int secondaryId = ((VariantPiece)Slots.GetSecondaryItem().Unit.Source).SelectCurrentVariant().GetId();
+            int secondaryId = ((VariantPiece)Slots.GetSecondaryItem().Unit.Source).SelectCurrentVariant().GetSize();
             code += secondaryId < 54500 ? (secondaryId - 54000) << 8 : (secondaryId - 54500 + 128) << 8;
         }
         else
         {
-            int defaultId = ((VariantPiece)DefaultSprites.SecondaryModel.Unit.Source).SelectCurrentVariant().GetId();
+            int defaultId = ((VariantPiece)DefaultSprites.SecondaryModel.Unit.Source).SelectCurrentVariant().GetSize();
             // Default secondary ids sit in the 52000 range and are mapped 256 higher, so default
             // and equipped secondaries give different codes. Example: 52005 contributes
             // (5+256)<<8.
@@ -283,7 +283,7 @@ public sealed partial class MovementController : MotionController
             ExtendedPiece rightPiece = rightHand != null ? rightHand.Unit.Source as ExtendedPiece : null;
             if (rightPiece != null)
             {
-                int rightId = rightPiece.Texture.GetId();
+                int rightId = rightPiece.Texture.GetSize();
                 // The cast to long comes before the shift so that shifting by 28 does not overflow
                 // int.
                 code += (long)(rightId - 55000) << 17;
@@ -292,7 +292,7 @@ public sealed partial class MovementController : MotionController
             ExtendedPiece leftPiece = leftHand != null ? leftHand.Unit.Source as ExtendedPiece : null;
             if (leftPiece != null)
             {
-                int leftId = leftPiece.Texture.GetId();
+                int leftId = leftPiece.Texture.GetSize();
                 code += (long)(leftId - 55000) << 28;
             }
         }
@@ -342,30 +342,30 @@ public sealed partial class MovementController : MotionController
     {
         if (Slots.GetPrimaryItem() != null && (Slots.GetPrimaryItem().Unit.Source.Owner & EntryFlags.Both) != EntryFlags.Both)
         {
-            string setName = AppContext.GetInstance().GetSession().GetRate() == ItemVariant.First
+            string setName = AppContext.GetInstance().GetSession().GetVariant() == ItemVariant.First
                 ? StringDecoder.LookupString(-1118863082)
                 : StringDecoder.LookupString(-1118863102);
             ChatMessage message = new ChatMessage(string.Concat(StringDecoder.LookupString(-1118862977), setName, StringDecoder.LookupString(-1118863076)), DateTime.Now);
-            message.Channel = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            message.Sender = StringDecoder.LookupString(-1118846054);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return;
         }
         if (Slots.GetSecondaryItem() != null && (Slots.GetSecondaryItem().Unit.Source.Owner & EntryFlags.Both) != EntryFlags.Both)
         {
-            string setName = AppContext.GetInstance().GetSession().GetRate() == ItemVariant.First
+            string setName = AppContext.GetInstance().GetSession().GetVariant() == ItemVariant.First
                 ? StringDecoder.LookupString(-1118863082)
                 : StringDecoder.LookupString(-1118863102);
             ChatMessage message = new ChatMessage(string.Concat(StringDecoder.LookupString(-1118862865), setName, StringDecoder.LookupString(-1118863076)), DateTime.Now);
-            message.Channel = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            message.Sender = StringDecoder.LookupString(-1118846054);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             return;
         }
 
-        // Flips between the two item variants and refreshes the viewport only while it is enabled.
-        SetRate(GetRate() == ItemVariant.First ? ItemVariant.Second : ItemVariant.First);
-        if (((ViewportScreen)AppContext.Panels[PanelId.Viewport]).IsEnabled())
+        // Flips between the two item variants and refreshes the item list only while it is enabled.
+        SetVariant(GetVariant() == ItemVariant.First ? ItemVariant.Second : ItemVariant.First);
+        if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled())
         {
-            AppContext.Panels[PanelId.Viewport].OnEnter();
+            AppContext.Panels[PanelId.ItemList].OnEnter();
         }
     }
 
@@ -401,14 +401,14 @@ public sealed partial class MovementController : MotionController
         PlacementScreen screen = AppContext.Panels[PanelId.Placement] as PlacementScreen;
 
         // The owner bits must overlap the session's current variant bit.
-        if (((int)cursor.Unit.Source.Owner & (int)AppContext.GetInstance().GetSession().GetRate()) == 0)
+        if (((int)cursor.Unit.Source.Owner & (int)AppContext.GetInstance().GetSession().GetVariant()) == 0)
         {
-            string setName = AppContext.GetInstance().GetSession().GetRate() == ItemVariant.First
+            string setName = AppContext.GetInstance().GetSession().GetVariant() == ItemVariant.First
                 ? StringDecoder.LookupString(-1118863102)
                 : StringDecoder.LookupString(-1118863082);
             ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118863227) + setName + StringDecoder.LookupString(-1118859014), DateTime.Now);
-            message.Channel = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            message.Sender = StringDecoder.LookupString(-1118846054);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             Logger.GetInstance().Write(Logger.LogLevel.Debug, StringDecoder.LookupString(-1118862465), StringDecoder.LookupString(-1118862528), StringDecoder.LookupString(-1118863285), StringDecoder.LookupString(-1118863265), 1159);
             return false;
         }
@@ -416,8 +416,8 @@ public sealed partial class MovementController : MotionController
         if ((flags & (ActorFlags.TwoHanded | ActorFlags.Ranged)) != 0 && AppContext.GetInstance().GetSession().Slots.GetOffHand() != null)
         {
             ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118862581), DateTime.Now);
-            message.Channel = StringDecoder.LookupString(-1118846054);
-            AppContext.GetInstance().GetHost().Messages.Add(message);
+            message.Sender = StringDecoder.LookupString(-1118846054);
+            AppContext.GetInstance().GetHost().Overlays.Add(message);
             Logger.GetInstance().Write(Logger.LogLevel.Debug, StringDecoder.LookupString(-1118862411), StringDecoder.LookupString(-1118862458), StringDecoder.LookupString(-1118863285), StringDecoder.LookupString(-1118863265), 1170);
             return false;
         }
@@ -431,8 +431,8 @@ public sealed partial class MovementController : MotionController
             if (blocked)
             {
                 ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118862759), DateTime.Now);
-                message.Channel = StringDecoder.LookupString(-1118846054);
-                AppContext.GetInstance().GetHost().Messages.Add(message);
+                message.Sender = StringDecoder.LookupString(-1118846054);
+                AppContext.GetInstance().GetHost().Overlays.Add(message);
                 Logger.GetInstance().Write(Logger.LogLevel.Debug, StringDecoder.LookupString(-1118862645), StringDecoder.LookupString(-1118862628), StringDecoder.LookupString(-1118863285), StringDecoder.LookupString(-1118863265), 1181);
                 return false;
             }
@@ -441,9 +441,9 @@ public sealed partial class MovementController : MotionController
         CursorState existing = AppContext.GetInstance().GetSession().Slots.Get(slot);
         if (existing != null)
         {
-            // In discard mode the displaced item is simply removed. Otherwise it must first fit on
-            // the placement screen, or the equip is aborted.
-            if (AppContext.MainPanel.Settings.IsDiscardMode())
+            // During a swap (the displaced item is the one now held) it is only unequipped.
+            // Otherwise it must first fit on the placement screen, or the equip is aborted.
+            if (AppContext.MainPanel.Mouse.IsSelecting())
             {
                 TryUnequip(existing);
             }

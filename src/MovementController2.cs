@@ -14,12 +14,12 @@ internal sealed class ParticleEmitter : ActorBase
 
 	/// <summary>
 	/// Emits a number of particles each call equal to the integer part of Params[7]. The fractional
-	/// part gives a chance of one extra, compared against Rng.Next(11). Example: 2.3 emits 2, or 3
+	/// part gives a chance of one extra, compared against RandomSource.Next(11). Example: 2.3 emits 2, or 3
 	/// when 3 &gt; Next(11).
 	/// </summary>
 	public void EmitPending()
 	{
-		if (AppContext.GetInstance().GetHost().IsFiltered() && AppContext.GetInstance().GetHost().GetActiveVariant() != Owner.Variant)
+		if (AppContext.GetInstance().GetHost().IsVariantFiltered() && AppContext.GetInstance().GetHost().GetSelectedVariant() != Owner.Variant)
 		{
 			return;
 		}
@@ -27,8 +27,8 @@ internal sealed class ParticleEmitter : ActorBase
 		{
 			if (this.Segments.Length > this.nextIndex)
 			{
-				int num = (int)Owner.Model.Params[7] + this.nextIndex;
-				if ((int)((Owner.Model.Params[7] - (int)Owner.Model.Params[7]) * 10f) > AppContext.GetInstance().GetHost().Rng.Next(11))
+				int num = (int)Owner.Model.Values[7] + this.nextIndex;
+				if ((int)((Owner.Model.Values[7] - (int)Owner.Model.Values[7]) * 10f) > AppContext.GetInstance().GetHost().RandomSource.Next(11))
 				{
 					num++;
 				}
@@ -52,7 +52,7 @@ internal sealed class ParticleEmitter : ActorBase
 					return;
 				}
 			}
-			else if (this.Segments.Length == this.nextIndex && Owner.Model.Loops && this.Segments[0].Age >= Owner.Model.Lifetime)
+			else if (this.Segments.Length == this.nextIndex && Owner.Model.IsLooping && this.Segments[0].Age >= Owner.Model.Phase)
 			{
 				this.tickCount = 0;
 				this.nextIndex = 0;
@@ -65,35 +65,35 @@ internal sealed class ParticleEmitter : ActorBase
 	{
 		this.spawnedCount++;
 		this.Segments[flgslot].Age = 0;
-		this.Segments[flgslot].Frame = AppContext.GetInstance().GetHost().Rng.Next(3);
+		this.Segments[flgslot].Frame = AppContext.GetInstance().GetHost().RandomSource.Next(3);
 		Vector3 vector = Vector3.Zero;
-		if (Owner.Model.Jitter != 0f)
+		if (Owner.Model.Speed != 0f)
 		{
 			// Random divisors range over -5..5 with 0 replaced by 1, so the division can never be
 			// by zero and 1 is twice as likely.
-			int num = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			int num = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 			if (num == 0)
 			{
 				num = 1;
 			}
-			int num2 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			int num2 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 			if (num2 == 0)
 			{
 				num2 = 1;
 			}
-			int num3 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+			int num3 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 			if (num3 == 0)
 			{
 				num3 = 1;
 			}
-			vector.X += Owner.Model.Jitter / (float)num / 2f;
-			vector.Y += Owner.Model.Jitter / (float)num2 / 2f;
-			vector.Z += Owner.Model.Jitter / (float)num3 / 2f;
+			vector.X += Owner.Model.Speed / (float)num / 2f;
+			vector.Y += Owner.Model.Speed / (float)num2 / 2f;
+			vector.Z += Owner.Model.Speed / (float)num3 / 2f;
 		}
 		if (Owner.Shape == WorldObject.PartShape.DISPERSE)
 		{
-			this.Segments[flgslot].Location = this.StartWorld + vector + base.GetPlan().Direction * (float)this.Progress;
-			this.Segments[flgslot].Velocity = base.GetPlan().Direction / 100f;
+			this.Segments[flgslot].Location = this.StartWorld + vector + base.GetPlan().Velocity * (float)this.Progress;
+			this.Segments[flgslot].Velocity = base.GetPlan().Velocity / 100f;
 		}
 		else
 		{
@@ -117,55 +117,55 @@ internal sealed class ParticleEmitter : ActorBase
 				this.Segments[flgslot].Location = Owner.Position + vector;
 				break;
 			}
-			if (Owner.Model.Modes[4] == 2)
+			if (Owner.Model.Indices[4] == 2)
 			{
-				int num4 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				int num4 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 				if (num4 == 0)
 				{
 					num4 = 1;
 				}
-				int num5 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				int num5 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 				if (num5 == 0)
 				{
 					num5 = 1;
 				}
 				// Spread angles below 180 are halved; those at 180 or more are reduced by 180
 				// before the sine.
-				int num6 = (Owner.Model.Spread.X < 180f) ? ((int)Owner.Model.Spread.X / 2) : ((int)Owner.Model.Spread.X - 180);
-				int num7 = (Owner.Model.Spread.Z < 180f) ? ((int)Owner.Model.Spread.Z / 2) : ((int)Owner.Model.Spread.Z - 180);
-				float num8 = Owner.Model.Spread.Y * Display.Trig.Sine(num6) / (float)num4;
-				float num9 = Owner.Model.Spread.Y * Display.Trig.Sine(num7) / (float)num5;
-				this.Segments[flgslot].Velocity = new Vector3(num8, Owner.Model.Spread.Y, num9) / 2f;
+				int num6 = (Owner.Model.Offset.X < 180f) ? ((int)Owner.Model.Offset.X / 2) : ((int)Owner.Model.Offset.X - 180);
+				int num7 = (Owner.Model.Offset.Z < 180f) ? ((int)Owner.Model.Offset.Z / 2) : ((int)Owner.Model.Offset.Z - 180);
+				float num8 = Owner.Model.Offset.Y * Display.Trig.Sin(num6) / (float)num4;
+				float num9 = Owner.Model.Offset.Y * Display.Trig.Sin(num7) / (float)num5;
+				this.Segments[flgslot].Velocity = new Vector3(num8, Owner.Model.Offset.Y, num9) / 2f;
 			}
-			else if (Owner.Model.Modes[4] == 3)
+			else if (Owner.Model.Indices[4] == 3)
 			{
-				int num10 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				int num10 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 				if (num10 == 0)
 				{
 					num10 = 1;
 				}
-				int num11 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				int num11 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 				if (num11 == 0)
 				{
 					num11 = 1;
 				}
-				int num12 = AppContext.GetInstance().GetHost().Rng.Next(11) - 5;
+				int num12 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
 				if (num12 == 0)
 				{
 					num12 = 1;
 				}
-				float num13 = Owner.Model.Spread.X / (float)num10;
-				float num14 = Owner.Model.Spread.Y / (float)num11;
-				float num15 = Owner.Model.Spread.Z / (float)num12;
+				float num13 = Owner.Model.Offset.X / (float)num10;
+				float num14 = Owner.Model.Offset.Y / (float)num11;
+				float num15 = Owner.Model.Offset.Z / (float)num12;
 				this.Segments[flgslot].Velocity = new Vector3(num13, num14, num15);
 			}
 			else
 			{
-				this.Segments[flgslot].Velocity = Owner.Model.Spread;
+				this.Segments[flgslot].Velocity = Owner.Model.Offset;
 			}
 			// START particles get velocity rotated by the start transform with translation
 			// cleared, except in mode 2.
-			if (Owner.PrimaryKind == WorldObject.PartKind.START && Owner.Model.Modes[4] != 2)
+			if (Owner.PrimaryKind == WorldObject.PartKind.START && Owner.Model.Indices[4] != 2)
 			{
 				this.Segments[flgslot].Velocity = Vector3.Transform(this.Segments[flgslot].Velocity, base.GetStartState().GetTransform().ClearTranslation());
 			}
@@ -176,10 +176,10 @@ internal sealed class ParticleEmitter : ActorBase
 	public override void Initialize()
 	{
 		base.Initialize();
-		this.Segments = new Particle[Owner.Model.ParticleCount];
-		for (int i = 0; i < Owner.Model.ParticleCount; i++)
+		this.Segments = new hp[Owner.Model.Category];
+		for (int i = 0; i < Owner.Model.Category; i++)
 		{
-			this.Segments[i] = new Particle();
+			this.Segments[i] = new hp();
 		}
 	}
 
@@ -188,13 +188,13 @@ internal sealed class ParticleEmitter : ActorBase
 		this.Progress++;
 		this.tickCount++;
 		// The effect ends once it has faded for Lifetime ticks past the final step.
-		if (this.fadeTicks == Owner.Model.Lifetime)
+		if (this.fadeTicks == Owner.Model.Phase)
 		{
 			base.SetDone(true);
 			this.inflationAndDepressionEffect2();
 			return;
 		}
-		int? num = base.GetPlan()?.EndStep;
+		int? num = base.GetPlan()?.Steps;
 		int num2 = this.Progress;
 		// At the plan's end step, an owner with positive depth is marked active and this tick's
 		// motion update is skipped.
@@ -213,7 +213,7 @@ internal sealed class ParticleEmitter : ActorBase
 		Vector3 vector = new Vector3(AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread());
 		for (int i = 0; i < num; i++)
 		{
-			if (Owner.Model.UsesGravity)
+			if (Owner.Model.IsReversed)
 			{
 				int age = this.Segments[i].Age;
 				this.Segments[i].Location += this.Segments[i].Velocity * vector;
@@ -268,7 +268,7 @@ internal sealed class ItemTableLoader : XorKeyBase
 		byte[] data = File.ReadAllBytes(tablePath);
 
 		string encodingName = StringDecoder.LookupString(-1118843722);
-		string language = AppContext.GetInstance().GetState().Language;
+		string language = AppContext.GetInstance().GetState().DeviceType;
 		if (language == StringDecoder.LookupString(-1118845052))
 		{
 			encodingName = StringDecoder.LookupString(-1118843722);

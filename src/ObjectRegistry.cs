@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-public sealed class ObjectRegistry
+public sealed partial class ObjectRegistry
 {
     /// <summary>
     /// Item models keyed by number; each number maps to one model.

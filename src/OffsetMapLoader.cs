@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 
 internal sealed class OffsetMapLoader : XorKeyBase {
 	/// <summary>
@@ -12,7 +12,7 @@ internal sealed class OffsetMapLoader : XorKeyBase {
 	public static Dictionary<int, int> LoadOffsetMap() {
 		string text;
 		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118834631), out text)) {
-			Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118834667), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 18);
+			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834667), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 18);
 			throw new FileNotFoundException();
 		}
 		byte[] array = File.ReadAllBytes(text);
@@ -38,8 +38,8 @@ internal sealed class OffsetMapLoader : XorKeyBase {
 					key = int.Parse(array2[0]);
 					value = int.Parse(array2[1]);
 				} catch (Exception value2) {
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 60);
-					Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118843392), value2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 61);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 60);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), value2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 61);
 					throw;
 				}
 				if (!dictionary.ContainsKey(key)) {

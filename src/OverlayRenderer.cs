@@ -7,26 +7,26 @@ public sealed class OverlayRenderer
     public static void DrawRouteMarkers(AppContext.WorldMap map, ViewerState state)
     {
         Utl.TextBuilder text = new Utl.TextBuilder();
-        text.cho(map.Ratio);
-        text.chp(map.Gain);
+        text.SetScaleX(map.Ratio);
+        text.SetScaleY(map.Gain);
         // Font size is 9 scaled by Offset and truncated to a whole number.
-        text.chn((float)(int)(9f * map.Offset));
-        text.chq(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-        text.chn(Utl.TextAlignment.Center);
-        text.chn(Utl.TextColor.Marker);
+        text.SetFontSize((float)(int)(9f * map.Offset));
+        text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+        text.SetAlignment(Utl.TextAlignment.Center);
+        text.SetTextColor(Utl.TextColor.Marker);
         // Only active actors get a marker. The list is read in order with no copy, so it must not
         // change during the draw.
-        for (int i = 0; i < map.Registry.bnr.Count; i++)
+        for (int i = 0; i < map.Registry.Entries.Count; i++)
         {
-            WanderingActor actor = map.Registry.bnr[i];
+            WanderingActor actor = map.Registry.Entries[i];
             if (actor.IsActive)
             {
                 double[] screen;
-                map.bpq(ref actor.Placement.apf, out screen);
+                map.Project(ref actor.Placement.Position, out screen);
                 // Screen coordinates are truncated to whole pixels before scaling. The marker is
                 // lifted by (100 + the scene's Y) times Tint.X.
-                text.chd = new OpenTK.Vector3(-1f + (int)screen[0] * map.Ratio, -1f + ((int)(screen[1] + (100f + actor.Scene.qq.awr.Y) * state.Tint.X) * map.Gain), 0f);
-                Utl.cga(actor.Scene.__n849de6767dd20160d28c63ad(), text, state.Textures);
+                text.Position = new OpenTK.Vector3(-1f + (int)screen[0] * map.Ratio, -1f + ((int)(screen[1] + (100f + actor.Scene.Texture.Origin.Y) * state.Tint.X) * map.Gain), 0f);
+                Utl.DrawText(actor.Scene.GetName(), text, state.Textures);
             }
         }
     }
@@ -50,38 +50,38 @@ public sealed class OverlayRenderer
             // places the first line 60 pixels up.
             float x = 0.005f, y = 0.02f;
             Utl.TextBuilder info = new Utl.TextBuilder();
-            info.chd = new OpenTK.Vector3(-1, -1 + 60 * y, 0);
-            info.chn((float)12);
-            info.cho(x);
-            info.chp(y);
-            info.chn(new OpenTK.Vector4(1, 0.5f, 0, 1));
-            info.chq(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            if (state.GetDragging()) Utl.cfz(StringDecoder.LookupString(-1118859040) + state.ActiveIndex.ToString(), info, state.Textures);
+            info.Position = new OpenTK.Vector3(-1, -1 + 60 * y, 0);
+            info.SetFontSize((float)12);
+            info.SetScaleX(x);
+            info.SetScaleY(y);
+            info.SetColor(new OpenTK.Vector4(1, 0.5f, 0, 1));
+            info.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            if (state.GetDragging()) Utl.DrawText(StringDecoder.LookupString(-1118859040) + state.ActiveIndex.ToString(), info, state.Textures);
             if (state.GetUseBlending())
             {
-                info.chd = new OpenTK.Vector3(-1, -1 + 40 * y, 0);
-                string x_str = (AppContext.Map.cpb().X < 0 ? StringDecoder.LookupString(-1118832188) : StringDecoder.LookupString(-1118832163)) +
-                        ((int)Math.Abs(AppContext.Map.cpb().X)).ToString(StringDecoder.LookupString(-1118859021));
+                info.Position = new OpenTK.Vector3(-1, -1 + 40 * y, 0);
+                string x_str = (AppContext.Map.Position.X < 0 ? StringDecoder.LookupString(-1118832188) : StringDecoder.LookupString(-1118832163)) +
+                        ((int)Math.Abs(AppContext.Map.Position.X)).ToString(StringDecoder.LookupString(-1118859021));
                 // Substring(2) keeps only the digits after the leading "0." of the formatted
                 // fraction. The sign is emitted separately, so Abs is applied to both parts.
-                x_str += StringDecoder.LookupString(-1118859014) + Math.Abs(AppContext.Map.cpb().X % 1).ToString(StringDecoder.LookupString(-1118859070)).Substring(2);
-                string y_str = (AppContext.Map.cpb().Z < 0 ? StringDecoder.LookupString(-1118832188) : StringDecoder.LookupString(-1118832163)) +
-                        ((int)Math.Abs(AppContext.Map.cpb().Z)).ToString(StringDecoder.LookupString(-1118859021));
-                y_str += StringDecoder.LookupString(-1118859014) + Math.Abs(AppContext.Map.cpb().Z % 1).ToString(StringDecoder.LookupString(-1118859070)).Substring(2);
+                x_str += StringDecoder.LookupString(-1118859014) + Math.Abs(AppContext.Map.Position.X % 1).ToString(StringDecoder.LookupString(-1118859070)).Substring(2);
+                string y_str = (AppContext.Map.Position.Z < 0 ? StringDecoder.LookupString(-1118832188) : StringDecoder.LookupString(-1118832163)) +
+                        ((int)Math.Abs(AppContext.Map.Position.Z)).ToString(StringDecoder.LookupString(-1118859021));
+                y_str += StringDecoder.LookupString(-1118859014) + Math.Abs(AppContext.Map.Position.Z % 1).ToString(StringDecoder.LookupString(-1118859070)).Substring(2);
                 string z_str = StringDecoder.LookupString(-1118859050) + state.ZoomLevel.ToString(StringDecoder.LookupString(-1118859070));
-                Utl.cfz(AppContext.Map.bpr().ToString() + StringDecoder.LookupString(-1118859098) + x_str + StringDecoder.LookupString(-1118859090) + y_str + StringDecoder.LookupString(-1118832311) + z_str, info, state.Textures);
+                Utl.DrawText(AppContext.Map.GetMapId().ToString() + StringDecoder.LookupString(-1118859098) + x_str + StringDecoder.LookupString(-1118859090) + y_str + StringDecoder.LookupString(-1118832311) + z_str, info, state.Textures);
             }
             if (state.Primitives.Count > 0 && state.Primitives[0].ccq.AddSeconds(15) > DateTime.Now)
             {
-                info.chd = new OpenTK.Vector3(-1, -1 + 20 * y, 0);
+                info.Position = new OpenTK.Vector3(-1, -1 + 20 * y, 0);
                 ChatMessage item = state.Primitives[0];
                 System.TimeSpan span = item.ccq.AddSeconds(15) - DateTime.Now;
-                info.chn(new OpenTK.Vector4(1f, 0.3f, 0f, 1f));
+                info.SetColor(new OpenTK.Vector4(1f, 0.3f, 0f, 1f));
                 // The fade uses only the whole-second part of the remaining span. Alpha stays 1
                 // until under a second is left, then falls linearly: 400 ms left gives 0.4.
                 info.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                info.chn((float)10);
-                Utl.cqw(item.ccr, info, state.Textures);
+                info.SetFontSize((float)10);
+                Utl.DrawText(item.ccr, info, state.Textures);
             }
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
         }
@@ -102,11 +102,11 @@ public sealed class OverlayRenderer
             // 0.0025.
             float pw = 1f / viewWidth * 2, ph = 1f / viewHeight * 2;
             Utl.TextBuilder n = new Utl.TextBuilder();
-            n.cho(pw);
-            n.chp(ph);
-            n.chn((float)(int)(9 * scale));
-            n.chq(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            n.chn(Utl.TextAlignment.Center);
+            n.SetScaleX(pw);
+            n.SetScaleY(ph);
+            n.SetFontSize((float)(int)(9 * scale));
+            n.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            n.SetAlignment(Utl.TextAlignment.Center);
 
             if (saved_state)
             {
@@ -114,22 +114,22 @@ public sealed class OverlayRenderer
                 // Same fade as the notice: full alpha until the last second of the 5-second
                 // window, then milliseconds/1000.
                 n.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                n.chn(Utl.TextColor.Info);
+                n.SetTextColor(Utl.TextColor.Info);
                 // (viewWidth/2)*pw lands on the horizontal centre. Integer halving leaves odd
                 // widths half a pixel left.
-                n.chd = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
-                Utl.cga(AppContext.GetInstance().GetSession().Label, n, state.Textures);
+                n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                Utl.DrawText(AppContext.GetInstance().GetSession().PlayerName, n, state.Textures);
                 // Each line advances by 16*Offset, so the label, tag and title stack downward in
                 // that order.
                 lineY += 16 * AppContext.Map.Offset;
-                if (AppContext.GetInstance().GetSession().Tag != string.Empty)
+                if (AppContext.GetInstance().GetSession().ShortName != string.Empty)
                 {
-                    n.chn(Utl.TextColor.Default);
-                    n.chd = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                    n.SetTextColor(Utl.TextColor.Default);
+                    n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
                     // The tag is cut to its first 10 characters. The returned width positions the
                     // icon, so it must be the width of the truncated text.
-                    float width = Utl.cga(AppContext.GetInstance().GetSession().Tag.Length > 10 ? AppContext.GetInstance().GetSession().Tag.Substring(0, 10)
-                        : AppContext.GetInstance().GetSession().Tag, n, state.Textures);
+                    float width = Utl.DrawText(AppContext.GetInstance().GetSession().ShortName.Length > 10 ? AppContext.GetInstance().GetSession().ShortName.Substring(0, 10)
+                        : AppContext.GetInstance().GetSession().ShortName, n, state.Textures);
                     // 8448 is GL_MODULATE, so the icon texture is multiplied by the colour below
                     // and takes the text's current alpha. Line 126 restores GL_REPLACE (7681) so
                     // later text draws unaffected.
@@ -141,17 +141,17 @@ public sealed class OverlayRenderer
                     // The icon is a 16-unit square ending 2 units left of the centred tag text. It
                     // spans from -(18*Offset + width/2) to -(2*Offset + width/2) horizontally, and
                     // from 14*Offset below the baseline to 2*Offset above it.
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.chd.X - (18 * AppContext.Map.Offset + width / 2) * pw,
-                        n.chd.Y - ((14 * AppContext.Map.Offset)) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
+                        n.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(1f, 1f);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.chd.X - (2 * AppContext.Map.Offset + width / 2) * pw,
-                        n.chd.Y - ((14 * AppContext.Map.Offset)) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
+                        n.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(1f, 0f);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.chd.X - (2 * AppContext.Map.Offset + width / 2) * pw,
-                        n.chd.Y + (2 * AppContext.Map.Offset) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
+                        n.Position.Y + (2 * AppContext.Map.Offset) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(0, 0);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.chd.X - (18 * AppContext.Map.Offset + width / 2) * pw,
-                        n.chd.Y + (2 * AppContext.Map.Offset) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
+                        n.Position.Y + (2 * AppContext.Map.Offset) * ph);
                     OpenTK.Graphics.OpenGL.GL.End();
                     OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 7681);
                     OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, 1f);
@@ -164,9 +164,9 @@ public sealed class OverlayRenderer
                 // Same last-second fade for the title, based on the last update time rather than
                 // the save time.
                 n.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                n.chn(Utl.TextColor.Highlight);
-                n.chd = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
-                Utl.cga(state.TitleText, n, state.Textures);
+                n.SetTextColor(Utl.TextColor.Highlight);
+                n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                Utl.DrawText(state.TitleText, n, state.Textures);
             }
         }
         OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -214,136 +214,136 @@ public sealed class OverlayRenderer
             {
                 case EditTool.Zone1:
                     RenderState.apy(61002, false, true, false);
-                    // cpd() components 0 and 2 are shifted by a per-area origin and divided by 4,
-                    // so one texel covers 4 world units. In Zone1, x = 680 gives (680 - 640)/4 =
-                    // 10 texels.
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 640) / 4f * pw, (map.cpd()[2] - 35) / 4f * pw, 0);
+                    // GetCell() components 0 and 2 are shifted by a per-area origin and divided by
+                    // 4, so one texel covers 4 cells. In Zone1, x = 680 gives (680 - 640)/4 = 10
+                    // texels.
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 640) / 4f * pw, (map.GetCell()[2] - 35) / 4f * pw, 0);
                     break;
                 case EditTool.Zone2:
                     RenderState.apy(61006, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 1002) / 4f * pw, (map.cpd()[2] - 270) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1002) / 4f * pw, (map.GetCell()[2] - 270) / 4f * pw, 0);
                     break;
                 case EditTool.Zone3:
                     RenderState.apy(61019, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 660) / 4f * pw, (map.cpd()[2] - 150) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 660) / 4f * pw, (map.GetCell()[2] - 150) / 4f * pw, 0);
                     break;
                 case EditTool.Zone6:
                     RenderState.apy(61001, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 155) / 4f * pw, (map.cpd()[2] - 155) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 155) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone7:
                     RenderState.apy(61003, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 1180) / 4f * pw, (map.cpd()[2] + 32) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1180) / 4f * pw, (map.GetCell()[2] + 32) / 4f * pw, 0);
                     break;
                 case EditTool.Zone11:
                     RenderState.apy(61004, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 598) / 4f * pw, (map.cpd()[2] + 260) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 598) / 4f * pw, (map.GetCell()[2] + 260) / 4f * pw, 0);
                     break;
                 case EditTool.Zone12:
                     RenderState.apy(61005, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 988) / 4f * pw, (map.cpd()[2] - 270) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 988) / 4f * pw, (map.GetCell()[2] - 270) / 4f * pw, 0);
                     break;
                 case EditTool.Zone13:
                     RenderState.apy(61008, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 1168) / 4f * pw, (map.cpd()[2] - 160) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1168) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone14:
                     RenderState.apy(61007, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 245) / 4f * pw, (map.cpd()[2] - 350) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 245) / 4f * pw, (map.GetCell()[2] - 350) / 4f * pw, 0);
                     break;
                 case EditTool.Zone16:
                     RenderState.apy(61015, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 146) / 4f * pw, (map.cpd()[2] - 155) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 146) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone17:
                     RenderState.apy(61014, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 1680) / 4f * pw, (map.cpd()[2] - 155) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1680) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone21:
                     RenderState.apy(61020, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 150) / 4f * pw, (map.cpd()[2] - 155) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone22:
                     RenderState.apy(61021, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 146) / 4f * pw, (map.cpd()[2] - 155) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 146) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone24:
                     RenderState.apy(61023, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 152) / 4f * pw, (map.cpd()[2] - 12) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 152) / 4f * pw, (map.GetCell()[2] - 12) / 4f * pw, 0);
                     break;
                 case EditTool.Zone23:
                     RenderState.apy(61022, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 54) / 4f * pw, (map.cpd()[2] - 12) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 54) / 4f * pw, (map.GetCell()[2] - 12) / 4f * pw, 0);
                     break;
                 case EditTool.Zone31:
                     RenderState.apy(61011, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 158) / 4f * pw, (map.cpd()[2] - 160) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 158) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone36:
                     RenderState.apy(61009, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 160) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone37:
                     RenderState.apy(61010, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 162) / 4f * pw, (map.cpd()[2] - 152) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 162) / 4f * pw, (map.GetCell()[2] - 152) / 4f * pw, 0);
                     break;
                 case EditTool.Zone38:
                     RenderState.apy(61016, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 150) / 4f * pw, (map.cpd()[2] - 170) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 170) / 4f * pw, 0);
                     break;
                 case EditTool.Zone41:
                     RenderState.apy(61017, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 150) / 4f * pw, (map.cpd()[2] - 162) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 // Zone46 and Zone47 share one map texture and origin.
                 case EditTool.Zone46:
                 case EditTool.Zone47:
                     RenderState.apy(61012, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 170) / 4f * pw, (map.cpd()[2] - 170) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 170) / 4f * pw, (map.GetCell()[2] - 170) / 4f * pw, 0);
                     break;
                 case EditTool.Zone48:
                     RenderState.apy(61028, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 158) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone51:
                 // Zone51 and Zone52 share one map texture and origin.
                 case EditTool.Zone52:
                     RenderState.apy(61013, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 150) / 4f * pw, (map.cpd()[2] - 162) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone53:
                     RenderState.apy(61027, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 150) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 150) / 4f * pw, 0);
                     break;
                 case EditTool.Zone56:
                     RenderState.apy(61018, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 150) / 4f * pw, (map.cpd()[2] - 162) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone61:
                 // Zone61 and Zone62 share one map texture and origin.
                 case EditTool.Zone62:
                     RenderState.apy(61026, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 158) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone63:
                     RenderState.apy(61029, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 146) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 146) / 4f * pw, 0);
                     break;
                 case EditTool.Zone64:
                     RenderState.apy(61032, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 158) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone66:
                     RenderState.apy(61024, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 162) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone67:
                     RenderState.apy(61025, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 154) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 154) / 4f * pw, 0);
                     break;
                 case EditTool.Zone68:
                     RenderState.apy(61033, false, true, false);
-                    OpenTK.Graphics.OpenGL.GL.Translate((map.cpd()[0] - 154) / 4f * pw, (map.cpd()[2] - 154) / 4f * pw, 0);
+                    OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 154) / 4f * pw, 0);
                     break;
             }
 
@@ -392,22 +392,22 @@ public sealed class OverlayRenderer
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
 
             // The localisation key is the tool's integer value in the decoded format.
-            string nName = AppContext.GetInstance().Localization.cat[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].cbi();
+            string nName = AppContext.GetInstance().Localization.cat[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText();
             OpenTK.Graphics.OpenGL.GL.Viewport(viewport[0], height - 136, 136, 136);
             // 0.014705882 is 2/136, one pixel in the 136-pixel label viewport set just above.
             ph = 0.014705882f;
             Utl.TextBuilder label = new Utl.TextBuilder();
-            label.chn(9f);
-            label.chn(new OpenTK.Vector4(1f, 1f, 1f, 1f));
-            label.chq(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            label.chn(1);
-            label.chp(true);
+            label.SetFontSize(9f);
+            label.SetColor(new OpenTK.Vector4(1f, 1f, 1f, 1f));
+            label.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            label.SetStyle(1);
+            label.SetShadow(true);
             // The area name sits 118 pixels below the top of the 136-pixel box.
-            label.chd = new OpenTK.Vector3(0, 1 - ph * 118, 0);
-            label.chn(Utl.TextAlignment.Center);
-            label.cho(ph);
-            label.chp(ph);
-            Utl.cqw(nName, label, state.Textures);
+            label.Position = new OpenTK.Vector3(0, 1 - ph * 118, 0);
+            label.SetAlignment(Utl.TextAlignment.Center);
+            label.SetScaleX(ph);
+            label.SetScaleY(ph);
+            Utl.DrawText(nName, label, state.Textures);
             // This pops the modelview matrix pushed at the start of the minimap, keeping the stack
             // balanced.
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -524,10 +524,10 @@ public sealed class OverlayRenderer
                 if ((instance.GetFlags() & (ActorFlags.Primary | ActorFlags.Secondary | ActorFlags.Tertiary | ActorFlags.Special)) != 0)
                 {
                     text.chn(StringDecoder.LookupString(-1118834807));
-                    text.chp(ph);
-                    text.cho(pw);
-                    text.chn((float)(int)(10 * pa));
-                    text.chn(Utl.DropResult.Shadow);
+                    text.SetScaleY(ph);
+                    text.SetScaleX(pw);
+                    text.SetFontSize((float)(int)(10 * pa));
+                    text.SetDrop(Utl.DropResult.Shadow);
                     int slotIndex = AppContext.GetInstance().GetSession().Phase;
                     // Each display mode owns four consecutive phases: mode 1 covers phases 4..7.
                     // Only a phase inside that range gets the marker, in column phase % 4, 32*pa
@@ -536,20 +536,20 @@ public sealed class OverlayRenderer
                         if (slotIndex < (state.GetDisplayMode() + 1) * 4)
                         {
                             int i = slotIndex % 4;
-                            text.chd = new OpenTK.Vector3(-1f + ((int)((123 + 32 * i) * pa)) * pw, 1f - ((int)(57 * pa)) * ph, 0);
-                            text.chn(new OpenTK.Vector4(1f, 0.2f, 0.2f, 1f));
-                            text.chq(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
-                            Utl.cfz(StringDecoder.LookupString(-1118859086), text, state.Textures);
+                            text.Position = new OpenTK.Vector3(-1f + ((int)((123 + 32 * i) * pa)) * pw, 1f - ((int)(57 * pa)) * ph, 0);
+                            text.SetColor(new OpenTK.Vector4(1f, 0.2f, 0.2f, 1f));
+                            text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
+                            Utl.DrawText(StringDecoder.LookupString(-1118859086), text, state.Textures);
                         }
-                    text.chn(AppContext.GetInstance().Localization.cao.cbi());
-                    text.chn((float)(int)(9 * pa));
-                    text.chn(new OpenTK.Vector4(1f, 0.9f, 0.8f, 0.7f));
-                    text.chq(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
+                    text.chn(AppContext.GetInstance().Localization.cao.GetText());
+                    text.SetFontSize((float)(int)(9 * pa));
+                    text.SetColor(new OpenTK.Vector4(1f, 0.9f, 0.8f, 0.7f));
+                    text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
                     // Four slot labels are always drawn, 22*pa pixels right of each marker column.
                     for (int i = 0; i < 4; i++)
                     {
-                        text.chd = new OpenTK.Vector3(-1f + ((int)((145 + 32 * i) * pa)) * pw, 1f - ((int)(51 * pa)) * ph, 0);
-                        Utl.cfz(StringDecoder.LookupString(-1118859078), text, state.Textures);
+                        text.Position = new OpenTK.Vector3(-1f + ((int)((145 + 32 * i) * pa)) * pw, 1f - ((int)(51 * pa)) * ph, 0);
+                        Utl.DrawText(StringDecoder.LookupString(-1118859078), text, state.Textures);
                     }
                 }
             }
@@ -557,25 +557,25 @@ public sealed class OverlayRenderer
             //Time
             OpenTK.Graphics.OpenGL.GL.LoadIdentity();
             text = new Utl.TextBuilder();
-            text.chp(ph);
-            text.cho(pw);
-            text.chn((float)(int)(9 * pa));
-            text.chd = new OpenTK.Vector3(-1f + ((int)(35 * pa)) * pw, -1f + ((int)(18 * pa)) * ph, 0);
-            text.chp(false);
-            text.chn(Utl.DropResult.None);
-            Utl.cqw(System.DateTime.Now.ToString(StringDecoder.LookupString(-1118859134)), text, state.Textures);
+            text.SetScaleY(ph);
+            text.SetScaleX(pw);
+            text.SetFontSize((float)(int)(9 * pa));
+            text.Position = new OpenTK.Vector3(-1f + ((int)(35 * pa)) * pw, -1f + ((int)(18 * pa)) * ph, 0);
+            text.SetShadow(false);
+            text.SetDrop(Utl.DropResult.None);
+            Utl.DrawText(System.DateTime.Now.ToString(StringDecoder.LookupString(-1118859134)), text, state.Textures);
 
             if (state.IsSelecting)
             {
                 // Texturing is off while the status line draws and is re-enabled right after, so
                 // later quads keep their textures.
                 OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
-                text.chp(true);
+                text.SetShadow(true);
                 // The suffix is appended only during the second half of each second, which makes
                 // it blink. A backtick starts a new segment.
                 string[] strings = (state.StatusText + ((System.DateTime.Now.Millisecond >= 500) ? StringDecoder.LookupString(-1118832753) : string.Empty)).Split('`');
                 int lL = 0;
-                text.chd = new OpenTK.Vector3(-1f + ((int)(160 * pa)) * pw, -1f + ((int)(24 * pa)) * ph, 0);
+                text.Position = new OpenTK.Vector3(-1f + ((int)(160 * pa)) * pw, -1f + ((int)(24 * pa)) * ph, 0);
                 for (int i = 0; i < strings.Length; i++)
                     if (strings[i] != string.Empty)
                     {
@@ -583,7 +583,7 @@ public sealed class OverlayRenderer
                         // still drawn.
                         try
                         {
-                            text.chd.X = -1f + ((int)((160 * pa) + lL)) * pw;
+                            text.Position.X = -1f + ((int)((160 * pa) + lL)) * pw;
                             int j = 0;
                             // From the second segment on, a leading digit picks a colour index. 8
                             // and 9 fall back to 0, and the digit is removed before drawing.
@@ -593,7 +593,7 @@ public sealed class OverlayRenderer
                                 if (j > 7) j = 0;
                                 strings[i] = strings[i].Substring(1);
                             } //Grab the color
-                            text.chn(ChatMessage.ccu[j]);
+                            text.SetColor(ChatMessage.ccu[j]);
                         }
                         catch
                         {
@@ -606,21 +606,21 @@ public sealed class OverlayRenderer
             }
             if (state.Overlays.Count > 0)
             {
-                text.chp(true);
+                text.SetShadow(true);
                 int x = (int)(160 * pa);
                 // At most five entries are shown, newest at the bottom, each older one 12*pa
                 // pixels higher.
                 for (int i = 0, index = state.Overlays.Count - 1; i < 5 && index >= 0; i++, index--)
                 {
                     int y = (int)((52 + 12 * i) * pa);
-                    text.chd = new OpenTK.Vector3(-1f + (x) * pw, -1f + (y) * ph, 0);
+                    text.Position = new OpenTK.Vector3(-1f + (x) * pw, -1f + (y) * ph, 0);
                     float width;
                     // A null sender is shown as the session's own label.
-                    if (state.Overlays[index].ccs == null)
-                        width = Utl.cga(AppContext.GetInstance().GetSession().Label + StringDecoder.LookupString(-1118859117), text, state.Textures);
-                    else width = Utl.cga(StringDecoder.LookupString(-1118859110) + state.Overlays[index].ccs + StringDecoder.LookupString(-1118859117), text, state.Textures);
-                    text.chd = new OpenTK.Vector3(-1f + (x + width) * pw, -1f + (y) * ph, 0);
-                    Utl.cga(state.Overlays[index].ccr, text, state.Textures);
+                    if (state.Overlays[index].Sender == null)
+                        width = Utl.DrawText(AppContext.GetInstance().GetSession().PlayerName + StringDecoder.LookupString(-1118859117), text, state.Textures);
+                    else width = Utl.DrawText(StringDecoder.LookupString(-1118859110) + state.Overlays[index].Sender + StringDecoder.LookupString(-1118859117), text, state.Textures);
+                    text.Position = new OpenTK.Vector3(-1f + (x + width) * pw, -1f + (y) * ph, 0);
+                    Utl.DrawText(state.Overlays[index].ccr, text, state.Textures);
                 }
             }
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -664,14 +664,14 @@ public sealed class OverlayRenderer
             OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             Utl.TextBuilder d = new Utl.TextBuilder();
             // The caption is centred under the 32-pixel badge, 36 pixels from its origin.
-            d.chd = new OpenTK.Vector3((x + 16) * pw, (y + 36) * ph, 0);
-            d.chn(Utl.TextAlignment.Center);
-            d.chn(Utl.TextColor.Highlight);
-            d.cho(pw);
-            d.chp(ph);
-            d.chn(new OpenTK.Vector4(1f, 1f, 1f, 1f));
-            d.chq(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            Utl.cfz(AppContext.GetInstance().Localization.car[StringDecoder.LookupString(-1118858399)].cbi(), d, state.displayLists, false);
+            d.Position = new OpenTK.Vector3((x + 16) * pw, (y + 36) * ph, 0);
+            d.SetAlignment(Utl.TextAlignment.Center);
+            d.SetTextColor(Utl.TextColor.Highlight);
+            d.SetScaleX(pw);
+            d.SetScaleY(ph);
+            d.SetColor(new OpenTK.Vector4(1f, 1f, 1f, 1f));
+            d.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            Utl.cfz(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858399)].GetText(), d, state.displayLists, false);
             OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
         }

@@ -1,4 +1,4 @@
-using Fendavio.Utl;
+using static Fendavio.Utl;
 using OpenTK;
 
 public sealed partial class ParticleSystem {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 using OpenTK.Graphics.OpenGL;
 
 public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, ActionTarget
@@ -82,7 +82,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         if (action == StringDecoder.LookupString(-1118859193))
         {
-            AppContext.MainPanel.cms(PanelId.Placement);
+            AppContext.MainPanel.ShowPanel(PanelId.Placement);
         }
     }
 
@@ -124,7 +124,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         {
             int bottom = 0;
 
-            bottom = Layout[SlotForFlag(piece.Unit.bra.aog)].Bottom;
+            bottom = Layout[SlotForFlag(piece.Unit.Source.Flags)].Bottom;
 
             // The cast truncates to whole pixels before scaling, which keeps label rows
             // pixel-aligned. The 4 px and 8 px offsets push the label below the slot or the piece
@@ -141,7 +141,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         return new MouseSelectionHandler.LabelLayout(x, y, anchor);
     }
 
-    Rectangle ActionTarget.GetDropArea()
+    Rectangle ActionTarget.GetGridBounds()
     {
         return BoardLayout.BoardArea;
     }
@@ -150,7 +150,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// Fills targets and returns how many were written, so the caller's array must hold every
     /// overlapping grid piece.
     /// </summary>
-    int ActionTarget.CollectTargets(Point point, CursorState dragged, Rectangle area, CursorState[] targets)
+    int ActionTarget.FindOverlaps(Point point, CursorState dragged, Rectangle area, CursorState[] targets)
     {
         int count = 0;
 
@@ -161,10 +161,10 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             // Over an occupied equipment slot, the only target is the piece in that slot, and grid
             // pieces are never collected.
             if (slot != SlotFlag.None
-             && AppContext.GetInstance().GetSession().btn.bwa(slot) != null)
+             && AppContext.GetInstance().GetSession().Slots.Get(slot) != null)
             {
                 count = 1;
-                targets[0] = AppContext.GetInstance().GetSession().btn.bwa(slot);
+                targets[0] = AppContext.GetInstance().GetSession().Slots.Get(slot);
             }
             else
             {
@@ -188,13 +188,13 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// The checks run in a fixed order. First a matching equipment slot, then special or flagged
     /// pieces onto the four large slots or the Left slot, and last the grid.
     /// </summary>
-    bool ActionTarget.CanDrop(Point point, CursorState piece, Rectangle area, int targetCount)
+    bool ActionTarget.CanPlace(Point point, CursorState piece, Rectangle area, int targetCount)
     {
         if (!screenArea.Contains(point))
             return false;
 
         SlotFlag slotAtPoint = SlotAt(point);
-        SlotFlag pieceSlot = SlotForFlag(piece.Unit.bra.aog);
+        SlotFlag pieceSlot = SlotForFlag(piece.Unit.Source.Flags);
 
         // SlotForFlag returns both bottom bits for Paired pieces, so the AND matches either bottom
         // slot.
@@ -202,12 +202,12 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             && (slotAtPoint & pieceSlot) > 0) //match
             return true;
 
-        if ((HitResolver.FlagFromCode(piece.Unit.bra.qo) & HitResolver.PieceFlagMask.Special) != 0)
+        if ((HitResolver.FlagFromCode(piece.Unit.Source.Id) & HitResolver.PieceFlagMask.Special) != 0)
         {
             if ((slotAtPoint & (SlotFlag.Top | SlotFlag.Middle | SlotFlag.Left | SlotFlag.Right)) > 0)
                 return true;
         }
-        else if (CombatRules.ToFlag(piece.Unit.bra.qo) != 0 && (slotAtPoint & SlotFlag.Left) > 0)
+        else if (CombatRules.ToFlag(piece.Unit.Source.Id) != 0 && (slotAtPoint & SlotFlag.Left) > 0)
             return true;
 
         // A grid drop is allowed only when the whole piece area fits the board and it overlaps at
@@ -222,7 +222,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// Every piece under the point gets selected, but selection[0] is overwritten on each hit, so
     /// it holds the last match in list order while the count can exceed 1.
     /// </summary>
-    int IPieceHighlighter.HighlightAt(Point point, CursorState[] selection)
+    int IPieceHighlighter.FindPiecesAt(Point point, CursorState[] selection)
     {
         int count = 0;
 
@@ -251,7 +251,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         if (piece.isHovered)
         {
-            AppContext.GetInstance().GetSession().bto(piece);
+            AppContext.GetInstance().GetSession().TryUnequip(piece);
         }
         return true;
     }
@@ -259,11 +259,11 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// <summary>
     /// A successful drop attaches the piece only when the handler's last state is not Host.
     /// </summary>
-    bool ActionTarget.Drop(Point point, CursorState piece)
+    bool ActionTarget.TryPlace(Point point, CursorState piece)
     {
         if (TryAutoPlace(piece, point))
         {
-            if (AppContext.MainPanel.axl.lastState != Host)
+            if (AppContext.MainPanel.Mouse.lastState != Host)
             {
                 Attach(piece);
             }
@@ -276,24 +276,24 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// Dropping onto a special or flagged target never moves anything. It may open the confirm
     /// dialog, and it returns false so the drag is not completed as a move.
     /// </summary>
-    bool ActionTarget.DropOnto(Point point, Point cursor, CursorState target, CursorState source)
+    bool ActionTarget.TrySwap(Point point, Point cursor, CursorState target, CursorState source)
     {
-        MouseSelectionHandler handler = AppContext.MainPanel.axl;
-        if ((HitResolver.FlagFromCode(target.Unit.bra.qo) & HitResolver.PieceFlagMask.Special) != 0)
+        MouseSelectionHandler handler = AppContext.MainPanel.Mouse;
+        if ((HitResolver.FlagFromCode(target.Unit.Source.Id) & HitResolver.PieceFlagMask.Special) != 0)
         {
-            if (HitResolver.ResolveHit(source.Unit, target.Unit) == HitResolver.PieceFlagResult.Allowed)
+            if (HitResolver.ResolveHit(source.Unit, target.Unit) == HitResolver.PieceFlagResult.Accepted)
                 ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(source, target);
             return false;
         }
-        else if (CombatRules.ToFlag(target.Unit.bra.qo) != 0)
+        else if (CombatRules.ToFlag(target.Unit.Source.Id) != 0)
         {
-            if (CombatRules.ResolveHit(source.Unit, target.Unit) == CombatRules.ActionResult.Allowed)
+            if (CombatRules.ResolveHit(source.Unit, target.Unit) == CombatRules.ActionResult.Accepted)
                 ((ConfirmDialog)AppContext.Panels[PanelId.Confirm]).StartAction(source, target);
             return false;
         }
         // Read before CompleteMove runs, so the attach check below uses the state from the moment
         // of the drop.
-        PanelId lastState = AppContext.MainPanel.axl.lastState;
+        PanelId lastState = AppContext.MainPanel.Mouse.lastState;
 
         handler.CompleteMove(cursor, source, target);
 
@@ -345,14 +345,14 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
     /// <summary>
     /// This is a one-click move. An equipped piece goes to the first free grid cell. A grid piece
-    /// goes into its equipment slot, or is discarded when it has no slot and cpk allows it.
+    /// goes into its equipment slot, or is discarded when it has no slot and HandleAction used it up.
     /// </summary>
     public void QuickMove(Point point)
     {
         if (!screenArea.Contains(point))
             return;
 
-        MouseSelectionHandler handler = AppContext.MainPanel.axl;
+        MouseSelectionHandler handler = AppContext.MainPanel.Mouse;
 
         // Does nothing while a selection drag is in progress.
         if (handler.IsSelecting())
@@ -368,7 +368,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                 CursorState.PlacementMode mode;
                 if (FindFreeSpot(piece, null, out spot, out mode))
                 {
-                    AppContext.GetInstance().GetSession().bto(piece);
+                    AppContext.GetInstance().GetSession().TryUnequip(piece);
                     PlaceAt(piece, spot.X, spot.Y, mode, true, null);
                     AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
                     return;
@@ -379,25 +379,25 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                 bool equipped = false;
 
                 // Paired pieces fill BottomLeft first, then BottomRight.
-                if (piece.Unit.bra.aog == ActorFlags.Paired)
+                if (piece.Unit.Source.Flags == ActorFlags.Paired)
                 {
-                    if (AppContext.GetInstance().GetSession().btn.bwe() == null)
+                    if (AppContext.GetInstance().GetSession().Slots.GetRightRing() == null)
                     {
-                        equipped = AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomLeft);
+                        equipped = AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.BottomLeft);
                     }
-                    else if (AppContext.GetInstance().GetSession().btn.bwf() == null)
+                    else if (AppContext.GetInstance().GetSession().Slots.GetLeftRing() == null)
                     {
-                        equipped = AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
+                        equipped = AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.BottomRight);
                     }
                     else
                     {
-                        AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
-                        AppContext.GetInstance().GetSession().cpw();
+                        AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.BottomRight);
+                        AppContext.GetInstance().GetSession().SwapSlots();
                     }
                 }
                 else
                 {
-                    equipped = AppContext.GetInstance().GetSession().bto(piece, SlotForFlag(piece.Unit.bra.aog));
+                    equipped = AppContext.GetInstance().GetSession().TryEquip(piece, SlotForFlag(piece.Unit.Source.Flags));
                 }
 
                 if (equipped)
@@ -405,7 +405,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                     AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
                     return;
                 }
-                else if ((piece.Unit.bra.aog & SlottedFlags) == 0 && piece.Unit.cpk())
+                else if ((piece.Unit.Source.Flags & SlottedFlags) == 0 && piece.Unit.HandleAction())
                 {
                     Discard(piece);
                 }
@@ -449,7 +449,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         {
             // The piece itself, the unit held by the cursor and the ignored piece are never
             // obstacles. Only pieces on the target page can block.
-            if (other != piece && other != AppContext.MainPanel.axl.GetSelectedUnit() && other != ignored
+            if (other != piece && other != AppContext.MainPanel.Mouse.GetSelectedUnit() && other != ignored
                 && other.kind == mode && other.bounds.IntersectsWith(target))
                 return false;
         }
@@ -474,7 +474,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         Detach(piece);
 
         if (piece.isHovered)
-            AppContext.GetInstance().GetSession().bto(piece);
+            AppContext.GetInstance().GetSession().TryUnequip(piece);
     }
 
     public void Reset()
@@ -505,7 +505,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             if (!overOtherPanel)
             {
                 if (piece.isHovered)
-                    AppContext.GetInstance().GetSession().bto(piece);
+                    AppContext.GetInstance().GetSession().TryUnequip(piece);
                 return true;
             }
             return false;
@@ -521,36 +521,36 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
             return PlaceAt(piece, cell.X, cell.Y, ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide, false, null);
         }
-        else if (BoardLayout.MiddleSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Middle)
+        else if (BoardLayout.MiddleSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Middle)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Middle);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.Middle);
         }
-        else if (BoardLayout.TopSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Top)
+        else if (BoardLayout.TopSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Top)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Top);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.Top);
         }
-        else if (BoardLayout.LeftSlot.Contains(point) && (piece.Unit.bra.aog & LeftFlags) != 0)
+        else if (BoardLayout.LeftSlot.Contains(point) && (piece.Unit.Source.Flags & LeftFlags) != 0)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Left);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.Left);
         }
-        else if (BoardLayout.RightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Right)
+        else if (BoardLayout.RightSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Right)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.Right);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.Right);
         }
-        else if (BoardLayout.TopRightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.TopRight)
+        else if (BoardLayout.TopRightSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.TopRight)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.TopRight);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.TopRight);
         }
-        else if (BoardLayout.TopLeftSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.TopLeft)
+        else if (BoardLayout.TopLeftSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.TopLeft)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.TopLeft);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.TopLeft);
         }
-        else if (BoardLayout.BottomLeftSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Paired)
+        else if (BoardLayout.BottomLeftSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Paired)
         {
-            return AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomLeft);
+            return AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.BottomLeft);
         }
-        return BoardLayout.BottomRightSlot.Contains(point) && piece.Unit.bra.aog == ActorFlags.Paired
-            && AppContext.GetInstance().GetSession().bto(piece, SlotFlag.BottomRight);
+        return BoardLayout.BottomRightSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Paired
+            && AppContext.GetInstance().GetSession().TryEquip(piece, SlotFlag.BottomRight);
     }
 
     /// <summary>
@@ -636,9 +636,9 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         }
 
         // When every page is full, the user gets a chat overlay message and nothing moves.
-        ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118858419) + piece.Unit.bra.__n849de6767dd20160d28c63ad()
+        ChatMessage message = new ChatMessage(StringDecoder.LookupString(-1118858419) + piece.Unit.Source.GetName()
                 + StringDecoder.LookupString(-1118858436), DateTime.Now);
-        message.ccs = StringDecoder.LookupString(-1118846054);
+        message.Sender = StringDecoder.LookupString(-1118846054);
         AppContext.GetInstance().GetHost().Overlays.Add(message);
         return false;
     }
@@ -738,7 +738,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         }
 
         // An empty-slot silhouette is drawn only while that slot holds nothing.
-        if (AppContext.GetInstance().GetSession().btn.bwa() == null)
+        if (AppContext.GetInstance().GetSession().Slots.GetSecondaryItem() == null)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.29003906f, 0.80908203f);
@@ -751,7 +751,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             GL.Vertex2(-1 + 119.397995f * NormalizeX, 1 - 43.071785f * NormalizeY);
             GL.End();
         }
-        if (AppContext.GetInstance().GetSession().btn.bwb() == null)
+        if (AppContext.GetInstance().GetSession().Slots.GetPrimaryItem() == null)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.040039062f, 0.81396484f);
@@ -764,7 +764,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             GL.Vertex2(-1 + 118.394646f * NormalizeX, 1 - 108.1803f * NormalizeY);
             GL.End();
         }
-        if (AppContext.GetInstance().GetSession().btn.bwc() == null)
+        if (AppContext.GetInstance().GetSession().Slots.GetMainHand() == null)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.3798828125, 0.74169921875); GL.Vertex2(-1 + 13.043478f * NormalizeX, 1 - 202.33723f * NormalizeY);
@@ -775,7 +775,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             GL.TexCoord2(0.3798828125, 0.58642578125); GL.Vertex2(-1 + 13.043478f * NormalizeX, 1 - 43.071785f * NormalizeY);
             GL.End();
         }
-        if (AppContext.GetInstance().GetSession().btn.bwd() == null)
+        if (AppContext.GetInstance().GetSession().Slots.GetOffHand() == null)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.1650390625, 0.80615234375); GL.Vertex2(-1 + 225.7525f * NormalizeX, 1 - 202.33723f * NormalizeY);
@@ -795,18 +795,18 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     private void DrawPieces(ViewerState state)
     {
         foreach (CursorState piece in pieces)
-            if (AppContext.MainPanel.axl.GetSelectedUnit() != piece && piece.isVisible)
+            if (AppContext.MainPanel.Mouse.GetSelectedUnit() != piece && piece.isVisible)
                 if (piece.isHovered || piece.kind == currentSide)
                 {
                     double u = 0, v = 0;
 
                     // 0.00390625 is 1/256, so a 32 px icon cell spans 0.125 of the atlas and a row
-                    // holds 8 icons. Example: aup 10 gives u = 2*0.125 = 0.25 and v = 1*0.125 =
+                    // holds 8 icons. Example: Rows 10 gives u = 2*0.125 = 0.25 and v = 1*0.125 =
                     // 0.125.
-                    u = piece.Unit.bra.aoe.aup % 8 * 32 * 0.00390625f;
-                    v = piece.Unit.bra.aoe.aup / 8 * 32 * 0.00390625f;
+                    u = piece.Unit.Source.Behavior.Rows % 8 * 32 * 0.00390625f;
+                    v = piece.Unit.Source.Behavior.Rows / 8 * 32 * 0.00390625f;
 
-                    RenderState.apy(piece.Unit.bra.aoe.auo, false, true, false);
+                    RenderState.apy(piece.Unit.Source.Behavior.Columns, false, true, false);
 
                     ConfirmDialog dialog = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
 
@@ -822,13 +822,13 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                     GL.TexCoord2(u, v);
                     GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.bra.aoe.auq.Width * 32 * 0.00390625f, v);
+                    GL.TexCoord2(u + (float)piece.Unit.Source.Behavior.CellSize.Width * 32 * 0.00390625f, v);
                     GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.bra.aoe.auq.Width * 32 * 0.00390625f, v + (float)piece.Unit.bra.aoe.auq.Height * 32 * 0.00390625f);
+                    GL.TexCoord2(u + (float)piece.Unit.Source.Behavior.CellSize.Width * 32 * 0.00390625f, v + (float)piece.Unit.Source.Behavior.CellSize.Height * 32 * 0.00390625f);
                     GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
 
-                    GL.TexCoord2(u, v + (float)piece.Unit.bra.aoe.auq.Height * 32 * 0.00390625f);
+                    GL.TexCoord2(u, v + (float)piece.Unit.Source.Behavior.CellSize.Height * 32 * 0.00390625f);
                     GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
 
                     GL.End();

@@ -7,7 +7,7 @@ public sealed class ResourceLoader
     private ViewerState state;
     public bool IsRunning;
     private Queue<string> pendingKeys = new Queue<string>();
-    public Dictionary<string, ModelPartRecord> Textures = new Dictionary<string, ModelPartRecord>();
+    public Dictionary<string, Fendavio.ModelPart> Textures = new Dictionary<string, Fendavio.ModelPart>();
     private object queueLock = new object();
     /// <summary>
     /// Public lock for callers; queueLock separately guards pendingKeys.

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 
 
 internal sealed partial class ResourcePathResolver {
@@ -60,11 +60,11 @@ internal sealed partial class ResourcePathResolver {
 	/// set is tried. Returns false with a null path when nothing matches.
 	/// </summary>
 	public static bool TryResolvePath(string integerID, out string filePath) {
-		if (AppContext.GetInstance().GetState().Mode == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(integerID)) {
+		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(integerID)) {
 			filePath = StringDecoder.LookupString(-1118839440) + integerID;
-		} else if (AppContext.GetInstance().GetState().Mode == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(integerID)) {
+		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(integerID)) {
 			filePath = StringDecoder.LookupString(-1118839469) + integerID;
-		} else if (AppContext.GetInstance().GetState().Mode == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(integerID)) {
+		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(integerID)) {
 			filePath = StringDecoder.LookupString(-1118839498) + integerID;
 		} else if (AppContext.EnabledKeys.ContainsKey(integerID)) {
 			filePath = AppContext.Buffer + integerID;

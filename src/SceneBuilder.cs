@@ -38,7 +38,7 @@ internal sealed class SceneBuilder
 				ActorBase actor;
 				// Line-format models become beam actors; every other format becomes a particle
 				// emitter.
-				if (entity.Model.Format == ColorFormat.Line)
+				if (entity.Model.Kind == ColorFormat.Secondary)
 				{
 					actor = new CountdownActor(entity, spawnPoint, direction, mesh.Translations[entity.Layer], mesh.Translations[entity.Count]);
 				}
@@ -79,7 +79,7 @@ internal sealed class SceneBuilder
 				AudioManager.PlaySound3D(entity.Limit, plan.Target, Convert.ToInt32(channel), -870);
 			}
 			ActorBase actor;
-			if (entity.Model.Format == ColorFormat.Line)
+			if (entity.Model.Kind == ColorFormat.Secondary)
 			{
 				actor = new CountdownActor(entity, plan.Target, Vector3.Zero, Vector3.Zero, Vector3.Zero);
 			}
@@ -104,7 +104,7 @@ internal sealed class SceneBuilder
 					AudioManager.PlaySound3D(entity.Limit, position, Convert.ToInt32(channel), -870);
 				}
 				ActorBase actor;
-				if (entity.Model.Format == ColorFormat.Line)
+				if (entity.Model.Kind == ColorFormat.Secondary)
 				{
 					actor = new CountdownActor(entity, position, Vector3.Zero, Vector3.Zero, Vector3.Zero);
 				}
@@ -138,10 +138,10 @@ internal sealed class SceneBuilder
 						children.Add(frameSet.Frames[index]);
 					}
 				}
-				actor.BuildChain(target, targetHeight, children, true);
+				actor.Prepare(target, targetHeight, children, true);
 				return;
 			}
-			actor.BuildChain(target, targetHeight, null, true);
+			actor.Prepare(target, targetHeight, null, true);
 			return;
 		}
 		else
@@ -156,7 +156,7 @@ internal sealed class SceneBuilder
 						children.Add(frameSet.Frames[index]);
 					}
 				}
-				actor.BuildChain(target, targetHeight, children, false);
+				actor.Prepare(target, targetHeight, children, false);
 				return;
 			}
 		}

@@ -86,11 +86,11 @@ public sealed class SceneStateStore
 					AppContext.GetInstance().GetState().MouseSensitivity = position.X;
 					AppContext.GetInstance().GetState().ZoomFactor = position.Z;
 
-					// Zoom and view index are restored only when ShowShadows is set.
+					// The camera's degrees and turns are restored only when ShowShadows is set.
 					if (AppContext.GetInstance().GetState().ShowShadows)
 					{
-						AppContext.GetInstance().GetHost().Camera.SetZoom(this.ReadFloat(node, StringDecoder.LookupString(-1118856817), 0f));
-						AppContext.GetInstance().GetHost().ViewIndex = this.ReadInt(node, StringDecoder.LookupString(-1118857113), 0);
+						AppContext.GetInstance().GetHost().Camera.SetDegrees(this.ReadFloat(node, StringDecoder.LookupString(-1118856817), 0f));
+						AppContext.GetInstance().GetHost().Camera.Turns = this.ReadInt(node, StringDecoder.LookupString(-1118857113), 0);
 					}
 				}
 				else if (node.Name.Equals(StringDecoder.LookupString(-1118857089)))
@@ -112,7 +112,7 @@ public sealed class SceneStateStore
 
 									if (ResourceCache.Entries.TryGetValue(key, out piece))
 									{
-										((EquipmentBar)AppContext.Panels[PanelId.Equipment]).AssignToSlot(attribute.Name, new CursorState(new ItemTooltip(piece)));
+										((EquipmentBar)AppContext.Panels[PanelId.QuickBar]).AssignToSlot(attribute.Name, new CursorState(new ItemTooltip(piece)));
 									}
 								}
 							}
@@ -165,11 +165,11 @@ public sealed class SceneStateStore
 								{
 									PlacementScreen.SlotFlag slot = (PlacementScreen.SlotFlag)this.ReadInt(child, StringDecoder.LookupString(-1118857192), 0);
 
-									AppContext.GetInstance().GetSession().EquipItem(cursor, slot);
+									AppContext.GetInstance().GetSession().TryEquip(cursor, slot);
 								}
 								else
 								{
-									AppContext.GetInstance().GetSession().EquipItem(cursor, PlacementScreen.SlotForFlag(cursor.Unit.Source.Flags));
+									AppContext.GetInstance().GetSession().TryEquip(cursor, PlacementScreen.SlotForFlag(cursor.Unit.Source.Flags));
 								}
 							}
 							else
@@ -252,7 +252,7 @@ public sealed class SceneStateStore
 		node.SetAttribute(StringDecoder.LookupString(-1118856796), ((int)AppContext.GetInstance().GetSession().GetVariant()).ToString());
 		node.SetAttribute(StringDecoder.LookupString(-1118857088), StringDecoder.LookupString(-1118842550));
 		node.SetAttribute(StringDecoder.LookupString(-1118857071), StringDecoder.LookupString(-1118842550));
-		node.SetAttribute(StringDecoder.LookupString(-1118856351), AppContext.GetInstance().GetSession().ActiveHand.HeldItem.Unit.Source.GetCode());
+		node.SetAttribute(StringDecoder.LookupString(-1118856351), AppContext.GetInstance().GetSession().DefaultSprites.PrimaryModel.Unit.Source.GetCode());
 		node.SetAttribute(StringDecoder.LookupString(-1118858637), AppContext.GetInstance().GetSession().Stats.Power.ToString());
 		node.SetAttribute(StringDecoder.LookupString(-1118858166), AppContext.GetInstance().GetSession().Stats.Defense.ToString());
 		node.SetAttribute(StringDecoder.LookupString(-1118858160), AppContext.GetInstance().GetSession().Stats.Speed.ToString());
@@ -273,9 +273,9 @@ public sealed class SceneStateStore
 		node.SetAttribute(StringDecoder.LookupString(-1118856773), AppContext.Map.GetMapId().ToString());
 		// Vector3.ToString output is read back by ReadVector3, which strips the first and last
 		// characters and splits on commas.
-		node.SetAttribute(StringDecoder.LookupString(-1118856790), AppContext.Map.GetCameraPosition().ToString());
-		node.SetAttribute(StringDecoder.LookupString(-1118856817), AppContext.GetInstance().GetHost().Camera.GetZoom().ToString());
-		node.SetAttribute(StringDecoder.LookupString(-1118857113), AppContext.GetInstance().GetHost().ViewIndex.ToString());
+		node.SetAttribute(StringDecoder.LookupString(-1118856790), AppContext.Map.Position.ToString());
+		node.SetAttribute(StringDecoder.LookupString(-1118856817), AppContext.GetInstance().GetHost().Camera.GetDegrees().ToString());
+		node.SetAttribute(StringDecoder.LookupString(-1118857113), AppContext.GetInstance().GetHost().Camera.Turns.ToString());
 
 		root.AppendChild(node);
 
@@ -285,7 +285,7 @@ public sealed class SceneStateStore
 
 		// The same element is appended on each pass, so one element ends up carrying an attribute
 		// per slot key.
-		foreach (EquipmentBar.Slot slot in ((EquipmentBar)AppContext.Panels[PanelId.Equipment]).slots)
+		foreach (EquipmentBar.Slot slot in ((EquipmentBar)AppContext.Panels[PanelId.QuickBar]).slots)
 		{
 			slotsNode.SetAttribute(slot.key, slot.item != null ? slot.item.Unit.Source.GetCode() : string.Empty);
 			node.AppendChild(slotsNode);
@@ -295,7 +295,7 @@ public sealed class SceneStateStore
 
 		XmlElement emptyNode = xml.CreateElement(StringDecoder.LookupString(-1118856335));
 
-		foreach (EquipmentBar.Slot slot in ((EquipmentBar)AppContext.Panels[PanelId.Equipment]).slots)
+		foreach (EquipmentBar.Slot slot in ((EquipmentBar)AppContext.Panels[PanelId.QuickBar]).slots)
 		{
 			emptyNode.SetAttribute(StringDecoder.LookupString(-1118857135), StringDecoder.LookupString(-1118842550));
 			node.AppendChild(emptyNode);
@@ -325,7 +325,7 @@ public sealed class SceneStateStore
 				{
 					item.SetAttribute(StringDecoder.LookupString(-1118857192), StringDecoder.LookupString(-1118840026));
 				}
-				else if (object.ReferenceEquals(cursor, AppContext.GetInstance().GetSession().Equipment.GetItem(PlacementScreen.SlotFlag.LeftRing)))
+				else if (object.ReferenceEquals(cursor, AppContext.GetInstance().GetSession().Slots.Get(PlacementScreen.SlotFlag.LeftRing)))
 				{
 					item.SetAttribute(StringDecoder.LookupString(-1118857192), ((int)PlacementScreen.SlotFlag.LeftRing).ToString());
 				}

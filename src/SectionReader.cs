@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 
@@ -20,7 +20,7 @@ internal sealed class SectionReader {
 			ResourcePathResolver.ResolveIndexedPath(integerID, ResourcePathResolver.PathKind.表情リップシンク, out filePath);
 			array = File.ReadAllBytes(filePath);
 		} catch (FileNotFoundException) {
-			Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118834419), string.Format(StringDecoder.LookupString(-1118834402), integerID.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834231), 25);
+			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834419), string.Format(StringDecoder.LookupString(-1118834402), integerID.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834231), 25);
 			throw;
 		}
 		// The first 4 bytes are skipped; the header fields start at offset 4.
@@ -39,7 +39,7 @@ internal sealed class SectionReader {
 			try {
 				modelData = MaterialLoader.LoadMaterial(num4);
 			} catch (FileNotFoundException) {
-				Logger.GetInstance().Write(Logger.LogLevel.MessageBox, StringDecoder.LookupString(-1118834279), string.Format(StringDecoder.LookupString(-1118834582), integerID.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834231), 50);
+				Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834279), string.Format(StringDecoder.LookupString(-1118834582), integerID.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834231), 50);
 				// A missing material falls back to material 500, so one missing file does not
 				// abort the whole section.
 				modelData = MaterialLoader.LoadMaterial(500);

@@ -7,7 +7,7 @@ using OpenTK.Input;
 using OpenTK.Graphics.OpenGL;
 using System.Diagnostics;
 using Fendavio;
-using Dilmun.Data;
+using Fendavio.Data;
 
 public sealed class ShaderViewport : GLControl
 {
@@ -41,7 +41,7 @@ public ShaderViewport()
 public Bitmap CaptureFramebuffer(int width, int height, object D, ViewerState MDL)
 {
 // An offscreen framebuffer with a color texture and a 24-bit depth buffer is built at the
-// requested size, read back, then deleted before return.
+// requested size, the scene is drawn into it, it is read back, then deleted before return.
 int adw = 0;
 int adx = 0;
 int ady = 0;
@@ -58,6 +58,7 @@ GL.GenRenderbuffers(1, out ady);
 GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, ady);
 GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.DepthComponent24, width, height);
 GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, ady);
+RenderScene(MDL, true);
 Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 System.Drawing.Imaging.BitmapData bitmapData = (null);
 bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
@@ -79,9 +80,6 @@ return bitmap;}
 
 public void RenderFrame(ViewerState D)
 {
-// A new quadric is created on every call to RenderFrame and replaces the stored handle.
-quadric = OpenTK.Graphics.Glu.NewQuadric();
-OpenTK.Graphics.Glu.QuadricDrawStyle(quadric, OpenTK.Graphics.QuadricDrawStyle.Line);
 RenderState.cmk();
 StageObject stage;
 if (ResourceCache.TryGetPage(471, out stage))
@@ -160,19 +158,19 @@ adb.Value.OnResize(width, height);
 
 public void RenderScene(ViewerState D, bool adc)
 {
-// Utl.cgb rounds the viewport width to a texture size that is then capped at 2048, so texture
-// coordinates below can exceed one only when the viewport is wider than the cap.
-int adk = Utl.cgb(AppContext.Display.bov.Width);
+// Utl.NextPowerOfTwo rounds the viewport width to a texture size that is then capped at 2048, so
+// texture coordinates below can exceed one only when the viewport is wider than the cap.
+int adk = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Width);
 if (adk > 2048)
 {
 adk = 2048;
 }
-int adl = Utl.cgb(AppContext.Display.bov.Height);
+int adl = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Height);
 if (adl > 2048)
 {
 adl = 2048;
 }
-GL.Viewport(AppContext.Display.bov);
+GL.Viewport(AppContext.Map.Bounds);
 GL.ClearColor(Color.Black);
 GL.Clear(ClearBufferMask.ColorBufferBit);
 // When adc is true the depth buffer is cleared and models are drawn; otherwise only the cached
@@ -194,11 +192,11 @@ GL.TexCoord2(0, 0);
 GL.Vertex2(-1f, -1f);
 // Texture coordinates are scaled by viewport size over texture size so only the copied region
 // shows; for example, a width of 800 in a texture of 1024 gives 0.78125.
-GL.TexCoord2((float)AppContext.Display.bov.Width / (float)adk, 0f);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)adk, 0f);
 GL.Vertex2(1f, -1f);
-GL.TexCoord2((float)AppContext.Display.bov.Width / (float)adk, (float)AppContext.Display.bov.Height / (float)adl);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)adk, (float)AppContext.Map.Bounds.Height / (float)adl);
 GL.Vertex2(1f, 1f);
-GL.TexCoord2(0f, (float)AppContext.Display.bov.Height / (float)adl);
+GL.TexCoord2(0f, (float)AppContext.Map.Bounds.Height / (float)adl);
 GL.Vertex2(-1f, 1f);
 GL.End();
 if (D.GetInitialized())
@@ -208,10 +206,14 @@ GL.Disable(EnableCap.Texture2D);
 }
 GL.MatrixMode(MatrixMode.Projection);
 GL.LoadIdentity();
-OpenTK.Graphics.Glu.Perspective(45d, (double)AppContext.Display.box, 20.0, 2000.0);
+// The gluPerspective and gluLookAt matrices are built with Matrix4: OpenTK.Compatibility's Glu
+// cannot load its entry points when OpenTK runs on SDL2, as it does on Linux with SDL2 installed.
+Matrix4 perspective = Matrix4.CreatePerspectiveFieldOfView(MathHelper.DegreesToRadians(45f), AppContext.Map.box, 20f, 2000f);
+GL.MultMatrix(ref perspective);
 GL.MatrixMode(MatrixMode.Modelview);
 GL.LoadIdentity();
-OpenTK.Graphics.Glu.LookAt(30.0, 113.0, 230.0, 30.0, 15.0, 30.0, 0.0, 1.0, 0.0);
+Matrix4 lookAt = Matrix4.LookAt(new Vector3(30f, 113f, 230f), new Vector3(30f, 15f, 30f), Vector3.UnitY);
+GL.MultMatrix(ref lookAt);
 GL.FrontFace(FrontFaceDirection.Cw);
 GL.PolygonMode(MaterialFace.Back, PolygonMode.Fill);
 if (D.IsVisible)
@@ -273,7 +275,7 @@ foreach (Fendavio.ModelPart adp in adn[n].Parts)
 // A secondary map entry is created on first use of each weight and kept for later frames.
 if (!Display.oh().CharMapSecondary.ContainsKey(adp.GetWeight()))
 {
-Display.oh().CharMapSecondary.Add(adp.GetWeight(), Utl.cfz(adp.GetWeight(), true, false));
+Display.oh().CharMapSecondary.Add(adp.GetWeight(), RenderState.GetTexture(adp.GetWeight(), true, false));
 }
 List<Fendavio.ModelPart> adq;
 if (!ado.TryGetValue(adp.GetWeight(), out adq))
@@ -372,7 +374,7 @@ GL.BindTexture(TextureTarget.Texture2D, adt);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Display.bov.X, 0, adk, adl, 0);
+GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Map.Bounds.X, 0, adk, adl, 0);
 D.GetTextureCache().Add("mdlPreview", adt);
 }
 }
@@ -381,7 +383,7 @@ if (D.GetInitialized())
 GL.Disable(EnableCap.Texture2D);
 }
 GL.DepthMask(false);
-D.ahw++;
+D.SetFrameCount(D.GetFrameCount() + 1);
 if (D.GetInitialized())
 {
 GL.Enable(EnableCap.Texture2D);
@@ -402,8 +404,8 @@ for (int i = 0; i < (int)adu + 3; i++)
 for (int j = 0; j < (int)adu + 3; j++)
 {
 // Height is a sine ripple of the distance from the point (adv, adw) with a wavelength of 14 units,
-// amplitude 6, and phase advanced by 0.12 per frame through D.ahw.
-float ady = (float)Math.Sin((float)Math.Sqrt(Math.Abs((adv - j * 3.2f) * (adv - j * 3.2f)) + Math.Abs((adw - i * 3.2f) * (adw - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.ahw * 0.12f)) * 6f;
+// amplitude 6, and phase advanced by 0.12 per frame through D's frame count.
+float ady = (float)Math.Sin((float)Math.Sqrt(Math.Abs((adv - j * 3.2f) * (adv - j * 3.2f)) + Math.Abs((adw - i * 3.2f) * (adw - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.GetFrameCount() * 0.12f)) * 6f;
 adx[j + i * ((int)adu + 3)] = new Vector3((float)j * 3.2f, (float)i * 4f, ady);
 }
 }
@@ -413,8 +415,8 @@ for (int i = 0; i < (int)adu + 2; i++)
 {
 for (int j = 0; j < (int)adu + 2; j++)
 {
-adz[j * 2 + i * ((0 + (adu + 2)) * 2)] = Utl.cfz(adx[j + 1 + i * ((int)adu + 3)], adx[j + i * ((int)adu + 3)], adx[j + (i + 1) * ((int)adu + 3)]);
-adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)] = Utl.cfz(adx[j + (i + 1) * ((int)adu + 3)], adx[j + 1 + (i + 1) * ((int)adu + 3)], adx[j + 1 + i * ((int)adu + 3)]);
+adz[j * 2 + i * ((0 + (adu + 2)) * 2)] = new GeometryUtil.Plane(adx[j + 1 + i * ((int)adu + 3)], adx[j + i * ((int)adu + 3)], adx[j + (i + 1) * ((int)adu + 3)]).Normal;
+adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)] = new GeometryUtil.Plane(adx[j + (i + 1) * ((int)adu + 3)], adx[j + 1 + (i + 1) * ((int)adu + 3)], adx[j + 1 + i * ((int)adu + 3)]).Normal;
 }
 }
 // Heights are flattened by a third and raised by 15 only after face normals are taken, so the
@@ -440,8 +442,8 @@ aeh[j + i * ((int)adu + 1)] += adz[j * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
 aeh[j + i * ((int)adu + 1)] += adz[j * 2 + 1 + (i + 1) * ((0 + (adu + 2)) * 2)];
 aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
 aeh[j + i * ((int)adu + 1)].Normalize();
-// The normal is turned by 15 about the Z axis through Utl.cfz, with an identity scale.
-Matrix4 aer = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), Utl.cfz(15.0)) * Matrix4.CreateScale(1f, 1f, 1f);
+// The normal is turned by 15 degrees about the Z axis, with an identity scale.
+Matrix4 aer = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), MathHelper.DegreesToRadians(15f)) * Matrix4.CreateScale(1f, 1f, 1f);
 aeh[j + i * ((int)adu + 1)] = Vector3.TransformVector(aeh[j + i * ((int)adu + 1)], aer);
 }
 }
@@ -478,19 +480,19 @@ GL.MatrixMode(MatrixMode.Projection);
 GL.LoadIdentity();
 GL.MatrixMode(MatrixMode.Modelview);
 GL.LoadIdentity();
-if (AppContext.GetInstance().GetState().ben == "blacksmithUnit" && Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
+if (AppContext.GetInstance().GetState().DeviceType == "blacksmithUnit" && Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
 {
 int mesX = 0;
 TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Display.bpd, 1f - (float)512 * AppContext.Display.bpe);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Map.bpd, 1f - (float)512 * AppContext.Map.bpe);
 GL.TexCoord2(1, 1);
-GL.Vertex2((float)(364 + mesX) * AppContext.Display.bpd, 1f - (float)512 * AppContext.Display.bpe);
+GL.Vertex2((float)(364 + mesX) * AppContext.Map.bpd, 1f - (float)512 * AppContext.Map.bpe);
 GL.TexCoord2(1, 0);
-GL.Vertex2((float)(364 + mesX) * AppContext.Display.bpd, 1f);
+GL.Vertex2((float)(364 + mesX) * AppContext.Map.bpd, 1f);
 GL.TexCoord2(0, 0);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Display.bpd, 1f);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Map.bpd, 1f);
 GL.End();
 }
 else
@@ -499,25 +501,25 @@ int mesX = -10;
 TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Default], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((double)((-202 + mesX) * AppContext.Display.bpd), 0.91 - (float)512 * AppContext.Display.bpe);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Map.bpd), 0.91 - (float)512 * AppContext.Map.bpe);
 GL.TexCoord2(1, 1);
-GL.Vertex2((double)((310 + mesX) * AppContext.Display.bpd), 0.91 - (float)512 * AppContext.Display.bpe);
+GL.Vertex2((double)((310 + mesX) * AppContext.Map.bpd), 0.91 - (float)512 * AppContext.Map.bpe);
 GL.TexCoord2(1, 0);
-GL.Vertex2((double)((310 + mesX) * AppContext.Display.bpd), 0.91);
+GL.Vertex2((double)((310 + mesX) * AppContext.Map.bpd), 0.91);
 GL.TexCoord2(0, 0);
-GL.Vertex2((double)((-202 + mesX) * AppContext.Display.bpd), 0.91);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Map.bpd), 0.91);
 GL.End();
 }
-SavedViewport[0] = AppContext.Display.bov.X;
-SavedViewport[1] = AppContext.Display.bov.Y;
-SavedViewport[2] = AppContext.Display.bov.Width;
-SavedViewport[3] = AppContext.Display.bov.Height;
+SavedViewport[0] = AppContext.Map.Bounds.X;
+SavedViewport[1] = AppContext.Map.Bounds.Y;
+SavedViewport[2] = AppContext.Map.Bounds.Width;
+SavedViewport[3] = AppContext.Map.Bounds.Height;
 // The panels are drawn with texture mode replace, then modulate is restored after them.
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 7681.0f);
-AppContext.Panels[PanelId.AT_MDL].OnRender(D, 1f);
-if (((ViewportScreen)AppContext.Panels[PanelId.AT_MDLSKYBOX]).IsEnabled())
+AppContext.Panels[PanelId.Hud].OnRender(D, 1f);
+if (((ViewportScreen)AppContext.Panels[PanelId.Equipment]).IsEnabled())
 {
-AppContext.Panels[PanelId.AT_MDLSKYBOX].OnRender(D, 1f);
+AppContext.Panels[PanelId.Equipment].OnRender(D, 1f);
 }
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
 GL.MatrixMode(MatrixMode.Projection);
@@ -547,27 +549,27 @@ GL.Flush();
 
 public void RenderOverlay(ViewerState D)
 {
-GL.Viewport(AppContext.Display.bov);
+GL.Viewport(AppContext.Map.Bounds);
 GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
 GL.ClearColor(Color.Black);
 // These are the size of one pixel in normalized device coordinates, where the viewport spans two
 // units.
-float adg = 1f / (float)AppContext.Display.bov.Width * 2f;
-float adh = 1f / (float)AppContext.Display.bov.Height * 2f;
+float adg = 1f / (float)AppContext.Map.Bounds.Width * 2f;
+float adh = 1f / (float)AppContext.Map.Bounds.Height * 2f;
 Utl.TextBuilder adi = new Utl.TextBuilder("ff");
-adi.chn(24f);
-adi.chn(new Vector4(0.9f, 0.8f, 0f, 1f));
-adi.chn(0);
-adi.chn(Utl.TextAlignment.Center);
-adi.cho(adg);
-adi.chp(adh);
-adi.chd = new Vector3(0f, 50f * adh, 0f);
-adi.chn(new Vector4(1f, 1f, 1f, 1f));
+adi.SetFontSize(24f);
+adi.SetColor(new Vector4(0.9f, 0.8f, 0f, 1f));
+adi.SetStyle(0);
+adi.SetAlignment(Utl.TextAlignment.Center);
+adi.SetScaleX(adg);
+adi.SetScaleY(adh);
+adi.Position = new Vector3(0f, 50f * adh, 0f);
+adi.SetColor(new Vector4(1f, 1f, 1f, 1f));
 GL.Enable(EnableCap.Texture2D);
-Utl.cqw(AppContext.GetInstance().Localization.car["ff"].cbi(), adi, D.Textures);
-adi.chn(16f);
-adi.chd = new Vector3(0f, 0f, 0f);
-Utl.cfz(new string[] { string.Empty, "Now Loading..." }, adi, D.Textures);
+Utl.DrawText(AppContext.GetInstance().Localization.Entries["ff"].GetText(), adi, D.Textures);
+adi.SetFontSize(16f);
+adi.Position = new Vector3(0f, 0f, 0f);
+Utl.DrawText(new string[] { string.Empty, "Now Loading..." }, adi, D.Textures);
 GL.Disable(EnableCap.Texture2D);
 GL.Flush();
 }
@@ -575,7 +577,7 @@ private void LogMessage(string adj)
 {
 if (LoggingEnabled)
 {
-Logger.GetInstance().Write(Logger.LogLevel.INFORMATION, "info", adj, "ok", "closeMsg", 700);
+Logger.GetInstance().Write(Logger.LogLevel.Info, "info", adj, "ok", "closeMsg", 700);
 }
 }
 

@@ -48,7 +48,7 @@ internal sealed class SpriteRenderer
 		// Only particles spawned so far are drawn, capped by the segment array length so a count
 		// beyond it cannot index past the end.
 		int count = (emitter.spawnedCount < emitter.Segments.Length) ? emitter.spawnedCount : emitter.Segments.Length;
-		float blendMode = emitter.Owner.Model.Params[13];
+		float blendMode = emitter.Owner.Model.Values[13];
 		// For these blend codes the quads use premultiplied-style blending; the same set is
 		// checked again after the loop to switch to additive blending.
 		if (1f.Equals(blendMode) || 9f.Equals(blendMode) || 10f.Equals(blendMode) || 19f.Equals(blendMode) || 2f.Equals(blendMode) || 8f.Equals(blendMode) || 6f.Equals(blendMode))
@@ -59,18 +59,18 @@ internal sealed class SpriteRenderer
 		{
 			// Particles older than the model lifetime are skipped; age equal to lifetime still
 			// draws with fade 0.
-			if (emitter.Segments[index].Age <= emitter.Owner.Model.Lifetime)
+			if (emitter.Segments[index].Age <= emitter.Owner.Model.Phase)
 			{
 				// fade runs from 1 at birth to 0 at lifetime, e.g. age 30 of lifetime 120 gives
 				// 0.75, so the start colour weighs 75% and the end colour 25%.
-				float fade = (emitter.Segments[index].Age < emitter.Owner.Model.Lifetime) ? (1f - (float)emitter.Segments[index].Age / (float)emitter.Owner.Model.Lifetime) : 0f;
-				float red = emitter.Owner.Model.StartColor.R * fade + emitter.Owner.Model.EndColor.R * (1f - fade);
-				float green = emitter.Owner.Model.StartColor.G * fade + emitter.Owner.Model.EndColor.G * (1f - fade);
-				float blue = emitter.Owner.Model.StartColor.B * fade + emitter.Owner.Model.EndColor.B * (1f - fade);
-				float alpha = emitter.Owner.Model.StartColor.A * fade + emitter.Owner.Model.EndColor.A * (1f - fade);
+				float fade = (emitter.Segments[index].Age < emitter.Owner.Model.Phase) ? (1f - (float)emitter.Segments[index].Age / (float)emitter.Owner.Model.Phase) : 0f;
+				float red = emitter.Owner.Model.TintTop.R * fade + emitter.Owner.Model.TintBottom.R * (1f - fade);
+				float green = emitter.Owner.Model.TintTop.G * fade + emitter.Owner.Model.TintBottom.G * (1f - fade);
+				float blue = emitter.Owner.Model.TintTop.B * fade + emitter.Owner.Model.TintBottom.B * (1f - fade);
+				float alpha = emitter.Owner.Model.TintTop.A * fade + emitter.Owner.Model.TintBottom.A * (1f - fade);
 				// Params[6] is the start half-size and Params[12] the end half-size, blended by
 				// the same fade as the colour.
-				float size = emitter.Owner.Model.Params[6] * fade + emitter.Owner.Model.Params[12] * (1f - fade);
+				float size = emitter.Owner.Model.Values[6] * fade + emitter.Owner.Model.Values[12] * (1f - fade);
 				GL.PushMatrix();
 				float scaleAngle = 0f;
 				// A non-zero owner scale adds a Y turn of scale + 90 degrees; that turn is undone
@@ -80,17 +80,17 @@ internal sealed class SpriteRenderer
 					scaleAngle = emitter.Owner.Scale + 90f;
 					GL.Rotate(scaleAngle, Vector3d.UnitY);
 				}
-				GL.Translate(emitter.Segments[index].Offset);
+				GL.Translate(emitter.Segments[index].Location);
 				bool flip = false;
 				RectangleF region;
-				int facing = emitter.Owner.Model.Options[3];
+				int facing = emitter.Owner.Model.Indices[3];
 				switch (facing)
 				{
 					case 1: //カメラに向く
 						// Undoes camera yaw, actor rotation and the extra scale turn so the quad
 						// faces the viewer; pitch is offset by 45 degrees.
-						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.GetYaw() - emitter.EndPosition.Y - scaleAngle, Vector3d.UnitY);
-						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.Pitch - 45, Vector3d.UnitX);
+						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.GetDegrees() - emitter.EndPosition.Y - scaleAngle, Vector3d.UnitY);
+						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.Turns - 45, Vector3d.UnitX);
 						float screenAngle;
 						// A zero velocity has no screen direction, so the sprite keeps the plain
 						// billboard orientation.
@@ -101,13 +101,13 @@ internal sealed class SpriteRenderer
 							// vertical axis so their projected screen points match where the
 							// particle is drawn.
 							Vector3 rotatedVelocity = new Vector3(emitter.Segments[index].Velocity.X * Display.Trig.Cos(rotation) + emitter.Segments[index].Velocity.Z * Display.Trig.Sin(rotation), emitter.Segments[index].Velocity.Y, emitter.Segments[index].Velocity.X * -Display.Trig.Sin(rotation) + emitter.Segments[index].Velocity.Z * Display.Trig.Cos(rotation));
-							Vector3 rotatedOffset = new Vector3(emitter.Segments[index].Offset.X * Display.Trig.Cos(rotation) + emitter.Segments[index].Offset.Z * Display.Trig.Sin(rotation), emitter.Segments[index].Offset.Y, emitter.Segments[index].Offset.X * -Display.Trig.Sin(rotation) + emitter.Segments[index].Offset.Z * Display.Trig.Cos(rotation));
+							Vector3 rotatedOffset = new Vector3(emitter.Segments[index].Location.X * Display.Trig.Cos(rotation) + emitter.Segments[index].Location.Z * Display.Trig.Sin(rotation), emitter.Segments[index].Location.Y, emitter.Segments[index].Location.X * -Display.Trig.Sin(rotation) + emitter.Segments[index].Location.Z * Display.Trig.Cos(rotation));
 							Vector3 startPoint = emitter.StartPosition + rotatedOffset;
 							Vector3 endPoint = startPoint + rotatedVelocity;
 							double[] startScreen;
-							AppContext.Display.Project(ref startPoint, out startScreen);
+							AppContext.Map.Project(ref startPoint, out startScreen);
 							double[] endScreen;
-							AppContext.Display.Project(ref endPoint, out endScreen);
+							AppContext.Map.Project(ref endPoint, out endScreen);
 							Vector3 screenDirection = new Vector3((float)(endScreen[0] - startScreen[0]), (float)(endScreen[1] - startScreen[1]), 0f);
 							Vector3 screenUp = Vector3.UnitY;
 							Vector3.Dot(ref screenDirection, ref screenUp, out screenAngle);
@@ -185,22 +185,22 @@ internal sealed class SpriteRenderer
 						GL.Rotate(-pitch, Vector3d.UnitX);
 						break;
 					default:    //Billboard そのままカメラに向く。
-						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.GetYaw() - emitter.EndPosition.Y - scaleAngle, Vector3d.UnitY);
-						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.Pitch - 45, Vector3d.UnitX);
+						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.GetDegrees() - emitter.EndPosition.Y - scaleAngle, Vector3d.UnitY);
+						GL.Rotate(-AppContext.GetInstance().GetHost().Camera.Turns - 45, Vector3d.UnitX);
 						break;
 				}
 
-				blendMode = emitter.Owner.Model.Params[13];
+				blendMode = emitter.Owner.Model.Values[13];
 				if (1f.Equals(blendMode) || 9f.Equals(blendMode) || 10f.Equals(blendMode) || 19f.Equals(blendMode) || 2f.Equals(blendMode) || 8f.Equals(blendMode) || 6f.Equals(blendMode))
 				{
 					// For the premultiplied blend codes the vertex alpha becomes the blended
 					// alpha; otherwise it stays the fade value.
 					fade = alpha;
 				}
-				// FrameIndex is truncated to pick the texture region; it has to stay within
+				// Frame is truncated to pick the texture region; it has to stay within
 				// TextureRegions.
-				region = emitter.Owner.Model.TextureRegions[(int)emitter.Segments[index].FrameIndex];
-				RenderState.BindTexture(emitter.Owner.Model.Texture, false, true, false);
+				region = emitter.Owner.Model.Regions[(int)emitter.Segments[index].Frame];
+				RenderState.BindTexture(emitter.Owner.Model.Layer, false, true, false);
 				GL.Begin(PrimitiveType.Quads);
 				// Colour components are passed in blue, green, red order.
 				GL.Color4(blue, green, red, fade);
@@ -218,7 +218,7 @@ internal sealed class SpriteRenderer
 				GL.PopMatrix();
 			}
 		}
-		blendMode = emitter.Owner.Model.Params[13];
+		blendMode = emitter.Owner.Model.Values[13];
 		if (1f.Equals(blendMode) || 10f.Equals(blendMode) || 19f.Equals(blendMode) || 8f.Equals(blendMode) || 2f.Equals(blendMode) || 6f.Equals(blendMode) || 9f.Equals(blendMode))
 		{
 			GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.One);
@@ -233,7 +233,7 @@ internal sealed class SpriteRenderer
 		Vector3 span;
 		// Params[12] is the segment count; each segment is one quad, and the arrays hold one more
 		// point than segments.
-		int segmentCount = (int)actor.Owner.Model.Params[12];
+		int segmentCount = (int)actor.Owner.Model.Values[12];
 		switch (actor.Owner.SecondaryKind)
 		{
 			case WorldObject.PartKind.Linked:
@@ -270,9 +270,9 @@ internal sealed class SpriteRenderer
 					// point stays on the end so the beam reaches its target.
 					if (segmentCount != point)
 					{
-						int theta = AppContext.GetInstance().GetHost().Random.Next(360);
-						int phi = AppContext.GetInstance().GetHost().Random.Next(360);
-						points[point] += GeometryUtil.SphericalToVector(theta, phi) * actor.Owner.Model.Params[8] / 2f;
+						int theta = AppContext.GetInstance().GetHost().RandomSource.Next(360);
+						int phi = AppContext.GetInstance().GetHost().RandomSource.Next(360);
+						points[point] += GeometryUtil.SphericalToVector(theta, phi) * actor.Owner.Model.Values[8] / 2f;
 					}
 				}
 				break;
@@ -283,17 +283,17 @@ internal sealed class SpriteRenderer
 					points[point] = step * (float)point + actor.Owner.Position;
 					if (segmentCount != point)
 					{
-						int theta = AppContext.GetInstance().GetHost().Random.Next(360);
-						int phi = AppContext.GetInstance().GetHost().Random.Next(360);
-						points[point] += GeometryUtil.SphericalToVector(theta, phi) * actor.Owner.Model.Params[8] / 2f;
+						int theta = AppContext.GetInstance().GetHost().RandomSource.Next(360);
+						int phi = AppContext.GetInstance().GetHost().RandomSource.Next(360);
+						points[point] += GeometryUtil.SphericalToVector(theta, phi) * actor.Owner.Model.Values[8] / 2f;
 					}
 				}
 				break;
 		}
-		RenderState.BindTexture(actor.Owner.Model.Texture, false, true, false);
-		float redStep = (actor.Owner.Model.EndColor.R - actor.Owner.Model.StartColor.R) / segmentCount;
-		float greenStep = (actor.Owner.Model.EndColor.G - actor.Owner.Model.StartColor.G) / segmentCount;
-		float blueStep = (actor.Owner.Model.EndColor.B - actor.Owner.Model.StartColor.B) / segmentCount;
+		RenderState.BindTexture(actor.Owner.Model.Layer, false, true, false);
+		float redStep = (actor.Owner.Model.TintBottom.R - actor.Owner.Model.TintTop.R) / segmentCount;
+		float greenStep = (actor.Owner.Model.TintBottom.G - actor.Owner.Model.TintTop.G) / segmentCount;
+		float blueStep = (actor.Owner.Model.TintBottom.B - actor.Owner.Model.TintTop.B) / segmentCount;
 		float segmentRatio = 1f / segmentCount;
 		Vector3 startWidth = Vector3.Zero;
 		Vector3 endWidth = Vector3.Zero;
@@ -318,27 +318,27 @@ internal sealed class SpriteRenderer
 			{
 				// Width tapers linearly from Params[6] at the first point to Params[7] at the
 				// last; each segment's end width becomes the next start width so quads join.
-				startWidth = widthAxis * (actor.Owner.Model.Params[6] * (1f - segmentRatio * segment) + actor.Owner.Model.Params[7] * segmentRatio * segment);
+				startWidth = widthAxis * (actor.Owner.Model.Values[6] * (1f - segmentRatio * segment) + actor.Owner.Model.Values[7] * segmentRatio * segment);
 			}
-			endWidth = widthAxis * (actor.Owner.Model.Params[6] * (1f - segmentRatio * (segment + 1)) + actor.Owner.Model.Params[7] * segmentRatio * (segment + 1));
+			endWidth = widthAxis * (actor.Owner.Model.Values[6] * (1f - segmentRatio * (segment + 1)) + actor.Owner.Model.Values[7] * segmentRatio * (segment + 1));
 			// Each segment picks one of the first five texture regions at random, so
 			// TextureRegions needs at least five entries.
-			int frame = AppContext.GetInstance().GetHost().Random.Next(5);
-			RectangleF region = actor.Owner.Model.TextureRegions[frame];
+			int frame = AppContext.GetInstance().GetHost().RandomSource.Next(5);
+			RectangleF region = actor.Owner.Model.Regions[frame];
 			GL.Begin(PrimitiveType.Quads);
-			GL.Color3(actor.Owner.Model.StartColor.B + blueStep * segment, actor.Owner.Model.StartColor.G + greenStep * segment, actor.Owner.Model.StartColor.R + redStep * segment);
+			GL.Color3(actor.Owner.Model.TintTop.B + blueStep * segment, actor.Owner.Model.TintTop.G + greenStep * segment, actor.Owner.Model.TintTop.R + redStep * segment);
 			GL.TexCoord2(region.X, 1f - region.Y);
 			GL.Vertex3(points[segment].X - startWidth.X, points[segment].Y, points[segment].Z - startWidth.Z);
 			GL.TexCoord2(region.Right, 1f - region.Y);
 			GL.Vertex3(points[segment].X + startWidth.X, points[segment].Y, points[segment].Z + startWidth.Z);
-			GL.Color3(actor.Owner.Model.StartColor.B + blueStep * (segment + 1), actor.Owner.Model.StartColor.G + greenStep * (segment + 1), actor.Owner.Model.StartColor.R + redStep * (segment + 1));
+			GL.Color3(actor.Owner.Model.TintTop.B + blueStep * (segment + 1), actor.Owner.Model.TintTop.G + greenStep * (segment + 1), actor.Owner.Model.TintTop.R + redStep * (segment + 1));
 			GL.TexCoord2(region.Right, 1f - region.Bottom);
 			GL.Vertex3(points[segment + 1].X + endWidth.X, points[segment + 1].Y, points[segment + 1].Z + endWidth.Z);
 			GL.TexCoord2(region.X, 1f - region.Bottom);
 			GL.Vertex3(points[segment + 1].X - endWidth.X, points[segment + 1].Y, points[segment + 1].Z - endWidth.Z);
 			GL.End();
 			startWidth = endWidth;
-			if (actor.Owner.Model.Options[0] == 1)
+			if (actor.Owner.Model.Indices[0] == 1)
 			{
 				if (raised)
 				{
@@ -351,20 +351,20 @@ internal sealed class SpriteRenderer
 				heightAxis.NormalizeFast();
 				if (segment == 0)
 				{
-					startHeight = heightAxis * (actor.Owner.Model.Params[6] * (1f - segmentRatio * segment) + actor.Owner.Model.Params[7] * segmentRatio * segment);
+					startHeight = heightAxis * (actor.Owner.Model.Values[6] * (1f - segmentRatio * segment) + actor.Owner.Model.Values[7] * segmentRatio * segment);
 				}
-				endHeight = heightAxis * (actor.Owner.Model.Params[6] * (1f - segmentRatio * (segment + 1)) + actor.Owner.Model.Params[7] * segmentRatio * (segment + 1));
+				endHeight = heightAxis * (actor.Owner.Model.Values[6] * (1f - segmentRatio * (segment + 1)) + actor.Owner.Model.Values[7] * segmentRatio * (segment + 1));
 				GL.Begin(PrimitiveType.Quads);
-				GL.Color3(actor.Owner.Model.StartColor.B + blueStep * segment, actor.Owner.Model.StartColor.G + greenStep * segment, actor.Owner.Model.StartColor.R + redStep * segment);
+				GL.Color3(actor.Owner.Model.TintTop.B + blueStep * segment, actor.Owner.Model.TintTop.G + greenStep * segment, actor.Owner.Model.TintTop.R + redStep * segment);
 				GL.TexCoord2(region.X, 1f - region.Y);
-				GL.Vertex3(points[segment].X - startHeight.X, points[segment].Y + heightAxis.Y * actor.Owner.Model.Params[6], points[segment].Z - startHeight.Z);
+				GL.Vertex3(points[segment].X - startHeight.X, points[segment].Y + heightAxis.Y * actor.Owner.Model.Values[6], points[segment].Z - startHeight.Z);
 				GL.TexCoord2(region.Right, 1f - region.Y);
-				GL.Vertex3(points[segment].X + startHeight.X, points[segment].Y - heightAxis.Y * actor.Owner.Model.Params[6], points[segment].Z + startHeight.Z);
-				GL.Color3(actor.Owner.Model.StartColor.B + blueStep * (segment + 1), actor.Owner.Model.StartColor.G + greenStep * (segment + 1), actor.Owner.Model.StartColor.R + redStep * (segment + 1));
+				GL.Vertex3(points[segment].X + startHeight.X, points[segment].Y - heightAxis.Y * actor.Owner.Model.Values[6], points[segment].Z + startHeight.Z);
+				GL.Color3(actor.Owner.Model.TintTop.B + blueStep * (segment + 1), actor.Owner.Model.TintTop.G + greenStep * (segment + 1), actor.Owner.Model.TintTop.R + redStep * (segment + 1));
 				GL.TexCoord2(region.Right, 1f - region.Bottom);
-				GL.Vertex3(points[segment + 1].X + endHeight.X, points[segment + 1].Y - heightAxis.Y * actor.Owner.Model.Params[6], points[segment + 1].Z + endHeight.Z);
+				GL.Vertex3(points[segment + 1].X + endHeight.X, points[segment + 1].Y - heightAxis.Y * actor.Owner.Model.Values[6], points[segment + 1].Z + endHeight.Z);
 				GL.TexCoord2(region.X, 1f - region.Bottom);
-				GL.Vertex3(points[segment + 1].X - endHeight.X, points[segment + 1].Y + heightAxis.Y * actor.Owner.Model.Params[6], points[segment + 1].Z - endHeight.Z);
+				GL.Vertex3(points[segment + 1].X - endHeight.X, points[segment + 1].Y + heightAxis.Y * actor.Owner.Model.Values[6], points[segment + 1].Z - endHeight.Z);
 				GL.End();
 				startHeight = endHeight;
 			}

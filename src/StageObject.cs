@@ -20,7 +20,7 @@ public sealed class StageObject:MapEntry
     public override string GetName()
     {
         Localization.CacheEntry dir;
-        if (AppContext.GetInstance().Localization.Entries.TryGetValue(this.Id, out dir))
+        if (AppContext.GetInstance().Localization.ItemNames.TryGetValue(this.Id, out dir))
         {
             return dir.GetText();
         }

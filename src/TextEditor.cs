@@ -7,7 +7,7 @@ using OpenTK.Graphics.OpenGL;
 using System.Drawing;
 using Fendavio;
 
-public sealed class TextEditor : UiElement
+public sealed partial class TextEditor : UiElement
 {
     Utl.myTextBox textBox;
     bool optionFlag;
@@ -41,9 +41,9 @@ public sealed class TextEditor : UiElement
         textBox.ckb(new Utl.myTextBox.ActionHandler(TextBoxImeComposition));
         textBox.KeyDown += new KeyEventHandler(StoreSelection);
 
-        textBuilder.chn(new Vector4(1, 1, 1, 1));
-        textBuilder.cgz = 0;
-        textBuilder.chn(Utl.DropResult.Shadow);
+        textBuilder.SetColor(new Vector4(1, 1, 1, 1));
+        textBuilder.LineSize = 0;
+        textBuilder.SetDrop(Utl.DropResult.Shadow);
     }
     public Utl.myTextBox GetTextBox() { return textBox; }
     public void SetText(string text)
@@ -72,12 +72,12 @@ public sealed class TextEditor : UiElement
         Content = textBox.Text.Substring(0, textBox.SelectionStart) + e.ckj() + textBox.Text.Substring(textBox.SelectionStart);
     }
 
-    public override void __n98edefa83de71d93ba7f8207()
+    public override void OnUpdate()
     {
-        base.__n98edefa83de71d93ba7f8207();
-        textBuilder.chn((float)(int)(9 * AppContext.Map.boy));
-        textBuilder.cho(Theme.ContentNormalizeX);
-        textBuilder.chp(Theme.ContentNormalizeY);
+        base.OnUpdate();
+        textBuilder.SetFontSize((float)(int)(9 * AppContext.Map.Scale));
+        textBuilder.SetScaleX(Theme.ContentNormalizeX);
+        textBuilder.SetScaleY(Theme.ContentNormalizeY);
         MeasureCharacters();
     }
 
@@ -92,23 +92,23 @@ public sealed class TextEditor : UiElement
             int removeStart = 0, removeCount = 0;
             string plain = textBox.Text;
             // Each "[d]" marker (one digit in brackets) becomes a style run and is stripped from
-            // the text. Once stripped, later matches sit i*2 characters earlier, so tag i starts a
-            // run at its digit's index minus 2i. For "ab[1]cd[2]e", the runs start at 2 and 4 and
+            // the text. Once stripped, later matches sit i*3 characters earlier, so tag i starts a
+            // run at its bracket's index minus 3i. For "ab[1]cd[2]e", the runs start at 2 and 4 and
             // the text becomes "abcde".
             MatchCollection tags = Regex.Matches(plain, @"\[(\d)\]");
             StyleRun[] newRuns = new StyleRun[tags.Count];
             for (int i = 0; i < tags.Count; i++)
             {
-                newRuns[i] = new StyleRun(tags[i].Groups[1].Index - i * 2, int.Parse(tags[i].Value.Substring(1, 1)));
-                plain = plain.Remove(tags[i].Groups[1].Index - i * 2, 2);
+                newRuns[i] = new StyleRun(tags[i].Index - i * 3, int.Parse(tags[i].Value.Substring(1, 1)));
+                plain = plain.Remove(tags[i].Index - i * 3, 3);
             }
             // The selection saved at the last KeyDown tells what the edit replaced. When nothing
             // was selected and the text got shorter, one character was deleted just before the
             // caret.
             string removed = Content.Length >= selectionStart + selectionLength ? Content.Substring(selectionStart, selectionLength) : string.Empty;
-            if (removed == string.Empty && plain.Length < Content.Length) removed = Content.Substring(textBox.SelectionStart - tags.Count * 2, 1);
+            if (removed == string.Empty && plain.Length < Content.Length) removed = Content.Substring(textBox.SelectionStart - tags.Count * 3, 1);
             if (selectionLength > 0 && Content.Length >= selectionStart + selectionLength) { removeStart = selectionStart; removeCount = selectionLength; }
-            else if (Content.Length > plain.Length) { removeStart = textBox.SelectionStart - tags.Count * 2; removeCount = 1; }
+            else if (Content.Length > plain.Length) { removeStart = textBox.SelectionStart - tags.Count * 3; removeCount = 1; }
             // Runs are shifted for removed characters before inserted ones, because the inserted
             // count is measured against the text length left after removal.
             if (removeCount > 0) styleRuns.adf(removeStart, removeCount);
@@ -117,7 +117,7 @@ public sealed class TextEditor : UiElement
             // nothing was removed and the new text is 6 long. It is zero or negative for a pure
             // deletion.
             int inserted = plain.Length - (Content.Length - removeCount);
-            int insertAt = textBox.SelectionStart - tags.Count * 2 - inserted;
+            int insertAt = textBox.SelectionStart - tags.Count * 3 - inserted;
             if (insertAt < 0) insertAt = 0;
             plain.Substring(insertAt, inserted);
             if (inserted > 0) styleRuns.ade(insertAt, inserted);
@@ -152,14 +152,14 @@ public sealed class TextEditor : UiElement
         {
             // Glyph widths are looked up by font key, then size, then the character. A trailing
             // space is measured so the caret has a width after the last character.
-            string prefix = textBuilder.chn() + ((int)textBuilder.cqy()).ToString(), measured = Content + " ";
-            Utl.cfz(measured, textBuilder, AppContext.GetInstance().GetHost().afo, true);
+            string prefix = textBuilder.chn() + ((int)textBuilder.GetFontSize()).ToString(), measured = Content + " ";
+            Utl.cfz(measured, textBuilder, AppContext.GetInstance().GetHost().displayLists, true);
             // Only the first 256 characters get widths; longer content keeps the widths left from
             // earlier texts.
             for (int i = 0; i < measured.Length && i < CharWidths.Length; i++)
             {
-                if (AppContext.GetInstance().GetHost().afo.ContainsKey(prefix + measured[i].ToString()))
-                    CharWidths[i] = ((Utl.DisplayListInfo)AppContext.GetInstance().GetHost().afo[prefix + measured[i].ToString()]).cgf() + textBuilder.crd();
+                if (AppContext.GetInstance().GetHost().displayLists.ContainsKey(prefix + measured[i].ToString()))
+                    CharWidths[i] = ((Utl.DisplayListInfo)AppContext.GetInstance().GetHost().displayLists[prefix + measured[i].ToString()]).cgf() + textBuilder.crd();
             }
             // The first and last characters each get one extra pixel.
             CharWidths[0]++;
@@ -171,8 +171,8 @@ public sealed class TextEditor : UiElement
     {
         // The base position is scaled from layout units to pixels and rounded to the nearest
         // pixel.
-        int x = (int)(((bounds.X + LeftPadding + LeftInset + 1) * AppContext.Map.boy) + 0.5);
-        int y = (int)(((bounds.Bottom - LeftPadding - BottomInset)) * AppContext.Map.boy + 0.5);
+        int x = (int)(((bounds.X + LeftPadding + LeftInset + 1) * AppContext.Map.Scale) + 0.5);
+        int y = (int)(((bounds.Bottom - LeftPadding - BottomInset)) * AppContext.Map.Scale + 0.5);
 
         GL.Disable(EnableCap.Texture2D);
         int caretOffset = 0;
@@ -182,10 +182,10 @@ public sealed class TextEditor : UiElement
         {
             int selectionWidth = 0;
             for (int i = 0; i < GetTextBox().SelectionLength; i++) selectionWidth += CharWidths[GetTextBox().SelectionStart + i];
-            string heightKey = textBuilder.chn() + ((int)textBuilder.cqy()).ToString() + "$";
-            if (AppContext.GetInstance().GetHost().afo.ContainsKey(heightKey))
+            string heightKey = textBuilder.chn() + ((int)textBuilder.GetFontSize()).ToString() + "$";
+            if (AppContext.GetInstance().GetHost().displayLists.ContainsKey(heightKey))
             {
-                int lineHeight = (int)AppContext.GetInstance().GetHost().afo[heightKey];
+                int lineHeight = (int)AppContext.GetInstance().GetHost().displayLists[heightKey];
                 // The highlight box runs from the baseline shifted by 2 up by one line height. It
                 // is shaded from light blue at the top to dark at the bottom.
                 x += caretOffset; y += 2;
@@ -203,7 +203,7 @@ public sealed class TextEditor : UiElement
                 x -= caretOffset; y -= 2;
             }
         }
-        textBuilder.chd = new Vector3(-1 + x * scaleX, 1 - y * scaleY, 0);
+        textBuilder.Position = new Vector3(-1 + x * scaleX, 1 - y * scaleY, 0);
 
         // The content is split at each run start, working back from the end. Segment 0 has the
         // default style 0, and segment i+1 uses run i's style. This assumes the runs are sorted by
@@ -225,7 +225,7 @@ public sealed class TextEditor : UiElement
             {
                 // The caret is drawn as an underline one character wide, as dark lines with a
                 // white line on top, under the character at the caret.
-                x = (int)(((bounds.X + LeftPadding + LeftInset)) * AppContext.Map.boy + 0.5) + caretOffset; y += 4;
+                x = (int)(((bounds.X + LeftPadding + LeftInset)) * AppContext.Map.Scale + 0.5) + caretOffset; y += 4;
                 GL.Begin(BeginMode.Lines);
                 GL.Color4(0f, 0f, 0f, 1f);
                 GL.Vertex2((-1) + ((x) + 0.5) * scaleX, 1 - ((y) - 1.5) * scaleY);
@@ -248,9 +248,9 @@ public sealed class TextEditor : UiElement
             if (segments[i] == string.Empty) continue;
             if (i > 0) style = styleRuns[i - 1].StyleIndex;
             // Each segment starts where the previous one ended; cfz returns the width it drew.
-            textBuilder.chd.X += advance * scaleX;
-            textBuilder.chn(ChatMessage.ccu[style]);
-            advance = Utl.cfz(segments[i], textBuilder, AppContext.GetInstance().GetHost().afo, false);
+            textBuilder.Position.X += advance * scaleX;
+            textBuilder.SetColor(ChatMessage.ccu[style]);
+            advance = Utl.cfz(segments[i], textBuilder, AppContext.GetInstance().GetHost().displayLists, false);
         }
         GL.Color4(1f, 1f, 1f, 1f);
         GL.Enable(EnableCap.Texture2D);
@@ -261,7 +261,7 @@ public sealed class TextEditor : UiElement
         textBox.SelectionLength = 0;
         if (Content != string.Empty && location.X >= LeftPadding + LeftInset)
         {
-            int target = (int)((location.X - (LeftPadding + LeftInset)) * AppContext.Map.boy);
+            int target = (int)((location.X - (LeftPadding + LeftInset)) * AppContext.Map.Scale);
             int width = 0;
             int index = 0;
             // The first character counts half its width, so a click on the left half of a glyph
@@ -278,7 +278,7 @@ public sealed class TextEditor : UiElement
         if (!IsHovered()) return;
         if ((button & MouseButtons.Left) == MouseButtons.Left && Content != string.Empty && location.X >= LeftPadding + LeftInset)
         {
-            int target = (int)((location.X - (LeftPadding + LeftInset)) * AppContext.Map.boy);
+            int target = (int)((location.X - (LeftPadding + LeftInset)) * AppContext.Map.Scale);
             int width = 0;
             int index = 0;
             for (; target >= width && index <= Content.Length; index++) width += (index == 0 ? CharWidths[0] / 2 : CharWidths[index]);
@@ -320,7 +320,7 @@ public sealed class TextEditor : UiElement
         public int Start, StyleIndex;
         public StyleRun(int start, int styleIndex) { Start = start; StyleIndex = styleIndex; }
     }
-    sealed class StyleRunList : List<StyleRun>
+    sealed partial class StyleRunList : List<StyleRun>
     {
         public StyleRunList(int capacity) : base(capacity) { }
     }

@@ -75,7 +75,7 @@ public sealed partial class TextureAtlas
 
 	public void AddCharMapping(int code)
 	{
-		int value = Fendavio.Utl.cga(code);
+		int value = RenderState.GetTexture(code, true, false);
 		// Both mapping methods add to CharMapPrimary, and Dictionary.Add throws if the code is
 		// already present.
 		this.CharMapPrimary.Add(code, value);
@@ -83,7 +83,7 @@ public sealed partial class TextureAtlas
 
 	public void AddCharMappingAlt(int code)
 	{
-		int value = Fendavio.Utl.cfz(code);
+		int value = RenderState.GetTexture(code, true, false);
 		this.CharMapPrimary.Add(code, value);
 	}
 
@@ -150,7 +150,7 @@ public sealed partial class TextureAtlas
 		// The second atlas is built only in one application state. When either of its resources is
 		// missing, slot 1 still gets an entry of 0, the GL default texture, so lookups of slot 1
 		// succeed.
-		if (AppContext.GetInstance().GetState().ben == StringDecoder.LookupString(-1118842518))
+		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518))
 		{
 			array = ModelLoader2.ExpandPixelData(64310);
 			pixels = ModelLoader2.ExpandPixelData(64311);
@@ -433,7 +433,7 @@ public sealed partial class TextureAtlas
 		// Texture2D.
 		RenderState.apy((TextureAtlas.TextureSlot)10);
 		int resourceId = 0;
-		switch (AppContext.GetInstance().GetHost().afh)
+		switch (AppContext.GetInstance().GetHost().Tool)
 		{
 		case (EditTool)1:
 			resourceId = 61002;

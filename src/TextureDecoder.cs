@@ -12,7 +12,7 @@ public sealed class TextureDecoder
         byte[] array = null;
         try
         {
-            ResourcePathResolver.ResolveSuffixedPath(StringDecoder.LookupString(-1118832803), ResourcePathResolver.PathKind.Texture, out string path);
+            ResourcePathResolver.ResolveSuffixedPath(StringDecoder.LookupString(-1118832803), ResourcePathResolver.PathKind.射撃武器用見えない関節状態SOT, out string path);
             array = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
@@ -20,7 +20,14 @@ public sealed class TextureDecoder
             Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118832862), string.Format(StringDecoder.LookupString(-1118832845), StringDecoder.LookupString(-1118832803)), StringDecoder.LookupString(-1118832658), StringDecoder.LookupString(-1118832641), 23);
             throw;
         }
-        
+        return DecodePixels(array);
+    }
+
+    /// <summary>
+    /// The decode of DecodeTextureAtlas, also used for the textures loaded by id.
+    /// </summary>
+    public static unsafe byte[] DecodePixels(byte[] array)
+    {
         // Incorrect File Length
         if (array.Length < 131090)
         {

@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using Fendavio.Utl;
-using Fendavio.Utl.myTextBox;
+using static Fendavio.Utl;
+using static Fendavio.Utl.myTextBox;
 using OpenTK.Graphics.OpenGL;
 
 /// <summary>
@@ -65,8 +65,8 @@ public sealed class TextureEditorScreen : DialogScreen
         SaveButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 135, 80, 35), 256, 256);
         ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 64301, new Rectangle(95, 172, 80, 35), 256, 256);
         ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 172, 80, 35), 256, 256);
-        iTextBoxTest.GetTextBox().AddCandidateChangedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        iTextBoxTest.GetTextBox().AddCandidateClosedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        iTextBoxTest.GetTextBox().AddCandidatesChangedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        iTextBoxTest.GetTextBox().AddCandidateListClosedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
         TextureAtlas.LoadIconBitmap();
     }
 
@@ -80,10 +80,10 @@ public sealed class TextureEditorScreen : DialogScreen
             // 16×16 upload.
             byte[] iPalette16 = new byte[262144];
 
-            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
+            GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
             GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 16, 16, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
 
-            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
+            GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
             GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 256, 256, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
         }
 
@@ -106,7 +106,7 @@ public sealed class TextureEditorScreen : DialogScreen
         // The typed name is only stored in the session. The bitmap is always written to the same
         // fixed file name.
         AppContext.GetInstance().GetSession().PaletteName = iTextBoxTest.Content;
-        CommandRouter.SendSource(CommandRouter.CommandSource.PaletteChanged);
+        CommandRouter.SendSource(CommandRouter.CommandSource.EditorClosed);
     }
 
     private void SelectPixel(Point iPos)
@@ -276,7 +276,7 @@ public sealed class TextureEditorScreen : DialogScreen
         GL.Rect(prev);
 
         GL.Color4(1.0f, 1.0f, 1.0f, 0.8f);
-        GL.LineWidth(1.0f * AppContext.Map.WidthFactor);
+        GL.LineWidth(1.0f * AppContext.Map.Scale);
         GL.Begin(PrimitiveType.LineLoop);
         // Outline around the selected 8-pixel picker cell at (tmpX, tmpY). The -1 and -2 insets
         // keep it inside the neighbouring cells.

@@ -46,8 +46,8 @@ public sealed partial class TileLoader
 		AppContext.Map.bpq(new AppContext.WorldMap.IndexCallback(this.LoadAreaPartial));
 		AppContext.Map.bps(new AppContext.WorldMap.IndexCallback(this.LoadArea));
 		this.BuildScene();
-		AppContext.Map.bpq(AppContext.GetInstance().GetState().bff / 10000, AppContext.GetInstance().GetState().bfg, AppContext.GetInstance().GetState().bfh, true);
-		int[] tileIds = TileLoader.TileIdsAround(AppContext.Map.bpr());
+		AppContext.Map.WarpTo(AppContext.GetInstance().GetState().FrameRateLimit / 10000, AppContext.GetInstance().GetState().MouseSensitivity, AppContext.GetInstance().GetState().ZoomFactor, true);
+		int[] tileIds = TileLoader.TileIdsAround(AppContext.Map.GetMapId());
 		TileLoader.LoadRequest request = new TileLoader.LoadRequest(0, tileIds, true);
 		// Registered before the first request is queued so the viewer is told when the initial
 		// block finishes.
@@ -55,14 +55,14 @@ public sealed partial class TileLoader
 		RenderState.apy(new RenderState.RenderCommand(RenderState.RenderCommand.CommandKind.Preload, new int[]
 		{
 			60000,
-			Display.oh().pk[1].anm,
-			Display.oh().pk[2].anm,
-			Display.oh().pk[3].anm,
-			Display.oh().pk[4].anm,
-			Display.oh().pk[5].anm,
-			Display.oh().pk[6].anm,
-			Display.oh().pk[7].anm,
-			Display.oh().pk[8].anm
+			Display.oh().Glyphs[1].Code,
+			Display.oh().Glyphs[2].Code,
+			Display.oh().Glyphs[3].Code,
+			Display.oh().Glyphs[4].Code,
+			Display.oh().Glyphs[5].Code,
+			Display.oh().Glyphs[6].Code,
+			Display.oh().Glyphs[7].Code,
+			Display.oh().Glyphs[8].Code
 		}, true, false));
 		this.EnqueueRequest(request);
 	}
@@ -125,12 +125,12 @@ public sealed partial class TileLoader
 	public void BuildScene()
 	{
 		AppContext.Map.bpq(this.viewer.GlView.Width, this.viewer.GlView.Height);
-		this.viewer.GlView.acw(this.viewer.ViewState);
+		this.viewer.GlView.RenderOverlay(this.viewer.ViewState);
 		this.viewer.GlView.SwapBuffers();
 		// The scene and overlay models are loaded first but added to the node list last, after the
 		// background and grid markers.
-		ItemModel sceneModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
-		ItemModel backgroundModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel sceneModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
+		ItemModel backgroundModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		backgroundModel.SetRotation(new Vector3(100f, 0f, 25f));
 		backgroundModel.SetPosition(new Vector3(0f, -10f, -1250f));
 		this.viewer.ViewState.Nodes.Add(backgroundModel);
@@ -141,7 +141,7 @@ public sealed partial class TileLoader
 		{
 			int column = i % 4;
 			int row = i / 4;
-			ItemModel leftGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel leftGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			leftGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			leftGridModel.SetPosition(new Vector3((float)(-185 - column * 40), 0f, (float)(4 - row * 40)));
 			this.viewer.ViewState.Nodes.Add(leftGridModel);
@@ -152,28 +152,28 @@ public sealed partial class TileLoader
 		{
 			int column2 = i % 2;
 			int row2 = i / 2;
-			ItemModel rightGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel rightGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			rightGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			rightGridModel.SetPosition(new Vector3((float)(250 + column2 * 40), 0f, (float)(-34 - row2 * 40)));
 			this.viewer.ViewState.Nodes.Add(rightGridModel);
 		}
-		ItemModel firstMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel firstMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		firstMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		firstMarker.SetPosition(new Vector3(-85f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(firstMarker);
-		ItemModel secondMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel secondMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		secondMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		secondMarker.SetPosition(new Vector3(-45f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(secondMarker);
-		ItemModel overlayModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().beg + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
+		ItemModel overlayModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
 		this.viewer.ViewState.Nodes.Add(sceneModel);
 		this.viewer.ViewState.Nodes.Add(overlayModel);
 		Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118856567), StringDecoder.LookupString(-1118856550), StringDecoder.LookupString(-1118855865), StringDecoder.LookupString(-1118855855), 132);
 		// The view is drawn, animated and resized only when this flag is off.
-		if (!AppContext.GetInstance().GetState().beq)
+		if (!AppContext.GetInstance().GetState().ShowStatistics)
 		{
-			AppContext.Panels[PanelId.MainView].__nb640c154aa1727e5fa61db04(true);
-			this.viewer.GlView.acv(this.viewer.ViewState, true);
+			AppContext.Panels[PanelId.Login].SetEnabled(true);
+			this.viewer.GlView.RenderScene(this.viewer.ViewState, true);
 			this.viewer.GlView.SwapBuffers();
 			this.viewer.AnimationTimer.Enabled = true;
 			this.viewer.NotifyViewportResized();
@@ -200,19 +200,19 @@ public sealed partial class TileLoader
 		// Kind 2 with no completion notice: the 5x5 ring is loaded quietly after the main block.
 		obj = new TileLoader.LoadRequest(2, block, false);
 		this.EnqueueRequest(obj);
-		int num = AppContext.Map.bpq();
+		int num = AppContext.Map.GetZone();
 		// In these map areas the option is checked, fog is turned off and verbose mode is on; all
 		// other areas reverse all four settings.
 		if (num == 2 || num == 3 || num == 4 || num == 5 || num == 6 || num == 8 || num == 10)
 		{
-			this.viewer.OptionsPanel.ua.Checked = true;
-			AppContext.GetInstance().GetHost().ahx = true;
+			this.viewer.OptionsPanel.showHelpersCheck.Checked = true;
+			AppContext.GetInstance().GetHost().SetShowHelpers(true);
 			this.viewer.ViewState.SetFogDensity(0f);
 			this.viewer.ViewState.IsVerbose = true;
 			return;
 		}
-		this.viewer.OptionsPanel.ua.Checked = false;
-		AppContext.GetInstance().GetHost().ahx = false;
+		this.viewer.OptionsPanel.showHelpersCheck.Checked = false;
+		AppContext.GetInstance().GetHost().SetShowHelpers(false);
 		this.viewer.ViewState.SetFogDensity(1f);
 		this.viewer.ViewState.IsVerbose = false;
 	}

@@ -10,7 +10,7 @@ using OpenTK.Graphics.OpenGL;
 /// </summary>
 public sealed class TileSelectionPanel : DialogScreen
 {
-    public TileData CurrentTile;
+    public EntryTable.TileData CurrentTile;
     public ButtonControl BackButton;
     public WanderingActor CurrentUnit;
     /// <summary>
@@ -42,7 +42,7 @@ public sealed class TileSelectionPanel : DialogScreen
         // The text builder is created once here and reconfigured for scale, size and alignment on
         // every render.
         Sync = new Utl.TextBuilder();
-        Sync.SetFont(2);
+        Sync.SetStyle(2);
     }
 
     public void SetCurrentUnit(WanderingActor actor)
@@ -56,7 +56,7 @@ public sealed class TileSelectionPanel : DialogScreen
         // data after a language change.
         BackButton.Text = AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858631)].GetText();
         if (CurrentTile != null)
-            LoadTile(CurrentTile.Id);
+            LoadTile(CurrentTile.Major);
     }
 
     void OnBackClicked(ButtonControl sender)
@@ -79,9 +79,9 @@ public sealed class TileSelectionPanel : DialogScreen
         }
 
         // Icon atlas
-        Display.GetAtlases().LoadAtlas(60500, true, true);
-        Display.GetAtlases().LoadAtlas(60501, true, true);
-        Display.GetAtlases().LoadAtlas(60502, true, true);
+        Display.oh().ApplyRenderState(60500, true, true);
+        Display.oh().ApplyRenderState(60501, true, true);
+        Display.oh().ApplyRenderState(60502, true, true);
     }
 
     /// <summary>
@@ -94,20 +94,20 @@ public sealed class TileSelectionPanel : DialogScreen
 
         // Replaces the shown tile before the buttons are rebuilt; the choice count must not exceed
         // the four buttons.
-        CurrentTile = Display.GetWorld().Tiles.GetTile(accessor);
+        CurrentTile = Display.GetWorld().Index.GetTile(accessor);
 
         //Display the list of choices.
-        for (int i = 0; i < CurrentTile.Choices.Count; i++)
+        for (int i = 0; i < CurrentTile.Children.Count; i++)
         {
             choiceButtons[i].visible = true;
             // The button's Index carries the choice code, which OnChoiceClicked sends back
             // together with the tile id.
-            choiceButtons[i].Index = CurrentTile.Choices[i].Code;
-            choiceButtons[i].Text = CurrentTile.Choices[i].Label;
+            choiceButtons[i].Index = CurrentTile.Children[i].SubId;
+            choiceButtons[i].Text = CurrentTile.Children[i].SubLabel;
         }
         // Hides the slots this tile does not use, so buttons from an earlier tile with more
         // choices do not stay visible.
-        for (int i = CurrentTile.Choices.Count; i < 4; i++)
+        for (int i = CurrentTile.Children.Count; i < 4; i++)
         {
             choiceButtons[i].visible = false;
         }
@@ -116,7 +116,7 @@ public sealed class TileSelectionPanel : DialogScreen
     public void OnChoiceClicked(ButtonControl sender)
     {
         // Sends the tile id and the clicked choice's code; the panel stays open afterwards.
-        CommandRouter.SendCodeWithArg(CurrentTile.Id, sender.Index);
+        CommandRouter.SendCodeWithArg(CurrentTile.Major, sender.Index);
     }
 
     public override void OnRender(ViewerState state, float delta)
@@ -131,7 +131,7 @@ public sealed class TileSelectionPanel : DialogScreen
 
             // Each icon atlas holds 16 icons, so Icon / 16 picks the atlas; icons 48 and above
             // match no case and draw with whatever texture was bound before.
-            switch (CurrentTile.Icon / 16)
+            switch (CurrentTile.Minor / 16)
             {
                 case 0:
                     RenderState.BindTexture(60500, false);
@@ -146,8 +146,8 @@ public sealed class TileSelectionPanel : DialogScreen
 
             // The atlas is a 4x4 grid of 64-pixel cells, for example icon 22 gives index 6 in
             // atlas 60501, column 2 and row 1, so atlasX 128 and atlasY 64.
-            atlasX = (CurrentTile.Icon % 16 % 4) * 64;
-            atlasY = (CurrentTile.Icon % 16 / 4) * 64;
+            atlasX = (CurrentTile.Minor % 16 % 4) * 64;
+            atlasY = (CurrentTile.Minor % 16 / 4) * 64;
 
             GL.Begin(PrimitiveType.Quads);
 
@@ -189,13 +189,13 @@ public sealed class TileSelectionPanel : DialogScreen
             Sync.SetAlignment(Utl.TextAlignment.Left);
             Sync.Position = new Vector3(-1f + (int)(89 * AppContext.Map.Scale) * ContentNormalizeX,
                 1f - (int)(30 * AppContext.Map.Scale) * ContentNormalizeY, 0f);
-            Utl.DrawText(CurrentTile.Name, Sync, AppContext.GetInstance().GetHost().Textures, false);
+            Utl.DrawText(CurrentTile.Label, Sync, AppContext.GetInstance().GetHost().Textures, false);
 
             //draw each control
             BackButton.Draw(ViewScaleX, ViewScaleY, 1f);
             // Only the buttons for existing choices are drawn, matching the visibility set in
             // LoadTile.
-            for (int i = 0; i < CurrentTile.Choices.Count; i++)
+            for (int i = 0; i < CurrentTile.Children.Count; i++)
             {
                 choiceButtons[i].Draw(ViewScaleX, ViewScaleY, 1f);
             }

@@ -27,7 +27,7 @@ public class PlacedPiece :IdentifiedItem {
 	/// </summary>
 	public static int DefaultKey = 0xf009;
 
-	public override string GetName() { return AppContext.GetInstance().Localization.Entries[this.Id].GetText(); }
+	public override string GetName() { return AppContext.GetInstance().Localization.ItemNames[this.Id].GetText(); }
 
 	public override string ToString() { return this.Id.ToString(StringDecoder.LookupString(-1118840848)); }
 
@@ -216,7 +216,7 @@ public sealed class VariantPiece :PlacedPiece {
 	/// always uses the Primary slot.
 	/// </summary>
 	public MeshData SelectCurrentVariant() {
-		return this.SelectVariant(AppContext.GetInstance().GetSession().GetItemVariant(), SlotIndex.Primary);
+		return this.SelectVariant(AppContext.GetInstance().GetSession().GetVariant(), SlotIndex.Primary);
 	}
 }
 

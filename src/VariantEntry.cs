@@ -1,6 +1,6 @@
 using System;
 using OpenTK;
-using Dilmun.Data;
+using Fendavio.Data;
 
 /// <summary>
 /// キャラクター複合
@@ -36,6 +36,6 @@ public sealed class VariantEntry : PlacedPiece
     {
         // Picks the mesh using the session's current variant, so the result can change between
         // calls.
-        return SelectVariant(AppContext.GetInstance().GetSession().GetItemVariant());
+        return SelectVariant(AppContext.GetInstance().GetSession().GetVariant());
     }
 }

@@ -18,7 +18,7 @@ public sealed class ViewProjectionSet
 
 	public Matrix4 GetTransform()
 	{
-		return GetTransform(AppContext.GetInstance().GetSession().GetRate());
+		return GetTransform(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
 	public Matrix4 GetTransform(ItemVariant ht)
@@ -29,7 +29,7 @@ public sealed class ViewProjectionSet
 
 	public int GetVertexCount()
 	{
-		return GetVertexCount(AppContext.GetInstance().GetSession().GetRate());
+		return GetVertexCount(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
 	public int GetVertexCount(ItemVariant ht)
@@ -39,7 +39,7 @@ public sealed class ViewProjectionSet
 
 	public Vector3[] GetVertices()
 	{
-		return GetVertices(AppContext.GetInstance().GetSession().GetRate());
+		return GetVertices(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
 	public Vector3[] GetVertices(ItemVariant ht)

@@ -86,7 +86,7 @@ public sealed class ViewerOptionsForm : Form
 
 		// Registers RaiseSelectionChanged with the map so that a change there reapplies the
 		// current model selection in this form.
-		AppContext.Map.bpq(new AppContext.WorldMap.IndexCallback(this.RaiseSelectionChanged));
+		AppContext.Map.bpq(new AppContext.WorldMap.IndexCallback(areaId => this.RaiseSelectionChanged()));
 
 		this.UpdateLabels();
 
@@ -94,7 +94,7 @@ public sealed class ViewerOptionsForm : Form
 
 		// Keeps only the first level id seen for each column, so a later level sharing a column
 		// never replaces it in the lookup.
-		foreach (KeyValuePair<int, NameLookup> entry in Levels.cmf())
+		foreach (KeyValuePair<int, NameLookup> entry in Levels.GetAll())
 		{
 			if (this.levelIdsByColumn.ContainsKey(entry.Value.Column) == false)
 			{
@@ -107,10 +107,10 @@ public sealed class ViewerOptionsForm : Form
 		// Dictionary.Add would throw on them.
 		foreach (KeyValuePair<int, PlacedPiece> item in ResourceCache.Entries)
 		{
-			if (item.Value?.Texture != null && this.modelsByCode.ContainsKey(item.Value.Texture.awu()) == false)
+			if (item.Value?.Texture != null && this.modelsByCode.ContainsKey(item.Value.Texture.GetSize()) == false)
 			{
-				this.modelsByCode.Add(item.Value.Texture.awu(), item.Value.Texture);
-				this.pieceIdsByModel.Add(item.Value.Texture.awu(), item.Value.Id);
+				this.modelsByCode.Add(item.Value.Texture.GetSize(), item.Value.Texture);
+				this.pieceIdsByModel.Add(item.Value.Texture.GetSize(), item.Value.Id);
 			}
 
 			// A VariantEntry adds its primary and secondary variants, and a VariantPiece adds all
@@ -121,18 +121,18 @@ public sealed class ViewerOptionsForm : Form
 
 				MeshData primaryModel = variantEntry.SelectVariant(ItemVariant.Primary);
 
-				if (primaryModel != null && this.modelsByCode.ContainsKey(primaryModel.awu()) == false)
+				if (primaryModel != null && this.modelsByCode.ContainsKey(primaryModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(primaryModel.awu(), primaryModel);
-					this.pieceIdsByModel.Add(primaryModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(primaryModel.GetSize(), primaryModel);
+					this.pieceIdsByModel.Add(primaryModel.GetSize(), item.Value.Id);
 				}
 
 				MeshData secondaryModel = variantEntry.SelectVariant(ItemVariant.Secondary);
 
-				if (secondaryModel != null && this.modelsByCode.ContainsKey(secondaryModel.awu()) == false)
+				if (secondaryModel != null && this.modelsByCode.ContainsKey(secondaryModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(secondaryModel.awu(), secondaryModel);
-					this.pieceIdsByModel.Add(secondaryModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(secondaryModel.GetSize(), secondaryModel);
+					this.pieceIdsByModel.Add(secondaryModel.GetSize(), item.Value.Id);
 				}
 			}
 			else if ((object)item.Value is VariantPiece)
@@ -141,34 +141,34 @@ public sealed class ViewerOptionsForm : Form
 
 				MeshData primaryFirstModel = variantPiece.SelectVariant(ItemVariant.Primary, SlotIndex.First);
 
-				if (primaryFirstModel != null && this.modelsByCode.ContainsKey(primaryFirstModel.awu()) == false)
+				if (primaryFirstModel != null && this.modelsByCode.ContainsKey(primaryFirstModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(primaryFirstModel.awu(), primaryFirstModel);
-					this.pieceIdsByModel.Add(primaryFirstModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(primaryFirstModel.GetSize(), primaryFirstModel);
+					this.pieceIdsByModel.Add(primaryFirstModel.GetSize(), item.Value.Id);
 				}
 
 				MeshData primarySecondModel = variantPiece.SelectVariant(ItemVariant.Primary, SlotIndex.Second);
 
-				if (primarySecondModel != null && this.modelsByCode.ContainsKey(primarySecondModel.awu()) == false)
+				if (primarySecondModel != null && this.modelsByCode.ContainsKey(primarySecondModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(primarySecondModel.awu(), primarySecondModel);
-					this.pieceIdsByModel.Add(primarySecondModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(primarySecondModel.GetSize(), primarySecondModel);
+					this.pieceIdsByModel.Add(primarySecondModel.GetSize(), item.Value.Id);
 				}
 
 				MeshData secondaryFirstModel = variantPiece.SelectVariant(ItemVariant.Secondary, SlotIndex.First);
 
-				if (secondaryFirstModel != null && this.modelsByCode.ContainsKey(secondaryFirstModel.awu()) == false)
+				if (secondaryFirstModel != null && this.modelsByCode.ContainsKey(secondaryFirstModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(secondaryFirstModel.awu(), secondaryFirstModel);
-					this.pieceIdsByModel.Add(secondaryFirstModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(secondaryFirstModel.GetSize(), secondaryFirstModel);
+					this.pieceIdsByModel.Add(secondaryFirstModel.GetSize(), item.Value.Id);
 				}
 
 				MeshData secondarySecondModel = variantPiece.SelectVariant(ItemVariant.Secondary, SlotIndex.Second);
 
-				if (secondarySecondModel != null && this.modelsByCode.ContainsKey(secondarySecondModel.awu()) == false)
+				if (secondarySecondModel != null && this.modelsByCode.ContainsKey(secondarySecondModel.GetSize()) == false)
 				{
-					this.modelsByCode.Add(secondarySecondModel.awu(), secondarySecondModel);
-					this.pieceIdsByModel.Add(secondarySecondModel.awu(), item.Value.Id);
+					this.modelsByCode.Add(secondarySecondModel.GetSize(), secondarySecondModel);
+					this.pieceIdsByModel.Add(secondarySecondModel.GetSize(), item.Value.Id);
 				}
 			}
 		}
@@ -200,7 +200,7 @@ public sealed class ViewerOptionsForm : Form
 				}
 				else if (this.levelIdsByColumn.TryGetValue(code, out id))
 				{
-					codes[index] += "\t(" + Levels.cmf()[id].GetName() + ")";
+					codes[index] += "\t(" + Levels.GetAll()[id].GetName() + ")";
 
 					// Code 51001 becomes the initial selection. If it is absent, defaultCode stays
 					// empty and SelectedItem matches no item.
@@ -222,9 +222,9 @@ public sealed class ViewerOptionsForm : Form
 
 		this.unitComboBox.DataSource = this.viewer.LongCodes.ToArray();
 
-		this.unitComboBox.SelectedItem = AppContext.GetInstance().GetState().bff.ToString();
+		this.unitComboBox.SelectedItem = AppContext.GetInstance().GetState().FrameRateLimit.ToString();
 
-		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().ben;
+		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().DeviceType;
 
 		// Cleared before LoadSettings because LoadSettings manages the flag itself and clears it
 		// again when it finishes.
@@ -303,16 +303,16 @@ public sealed class ViewerOptionsForm : Form
 		{
 			if (this.modelsByCode.TryGetValue(code, out model) == true)
 			{
-				ResourceCache.PrimarySprite.bdi.bgv(out animation);
-				animationNames = ResourceCache.PrimarySprite.bdi.cnn();
+				ResourceCache.PrimarySprite.Definition2.TryGetAnyMotion(out animation);
+				animationNames = ResourceCache.PrimarySprite.Definition2.BuildDebugNames();
 			}
 		}
 		else if ((code >= 53000 && code < 54000) || (code >= 54500 && code < 55000))
 		{
 			if (this.modelsByCode.TryGetValue(code, out model) == true)
 			{
-				ResourceCache.SecondarySprite.bdi.bgv(out animation);
-				animationNames = ResourceCache.SecondarySprite.bdi.cnn();
+				ResourceCache.SecondarySprite.Definition2.TryGetAnyMotion(out animation);
+				animationNames = ResourceCache.SecondarySprite.Definition2.BuildDebugNames();
 			}
 		}
 		else if (code >= 55000 && code < 57000)
@@ -327,14 +327,14 @@ public sealed class ViewerOptionsForm : Form
 			if (ResourceCache.TryGetTexture(code, out handle, false) == true)
 			{
 				model = handle.Texture;
-				animation = handle.bgw;
+				animation = handle.Animation;
 				animationNames = new string[] { "peace_stand_1" };
 			}
 		}
 
 		// The pair is replaced even when lookup failed, so the registry can end up holding a null
 		// model and a null animation.
-		AppContext.Map.Registry.bnw = new AppContext.ItemGroup(model, animation);
+		AppContext.Map.Registry.Owner = new AppContext.ItemGroup(model, animation);
 
 		// Without an animation the motion list is disabled, and its previous contents are left in
 		// place.
@@ -366,13 +366,13 @@ public sealed class ViewerOptionsForm : Form
 
 		// The tint and camera are saved before being overwritten, so that DisablePreview can put
 		// them back. The value from cpb is saved as well, but DisablePreview does not restore it.
-		this.savedCamera.ps = AppContext.Map.cpb();
-		this.savedCamera.pr = this.viewer.ViewState.Tint;
-		this.savedCamera.pq = this.viewer.ViewState.Camera;
+		this.savedCamera.Position = AppContext.Map.Position;
+		this.savedCamera.Scale = this.viewer.ViewState.Tint;
+		this.savedCamera.Geometry = this.viewer.ViewState.Camera;
 
 		this.viewer.ViewState.SetCaptureMouse(true);
 
-		this.viewer.PendingAction = AlreLia.ActionRequest.Update;
+		this.viewer.PendingAction = AlreLia.ActionRequest.Pause;
 
 		this.viewer.StageLayers = null;
 
@@ -395,7 +395,7 @@ public sealed class ViewerOptionsForm : Form
 
 		this.viewer.ViewState.SetCaptureMouse(false);
 
-		this.viewer.PendingAction = AlreLia.ActionRequest.FreeCamera;
+		this.viewer.PendingAction = AlreLia.ActionRequest.Resume;
 
 		this.viewer.StageLayers = null;
 
@@ -404,8 +404,8 @@ public sealed class ViewerOptionsForm : Form
 		// back to the view state.
 		this.autoRefreshCheck.Checked = true;
 
-		this.viewer.ViewState.Tint = this.savedCamera.pr;
-		this.viewer.ViewState.Camera = this.savedCamera.pq;
+		this.viewer.ViewState.Tint = this.savedCamera.Scale;
+		this.viewer.ViewState.Camera = this.savedCamera.Geometry;
 	}
 
 	/// <summary>
@@ -420,18 +420,18 @@ public sealed class ViewerOptionsForm : Form
 		this.unitSizeCheck.Checked = state.GetInitialized();
 		this.unitAmplifyCheck.Checked = state.IsVisible;
 		this.simplifiedUnitCheck.Checked = state.IsLocked;
-		this.itemSlotCheck.Checked = AppContext.GetInstance().GetState().bez;
-		this.masteringCheck.Checked = AppContext.GetInstance().GetState().bfa;
-		this.shadowsCheck.Checked = AppContext.GetInstance().GetState().bet;
-		this.showHudCheck.Checked = AppContext.GetInstance().GetState().bey;
+		this.itemSlotCheck.Checked = AppContext.GetInstance().GetState().ShowTooltips;
+		this.masteringCheck.Checked = AppContext.GetInstance().GetState().SmoothCamera;
+		this.shadowsCheck.Checked = AppContext.GetInstance().GetState().Antialias;
+		this.showHudCheck.Checked = AppContext.GetInstance().GetState().VSync;
 
 		// The stored rate is shown as "x" followed by the number. Any value that is not among the
 		// combo items falls back to "x0".
-		string attackRate = "x" + AppContext.GetInstance().GetState().bew.ToString();
+		string attackRate = "x" + AppContext.GetInstance().GetState().TextureQuality.ToString();
 
 		if (this.attackRateCombo.Items.Contains(attackRate))
 		{
-			this.attackRateCombo.SelectedItem = "x" + AppContext.GetInstance().GetState().bew.ToString();
+			this.attackRateCombo.SelectedItem = "x" + AppContext.GetInstance().GetState().TextureQuality.ToString();
 		}
 		else
 		{
@@ -439,21 +439,21 @@ public sealed class ViewerOptionsForm : Form
 			this.attackRateCombo.SelectedItem = "x0";
 		}
 
-		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().ben;
-		this.lightCombo.SelectedItem = AppContext.GetInstance().GetState().bep;
+		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().DeviceType;
+		this.lightCombo.SelectedItem = AppContext.GetInstance().GetState().Culture;
 
 		// Maps the enum to the localized combo text. Values other than these three leave the
 		// selection unchanged.
-		switch (AppContext.GetInstance().GetState().bex)
+		switch (AppContext.GetInstance().GetState().ShadingQuality)
 		{
 			case RenderQuality.Low:
-				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.car["s208"].cbi();
+				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.Entries["s208"].GetText();
 				break;
 			case RenderQuality.Medium:
-				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.car["s209"].cbi();
+				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.Entries["s209"].GetText();
 				break;
 			case RenderQuality.High:
-				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.car["s210"].cbi();
+				this.cameraPatternCombo.SelectedItem = AppContext.GetInstance().Localization.Entries["s210"].GetText();
 				break;
 		}
 
@@ -476,7 +476,7 @@ public sealed class ViewerOptionsForm : Form
 
 		viewState.SetInitialized(this.unitSizeCheck.Checked);
 		viewState.IsVisible = this.unitAmplifyCheck.Checked;
-		viewState.ahx = this.showHelpersCheck.Checked;
+		viewState.SetShowHelpers(this.showHelpersCheck.Checked);
 		viewState.IsLocked = this.simplifiedUnitCheck.Checked;
 		viewState.SetUseDepthTest(this.autoRefreshCheck.Checked);
 
@@ -498,61 +498,63 @@ public sealed class ViewerOptionsForm : Form
 
 		ViewerState viewState = this.viewer.ViewState;
 
-		AppContext.GetInstance().GetState().bfa = this.masteringCheck.Checked;
+		AppContext.GetInstance().GetState().SmoothCamera = this.masteringCheck.Checked;
 
 		// The shadows value is stored only while the view state is active. Otherwise the check box
 		// change is ignored.
 		if (viewState.IsActive == true)
 		{
-			AppContext.GetInstance().GetState().bet = this.shadowsCheck.Checked;
+			AppContext.GetInstance().GetState().Antialias = this.shadowsCheck.Checked;
 		}
 
-		AppContext.GetInstance().GetState().bez = this.itemSlotCheck.Checked;
+		AppContext.GetInstance().GetState().ShowTooltips = this.itemSlotCheck.Checked;
 
 		// VSync is toggled only when the HUD check actually differs from the stored value, so a
 		// repeat event does not flip it back.
-		if (AppContext.GetInstance().GetState().bey != this.showHudCheck.Checked)
+		if (AppContext.GetInstance().GetState().VSync != this.showHudCheck.Checked)
 		{
 			this.viewer.ToggleVSync();
 		}
 
-		AppContext.GetInstance().GetState().bey = this.showHudCheck.Checked;
+		AppContext.GetInstance().GetState().VSync = this.showHudCheck.Checked;
 
 		string masteringVersion = (string)this.masteringCombo.SelectedItem;
 
 		// A change of version also relabels this form, resets caches and rebuilds the option and
 		// command menu texts from the localization tables.
-		if (AppContext.GetInstance().GetState().ben != masteringVersion)
+		if (AppContext.GetInstance().GetState().DeviceType != masteringVersion)
 		{
-			AppContext.GetInstance().GetState().ben = (string)this.masteringCombo.SelectedItem;
+			AppContext.GetInstance().GetState().DeviceType = (string)this.masteringCombo.SelectedItem;
 
 			this.UpdateLabels();
 
-			this.viewer.DebugPanel.alk();
+			this.viewer.DebugPanel.RefreshText();
 			this.viewer.ResetCaches();
 
-			for (int index = 0; index < AppContext.Panels[PanelId.OptionMenu].Options.Length; index++)
+			for (int index = 0; index < AppContext.Panels[PanelId.Equipment].Options.Length; index++)
 			{
-				AppContext.Panels[PanelId.OptionMenu].Options[index] = AppContext.GetInstance().Localization.cas[index.ToString()].cbi();
+				AppContext.Panels[PanelId.Equipment].Options[index] = AppContext.GetInstance().Localization.cas[index.ToString()].GetText();
 			}
 
-			AppContext.Panels[PanelId.CommandMenu].Title = AppContext.GetInstance().Localization.car["s216"].cbi();
+			AppContext.Panels[PanelId.DebugInfo].Title = AppContext.GetInstance().Localization.Entries["s216"].GetText();
 
-			AppContext.Panels[PanelId.CommandMenu].Options = new string[] { AppContext.GetInstance().Localization.cat[1.ToString()].cbi(), AppContext.GetInstance().Localization.cat[2.ToString()].cbi(),
-			AppContext.GetInstance().Localization.cat[3.ToString()].cbi(), AppContext.GetInstance().Localization.cat[6.ToString()].cbi(), AppContext.GetInstance().Localization.cat[17.ToString()].cbi(),
-			AppContext.GetInstance().Localization.cat[16.ToString()].cbi(), AppContext.GetInstance().Localization.cat[13.ToString()].cbi(), AppContext.GetInstance().Localization.cat[14.ToString()].cbi() };
+			AppContext.Panels[PanelId.DebugInfo].Options = new string[] { AppContext.GetInstance().Localization.cat[1.ToString()].GetText(), AppContext.GetInstance().Localization.cat[2.ToString()].GetText(),
+			AppContext.GetInstance().Localization.cat[3.ToString()].GetText(), AppContext.GetInstance().Localization.cat[6.ToString()].GetText(), AppContext.GetInstance().Localization.cat[17.ToString()].GetText(),
+			AppContext.GetInstance().Localization.cat[16.ToString()].GetText(), AppContext.GetInstance().Localization.cat[13.ToString()].GetText(), AppContext.GetInstance().Localization.cat[14.ToString()].GetText() };
+
+			AppContext.GetInstance().Localization.cav();
 		}
 
-		// Every placed piece and placed item runs brh again after a change to the calculation
+		// Every placed piece and placed item runs BuildText again after a change to the calculation
 		// settings.
 		foreach (CursorState cursorState in ((PlacementScreen)(object)AppContext.Panels[PanelId.Placement]).pieces)
 		{
-			cursorState.Unit.brh();
+			cursorState.Unit.BuildText();
 		}
 
 		foreach (CursorState cursorState in ((ItemPlacementScene)(object)AppContext.Panels[PanelId.ItemPlacement]).PlacedItems)
 		{
-			cursorState.Unit.brh();
+			cursorState.Unit.BuildText();
 		}
 
 		int attackRate = 0;
@@ -578,28 +580,28 @@ public sealed class ViewerOptionsForm : Form
 				break;
 		}
 
-		AppContext.GetInstance().GetState().bew = attackRate;
+		AppContext.GetInstance().GetState().TextureQuality = attackRate;
 
 		int quality = 0;
 
 		// Quality is found by comparing against localized text, so it depends on UpdateLabels
 		// having filled the combo in the same language. Text that matches none of them stores Low.
-		if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.car["s208"].cbi())
+		if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s208"].GetText())
 		{
 			quality = 0;
 		}
-		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.car["s209"].cbi())
+		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s209"].GetText())
 		{
 			quality = 1;
 		}
-		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.car["s210"].cbi())
+		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s210"].GetText())
 		{
 			quality = 2;
 		}
 
-		AppContext.GetInstance().GetState().bex = (RenderQuality)quality;
+		AppContext.GetInstance().GetState().ShadingQuality = (RenderQuality)quality;
 
-		AppContext.GetInstance().GetState().bep = (string)lightCombo.SelectedItem;
+		AppContext.GetInstance().GetState().Culture = (string)lightCombo.SelectedItem;
 	}
 
 	/// <summary>
@@ -660,7 +662,7 @@ public sealed class ViewerOptionsForm : Form
 		// Closing is cancelled and the form is hidden instead, so this instance and its state are
 		// kept for reuse.
 		e.Cancel = true;
-		AppContext.Panels[PanelId.Preview].SetEnabled(false);
+		AppContext.Panels[PanelId.BlockTargeting].SetEnabled(false);
 		this.Hide();
 	}
 
@@ -692,11 +694,11 @@ public sealed class ViewerOptionsForm : Form
 			// secondary ranges, uses the secondary sprite.
 			if ((code >= 52000 && code < 53000) || (code >= 54000 && code < 54500))
 			{
-				ResourceCache.PrimarySprite.bdi.bgv(weaponType, motionType, frame, out animation);
+				ResourceCache.PrimarySprite.Definition2.TryGetMotion(weaponType, motionType, frame, out animation);
 			}
 			else
 			{
-				ResourceCache.SecondarySprite.bdi.bgv(weaponType, motionType, frame, out animation);
+				ResourceCache.SecondarySprite.Definition2.TryGetMotion(weaponType, motionType, frame, out animation);
 			}
 		}
 		else if (parts.Length == 2)
@@ -704,7 +706,7 @@ public sealed class ViewerOptionsForm : Form
 			int levelId;
 			// The stage object is found again through the mesh code of the model currently in the
 			// registry.
-			this.levelIdsByColumn.TryGetValue(AppContext.Map.Registry.bnw.Definition.awu(), out levelId);
+			this.levelIdsByColumn.TryGetValue(AppContext.Map.Registry.Owner.Definition.GetSize(), out levelId);
 
 			StageObject stageObject;
 			ResourceCache.TryGetPage(levelId, out stageObject);
@@ -721,7 +723,7 @@ public sealed class ViewerOptionsForm : Form
 
 		// Keeps the current model and replaces only its animation. In the three-part and two-part
 		// cases, animation stays null if the lookup produced nothing.
-		AppContext.Map.Registry.bnw = new AppContext.ItemGroup(AppContext.Map.Registry.bnw.Definition, animation);
+		AppContext.Map.Registry.Owner = new AppContext.ItemGroup(AppContext.Map.Registry.Owner.Definition, animation);
 	}
 
 	/// <summary>
@@ -756,7 +758,7 @@ public sealed class ViewerOptionsForm : Form
 				}
 				else if (this.levelIdsByColumn.TryGetValue(code, out id))
 				{
-					text += "\t(" + Levels.cmf()[id].GetName() + ")";
+					text += "\t(" + Levels.GetAll()[id].GetName() + ")";
 					this.modelComboBox.Text = text;
 				}
 
@@ -768,7 +770,7 @@ public sealed class ViewerOptionsForm : Form
 	/// <summary>
 	/// 폼에 키보드 버튼이 눌러졌을 때 발생되는 이벤트입니다.
 	/// </summary>
-	private void OnModelComboKeyPress(object sender, KeyPressEventArgs e)
+	private void OnModelComboKeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 	{
 		// Marks Enter and Escape as handled so the combo box does not beep.
 		if (e.KeyChar == '\r' || e.KeyChar == 27)
@@ -865,46 +867,46 @@ public sealed class ViewerOptionsForm : Form
 	/// </summary>
 	public void UpdateLabels()
 	{
-		this.Text = AppContext.GetInstance().Localization.car["s217"].cbi();
+		this.Text = AppContext.GetInstance().Localization.Entries["s217"].GetText();
 
-		this.gameGroup.Text = AppContext.GetInstance().Localization.car["s202"].cbi();
-		this.speedLabel.Text = AppContext.GetInstance().Localization.car["s198"].cbi();
-		this.stageApplyButton.Text = AppContext.GetInstance().Localization.car["s203"].cbi();
-		this.modelMotionGroup.Text = AppContext.GetInstance().Localization.car["s218"].cbi();
-		this.applyButton.Text = AppContext.GetInstance().Localization.car["s204"].cbi();
-		this.showHelpersCheck.Text = AppContext.GetInstance().Localization.car["s205"].cbi();
+		this.gameGroup.Text = AppContext.GetInstance().Localization.Entries["s202"].GetText();
+		this.speedLabel.Text = AppContext.GetInstance().Localization.Entries["s198"].GetText();
+		this.stageApplyButton.Text = AppContext.GetInstance().Localization.Entries["s203"].GetText();
+		this.modelMotionGroup.Text = AppContext.GetInstance().Localization.Entries["s218"].GetText();
+		this.applyButton.Text = AppContext.GetInstance().Localization.Entries["s204"].GetText();
+		this.showHelpersCheck.Text = AppContext.GetInstance().Localization.Entries["s205"].GetText();
 
-		this.animationLabel.Text = AppContext.GetInstance().Localization.car["s212"].cbi();
+		this.animationLabel.Text = AppContext.GetInstance().Localization.Entries["s212"].GetText();
 
-		this.boardGroup.Text = AppContext.GetInstance().Localization.car["s211"].cbi();
-		this.unitSizeCheck.Text = AppContext.GetInstance().Localization.car["s199"].cbi();
-		this.unitAmplifyCheck.Text = AppContext.GetInstance().Localization.car["s200"].cbi();
-		this.simplifiedUnitCheck.Text = AppContext.GetInstance().Localization.car["s201"].cbi();
-		this.captureButton.Text = AppContext.GetInstance().Localization.car["s206"].cbi();
-		this.autoRefreshCheck.Text = AppContext.GetInstance().Localization.car["s207"].cbi();
+		this.boardGroup.Text = AppContext.GetInstance().Localization.Entries["s211"].GetText();
+		this.unitSizeCheck.Text = AppContext.GetInstance().Localization.Entries["s199"].GetText();
+		this.unitAmplifyCheck.Text = AppContext.GetInstance().Localization.Entries["s200"].GetText();
+		this.simplifiedUnitCheck.Text = AppContext.GetInstance().Localization.Entries["s201"].GetText();
+		this.captureButton.Text = AppContext.GetInstance().Localization.Entries["s206"].GetText();
+		this.autoRefreshCheck.Text = AppContext.GetInstance().Localization.Entries["s207"].GetText();
 
-		this.statusGroup.Text = AppContext.GetInstance().Localization.car["s214"].cbi();
-		this.itemSlotCheck.Text = AppContext.GetInstance().Localization.car["s221"].cbi();
-		this.masteringCheck.Text = AppContext.GetInstance().Localization.car["s222"].cbi();
-		this.shadowsCheck.Text = AppContext.GetInstance().Localization.car["s219"].cbi();
-		this.showHudCheck.Text = AppContext.GetInstance().Localization.car["s220"].cbi();
+		this.statusGroup.Text = AppContext.GetInstance().Localization.Entries["s214"].GetText();
+		this.itemSlotCheck.Text = AppContext.GetInstance().Localization.Entries["s221"].GetText();
+		this.masteringCheck.Text = AppContext.GetInstance().Localization.Entries["s222"].GetText();
+		this.shadowsCheck.Text = AppContext.GetInstance().Localization.Entries["s219"].GetText();
+		this.showHudCheck.Text = AppContext.GetInstance().Localization.Entries["s220"].GetText();
 
-		this.attackRateLabel.Text = AppContext.GetInstance().Localization.car["s223"].cbi();
+		this.attackRateLabel.Text = AppContext.GetInstance().Localization.Entries["s223"].GetText();
 
-		this.masteringLabel.Text = AppContext.GetInstance().Localization.car["s213"].cbi();
+		this.masteringLabel.Text = AppContext.GetInstance().Localization.Entries["s213"].GetText();
 
-		this.lightLabel.Text = AppContext.GetInstance().Localization.car["s215"].cbi();
+		this.lightLabel.Text = AppContext.GetInstance().Localization.Entries["s215"].GetText();
 
 		// 광원 투영각도
-		this.cameraPatternLabel.Text = AppContext.GetInstance().Localization.car["s216"].cbi();
+		this.cameraPatternLabel.Text = AppContext.GetInstance().Localization.Entries["s216"].GetText();
 
 		// These three items are replaced in place, so the combo must keep exactly these positions
 		// for the quality mapping to line up.
-		this.cameraPatternCombo.Items[0] = AppContext.GetInstance().Localization.car["s208"].cbi();
-		this.cameraPatternCombo.Items[1] = AppContext.GetInstance().Localization.car["s209"].cbi();
-		this.cameraPatternCombo.Items[2] = AppContext.GetInstance().Localization.car["s210"].cbi();
+		this.cameraPatternCombo.Items[0] = AppContext.GetInstance().Localization.Entries["s208"].GetText();
+		this.cameraPatternCombo.Items[1] = AppContext.GetInstance().Localization.Entries["s209"].GetText();
+		this.cameraPatternCombo.Items[2] = AppContext.GetInstance().Localization.Entries["s210"].GetText();
 
-		this.noticeLabel.Text = AppContext.GetInstance().Localization.car["s224"].cbi();
+		this.noticeLabel.Text = AppContext.GetInstance().Localization.Entries["s224"].GetText();
 	}
 
 	/// <summary>

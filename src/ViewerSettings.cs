@@ -86,7 +86,7 @@ public sealed class ViewerSettings
 		// one reported decides the defaults.
 		foreach (ManagementObject manageObject in manageCollection)
 		{
-			Logger.GetInstance().Write(Logger.LogLevel.Comment, "Config", string.Format("Graphic card detected: {0}", manageObject["Name"].ToString()), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118857369), 69);
+			Logger.GetInstance().Write(Logger.LogLevel.Message, "Config", string.Format("Graphic card detected: {0}", manageObject["Name"].ToString()), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118857369), 69);
 
 			display = manageObject["Name"].ToString();
 		}

@@ -2,13 +2,13 @@ using System.Collections;
 using System.Collections.Generic;
 using Fendavio;
 using OpenTK;
-using Dilmun.Utl;
+using static Fendavio.Utl;
 
 /// <summary>
 /// Holds the viewer's camera, display switches, selection indices and the OpenGL texture and
 /// display-list caches.
 /// </summary>
-public sealed class ViewerState
+public sealed partial class ViewerState
 {
 	public Fendavio.AlreLia Viewer;
 

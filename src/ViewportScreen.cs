@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using Fendavio.Utl;
+using static Fendavio.Utl;
 
 /// <summary>
 /// Base for a screen that lays itself out inside the window and passes mouse input to its visible
@@ -157,6 +157,15 @@ public class ViewportScreen
     }
 
     /// <summary>
+    /// Called by Localization.cav() after the language is applied; panels that show localized
+    /// texts override it to take them again.
+    /// </summary>
+    public virtual void OnTranslationApplied()
+    {
+
+    }
+
+    /// <summary>
     /// Clip scales come from the base size, not the window, so they stay fixed while the window
     /// changes. Zoom is relative to a 600-pixel-high window.
     /// </summary>
@@ -187,7 +196,7 @@ public class ViewportScreen
 
         // With Left set, Right is ignored, and with Bottom set, Top is ignored. If neither of a
         // pair is set, that axis stays at 0.
-        if (this.Anchoring == AnchorMode.Anchored)
+        if (this.Anchoring == AnchorMode.Relative)
         {
             int anchorX = 0;
             int anchorY = 0;
@@ -240,7 +249,7 @@ public class ViewportScreen
         // Items resize last so they can read the ContentBounds and scales computed above.
         foreach (UiElement iDraw in this.Items)
         {
-            iDraw.OnResize();
+            iDraw.OnUpdate();
         }
 
     }

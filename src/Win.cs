@@ -112,7 +112,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         {
             // The action button closes this panel; the cancel button's caption matches no branch,
             // so it does nothing here.
-            AppContext.MainPanel.HidePanel(PanelId.ItemList);
+            AppContext.MainPanel.ClosePanel(PanelId.ItemList);
         }
         else if (caption == StringDecoder.LookupString(-1118857876))
         {
@@ -136,7 +136,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         SetSelectedIndex(0);
         AppContext.MainPanel.ShowPanel(PanelId.Placement);
         // Throws KeyNotFoundException if key is not a known option.
-        EntityTallies = AppContext.GetInstance().GetOptions()[key].CollectItems(AppContext.GetInstance().GetSession().GetActivePlayer());
+        EntityTallies = AppContext.GetInstance().GetOptions()[key].CollectItems(AppContext.GetInstance().GetSession().GetVariant());
     }
     public override void OnEnter()
     {
@@ -144,7 +144,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         SetSelectedIndex(0);
         // Throws if the stored key is not a known option, including the empty key set by the
         // constructor.
-        EntityTallies = AppContext.GetInstance().GetOptions()[GetSelectedKey()].CollectItems(AppContext.GetInstance().GetSession().GetActivePlayer());
+        EntityTallies = AppContext.GetInstance().GetOptions()[GetSelectedKey()].CollectItems(AppContext.GetInstance().GetSession().GetVariant());
     }
     public override void HandleMouseMove(MouseButtons buttons, Point location, int dx, int dy)
     {
@@ -270,12 +270,12 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
             dy = 88;
 
         Utl.TextBuilder lc = new Utl.TextBuilder();
-        lc.SetForegroundColour(new Vector4(1f, 1f, 1f, 1f));
-        lc.SetBackgroundColour(new Vector4(0f, 0f, 0f, 1f));
-        lc.SetScale((int)(9f * Zoom));
+        lc.SetColor(new Vector4(1f, 1f, 1f, 1f));
+        lc.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
+        lc.SetFontSize((int)(9f * Zoom));
         float width = ContentBounds.Width / 2f, height = ContentBounds.Height / 2f;
-        lc.SetOriginX(1f / width);
-        lc.SetOriginY(1f / height);
+        lc.SetScaleX(1f / width);
+        lc.SetScaleY(1f / height);
 
         ItemTooltip tally;
         for (; row < _numRows && EntityTallies.Count > GetSelectedIndex() + i; row++)
@@ -334,7 +334,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
             Utl.DrawText(AppContext.GetInstance().Localization.Texts[StringDecoder.LookupString(-1118857908)].GetText(), lc, state.Textures);
             lc.Position = new Vector3(-1f + (int)(164f * Zoom) / width, 1f - (int)((105 + 34 * row) * Zoom) / height, 0f);
             lc.SetAlignment(Utl.TextAlignment.Right);
-            Utl.DrawTextLine(tally.SlotIndex.ToString(), lc, state.Textures);
+            Utl.DrawText(tally.Quantity.ToString(), lc, state.Textures);
         }
 
         // Reached with -1 only when no rows were drawn, i.e. the list is empty.
@@ -369,11 +369,11 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         GL.End();
 
         lc.Position = new Vector3(-1f + 290f * Zoom / width, 1f - 280f * Zoom / height, 0f);
-        lc.SetScale((int)(9f * Zoom));
+        lc.SetFontSize((int)(9f * Zoom));
         lc.SetAlignment(Utl.TextAlignment.Right);
-        Utl.DrawTextLine(selected.SlotIndex.ToString(), lc, state.Textures);
+        Utl.DrawText(selected.Quantity.ToString(), lc, state.Textures);
     }
-    public MouseSelectionHandler.LabelLayout ComputeAnchor(CursorState cursor, float scaleX, float scaleY)
+    public MouseSelectionHandler.LabelLayout GetLabelLayout(CursorState cursor, float scaleX, float scaleY)
     {
         return new MouseSelectionHandler.LabelLayout(-1f + 230f * Zoom * scaleX, 1f - cursor.bounds.Y * Zoom * scaleY, Utl.DropResult.Valid);
     }
@@ -381,7 +381,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
     /// Fills at most results[0], so callers must pass an array of length 1 or more; returns the
     /// number of hits, 0 or 1.
     /// </summary>
-    int IPieceHighlighter.HitTest(Point point, CursorState[] results)
+    int IPieceHighlighter.FindPiecesAt(Point point, CursorState[] results)
     {
         if (_table.Contains(point))
         {
@@ -390,7 +390,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
             {
                 ItemTooltip a = EntityTallies[GetSelectedIndex() + r];
                 results[0] = new CursorState(a);
-                // Bounds are placed one row lower than the hit row ((r + 1) * 34); ComputeAnchor
+                // Bounds are placed one row lower than the hit row ((r + 1) * 34); GetLabelLayout
                 // uses bounds.Y for the label height.
                 results[0].bounds = new Rectangle(_table.X, _table.Y + (r + 1) * 34, 158, 34);
                 return 1;
@@ -408,7 +408,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
 /// Four 32 px slots side by side; only equippable pieces can be assigned, and a slot can be cleared
 /// by clicking it with nothing selected.
 /// </summary>
-public sealed class EquipmentBar : DialogScreen, IPieceHighlighter
+public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
 {
     private Slot firstSlot = new Slot(StringDecoder.LookupString(-1118857903), new Rectangle(5, 0, 32, 32));
     private Slot secondSlot = new Slot(StringDecoder.LookupString(-1118857947), new Rectangle(37, 0, 32, 32));
@@ -503,7 +503,7 @@ public sealed class EquipmentBar : DialogScreen, IPieceHighlighter
             {
                 // Builds a new cursor from the selected unit, so the slot holds its own state
                 // rather than the selection handler's.
-                CursorState cursor = AppContext.MainPanel.SelectionHandler.GetSelectedUnit() != null ? new CursorState(AppContext.MainPanel.SelectionHandler.GetSelectedUnit().Unit) : null;
+                CursorState cursor = AppContext.MainPanel.Mouse.GetSelectedUnit() != null ? new CursorState(AppContext.MainPanel.Mouse.GetSelectedUnit().Unit) : null;
                 if (cursor == null)
                 {
                     Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118857983), StringDecoder.LookupString(-1118857966), StringDecoder.LookupString(-1118857775), StringDecoder.LookupString(-1118857809), 129);
@@ -569,7 +569,7 @@ public sealed class EquipmentBar : DialogScreen, IPieceHighlighter
             }
         }
     }
-    MouseSelectionHandler.LabelLayout IPieceHighlighter.ComputeAnchor(CursorState cursor, float scaleX, float scaleY)
+    MouseSelectionHandler.LabelLayout IPieceHighlighter.GetLabelLayout(CursorState cursor, float scaleX, float scaleY)
     {
         // Horizontal centre of the slot, offset by the panel's view position, e.g. bounds 37..69
         // gives 53.
@@ -577,7 +577,7 @@ public sealed class EquipmentBar : DialogScreen, IPieceHighlighter
         float _y = -1f + (int)((ViewBounds.Y + 32) * Zoom) * scaleY;
         return new MouseSelectionHandler.LabelLayout(_x, _y, Utl.DropResult.Valid);
     }
-    int IPieceHighlighter.HitTest(Point point, CursorState[] results)
+    int IPieceHighlighter.FindPiecesAt(Point point, CursorState[] results)
     {
         if (controls.Contains(point))
         {
@@ -607,7 +607,7 @@ public sealed class EquipmentBar : DialogScreen, IPieceHighlighter
         }
         return 0;
     }
-    public sealed class Slot
+    public sealed partial class Slot
     {
         public string key;
         public Rectangle bounds;

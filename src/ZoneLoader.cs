@@ -29,7 +29,7 @@ internal sealed class ZoneLoader
     /// </summary>
     internal static bool LoadZone(int id, out MapSector sector, bool preload)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Zone, out string path))
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.週別MON, out string path))
         {
             Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118833787), string.Format(StringDecoder.LookupString(-1118833770), id.ToString()), StringDecoder.LookupString(-1118834111), StringDecoder.LookupString(-1118834093), 36);
             sector = null;
@@ -69,7 +69,7 @@ internal sealed class ZoneLoader
         int num2 = array[12];
         if (num2 > 128)
             throw new IndexOutOfRangeException();
-        sector.ReserveObjects(num2);
+        sector.AllocateObjects(num2);
         for (int j = 0; j < num2; j++)
         {
             int num3 = (array[i + 1] << 8) + array[i];

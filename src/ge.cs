@@ -67,22 +67,22 @@ internal static class ResourceCache
         if (Levels.apc(2540, out primaryLookup))
         {
             PrimarySprite = new MenuItem(2540, StringDecoder.LookupString(-1118842550), null, primaryLookup.Kind, new WeaponMotionSet(primaryLookup.Row));
-            Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118842544), string.Format(StringDecoder.LookupString(-1118842591)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 67);
+            Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842544), string.Format(StringDecoder.LookupString(-1118842591)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 67);
         }
         else
         {
-            Logger.GetInstance().Write(Logger.LogLevel.aud, StringDecoder.LookupString(-1118842440), string.Format(StringDecoder.LookupString(-1118842487)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 71);
+            Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118842440), string.Format(StringDecoder.LookupString(-1118842487)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 71);
             throw new System.Collections.Generic.KeyNotFoundException();
         }
         NameLookup secondaryLookup;
         if (Levels.apc(2550, out secondaryLookup))
         {
             SecondarySprite = new MenuItem(2540, StringDecoder.LookupString(-1118842550), null, secondaryLookup.Kind, new WeaponMotionSet(secondaryLookup.Row));
-            Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118842814), string.Format(StringDecoder.LookupString(-1118842797)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 79);
+            Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842814), string.Format(StringDecoder.LookupString(-1118842797)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 79);
         }
         else
         {
-            Logger.GetInstance().Write(Logger.LogLevel.aud, StringDecoder.LookupString(-1118842866), string.Format(StringDecoder.LookupString(-1118842849)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 83);
+            Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118842866), string.Format(StringDecoder.LookupString(-1118842849)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 83);
             throw new System.Collections.Generic.KeyNotFoundException();
         }
     }
@@ -179,8 +179,8 @@ internal static class ResourceCache
             }
             catch (System.Exception ex)
             {
-                Logger.GetInstance().Write(Logger.LogLevel.aue, StringDecoder.LookupString(-1118842680), string.Format(StringDecoder.LookupString(-1118842663), (object)value.Id.ToString(StringDecoder.LookupString(-1118842046)), (object)value.Name), StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 156);
-                Logger.GetInstance().Write(Logger.LogLevel.aue, StringDecoder.LookupString(-1118842080), ex.Message, StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 157);
+                Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842680), string.Format(StringDecoder.LookupString(-1118842663), (object)value.Id.ToString(StringDecoder.LookupString(-1118842046)), (object)value.Name), StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 156);
+                Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842080), ex.Message, StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 157);
             }
             // This runs after a caught failure too, so callers must expect null values in Entries.
             dictionary.Add(value.Id, piece);
@@ -212,13 +212,13 @@ internal static class ResourceCache
                     int baseVariant;
                     // The base variant is looked up by id / 10, so ids 120 to 129 share one base.
                     // The page variant is that base plus the lookup's own variant.
-                    Levels.cmj(id / 10, out baseVariant);
+                    Levels.GetZone(id / 10, out baseVariant);
                     page = new StageObject(id, StringDecoder.LookupString(-1118842550), mesh, lookup.Kind, holder, lookup.Variant, baseVariant + lookup.Variant);
-                    Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118842063), string.Format(StringDecoder.LookupString(-1118842110), (object)id), StringDecoder.LookupString(-1118841915), StringDecoder.LookupString(-1118842389), 269);
+                    Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842063), string.Format(StringDecoder.LookupString(-1118842110), (object)id), StringDecoder.LookupString(-1118841915), StringDecoder.LookupString(-1118842389), 269);
                 }
                 catch
                 {
-                    Logger.GetInstance().Write(Logger.LogLevel.auc, StringDecoder.LookupString(-1118841892), string.Format(StringDecoder.LookupString(-1118841939), (object)id), StringDecoder.LookupString(-1118841915), StringDecoder.LookupString(-1118842389), 274);
+                    Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118841892), string.Format(StringDecoder.LookupString(-1118841939), (object)id), StringDecoder.LookupString(-1118841915), StringDecoder.LookupString(-1118842389), 274);
                     return false;
                 }
                 finally
@@ -257,11 +257,11 @@ internal static class ResourceCache
                 // differently.
                 Holder holder = Levels.apd(id, lookup.Row);
                 int baseVariant;
-                Levels.cmj(id / 10, out baseVariant);
+                Levels.GetZone(id / 10, out baseVariant);
                 page = new StageObject(id, StringDecoder.LookupString(-1118842550), mesh, lookup.Kind, holder, lookup.Variant, baseVariant + lookup.Variant);
-                Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118842063), global::System.String.Format(StringDecoder.LookupString(-1118842110), (object)id), StringDecoder.LookupString(-1118842294), StringDecoder.LookupString(-1118842389), 303);
+                Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842063), global::System.String.Format(StringDecoder.LookupString(-1118842110), (object)id), StringDecoder.LookupString(-1118842294), StringDecoder.LookupString(-1118842389), 303);
             } catch {
-                Logger.GetInstance().Write(Logger.LogLevel.auc, StringDecoder.LookupString(-1118841892), global::System.String.Format(StringDecoder.LookupString(-1118841939), (object)id), StringDecoder.LookupString(-1118842294), StringDecoder.LookupString(-1118842389), 308);
+                Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118841892), global::System.String.Format(StringDecoder.LookupString(-1118841939), (object)id), StringDecoder.LookupString(-1118842294), StringDecoder.LookupString(-1118842389), 308);
                 return false;
             } finally {
                 // The indexer alone would also add a missing key; the ContainsKey check only
@@ -318,11 +318,11 @@ internal static class ResourceCache
                 // The animation is optional. When no animation id is found, the model holds null.
                 Animation animation = Levels.apc(id, out animationId) ? AnimationLoader.LoadAnimation(animationId) : null;
                 model = new ModelHandle(id, null, mesh, animation);
-                Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118842317), string.Format(StringDecoder.LookupString(-1118842364), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 369);
+                Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842317), string.Format(StringDecoder.LookupString(-1118842364), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 369);
             }
             catch
             {
-                Logger.GetInstance().Write(Logger.LogLevel.auc, StringDecoder.LookupString(-1118842193), string.Format(StringDecoder.LookupString(-1118842192), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 374);
+                Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118842193), string.Format(StringDecoder.LookupString(-1118842192), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 374);
                 return false;
             }
             finally
@@ -352,17 +352,17 @@ internal static class ResourceCache
             {
                 if (ZoneLoader.LoadZone(id, out sector, flag))
                 {
-                    Logger.GetInstance().Write(Logger.LogLevel.auk, StringDecoder.LookupString(-1118841559), global::System.String.Format(StringDecoder.LookupString(-1118841542), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 399);
+                    Logger.GetInstance().Write(Logger.LogLevel.Debug, StringDecoder.LookupString(-1118841559), global::System.String.Format(StringDecoder.LookupString(-1118841542), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 399);
                 }
                 else
                 {
-                    Logger.GetInstance().Write(Logger.LogLevel.auj, StringDecoder.LookupString(-1118841382), string.Format(StringDecoder.LookupString(-1118841429), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 403);
+                    Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118841382), string.Format(StringDecoder.LookupString(-1118841429), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 403);
                 }
             }
             catch (System.Exception ex)
             {
-                Logger.GetInstance().Write(Logger.LogLevel.aud, StringDecoder.LookupString(-1118841732), global::System.String.Format(StringDecoder.LookupString(-1118841779), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 408);
-                Logger.GetInstance().Write(Logger.LogLevel.aud, StringDecoder.LookupString(-1118841732), ex.ToString(), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 409);
+                Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118841732), global::System.String.Format(StringDecoder.LookupString(-1118841779), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 408);
+                Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118841732), ex.ToString(), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 409);
                 // The exception is rethrown, but the finally block has already cached the id, so a
                 // later call does not retry and GetResource returns null.
                 throw;
@@ -480,7 +480,7 @@ public sealed partial class ButtonControl : UiElement
         this.Text = string.Empty;
         this.TextPlacement = ButtonControl.TextPlacement2.Offset;
         this.TextMesh = new Fendavio.Utl.TextBuilder();
-        this.Alignment = Fendavio.Utl.TextAlignment.bmh;
+        this.Alignment = Fendavio.Utl.TextAlignment.Center;
         this.ClickSound = AudioManager.SoundId.aev;
         this.state = ButtonControl.ButtonState.Normal;
         this.activeLayer = 0;
@@ -491,8 +491,8 @@ public sealed partial class ButtonControl : UiElement
         this.Layout = layout;
         this.Text = text;
         this.clickHandlers = onClick;
-        this.TextMesh.chn(Fendavio.Utl.TextAlignment.bmh);
-        this.TextMesh.cha = 0;
+        this.TextMesh.SetAlignment(Fendavio.Utl.TextAlignment.Center);
+        this.TextMesh.Padding = 0;
         this.regions[0] = new System.Collections.Generic.Dictionary<ButtonControl.ButtonState, StateRegion>();
         this.regions[1] = new System.Collections.Generic.Dictionary<ButtonControl.ButtonState, StateRegion>();
         // The group array is used as given and should include this button. Otherwise clicking it
@@ -512,7 +512,7 @@ public sealed partial class ButtonControl : UiElement
     public void SetAlignment(Fendavio.Utl.TextAlignment alignment)
     {
         this.Alignment = alignment;
-        this.TextMesh.chn(alignment);
+        this.TextMesh.SetAlignment(alignment);
     }
 
     /// <summary>
@@ -727,17 +727,17 @@ public sealed partial class ButtonControl : UiElement
             int num2 = (int)this.bounds.Y;
             switch (GetAlignment())
             {
-                case Fendavio.Utl.TextAlignment.bmh:
+                case Fendavio.Utl.TextAlignment.Center:
                     // Centered text uses the bounds midpoint, scaled by the display factor when
                     // the layout follows the viewport.
-                    num = (this.Layout.ScaleWithViewport ? ((int)(((this.bounds.X + this.bounds.Right) / 2f) * AppContext.Display.boy)) : ((int)(this.bounds.X + this.bounds.Right) / 2));
+                    num = (this.Layout.ScaleWithViewport ? ((int)(((this.bounds.X + this.bounds.Right) / 2f) * AppContext.Map.Scale)) : ((int)(this.bounds.X + this.bounds.Right) / 2));
                     break;
             }
             switch (this.TextPlacement)
             {
                 case ButtonControl.TextPlacement2.Tinted:
-                    num2 = (this.Layout.ScaleWithViewport ? ((int)(this.bounds.Y * AppContext.Display.boy)) : ((int)this.bounds.Y));
-                    this.TextMesh.chd = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
+                    num2 = (this.Layout.ScaleWithViewport ? ((int)(this.bounds.Y * AppContext.Map.Scale)) : ((int)this.bounds.Y));
+                    this.TextMesh.Position = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
                     if (this.IsActive())
                     {
                         // The active look subtracts the primary color from the texture RGB.
@@ -745,7 +745,7 @@ public sealed partial class ButtonControl : UiElement
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (int)TextureEnvMode.Combine);
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.CombineRgb, (int)All.Subtract);
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source0Rgb, (int)All.Texture);
-                        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source1Rgb, (int)All.PrimaryColor);
+                        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Src1Rgb, (int)All.PrimaryColor);
                         flag = true;
                     }
                     else
@@ -769,7 +769,7 @@ public sealed partial class ButtonControl : UiElement
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (int)TextureEnvMode.Combine);
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.CombineRgb, (int)All.Subtract);
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source0Rgb, (int)All.Texture);
-                                GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source1Rgb, (int)All.PrimaryColor);
+                                GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Src1Rgb, (int)All.PrimaryColor);
                                 flag = true;
                                 break;
                             }
@@ -792,16 +792,16 @@ public sealed partial class ButtonControl : UiElement
                 case ButtonControl.TextPlacement2.Offset:
                     // Text drops 4 px while pressed against 3 px otherwise, giving a 1 px
                     // push-down effect.
-                    num2 = (this.Layout.ScaleWithViewport ? ((int)((this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)) * AppContext.Display.boy)) : ((int)this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)));
-                    this.TextMesh.chd = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
+                    num2 = (this.Layout.ScaleWithViewport ? ((int)((this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)) * AppContext.Map.Scale)) : ((int)this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)));
+                    this.TextMesh.Position = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
                     break;
             }
-            this.TextMesh.cho(this.Layout.ContentNormalizeX);
-            this.TextMesh.chp(this.Layout.ContentNormalizeY);
+            this.TextMesh.SetScaleX(this.Layout.ContentNormalizeX);
+            this.TextMesh.SetScaleY(this.Layout.ContentNormalizeY);
             // Text size is 9 scaled by the display factor when following the viewport, and a fixed
             // 10 otherwise.
-            this.TextMesh.chn((float)(this.Layout.ScaleWithViewport ? (int)(9f * AppContext.Display.boy) : 10));
-            Fendavio.Utl.cfz(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().afl, false);
+            this.TextMesh.SetFontSize((float)(this.Layout.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10));
+            Fendavio.Utl.cfz(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().displayLists, false);
             // Restores white colour and Replace mode so that later draws are not tinted by the
             // settings above.
             if (flag)

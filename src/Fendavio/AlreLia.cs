@@ -15,6 +15,7 @@ namespace Fendavio
 	using OpenTK;
 	using OpenTK.Graphics;
 	using SharpDX.DirectSound;
+	using AppContext = global::AppContext;
 
 	public sealed class AlreLia : Form
 	{
@@ -39,7 +40,7 @@ namespace Fendavio
 			AppContext.ActiveScene = new ResourceLoader(ViewState);
 			AppContext.GetInstance().SetState(new ViewerSettings(string.Empty));
 
-			Text = AppContext.GetInstance().Localization.car[StringDecoder.LookupString(-1118840026)].cbi();
+			Text = AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118840026)].GetText();
 
 			// When no valid data folder is stored, known locations are tried in order, then the
 			// user is asked. The result is saved straight away.
@@ -135,7 +136,7 @@ namespace Fendavio
 			this.FormClosing += audioManager.OnFormClosing;
 
 			((LoginDialog)AppContext.Panels[PanelId.Login]).confirmButton.AddClickHandler(new ButtonControl.ClickHandler(OnConfirmClicked));
-			((LoginDialog)AppContext.Panels[PanelId.Login]).passwordLabel.AddClickHandler(new ButtonControl.ClickHandler(OnQuitClicked));
+			((LoginDialog)AppContext.Panels[PanelId.Login]).cancelButton.AddClickHandler(new ButtonControl.ClickHandler(OnQuitClicked));
 			AppContext.GetInstance().Localization.cav();
 
 			AppContext.GetInstance().GetState().SaveSettings();
@@ -146,7 +147,7 @@ namespace Fendavio
 				RecreateGlView();
 			}
 
-			CursorSet.bhj().bhj(GlView);
+			CursorSet.GetInstance().bhj(GlView);
 			GlView.MouseWheel += GlView_MouseWheel;
 			myTextBox1.ckf(new Utl.myTextBox.ActionHandler(OnImeCompositionStart));
 			myTextBox1.ckb(new Utl.myTextBox.ActionHandler(OnImeCompositionUpdate));
@@ -235,7 +236,7 @@ namespace Fendavio
 				TileTextureLoader.LoadTiles();
 				TileTextureLoader.LoadCursors();
 
-				GlView.Cursor = CursorSet.bhb[0];
+				GlView.Cursor = CursorSet.Cursors[0];
 
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839018), StringDecoder.LookupString(-1118838809), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 278);
 
@@ -269,7 +270,7 @@ namespace Fendavio
 		public bool IsSessionActive;
 		public bool ShowDebugOverlay;
 		public ItemModel StageModel;
-		public List<ModelPartRecord> StageLayers;
+		public List<ModelPart> StageLayers;
 
 		public List<string> ShortCodes = new List<string>();
 		public List<string> LongCodes = new List<string>();
@@ -430,7 +431,7 @@ namespace Fendavio
 					}
 					else
 					{
-						AppContext.GetInstance().GetState().VSync = true;
+						GlView.VSync = true;
 					}
 				}
 			}
@@ -445,7 +446,7 @@ namespace Fendavio
 				GlView.PassIndex = Utl.cfz(Encoding.UTF8.GetString(LocalizedResources.GetDataBytes()), Encoding.UTF8.GetString(LocalizedResources.GetRawBytes()));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846818), StringDecoder.LookupString(-1118846097), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 449);
 				ViewState.IsActive = true;
-				CursorSet.bhj().bhf = true;
+				CursorSet.GetInstance().bhf = true;
 			}
 			catch (Exception ex)
 			{
@@ -457,17 +458,13 @@ namespace Fendavio
 				ViewState.IsActive = false;
 			}
 
-			OptionsPanel.shadowsCheck.Checked = false;
-			OptionsPanel.shadowsCheck.Enabled = false;
-			ViewState.IsActive = false;
-
 			try
 			{
 				GlView.RenderFrame(ViewState);
 			}
 			catch (Exception ex)
 			{
-				Logger.GetInstance().Write(Logger.LogLevel.Critical, string.Empty, string.Format(StringDecoder.LookupString(-1118846193), ex.ToString()), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 472);
+				Logger.GetInstance().Write(Logger.LogLevel.Fatal, string.Empty, string.Format(StringDecoder.LookupString(-1118846193), ex.ToString()), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 472);
 			}
 
 			// Panels are initialized only after the first frame is rendered, so they start with a
@@ -483,7 +480,7 @@ namespace Fendavio
 
 			frameUpdater = new fx(this);
 
-			AppContext.Map.bos.bnw = new AppContext.ItemGroup(null, null);
+			AppContext.Map.Registry.Owner = new AppContext.ItemGroup(null, null);
 		}
 
 		private void OnConfirmClicked(ButtonControl button)
@@ -512,24 +509,25 @@ namespace Fendavio
 			if (loginConfirmed && loadComplete)
 			{
 				MovementController session = AppContext.GetInstance().GetSession();
-				session.Label = ((LoginDialog)AppContext.Panels[PanelId.Login]).usernameBox.ry;
+				session.PlayerName = ((LoginDialog)AppContext.Panels[PanelId.Login]).usernameBox.Content;
 				AppContext.Panels[PanelId.Login].SetEnabled(false);
 				AnimationTimer.Enabled = false;
 
 				AudioManager.PlayMusicTrack(61445);
 
-				session.SetMotion(MotionController.io.Idle, 4, false, -1);
+				session.SetMotion(MotionController.MotionKind.Neutral, 4, false, -1);
 
 				IsSessionActive = true;
 				RefreshTimer.Enabled = true;
 
 				AppContext.Panels[PanelId.Hud].SetEnabled(true);
+				CursorSet.GetInstance().Connection = new GameSocketClient();
+				ServerSender.SendChat(session.PlayerName);
 				return;
 			}
 
-			GlView.RenderScene(ViewState, false);
+			frameUpdater.bhx();
 			FrameCount++;
-			GlView.SwapBuffers();
 
 			kk.cqn(15);
 		}
@@ -546,9 +544,9 @@ namespace Fendavio
 
 		public void ResetCaches()
 		{
-			Display.oh().pn();
+			Display.oh().Release();
 			Display.ckm().ok.ccn();
-			((ViewportScreen)AppContext.Panels[PanelId.Loading]).IsEnabled();
+			((ViewportScreen)AppContext.Panels[PanelId.Splash]).IsEnabled();
 		}
 
 		/// <summary>
@@ -614,8 +612,8 @@ namespace Fendavio
 						// The click is converted into placement-panel coordinates by shifting it
 						// relative to the panel's right-aligned position and dividing by the UI
 						// scale boy.
-						Point pt = new Point((int)((e.X - AppContext.Map.bov.Right + AppContext.Panels[PanelId.Placement].ContentBounds.Width) / AppContext.Map.boy), (int)(e.Y / AppContext.Map.boy));
-						((PlacementScreen)AppContext.Panels[PanelId.Placement]).cmm(pt);
+						Point pt = new Point((int)((e.X - AppContext.Map.Bounds.Right + AppContext.Panels[PanelId.Placement].ContentBounds.Width) / AppContext.Map.Scale), (int)(e.Y / AppContext.Map.Scale));
+						((PlacementScreen)AppContext.Panels[PanelId.Placement]).QuickMove(pt);
 					}
 				}
 			}
@@ -650,7 +648,7 @@ namespace Fendavio
 					// Clicks inside a strip 150 scaled units in from each side, between 32 and 12
 					// scaled units above the bottom edge, count as a click on the input line. Such
 					// a click focuses the hidden text box.
-					if (ViewState.GetUseShadows() && localMouse.X > 150.0f * AppContext.Map.boy && localMouse.X < GlView.Width - 150.0f * AppContext.Map.boy && localMouse.Y > GlView.Height - 32.0f * AppContext.Map.boy && localMouse.Y < GlView.Height - 12.0f * AppContext.Map.boy)
+					if (ViewState.GetUseShadows() && localMouse.X > 150.0f * AppContext.Map.Scale && localMouse.X < GlView.Width - 150.0f * AppContext.Map.Scale && localMouse.Y > GlView.Height - 32.0f * AppContext.Map.Scale && localMouse.Y < GlView.Height - 12.0f * AppContext.Map.Scale)
 					{
 						ViewState.SetNeedsRelayout(true);
 						didClick = true;
@@ -733,8 +731,8 @@ namespace Fendavio
 						// Right-drag pans the map position along the camera heading. Otherwise it
 						// rotates the camera at 0.2 degrees per pixel.
 						int leftAndRight = (int)ViewState.Camera.GetDegrees(); // camera angle in degrees
-						float x = AppContext.Map.cpb().X + (float)deltaX * 1f * Display.Trig.ccg(leftAndRight) + (float)deltaY * 1f * Display.Trig.ccf(leftAndRight);
-						float z = AppContext.Map.cpb().Z + (float)deltaX * 1f * Display.Trig.ccf(leftAndRight) + (float)deltaY * 1f * Display.Trig.ccg(leftAndRight);
+						float x = AppContext.Map.Position.X + (float)deltaX * 1f * Display.Trig.Cos(leftAndRight) + (float)deltaY * 1f * Display.Trig.Sin(leftAndRight);
+						float z = AppContext.Map.Position.Z + (float)deltaX * 1f * Display.Trig.Sin(leftAndRight) + (float)deltaY * 1f * Display.Trig.Cos(leftAndRight);
 						AppContext.Map.bpq(x, z);
 					}
 					else
@@ -811,9 +809,9 @@ namespace Fendavio
 				return;
 			}
 
-			if (((ViewportScreen)AppContext.Panels[PanelId.Attributes]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.Attributes]).ContainsPoint(e.Location))
+			if (((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).ContainsPoint(e.Location))
 			{
-				AttributePointsScene scene = (AttributePointsScene)AppContext.Panels[PanelId.Attributes];
+				AttributePointsScene scene = (AttributePointsScene)AppContext.Panels[PanelId.AttributePoints];
 				scene.OnMouseWheelAdjust(scene.TransformToAbsoluteMousePos(e.Location), toggle);
 				return;
 			}
@@ -927,7 +925,7 @@ namespace Fendavio
 			if (AnimationTimer.Enabled)
 			{
 				GlView.RenderScene(ViewState, true);
-				CursorSet.bhj().bhg.SwapBuffers();
+				CursorSet.GetInstance().bhg.SwapBuffers();
 			}
 
 			if (viewChanged != null)
@@ -950,7 +948,7 @@ namespace Fendavio
 			if (AnimationTimer.Enabled)
 			{
 				GlView.RenderScene(ViewState, true);
-				CursorSet.bhj().bhg.SwapBuffers();
+				CursorSet.GetInstance().bhg.SwapBuffers();
 				kk.cqn(15);
 			}
 
@@ -1021,8 +1019,8 @@ namespace Fendavio
 			}
 			else if (ResolutionDialog.aag.Checked)
 			{
-				width = AppContext.Map.bov.Width;
-				height = AppContext.Map.bov.Height;
+				width = AppContext.Map.Bounds.Width;
+				height = AppContext.Map.Bounds.Height;
 			}
 
 			ResizeViewport(width, height);
@@ -1132,7 +1130,7 @@ namespace Fendavio
 			Heading previousCamera = ViewState.Camera;
 			Vector3 previousTint = ViewState.Tint;
 			MovementController session = AppContext.GetInstance().GetSession();
-			EquipmentBar equipment = (EquipmentBar)AppContext.Panels[PanelId.Equipment];
+			EquipmentBar equipment = (EquipmentBar)AppContext.Panels[PanelId.QuickBar];
 			bool eaten = false;
 
 			switch (e.KeyCode)
@@ -1140,7 +1138,7 @@ namespace Fendavio
 				case Keys.Tab:
 					if (!ViewState.IsMirrored)
 					{
-						if (session.Binder.buk() && (session.GetCurrentMotion() & (MotionController.io.Attack | MotionController.io.Cast)) == 0)
+						if (session.Binder.buk() && (session.GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
 						{
 							session.ToggleActiveState();
 							AppContext.MainPanel.ToggleButton.SetActive(session.ActiveState != ItemState.Idle);
@@ -1201,28 +1199,28 @@ namespace Fendavio
 					break;
 
 				case Keys.A:
-					// A/D strafe and W/S move 3 units along the camera heading. Utl.cfz is applied
-					// to the angle before Math.Sin and Math.Cos.
-					float x = AppContext.Map.cpb().X - (3.0f * (float)Math.Cos((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
-					float z = AppContext.Map.cpb().Z - (3.0f * (float)Math.Sin((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
+					// A/D strafe and W/S move 3 units along the camera heading. The angle is turned
+					// from degrees into radians before Math.Sin and Math.Cos.
+					float x = AppContext.Map.Position.X - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					float z = AppContext.Map.Position.Z - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.bpq(x, z);
 					break;
 
 				case Keys.D:
-					x = AppContext.Map.cpb().X + (3.0f * (float)Math.Cos((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.cpb().Z + (3.0f * (float)Math.Sin((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.bpq(x, z);
 					break;
 
 				case Keys.W:
-					x = AppContext.Map.cpb().X + (3.0f * (float)Math.Sin((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.cpb().Z - (3.0f * (float)Math.Cos((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.bpq(x, z);
 					break;
 
 				case Keys.S:
-					x = AppContext.Map.cpb().X - (3.0f * (float)Math.Sin((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.cpb().Z + (3.0f * (float)Math.Cos((double)Utl.cfz((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.bpq(x, z);
 					break;
 
@@ -1247,13 +1245,13 @@ namespace Fendavio
 					break;
 
 				case Keys.Delete:
-					DialogScreen infoPanel = AppContext.Panels[PanelId.Info];
+					DialogScreen infoPanel = AppContext.Panels[PanelId.Help];
 					infoPanel.SetEnabled(!((ViewportScreen)infoPanel).IsEnabled());
 					break;
 
 				case Keys.Insert:
 				case Keys.C:
-					AppContext.MainPanel.ShowPanel(PanelId.Attributes);
+					AppContext.MainPanel.ShowPanel(PanelId.AttributePoints);
 					break;
 
 				case Keys.Prior:
@@ -1269,7 +1267,7 @@ namespace Fendavio
 						// positions.
 						ChatMessage simpleBasicMessage = new ChatMessage(string.Concat(StringDecoder.LookupString(-1118846041), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846078) : StringDecoder.LookupString(-1118846032), StringDecoder.LookupString(-1118846059), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846032) : StringDecoder.LookupString(-1118846078)), DateTime.Now);
 						AppContext.GetInstance().GetState().Antialias = !AppContext.GetInstance().GetState().Antialias;
-						simpleBasicMessage.ccs = StringDecoder.LookupString(-1118846054);
+						simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
 						AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
 					}
 
@@ -1338,60 +1336,60 @@ namespace Fendavio
 
 				case Keys.F1:
 				case Keys.D1:
-					CursorState slot1 = equipment.slots[0].azz;
+					CursorState slot1 = equipment.slots[0].item;
 					if (slot1 == null)
 					{
 						break;
 					}
 
-					slot1.Unit.cpk();
+					slot1.Unit.HandleAction();
 					break;
 
 				case Keys.F2:
 				case Keys.D2:
-					CursorState slot2 = equipment.slots[1].azz;
+					CursorState slot2 = equipment.slots[1].item;
 					if (slot2 == null)
 					{
 						break;
 					}
 
-					slot2.Unit.cpk();
+					slot2.Unit.HandleAction();
 					break;
 
 				case Keys.F3:
 				case Keys.D3:
-					CursorState slot3 = equipment.slots[2].azz;
+					CursorState slot3 = equipment.slots[2].item;
 					if (slot3 == null)
 					{
 						break;
 					}
 
-					slot3.Unit.cpk();
+					slot3.Unit.HandleAction();
 					break;
 
 				case Keys.F4:
 				case Keys.D4:
-					CursorState slot4 = equipment.slots[3].azz;
+					CursorState slot4 = equipment.slots[3].item;
 					if (slot4 == null)
 					{
 						break;
 					}
 
-					slot4.Unit.cpk();
+					slot4.Unit.HandleAction();
 					break;
 
 				// The number keys 5–8 pick a phase from the display mode. Mode 0 gives phases 0–3,
 				// mode 1 gives 4–7 and mode 2 gives 8–11: F6 in mode 2 gives phase 9. In mode 0
-				// the phase is only set when the session is Ready and bwc() is not null.
+				// the phase is only set when the session is Active and holds a main-hand item.
 				// ProcessPhase runs in every case.
 				case Keys.F5:
 				case Keys.D5:
 					switch (ViewState.GetDisplayMode())
 					{
 						case 0:
-							if (session.ActiveState == ItemState.Ready)
+							if (session.ActiveState == ItemState.Active)
 							{
-								if (session.btn.bwc() != null)
+								if (session.Slots.GetMainHand() != null)
 								{
 									session.Phase = 0;
 								}
@@ -1416,9 +1414,9 @@ namespace Fendavio
 					switch (ViewState.GetDisplayMode())
 					{
 						case 0:
-							if (session.ActiveState == ItemState.Ready)
+							if (session.ActiveState == ItemState.Active)
 							{
-								if (session.btn.bwc() != null)
+								if (session.Slots.GetMainHand() != null)
 								{
 									session.Phase = 1;
 								}
@@ -1443,9 +1441,9 @@ namespace Fendavio
 					switch (ViewState.GetDisplayMode())
 					{
 						case 0:
-							if (session.ActiveState == ItemState.Ready)
+							if (session.ActiveState == ItemState.Active)
 							{
-								if (session.btn.bwc() != null)
+								if (session.Slots.GetMainHand() != null)
 								{
 									session.Phase = 2;
 								}
@@ -1470,9 +1468,9 @@ namespace Fendavio
 					switch (ViewState.GetDisplayMode())
 					{
 						case 0:
-							if (session.ActiveState == ItemState.Ready)
+							if (session.ActiveState == ItemState.Active)
 							{
-								if (session.btn.bwc() != null)
+								if (session.Slots.GetMainHand() != null)
 								{
 									session.Phase = 3;
 								}
@@ -1517,7 +1515,7 @@ namespace Fendavio
 					setSwapInterval(0);
 					AppContext.GetInstance().GetState().VSync = false;
 					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
-					simpleBasicMessage.ccs = StringDecoder.LookupString(-1118846054);
+					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
 					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
 				}
 				else
@@ -1525,7 +1523,7 @@ namespace Fendavio
 					setSwapInterval(1);
 					AppContext.GetInstance().GetState().VSync = true;
 					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
-					simpleBasicMessage.ccs = StringDecoder.LookupString(-1118846054);
+					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
 					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
 				}
 			}
@@ -1536,7 +1534,7 @@ namespace Fendavio
 					GlView.VSync = false;
 					AppContext.GetInstance().GetState().VSync = false;
 					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
-					simpleBasicMessage.ccs = StringDecoder.LookupString(-1118846054);
+					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
 					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
 				}
 				else
@@ -1544,7 +1542,7 @@ namespace Fendavio
 					GlView.VSync = true;
 					AppContext.GetInstance().GetState().VSync = true;
 					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
-					simpleBasicMessage.ccs = StringDecoder.LookupString(-1118846054);
+					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
 					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
 				}
 			}
@@ -1667,11 +1665,11 @@ namespace Fendavio
 
 			DetailLevel previousLevel = ViewState.GetDetailLevel();
 			EditTool previousTool = ViewState.Tool;
-			int mapId = AppContext.Map.bpq();
+			int mapId = AppContext.Map.GetZone();
 			int tileX = AppContext.Map.cpa()[0];
 			int tileY = AppContext.Map.cpa()[1];
-			int posX = AppContext.Map.cpd()[0];
-			int posZ = AppContext.Map.cpd()[2];
+			int posX = AppContext.Map.GetCell()[0];
+			int posZ = AppContext.Map.GetCell()[2];
 
 			// While the intro animation runs, the level is pinned to Level0 whatever the position.
 			if (AnimationTimer.Enabled)
@@ -1918,7 +1916,7 @@ namespace Fendavio
 
 		private void RefreshCursor()
 		{
-			Display.oh().pp();
+			Display.oh().LoadCursorTexture();
 		}
 
 		private void GlView_DoubleClick(object sender, EventArgs e)
@@ -1958,7 +1956,7 @@ namespace Fendavio
 			}
 		}
 
-		private void InputBox_KeyPress(object sender, KeyPressEventArgs e)
+		private void InputBox_KeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
 			// Return is already handled in KeyDown, so the character itself is marked handled to
 			// keep it out of the text box.

@@ -1,0 +1,20 @@
+public sealed partial class AudioManager {
+
+    /// <summary>
+    /// What GetPlaybackStatus reports for the music device.
+    /// </summary>
+    public enum PlaybackStatus {
+        Stopped,
+        Playing
+    }
+
+    /// <summary>
+    /// Sound ids a button plays on press (ButtonControl.ClickSound, cast to int for PlaySound).
+    /// 61441 is the interface click, the id also played on picking up and dropping items; aev,
+    /// the buttons' default, is the obfuscated name of the same sound.
+    /// </summary>
+    public enum SoundId {
+        MenuSelect = 61441,
+        aev = MenuSelect
+    }
+}

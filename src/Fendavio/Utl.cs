@@ -1,0 +1,6 @@
+namespace Fendavio
+{
+	public static partial class Utl
+	{
+	}
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// A cached model: its mesh (as Texture) and the animation played on it, which may be null.
+/// </summary>
+public sealed class ModelHandle : IdentifiedItem
+{
+    public readonly Animation Animation;
+    public readonly bool IsAnimated;
+
+    public ModelHandle(int id, string name, MeshData mesh, Animation animation)
+        : base(id, name, mesh)
+    {
+        this.Animation = animation;
+        this.IsAnimated = animation != null;
+    }
+}

@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using SharpDX.DirectSound;
+using SharpDX.Multimedia;
+using Xunit;
+
+namespace AlreLia.Tests
+{
+    // AudioManager's constructor reads a hidden string (the MCI alias, AudioManager.cs:27), so these
+    // tests hand the static sound calls a device and cached buffers as Initialize and a first load
+    // would have left them (a load resolves its path through hidden strings).
+    [Collection("AudioManager")]
+    public class AudioTests
+    {
+        private static readonly DirectSound Device = new DirectSound();
+
+        public AudioTests()
+        {
+            typeof(AudioManager).GetField("directSound", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Device);
+            ResourceCache.SoundBuffers = new Dictionary<int, SecondarySoundBuffer>();
+            ResourceCache.ActiveSounds = new List<SecondarySoundBuffer>();
+        }
+
+        // Ten seconds of 8 kHz 8-bit mono: long enough to still be playing while a test runs.
+        private static SecondarySoundBuffer CacheSound(int id, BufferFlags flags)
+        {
+            var description = new SoundBufferDescription { Flags = flags, BufferBytes = 80000, Format = new WaveFormat(8000, 8, 1) };
+            var sound = new SecondarySoundBuffer(Device, description);
+            ResourceCache.SoundBuffers.Add(id, sound);
+            return sound;
+        }
+
+        [Fact]
+        public void ButtonPressRestartsItsCachedClickSoundAtTheFixedVolume()
+        {
+            var button = new ButtonControl("ok", string.Empty, new RectangleF(0, 0, 10, 10), null);
+            var sound = CacheSound((int)button.ClickSound, BufferFlags.GlobalFocus | BufferFlags.ControlVolume);
+            sound.CurrentPosition = 70000;
+
+            button.OnMouseDown(MouseButtons.Left, Point.Empty);
+
+            Assert.Equal((int)BufferStatus.Playing, sound.Status);
+            Assert.True(sound.CurrentPosition < 70000);
+            Assert.Equal(-870, sound.Volume);
+            Assert.Empty(ResourceCache.ActiveSounds);
+        }
+
+        [Fact]
+        public void PlaySound3DPlacesTheCachedBufferOnTheGroundAndDuplicatesItWhileItPlays()
+        {
+            var sound = CacheSound(7001, BufferFlags.GlobalFocus | BufferFlags.ControlVolume | BufferFlags.Control3D | BufferFlags.Mute3DAtMaxDistance);
+
+            AudioManager.PlaySound3D(7001, new OpenTK.Vector3(30f, 12f, -4f), 5, -600);
+
+            Assert.Equal((int)BufferStatus.Playing, sound.Status);
+            Assert.Equal(-600, sound.Volume);
+            var placed = new SoundBuffer3D(sound);
+            Assert.Equal(30f, placed.Position.X);
+            Assert.Equal(0f, placed.Position.Y);
+            Assert.Equal(-4f, placed.Position.Z);
+            Assert.Equal(50f, placed.MinDistance);
+            Assert.Equal(500f, placed.MaxDistance);
+            Assert.Empty(ResourceCache.ActiveSounds);
+
+            // A second call while the first still plays leaves it alone and plays a quieter copy.
+            AudioManager.PlaySound3D(7001, new OpenTK.Vector3(1f, 2f, 3f), 2, -600);
+
+            Assert.Equal(30f, new SoundBuffer3D(sound).Position.X);
+            var copy = Assert.Single(ResourceCache.ActiveSounds);
+            Assert.NotSame(sound, copy);
+            Assert.Same(sound.Data, copy.Data);
+            Assert.Equal((int)BufferStatus.Playing, copy.Status);
+            Assert.Equal(-601, copy.Volume);
+            Assert.Equal(1f, new SoundBuffer3D(copy).Position.X);
+            Assert.Equal(0f, new SoundBuffer3D(copy).Position.Y);
+            Assert.Equal(200f, new SoundBuffer3D(copy).MaxDistance);
+            Assert.Same(sound, ResourceCache.SoundBuffers[7001]);
+        }
+
+        [Fact]
+        public void TheListenerFollowsTheMapPositionOnceInitialized()
+        {
+            var audio = (AudioManager)FormatterServices.GetUninitializedObject(typeof(AudioManager));
+            typeof(AudioManager).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(audio, null);
+            var listener = (SoundListener3D)typeof(AudioManager).GetField("listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
+
+            AppContext.Map.bpq(1234f, 4321f);
+
+            Assert.Equal(1234f, listener.Position.X);
+            Assert.Equal(AppContext.Map.Position.Y, listener.Position.Y);
+            Assert.Equal(4321f, listener.Position.Z);
+        }
+    }
+}

@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Reflection;
+using OpenTK;
+using Xunit;
+
+namespace AlreLia.Tests
+{
+    // Rule rejections post a chat notice whose text is a hidden string, so only the accepting
+    // paths of ResolveHit are run here; rolls with a fixed outcome (100% chances) are used where the
+    // rules allow it.
+    [Collection("Session")]
+    public class CombatTests
+    {
+        private static PlacedPiece Piece(EntryCategory category, int index)
+        {
+            return new PlacedPiece(((int)category << 8) + index, "piece", null, new SpriteSheetInfo(0, 0, new Size(1, 2)), null, EntryFlags.Both);
+        }
+
+        private static ItemTooltip Item(int id)
+        {
+            return new ItemTooltip(new PlacedPiece(id, "piece", null, new SpriteSheetInfo(0, 0, new Size(1, 1)), null, EntryFlags.Both));
+        }
+
+        private static CursorState Cursor(EntryCategory category, int index)
+        {
+            return new CursorState(new ItemTooltip(Piece(category, index)));
+        }
+
+        [Fact]
+        public void SkillGemOnWeaponIsAcceptedRolledAndStacked()
+        {
+            ItemTooltip sword = new ItemTooltip(Piece(EntryCategory.Bomb, 1));
+            ItemTooltip fireGem = Item(25624);
+
+            Assert.Equal(CombatRules.ActionResult.Accepted, CombatRules.ResolveHit(sword, fireGem));
+            // A first-tier skill on an empty item always succeeds (100%).
+            Assert.Equal(CombatRules.ActionResult.Succeeded, CombatRules.RollEffect(sword, CombatRules.ToFlag(fireGem.Source.Id)));
+            Assert.Equal(DamageKind.Fire, sword.Category);
+            Assert.Equal(1, sword.CategoryIndex);
+
+            // Another element is accepted whatever the stack count, and rolling it starts the count
+            // over from 0 (where the first-tier chance is again 100%).
+            CombatRules.SetState(sword, DamageKind.Water, 6);
+            Assert.Equal(CombatRules.ActionResult.Accepted, CombatRules.ResolveHit(sword, fireGem));
+            Assert.Equal(CombatRules.ActionResult.Succeeded, CombatRules.RollEffect(sword, CombatRules.SkillFlags.Fire1));
+            Assert.Equal(DamageKind.Fire, sword.Category);
+            Assert.Equal(1, sword.CategoryIndex);
+        }
+
+        [Fact]
+        public void SkillIdsMapToElementsAndTiers()
+        {
+            Assert.Equal(CombatRules.SkillFlags.Water2, CombatRules.ToFlag(25628));
+            Assert.Equal(DamageKind.Water, CombatRules.ClassOf(CombatRules.SkillFlags.Water2));
+            Assert.Equal(DamageKind.Earth, CombatRules.ClassOf(CombatRules.ToFlag(25635)));
+            Assert.Equal(CombatRules.ActionResult.None, CombatRules.ResolveHit(new ItemTooltip(Piece(EntryCategory.Bomb, 1)), Item(25616)));
+            Assert.Throws<System.Exception>(() => CombatRules.ClassOf(CombatRules.SkillFlags.None));
+        }
+
+        [Fact]
+        public void StoneOnWeaponIsAcceptedAndRaisesTheLevel()
+        {
+            ItemTooltip sword = new ItemTooltip(Piece(EntryCategory.Bomb, 1));
+            ItemTooltip lowStone = Item(25616);
+            HitResolver.PieceFlagMask mask = HitResolver.FlagFromCode(lowStone.Source.Id);
+
+            // The drop targets tell stones from other pieces with this mask.
+            Assert.NotEqual(HitResolver.PieceFlagMask.None, mask & HitResolver.PieceFlagMask.Restricted);
+            Assert.Equal(HitResolver.PieceFlagResult.Accepted, HitResolver.ResolveHit(sword, lowStone));
+            Assert.Equal(HitResolver.PieceFlagResult.RaisedOne, HitResolver.RollOutcome(sword, mask));
+            Assert.Equal(1, sword.LevelOffset);
+            Assert.Equal(HitResolver.PieceFlagResult.None, HitResolver.ResolveHit(sword, Item(25624)));
+        }
+
+        [Fact]
+        public void HighStoneAtTopLevelsRaisesOrConsumesWithoutLowering()
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                ItemTooltip armor = new ItemTooltip(Piece(EntryCategory.Attack, 1));
+                HitResolver.SetStage(armor, 9);
+                HitResolver.PieceFlagResult result = HitResolver.RollOutcome(armor, HitResolver.PieceFlagMask.ArmorHigh);
+                // Consumed is the result the confirm dialog removes the item on.
+                if (result == HitResolver.PieceFlagResult.Consumed)
+                {
+                    Assert.Equal(9, armor.LevelOffset);
+                }
+                else
+                {
+                    Assert.Equal(HitResolver.PieceFlagResult.RaisedOne, result);
+                    Assert.Equal(10, armor.LevelOffset);
+                }
+            }
+        }
+
+        private static MovementController NewSession()
+        {
+            ResourceCache.Entries = new Dictionary<int, PlacedPiece>();
+            ResourceCache.Entries[MenuItem.DefaultWidth] = Piece(EntryCategory.Capture, 0xFF);
+            ResourceCache.Entries[MenuItem.DefaultHeight] = Piece(EntryCategory.Attack, 0xFF);
+            MovementController session = new MovementController(null, null);
+            AppContext.GetInstance().SetSession(session);
+            AppContext.Panels[PanelId.Placement] = null;
+            return session;
+        }
+
+        [Fact]
+        public void EquipUnequipAndSwapGoThroughTheSessionSlots()
+        {
+            MovementController session = NewSession();
+            CursorState sword = Cursor(EntryCategory.Bomb, 1);
+            CursorState shield = Cursor(EntryCategory.Die, 1);
+
+            Assert.True(session.TryEquip(sword, PlacementScreen.SlotForFlag(sword.Unit.Source.Flags)));
+            Assert.True(session.TryEquip(shield, PlacementScreen.SlotForFlag(shield.Unit.Source.Flags)));
+            Assert.Same(sword, session.Slots.GetMainHand());
+            Assert.Same(shield, session.Slots.GetOffHand());
+            Assert.Equal(ActorFlags.Blade | ActorFlags.Shield, session.GetFlags());
+
+            Assert.True(session.TryUnequip(sword));
+            Assert.Null(session.Slots.GetMainHand());
+            Assert.False(sword.isHovered);
+            Assert.Equal(ActorFlags.Shield, session.GetFlags());
+            Assert.False(session.TryUnequip(sword));
+
+            CursorState first = Cursor(EntryCategory.Move, 1);
+            CursorState second = Cursor(EntryCategory.Move, 2);
+            Assert.True(session.TryEquip(first, PlacementScreen.SlotFlag.BottomLeft));
+            Assert.True(session.TryEquip(second, PlacementScreen.SlotFlag.BottomRight));
+            session.SwapSlots();
+            Assert.Same(second, session.Slots.GetRightRing());
+            Assert.Same(first, session.Slots.GetLeftRing());
+            Assert.Equal(PlacementScreen.Layout.GetSlotRect(PlacementScreen.SlotFlag.LeftRing).X + (PlacementScreen.Layout.GetSlotRect(PlacementScreen.SlotFlag.LeftRing).Width - 32) / 2, first.bounds.X);
+        }
+
+        [Fact]
+        public void PhasesPlayTheirSkillMotions()
+        {
+            MovementController session = NewSession();
+
+            // Phase 0 needs an active state, a target and a main-hand item: none here.
+            session.Phase = 0;
+            session.ProcessPhase();
+            Assert.False(session.Binder.buk());
+
+            session.Phase = 4;
+            session.ProcessPhase();
+            Assert.True(session.Binder.buk());
+            Assert.Equal(MotionController.MotionKind.Skill, session.GetCurrentMotion());
+            Assert.Equal(6, session.Binder.MotionId);
+        }
+
+        [Fact]
+        public void ParticleAgesMovesFallsAndStartsOver()
+        {
+            ParticleSystem.EmitterSettings settings = new ParticleSystem.EmitterSettings(2.0, 0.0, 0.5, 1.0, 1.0, 0.0, 0.1);
+            settings.SetMinLife(3);
+            settings.SetMaxLife(3);
+            settings.SetCount(0);
+            ParticleSystem.ParticleEmitter emitter = new ParticleSystem.ParticleEmitter(new float[] { 1f, 1f, 1f }, settings, new Fendavio.Utl.RandomSource());
+            MethodInfo update = typeof(ParticleSystem.ParticleEmitter).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo age = typeof(ParticleSystem.ParticleEmitter).GetField("age", BindingFlags.NonPublic | BindingFlags.Instance);
+            FieldInfo position = typeof(ParticleSystem.ParticleEmitter).GetField("position", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
+            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
+            Assert.Equal(2, (int)age.GetValue(emitter));
+            // Straight up at speed 2, slowed by gravity 0.5 after each step: 2 + 1.5.
+            Assert.Equal(3.5, ((double[])position.GetValue(emitter))[1], 6);
+
+            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
+            Assert.Equal(0, (int)age.GetValue(emitter));
+            Assert.Equal(0.0, ((double[])position.GetValue(emitter))[1]);
+        }
+
+        [Fact]
+        public void ActorTravelsInRadiusStepsAndCounterStopsOnLastFrame()
+        {
+            // Radius 40 is stored as 2; the owner's seed is the step count until Prepare.
+            WorldObject owner = new WorldObject(1, null, 0, 0, WorldObject.PartKind.START, Vector3.Zero, WorldObject.PartShape.LINE, 40f, 1, WorldObject.PartKind.START, Vector3.Zero, 0, 0, 0, 0, 7, 0f, 0);
+            ActorBase actor = new ActorBase(owner, Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
+            Assert.Equal(7, actor.GetStepCount());
+            actor.SetStartTransform(Matrix4.Identity, Vector3.Zero);
+            actor.Prepare(new Vector3(0f, 0f, 11f), 0f, null, true);
+            Assert.Equal(5, actor.GetStepCount());
+            Assert.Equal(5, actor.GetPlan().Steps);
+            Assert.Equal(2f, actor.GetPlan().Velocity.Z, 1);
+            actor.Prepare(new Vector3(0f, 0f, 11f), 0f, null, false);
+            Assert.Equal(1, actor.GetPlan().Steps);
+
+            actor.ApplyStartTransform(Matrix4.Identity, new Vector3(1f, 2f, 3f));
+            Assert.Equal(new Vector3(1f, 2f, 3f), actor.StartWorld);
+
+            SequenceCounter counter = new SequenceCounter(new FrameSet(1, null, 0, 3));
+            Assert.Equal(0, counter.NextIndex());
+            Assert.Equal(1, counter.NextIndex());
+            Assert.False(counter.IsFinished());
+            Assert.Equal(2, counter.NextIndex());
+            Assert.Equal(2, counter.NextIndex());
+            Assert.True(counter.IsFinished());
+        }
+    }
+}

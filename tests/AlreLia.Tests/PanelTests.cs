@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.Serialization;
+using System.Windows.Forms;
+using Xunit;
+
+namespace AlreLia.Tests
+{
+    // PlacementScreen, ItemPlacementScene and HudScreen build their buttons from hidden strings in
+    // their constructors, so they are made here without them and given the fields their
+    // constructors and AppContext.BuildPanels would set. A drop, swap or pick-up clicked through
+    // MouseSelectionHandler.HandleMouseDown plays a sound whose file name is a hidden string
+    // (AudioManager.cs:337), so those steps call the ActionTarget members HandleMouseDown calls.
+    [Collection("Session")]
+    public class PanelTests : IDisposable
+    {
+        // One panel pixel is one window pixel: the panels and the map all cover 300 x 600.
+        private static readonly Rectangle Area = new Rectangle(0, 0, 300, 600);
+
+        private readonly HudScreen savedMain = AppContext.MainPanel;
+        private readonly Dictionary<PanelId, DialogScreen> savedPanels = new Dictionary<PanelId, DialogScreen>(AppContext.Panels);
+        private readonly Rectangle savedViewport = AppContext.Map.Bounds;
+        private readonly float savedScale = AppContext.Map.Scale;
+        private readonly HudScreen hud = Make<HudScreen>();
+        private readonly MouseSelectionHandler handler = new MouseSelectionHandler();
+        private readonly PlacementScreen screen = Make<PlacementScreen>();
+
+        public PanelTests()
+        {
+            hud.Mouse = handler;
+            Place(hud);
+            AppContext.MainPanel = hud;
+            screen.pieces = new List<CursorState>();
+            screen.currentSide = CursorState.PlacementMode.Layer1;
+            screen.Host = PanelId.Placement;
+            Place(screen);
+            screen.SetEnabled(true);
+            AppContext.Panels[PanelId.Placement] = screen;
+            AppContext.Map.Bounds = Area;
+            AppContext.Map.Scale = 1f;
+            handler.RegisterTarget(screen);
+        }
+
+        public void Dispose()
+        {
+            AppContext.MainPanel = savedMain;
+            AppContext.Panels.Clear();
+            foreach (KeyValuePair<PanelId, DialogScreen> entry in savedPanels)
+                AppContext.Panels.Add(entry.Key, entry.Value);
+            AppContext.Map.Bounds = savedViewport;
+            AppContext.Map.Scale = savedScale;
+        }
+
+        private static T Make<T>()
+        {
+            return (T)FormatterServices.GetUninitializedObject(typeof(T));
+        }
+
+        private static void Place(ViewportScreen panel)
+        {
+            panel.ViewBounds = Area;
+            panel.ContentBounds = Area;
+            panel.ViewportBounds = Area;
+            panel.Items = new List<UiElement>();
+        }
+
+        // A piece of a kind without an equipment slot, rule flag or skill, `width` x `height` cells.
+        private static CursorState Piece(int width, int height)
+        {
+            return new CursorState(new ItemTooltip(new PlacedPiece(((int)EntryCategory.StartEnd << 8) + 1, "piece", null, new SpriteSheetInfo(0, 0, new Size(width, height)), null, EntryFlags.Both)));
+        }
+
+        private CursorState Put(int width, int height, int column, int row)
+        {
+            CursorState piece = Piece(width, height);
+            Assert.True(screen.PlaceAt(piece, column, row, CursorState.PlacementMode.Layer1, false, null));
+            screen.Attach(piece);
+            return piece;
+        }
+
+        private static Rectangle Cell(int column, int row, int width, int height)
+        {
+            return new Rectangle(9 + column * 32, 275 + row * 32, width * 32, height * 32);
+        }
+
+        // Pointer at the centre of a width x height piece whose top-left corner is on the cell.
+        private static Point Centre(int column, int row, int width, int height)
+        {
+            return new Point(9 + column * 32 + width * 16, 275 + row * 32 + height * 16);
+        }
+
+        [Fact]
+        public void GridPlacementKeepsPiecesInsideTheBoardAndApartOnTheirPage()
+        {
+            CursorState big = Put(2, 2, 2, 1);
+            Assert.Equal(Cell(2, 1, 2, 2), big.bounds);
+            Assert.Equal(new Point(2, 1), big.position);
+
+            CursorState small = Piece(1, 1);
+            Assert.False(screen.PlaceAt(small, 3, 2, CursorState.PlacementMode.Layer1, false, null));
+            Assert.False(screen.CanPlaceAt(small, null, new Point(3, 2)));
+            Assert.True(screen.PlaceAt(small, 3, 2, CursorState.PlacementMode.Layer2, false, null));
+            Assert.Equal(CursorState.PlacementMode.Layer2, small.kind);
+            // The board is 9 x 5 cells, so a 2-wide piece cannot start in column 8 nor row -1.
+            Assert.False(screen.PlaceAt(Piece(2, 1), 8, 0, CursorState.PlacementMode.Layer1, false, null));
+            Assert.False(screen.PlaceAt(Piece(1, 1), 0, -1, CursorState.PlacementMode.Layer1, false, null));
+        }
+
+        [Fact]
+        public void FreeSpotsAreSearchedDownEachColumnThenOnTheNextPage()
+        {
+            Put(1, 1, 0, 0);
+            CursorState next = Piece(1, 1);
+            Assert.True(screen.MoveTo(next, null, true));
+            Assert.Equal(Cell(0, 1, 1, 1), next.bounds);
+            Assert.Contains(next, screen.pieces);
+
+            screen.pieces.Clear();
+            Put(9, 5, 0, 0);
+            CursorState overflow = Piece(1, 1);
+            Assert.True(screen.MoveTo(overflow, null, true));
+            Assert.Equal(CursorState.PlacementMode.Layer2, overflow.kind);
+            Assert.Equal(Cell(0, 0, 1, 1), overflow.bounds);
+            // The panel turns to the page the piece went to.
+            Assert.Equal(CursorState.PlacementMode.Layer2, screen.currentSide);
+        }
+
+        [Fact]
+        public void PickedUpPieceIsCheckedAlongTheDragAndDroppedOnTheCellUnderIt()
+        {
+            Put(1, 1, 0, 0);
+            CursorState other = Put(1, 1, 1, 1);
+            CursorState held = Put(2, 2, 5, 0);
+
+            // Hovering finds the piece under the pointer and marks it.
+            handler.HandleMouseMove(new Point(9 + 5 * 32 + 10, 275 + 10), 0, 0);
+            Assert.Equal(1, handler.candidateCount);
+            Assert.Same(held, handler.candidates[0]);
+            Assert.True(held.isSelected);
+            handler.HandleMouseMove(Centre(4, 3, 1, 1), 0, 0);
+            Assert.Equal(0, handler.candidateCount);
+            Assert.False(held.isSelected);
+
+            // A press on an empty cell makes the panel the drop target; picking up then releases
+            // the piece and starts the drag, as HandleMouseDown does on a piece.
+            handler.HandleMouseDown(MouseButtons.Left, Centre(4, 3, 1, 1));
+            Assert.True(((ActionTarget)screen).ReleasePiece(held));
+            handler.BeginSelection(Centre(5, 0, 2, 2), held);
+            Assert.True(handler.IsSelecting());
+            Assert.Equal(PanelId.Placement, handler.lastState);
+
+            // Over both small pieces: two overlaps cannot be swapped.
+            handler.HandleMouseMove(Centre(0, 0, 2, 2), 0, 0);
+            Assert.Equal(2, handler.candidateCount);
+            Assert.False(handler.IsPlacementValid);
+            // Over one piece: valid, a drop there swaps.
+            handler.HandleMouseMove(Centre(0, 1, 2, 2), 0, 0);
+            Assert.Equal(1, handler.candidateCount);
+            Assert.Same(other, handler.candidates[0]);
+            Assert.True(handler.IsPlacementValid);
+            // Snapped to column 8, hanging over the right edge of the board.
+            handler.HandleMouseMove(new Point(290, 371), 0, 0);
+            Assert.False(handler.IsPlacementValid);
+            // Pieces on another page are no obstacle.
+            screen.currentSide = CursorState.PlacementMode.Layer2;
+            handler.HandleMouseMove(Centre(0, 0, 2, 2), 0, 0);
+            Assert.Equal(0, handler.candidateCount);
+            Assert.True(handler.IsPlacementValid);
+            screen.currentSide = CursorState.PlacementMode.Layer1;
+
+            handler.HandleMouseMove(Centre(0, 3, 2, 2), 0, 0);
+            Assert.True(handler.IsPlacementValid);
+            Assert.True(((ActionTarget)screen).TryPlace(Centre(0, 3, 2, 2), held));
+            Assert.Equal(Cell(0, 3, 2, 2), held.bounds);
+            // Moved within the panel, so it is not added a second time.
+            Assert.Equal(3, screen.pieces.Count);
+            Assert.False(((ActionTarget)screen).TryPlace(Centre(0, 0, 2, 2), Piece(2, 2)));
+        }
+
+        [Fact]
+        public void DroppingOnOnePieceSwapsThemAndTakesInAPieceFromAnotherPanel()
+        {
+            CursorState under = Put(1, 1, 3, 2);
+            CursorState held = Piece(1, 1);
+            handler.SetSelectedUnit(held);
+            handler.lastState = PanelId.ItemPlacement;
+
+            Assert.True(((ActionTarget)screen).TrySwap(Centre(3, 2, 1, 1), Centre(3, 2, 1, 1), held, under));
+
+            Assert.Equal(Cell(3, 2, 1, 1), held.bounds);
+            Assert.Contains(held, screen.pieces);
+            Assert.Same(under, handler.GetSelectedUnit());
+        }
+
+        [Fact]
+        public void ConfirmingADropOutsideDiscardsThePieceFromThePanelItCameFrom()
+        {
+            CursorState held = Put(1, 1, 0, 0);
+            handler.SetSelectedUnit(held);
+            handler.lastState = PanelId.Placement;
+
+            handler.ConfirmSelection();
+
+            Assert.DoesNotContain(held, screen.pieces);
+            Assert.False(handler.IsSelecting());
+            // A consumed piece is removed from the panel that holds its kind.
+            Assert.Equal(PanelId.Placement, MouseSelectionHandler.GetOwnerForKind(held));
+            held.kind = CursorState.PlacementMode.Placed;
+            Assert.Equal(PanelId.ItemPlacement, MouseSelectionHandler.GetOwnerForKind(held));
+        }
+
+        [Fact]
+        public void StoragePlacementSnapsToCellsWithoutOverlap()
+        {
+            ItemPlacementScene storage = Make<ItemPlacementScene>();
+            storage.PlacedItems = new List<CursorState>();
+            storage.Host = PanelId.ItemPlacement;
+            handler.lastState = PanelId.Placement;
+            CursorState first = Piece(2, 1);
+            CursorState second = Piece(1, 1);
+
+            // Centre (54, 91) rounds to the cell at column 1, row 0 of the play area at (6, 75).
+            Assert.True(((ActionTarget)storage).TryPlace(new Point(54, 91), first));
+            Assert.Equal(new Rectangle(38, 75, 64, 32), first.bounds);
+            Assert.Equal(CursorState.PlacementMode.Placed, first.kind);
+            Assert.Contains(first, storage.PlacedItems);
+            Assert.False(((ActionTarget)storage).TryPlace(new Point(86, 91), second));
+            Assert.False(((ActionTarget)storage).TryPlace(new Point(3, 91), second));
+        }
+
+        [Fact]
+        public void SidePanelsOpenOnePerSideAndASecondPressClosesThem()
+        {
+            DialogScreen list = Panel(PanelId.ItemList);
+            DialogScreen attributes = Panel(PanelId.AttributePoints);
+
+            hud.ShowPanel(PanelId.ItemList);
+            hud.ShowPanel(PanelId.Placement);
+            Assert.True(list.IsEnabled());
+            Assert.Same(screen, hud.ActiveRightPanel);
+
+            hud.ShowPanel(PanelId.AttributePoints);
+            Assert.False(list.IsEnabled());
+            Assert.True(attributes.IsEnabled());
+            Assert.Same(screen, hud.ActiveRightPanel);
+
+            hud.ShowPanel(PanelId.AttributePoints);
+            Assert.False(attributes.IsEnabled());
+            Assert.Null(hud.ActiveLeftPanel);
+
+            // The placement panel stays open while a piece is held.
+            handler.SetSelectedUnit(Piece(1, 1));
+            hud.ShowPanel(PanelId.Placement);
+            Assert.True(screen.IsEnabled());
+            handler.SetSelectedUnit(null);
+            hud.ShowPanel(PanelId.Placement);
+            Assert.False(screen.IsEnabled());
+        }
+
+        private static DialogScreen Panel(PanelId id)
+        {
+            DialogScreen panel = new DialogScreen(id, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+            AppContext.Panels[id] = panel;
+            return panel;
+        }
+
+        [Fact]
+        public void RelativePanelsKeepTheirOffsetFromTheirCornerAndOthersAreCentred()
+        {
+            DialogScreen right = new DialogScreen(PanelId.Placement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+            right.Offset = new Point(300, 0);
+            right.Anchoring = AnchorMode.Relative;
+            right.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            right.ScaleWithViewport = true;
+            DialogScreen centred = new DialogScreen(PanelId.Login, new Size(250, 240), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+            centred.ScaleWithViewport = true;
+
+            right.OnResize(1200, 900);
+            centred.OnResize(1200, 900);
+
+            Assert.Equal(new Rectangle(750, 0, 450, 900), right.ContentBounds);
+            Assert.Equal(new Rectangle(413, 270, 375, 360), centred.ContentBounds);
+        }
+
+        [Fact]
+        public void ButtonsFollowThePointerInAndOut()
+        {
+            DialogScreen dialog = new DialogScreen(PanelId.Help, new Size(200, 100), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+            dialog.SetEnabled(true);
+            ButtonControl button = new ButtonControl("b", string.Empty, new RectangleF(10, 10, 50, 20), dialog);
+            dialog.Items.Add(button);
+
+            Assert.True(button.IsEnabledState());
+            dialog.HandleMouseMove(MouseButtons.None, new Point(20, 15), 0, 0);
+            Assert.False(button.IsEnabledState());
+            dialog.HandleMouseMove(MouseButtons.None, new Point(100, 80), 0, 0);
+            Assert.True(button.IsEnabledState());
+            Assert.False(button.IsHighlighted());
+        }
+    }
+}
