@@ -145,11 +145,6 @@ public sealed partial class AppContext
         public void bpq(int width, int height)
         {
             this.ClientSize = new Size(width, height);
-            if (height <= 0)
-            {
-                return;
-            }
-
             if ((float)width / (float)height > MaxAspect)
             {
                 int viewWidth = (int)(height * MaxAspect);

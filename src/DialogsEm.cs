@@ -125,7 +125,7 @@ public sealed class CandidateListScreen : DialogScreen
 }
 
 /// <summary>
-/// Splash image with a skip button that switches to the main menu.
+/// Splash image with a skip button that closes it (a second ShowPanel on the open panel).
 /// </summary>
 public sealed class SplashScreen : DialogScreen
 {
@@ -145,7 +145,7 @@ public sealed class SplashScreen : DialogScreen
         // Only the button created with the skip caption triggers this.
         if (!(winId == StringDecoder.LookupString(-1118859193)))
             return;
-        AppContext.MainPanel.ShowPanel(PanelId.ItemPlacement);
+        AppContext.MainPanel.ShowPanel(PanelId.Splash);
     }
 
     public override void OnRender(ViewerState view, float alpha)

@@ -33,8 +33,9 @@ public sealed partial class PlacementScreen
     public sealed partial class BoardLayout
     {
         /// <summary>
-        /// The panel rectangle of one slot; None or a combination of slots gives an empty
-        /// rectangle.
+        /// The panel rectangle of a slot. For a combination (the two ring slots of a Paired piece)
+        /// it is the first slot of the combination, which for the rings has the same height and
+        /// bottom as the other; None gives an empty rectangle.
         /// </summary>
         public Rectangle this[SlotFlag slot]
         {
@@ -43,18 +44,15 @@ public sealed partial class PlacementScreen
 
         public Rectangle GetSlotRect(SlotFlag slot)
         {
-            switch (slot)
-            {
-                case SlotFlag.Top: return TopSlot;
-                case SlotFlag.Middle: return MiddleSlot;
-                case SlotFlag.Left: return LeftSlot;
-                case SlotFlag.Right: return RightSlot;
-                case SlotFlag.TopRight: return TopRightSlot;
-                case SlotFlag.TopLeft: return TopLeftSlot;
-                case SlotFlag.BottomLeft: return BottomLeftSlot;
-                case SlotFlag.BottomRight: return BottomRightSlot;
-                default: return Rectangle.Empty;
-            }
+            if ((slot & SlotFlag.Top) != 0) return TopSlot;
+            if ((slot & SlotFlag.Middle) != 0) return MiddleSlot;
+            if ((slot & SlotFlag.Left) != 0) return LeftSlot;
+            if ((slot & SlotFlag.Right) != 0) return RightSlot;
+            if ((slot & SlotFlag.TopRight) != 0) return TopRightSlot;
+            if ((slot & SlotFlag.TopLeft) != 0) return TopLeftSlot;
+            if ((slot & SlotFlag.BottomLeft) != 0) return BottomLeftSlot;
+            if ((slot & SlotFlag.BottomRight) != 0) return BottomRightSlot;
+            return Rectangle.Empty;
         }
     }
 }
