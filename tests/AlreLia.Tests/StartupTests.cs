@@ -6,6 +6,9 @@ using Fendavio;
 using OpenTK;
 using Xunit;
 
+// The tests share the program's static state (AppContext, its map and panels), so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AlreLia.Tests
 {
     // The start path itself (AlreLia constructor, AppContext.Start, GlView_Load) and a warp (which
