@@ -1,7 +1,8 @@
 public sealed partial class WorldObject
 {
     /// <summary>
-    /// Where a part starts or ends: read as a 16-bit value from a section file.
+    /// Where a part starts or ends: read as a 16-bit value from a section file. The emitter's
+    /// names are the same kinds: START is the bone start (Body), TARGET_POINT the target.
     /// </summary>
     public enum PartKind
     {
@@ -11,13 +12,14 @@ public sealed partial class WorldObject
         Material,
         Linked,
         Targeted,
-        START,
-        TARGET_POINT,
+        START = Body,
+        TARGET_POINT = Targeted,
         MIDDLE_POINT
     }
 
     /// <summary>
-    /// How a part is drawn and moved: read as a 16-bit value from a section file.
+    /// How a part is drawn and moved: read as a 16-bit value from a section file. DISPERSE is the
+    /// emitter's name for Chain, the part that travels along its plan.
     /// </summary>
     public enum PartShape
     {
@@ -25,6 +27,6 @@ public sealed partial class WorldObject
         Billboard,
         Chain,
         LINE,
-        DISPERSE
+        DISPERSE = Chain
     }
 }

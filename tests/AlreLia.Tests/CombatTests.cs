@@ -175,6 +175,29 @@ namespace AlreLia.Tests
         }
 
         [Fact]
+        public void BodyPartParticlesStartAtTheBoneTheyAreSetOn()
+        {
+            // The idle effect's part (FrameSet.CreateIdleFrames): a Body billboard, 6 particles,
+            // 2 emitted a tick, no jitter.
+            SpriteFrame frame = new SpriteFrame(1002, ColorFormat.Primary, new float[] { 0f, 0f, 0f, 1f, 0f, 0f, 2f, 2f, 6f, 0f, 0f, 28f, 7f, 1f, 0f, 1f, 0f }, new int[] { 4, 0, 0, 3, 0, 0 }, new OpenTK.Graphics.Color4(1f, 1f, 1f, 1f), default(OpenTK.Graphics.Color4), 4, AlphaMode.Opaque, 3, 0, new RectangleF[] { RectangleF.Empty }, 64100);
+            WorldObject part = new WorldObject(1002, frame, 0, 0, WorldObject.PartKind.Body, new Vector3(15f, 21.5f, 0f), WorldObject.PartShape.Billboard, 0f, 0, WorldObject.PartKind.Body, Vector3.Zero, 14, 0, 0, 0, 8, -180f, 3077);
+            ViewerState savedHost = AppContext.GetInstance().GetHost();
+            AppContext.GetInstance().SetHost(new ViewerState());
+            try
+            {
+                ParticleEmitter emitter = new ParticleEmitter(part, Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
+                emitter.SetStartTransform(Matrix4.Identity, new Vector3(1000f, 0f, 0f));
+                emitter.EmitPending();
+                Assert.Equal(new Vector3(1015f, 21.5f, 0f), emitter.Segments[0].Location);
+                Assert.Equal(emitter.StartWorld, emitter.Segments[1].Location);
+            }
+            finally
+            {
+                AppContext.GetInstance().SetHost(savedHost);
+            }
+        }
+
+        [Fact]
         public void ActorTravelsInRadiusStepsAndCounterStopsOnLastFrame()
         {
             // Radius 40 is stored as 2; the owner's seed is the step count until Prepare.
