@@ -521,6 +521,7 @@ if (((ViewportScreen)AppContext.Panels[PanelId.Equipment]).IsEnabled())
 {
 AppContext.Panels[PanelId.Equipment].OnRender(D, 1f);
 }
+fx.DrawPanels(D);
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
 GL.MatrixMode(MatrixMode.Projection);
 if (D.IsLocked)

@@ -1042,6 +1042,8 @@ namespace Fendavio
 			bmp.Dispose();
 
 			NotifyViewportResized();
+			// The capture left its off-screen picture in the scene's cached backdrop.
+			RefreshPending = true;
 		}
 
 		public void TriggerGrabScreenshot()

@@ -4,14 +4,14 @@ namespace Fendavio
 	using AppContext = global::AppContext;
 
 	/// <summary>
-	/// Draws one frame of the viewer: the scene (which also draws the HUD), then the other screen
-	/// panels, then shows the frame.
+	/// Draws one frame of the viewer: the scene (which also draws the HUD and, through DrawPanels,
+	/// the other screen panels), then shows the frame.
 	/// </summary>
 	public sealed class fx
 	{
 		/// <summary>
-		/// Panels drawn over the scene, bottom to top. The scene itself draws the HUD (which draws
-		/// its side panels and the equipment bar).
+		/// Panels drawn over the HUD, bottom to top. The HUD itself draws its side panels and the
+		/// equipment bar.
 		/// </summary>
 		private static readonly PanelId[] panelOrder = new PanelId[]
 		{
@@ -40,16 +40,23 @@ namespace Fendavio
 			viewer.GlView.RenderScene(viewer.ViewState, viewer.RefreshPending);
 			viewer.RefreshPending = false;
 
+			viewer.GlView.SwapBuffers();
+		}
+
+		/// <summary>
+		/// Draws the enabled panels of panelOrder. RenderScene calls it right after the HUD, so
+		/// these panels get the texture, blend and replace-mode state the panels' drawing expects.
+		/// </summary>
+		public static void DrawPanels(ViewerState state)
+		{
 			foreach (PanelId id in panelOrder)
 			{
 				DialogScreen panel;
 				if (AppContext.Panels.TryGetValue(id, out panel) && panel.IsEnabled())
 				{
-					panel.OnRender(viewer.ViewState, 1f);
+					panel.OnRender(state, 1f);
 				}
 			}
-
-			viewer.GlView.SwapBuffers();
 		}
 
 		/// <summary>
