@@ -521,7 +521,9 @@ if (((ViewportScreen)AppContext.Panels[PanelId.Equipment]).IsEnabled())
 {
 AppContext.Panels[PanelId.Equipment].OnRender(D, 1f);
 }
+OverlayRenderer.DrawChatBar(AppContext.Map.Bounds, D);
 fx.DrawPanels(D);
+OverlayRenderer.DrawCursorHighlight(SavedViewport, D);
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
 GL.MatrixMode(MatrixMode.Projection);
 if (D.IsLocked)

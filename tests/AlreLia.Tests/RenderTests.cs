@@ -301,7 +301,11 @@ namespace AlreLia.Tests
                     AppContext.Map.bpq(64, 64);
 
                     ShaderViewport view = new ShaderViewport();
-                    using (Bitmap shot = view.CaptureFramebuffer(64, 64, null, new ViewerState()))
+                    // The chat bar (OverlayRenderer.DrawChatBar) loads its textures and its clock
+                    // format through hidden strings; with shadows off it draws nothing.
+                    ViewerState state = new ViewerState();
+                    state.SetUseShadows(false);
+                    using (Bitmap shot = view.CaptureFramebuffer(64, 64, null, state))
                     {
                         int reddest = 0;
                         for (int x = 0; x < 64; x++)
