@@ -4,12 +4,14 @@
 public sealed class ModelHandle : IdentifiedItem
 {
     public readonly Animation Animation;
-    public readonly bool IsAnimated;
+    public bool IsAnimated
+    {
+        get { return this.Animation != null; }
+    }
 
     public ModelHandle(int id, string name, MeshData mesh, Animation animation)
         : base(id, name, mesh)
     {
         this.Animation = animation;
-        this.IsAnimated = animation != null;
     }
 }

@@ -71,7 +71,6 @@ public abstract class MotionController
     private MotionKind currentMotion = MotionKind.Neutral;
     private ActorFlags flags;
     private ItemVariant variant = ItemVariant.First;
-    private Vector3 currentPosition;
     private PositionChangedHandler positionChanged;
 
     protected MotionController(MenuItem primarySprite, MenuItem secondarySprite)
@@ -112,11 +111,10 @@ public abstract class MotionController
     public void SetVariant(ItemVariant value) { variant = value; }
 
     /// <summary>
-    /// Stores the position and passes it on to every registered handler.
+    /// Passes the position on to every registered handler.
     /// </summary>
     public void SetCurrentPosition(Vector3 value)
     {
-        currentPosition = value;
         if (positionChanged != null)
         {
             positionChanged(value.X, value.Y, value.Z);

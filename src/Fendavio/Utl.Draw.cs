@@ -438,7 +438,7 @@ namespace Fendavio
 			GL.Vertex2(0f, (float)-height);
 			GL.End();
 			GL.EndList();
-			glyph.SetList(list, texture);
+			glyph.SetList(list);
 		}
 	}
 }

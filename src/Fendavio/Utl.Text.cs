@@ -74,13 +74,12 @@ namespace Fendavio
 		}
 
 		/// <summary>
-		/// One glyph of the display-list text path: its GL display list (0 until it is first drawn),
-		/// its texture and its advance width in pixels.
+		/// One glyph of the display-list text path: its GL display list (0 until it is first drawn)
+		/// and its advance width in pixels.
 		/// </summary>
 		public class DisplayListInfo
 		{
 			private int listId;
-			private int textureId;
 			private int width;
 			private int height;
 
@@ -101,10 +100,9 @@ namespace Fendavio
 
 			public bool IsBuilt() { return listId != 0; }
 
-			public void SetList(int list, int texture)
+			public void SetList(int list)
 			{
 				listId = list;
-				textureId = texture;
 			}
 		}
 
@@ -131,7 +129,6 @@ namespace Fendavio
 			private float scaleY = 2f / 600f;
 			private TextAlignment alignment = TextAlignment.Left;
 			private DropResult drop = DropResult.None;
-			private TextColor textColor = TextColor.Default;
 
 			public Vector3 Position;
 			/// <summary>Pixels the text is moved down from Position.</summary>
@@ -208,14 +205,11 @@ namespace Fendavio
 			public DropResult GetDrop() { return drop; }
 			public void SetDrop(DropResult value) { drop = value; }
 
-			public TextColor GetTextColor() { return textColor; }
-
 			/// <summary>
 			/// Applies a colour preset. Outlined keeps the colour and only turns the outline on.
 			/// </summary>
 			public void SetTextColor(TextColor preset)
 			{
-				textColor = preset;
 				switch (preset)
 				{
 					case TextColor.Default:
