@@ -3,7 +3,7 @@
 // package registry, so this assembly stands in for it with the shapes of SharpDX 4.0.1 that
 // AudioManager, ResourceCache and AlreLia call, and nothing more. It produces NO audio output:
 // a buffer keeps the bytes written into it, its volume, its 3D values and its play state, so the
-// program's own sound code runs and can be observed.
+// program's own sound code runs and can be observed. The device keeps nothing.
 // Play state: Play starts a buffer, Stop ends it, and a buffer that has played its bytes to the
 // end stops by itself; the time that takes comes from the byte count and the wave format's
 // AverageBytesPerSecond (a buffer without a format plays until Stop).
@@ -61,23 +61,17 @@ namespace SharpDX.DirectSound
     }
 
     /// <summary>
-    /// The sound device. Buffers are created against it; it holds the window and level that
-    /// SetCooperativeLevel was given.
+    /// The sound device. Buffers are created against it.
     /// </summary>
     public class DirectSound : IDisposable
     {
-        public IntPtr WindowHandle { get; private set; }
-        public CooperativeLevel Level { get; private set; }
-        public bool IsDisposed { get; private set; }
-
         public DirectSound()
         {
         }
 
         public void SetCooperativeLevel(IntPtr windowHandle, CooperativeLevel level)
         {
-            WindowHandle = windowHandle;
-            Level = level;
+            // No device here shares its output with other windows: there is nothing to set.
         }
 
         /// <summary>
@@ -91,7 +85,7 @@ namespace SharpDX.DirectSound
 
         public void Dispose()
         {
-            IsDisposed = true;
+            // The device holds nothing to release.
         }
     }
 
@@ -100,11 +94,8 @@ namespace SharpDX.DirectSound
         private readonly byte[] data;
         private readonly Stopwatch clock = new Stopwatch();
         private int startPosition;
+        private readonly WaveFormat format;
         private bool playing;
-
-        public BufferFlags Flags { get; private set; }
-        public WaveFormat Format { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         /// <summary>Attenuation in hundredths of a decibel (0 is full level).</summary>
         public int Volume { get; set; }
@@ -116,23 +107,15 @@ namespace SharpDX.DirectSound
 
         protected SoundBuffer(DirectSound device, SoundBufferDescription description)
         {
-            Flags = description.Flags;
-            Format = description.Format;
+            format = description.Format;
             data = new byte[description.BufferBytes];
         }
 
         protected SoundBuffer(DirectSound device, SoundBuffer original)
         {
-            Flags = original.Flags;
-            Format = original.Format;
+            format = original.format;
             data = original.data;
             Volume = original.Volume;
-        }
-
-        /// <summary>The bytes written so far; a duplicate sees its original's bytes.</summary>
-        public byte[] Data
-        {
-            get { return data; }
         }
 
         /// <summary>
@@ -182,7 +165,6 @@ namespace SharpDX.DirectSound
         public void Dispose()
         {
             playing = false;
-            IsDisposed = true;
         }
 
         private bool IsPlaying()
@@ -191,7 +173,7 @@ namespace SharpDX.DirectSound
             {
                 return false;
             }
-            if (Format == null || Format.AverageBytesPerSecond <= 0)
+            if (format == null || format.AverageBytesPerSecond <= 0)
             {
                 return true;
             }
@@ -206,11 +188,11 @@ namespace SharpDX.DirectSound
 
         private int PlayedBytes()
         {
-            if (Format == null || Format.AverageBytesPerSecond <= 0)
+            if (format == null || format.AverageBytesPerSecond <= 0)
             {
                 return 0;
             }
-            return (int)Math.Min(int.MaxValue, clock.Elapsed.TotalSeconds * Format.AverageBytesPerSecond);
+            return (int)Math.Min(int.MaxValue, clock.Elapsed.TotalSeconds * format.AverageBytesPerSecond);
         }
     }
 

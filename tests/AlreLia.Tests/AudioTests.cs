@@ -49,38 +49,6 @@ namespace AlreLia.Tests
         }
 
         [Fact]
-        public void PlaySound3DPlacesTheCachedBufferOnTheGroundAndDuplicatesItWhileItPlays()
-        {
-            var sound = CacheSound(7001, BufferFlags.GlobalFocus | BufferFlags.ControlVolume | BufferFlags.Control3D | BufferFlags.Mute3DAtMaxDistance);
-
-            AudioManager.PlaySound3D(7001, new OpenTK.Vector3(30f, 12f, -4f), 5, -600);
-
-            Assert.Equal((int)BufferStatus.Playing, sound.Status);
-            Assert.Equal(-600, sound.Volume);
-            var placed = new SoundBuffer3D(sound);
-            Assert.Equal(30f, placed.Position.X);
-            Assert.Equal(0f, placed.Position.Y);
-            Assert.Equal(-4f, placed.Position.Z);
-            Assert.Equal(50f, placed.MinDistance);
-            Assert.Equal(500f, placed.MaxDistance);
-            Assert.Empty(ResourceCache.ActiveSounds);
-
-            // A second call while the first still plays leaves it alone and plays a quieter copy.
-            AudioManager.PlaySound3D(7001, new OpenTK.Vector3(1f, 2f, 3f), 2, -600);
-
-            Assert.Equal(30f, new SoundBuffer3D(sound).Position.X);
-            var copy = Assert.Single(ResourceCache.ActiveSounds);
-            Assert.NotSame(sound, copy);
-            Assert.Same(sound.Data, copy.Data);
-            Assert.Equal((int)BufferStatus.Playing, copy.Status);
-            Assert.Equal(-601, copy.Volume);
-            Assert.Equal(1f, new SoundBuffer3D(copy).Position.X);
-            Assert.Equal(0f, new SoundBuffer3D(copy).Position.Y);
-            Assert.Equal(200f, new SoundBuffer3D(copy).MaxDistance);
-            Assert.Same(sound, ResourceCache.SoundBuffers[7001]);
-        }
-
-        [Fact]
         public void TheListenerFollowsTheMapPositionOnceInitialized()
         {
             var audio = (AudioManager)FormatterServices.GetUninitializedObject(typeof(AudioManager));

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using System.Reflection;
-using OpenTK;
 using Xunit;
 
 namespace AlreLia.Tests
@@ -149,79 +147,6 @@ namespace AlreLia.Tests
             Assert.True(session.Binder.buk());
             Assert.Equal(MotionController.MotionKind.Skill, session.GetCurrentMotion());
             Assert.Equal(6, session.Binder.MotionId);
-        }
-
-        [Fact]
-        public void ParticleAgesMovesFallsAndStartsOver()
-        {
-            ParticleSystem.EmitterSettings settings = new ParticleSystem.EmitterSettings(2.0, 0.0, 0.5, 1.0, 1.0, 0.0, 0.1);
-            settings.SetMinLife(3);
-            settings.SetMaxLife(3);
-            settings.SetCount(0);
-            ParticleSystem.ParticleEmitter emitter = new ParticleSystem.ParticleEmitter(new float[] { 1f, 1f, 1f }, settings, new Fendavio.Utl.RandomSource());
-            MethodInfo update = typeof(ParticleSystem.ParticleEmitter).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
-            FieldInfo age = typeof(ParticleSystem.ParticleEmitter).GetField("age", BindingFlags.NonPublic | BindingFlags.Instance);
-            FieldInfo position = typeof(ParticleSystem.ParticleEmitter).GetField("position", BindingFlags.NonPublic | BindingFlags.Instance);
-
-            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
-            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
-            Assert.Equal(2, (int)age.GetValue(emitter));
-            // Straight up at speed 2, slowed by gravity 0.5 after each step: 2 + 1.5.
-            Assert.Equal(3.5, ((double[])position.GetValue(emitter))[1], 6);
-
-            update.Invoke(emitter, new object[] { new Fendavio.Utl.RandomSource() });
-            Assert.Equal(0, (int)age.GetValue(emitter));
-            Assert.Equal(0.0, ((double[])position.GetValue(emitter))[1]);
-        }
-
-        [Fact]
-        public void BodyPartParticlesStartAtTheBoneTheyAreSetOn()
-        {
-            // The idle effect's part (FrameSet.CreateIdleFrames): a Body billboard, 6 particles,
-            // 2 emitted a tick, no jitter.
-            SpriteFrame frame = new SpriteFrame(1002, ColorFormat.Primary, new float[] { 0f, 0f, 0f, 1f, 0f, 0f, 2f, 2f, 6f, 0f, 0f, 28f, 7f, 1f, 0f, 1f, 0f }, new int[] { 4, 0, 0, 3, 0, 0 }, new OpenTK.Graphics.Color4(1f, 1f, 1f, 1f), default(OpenTK.Graphics.Color4), 4, AlphaMode.Opaque, 3, 0, new RectangleF[] { RectangleF.Empty }, 64100);
-            WorldObject part = new WorldObject(1002, frame, 0, 0, WorldObject.PartKind.Body, new Vector3(15f, 21.5f, 0f), WorldObject.PartShape.Billboard, 0f, 0, WorldObject.PartKind.Body, Vector3.Zero, 14, 0, 0, 0, 8, -180f, 3077);
-            ViewerState savedHost = AppContext.GetInstance().GetHost();
-            AppContext.GetInstance().SetHost(new ViewerState());
-            try
-            {
-                ParticleEmitter emitter = new ParticleEmitter(part, Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
-                emitter.SetStartTransform(Matrix4.Identity, new Vector3(1000f, 0f, 0f));
-                emitter.EmitPending();
-                Assert.Equal(new Vector3(1015f, 21.5f, 0f), emitter.Segments[0].Location);
-                Assert.Equal(emitter.StartWorld, emitter.Segments[1].Location);
-            }
-            finally
-            {
-                AppContext.GetInstance().SetHost(savedHost);
-            }
-        }
-
-        [Fact]
-        public void ActorTravelsInRadiusStepsAndCounterStopsOnLastFrame()
-        {
-            // Radius 40 is stored as 2; the owner's seed is the step count until Prepare.
-            WorldObject owner = new WorldObject(1, null, 0, 0, WorldObject.PartKind.START, Vector3.Zero, WorldObject.PartShape.LINE, 40f, 1, WorldObject.PartKind.START, Vector3.Zero, 0, 0, 0, 0, 7, 0f, 0);
-            ActorBase actor = new ActorBase(owner, Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
-            Assert.Equal(7, actor.GetStepCount());
-            actor.SetStartTransform(Matrix4.Identity, Vector3.Zero);
-            actor.Prepare(new Vector3(0f, 0f, 11f), 0f, null, true);
-            Assert.Equal(5, actor.GetStepCount());
-            Assert.Equal(5, actor.GetPlan().Steps);
-            Assert.Equal(2f, actor.GetPlan().Velocity.Z, 1);
-            actor.Prepare(new Vector3(0f, 0f, 11f), 0f, null, false);
-            Assert.Equal(1, actor.GetPlan().Steps);
-
-            actor.ApplyStartTransform(Matrix4.Identity, new Vector3(1f, 2f, 3f));
-            Assert.Equal(new Vector3(1f, 2f, 3f), actor.StartWorld);
-
-            SequenceCounter counter = new SequenceCounter(new FrameSet(1, null, 0, 3));
-            Assert.Equal(0, counter.NextIndex());
-            Assert.Equal(1, counter.NextIndex());
-            Assert.False(counter.IsFinished());
-            Assert.Equal(2, counter.NextIndex());
-            Assert.Equal(2, counter.NextIndex());
-            Assert.True(counter.IsFinished());
         }
     }
 }

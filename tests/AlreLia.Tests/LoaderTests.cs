@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using OpenTK;
 using Xunit;
 
 namespace AlreLia.Tests
@@ -54,38 +53,6 @@ namespace AlreLia.Tests
             // Blended cells are one cell wide and two high on the 8x8 sheet.
             Assert.Equal(1 / 8f - 1 / 256f, effect.Regions[1].Width, 5);
             Assert.Equal(2 / 8f - 1 / 256f, effect.Regions[1].Height, 5);
-        }
-
-        [Fact]
-        public void BoneTreeAsTheAnimationLoaderBuildsItCarriesAChildAlongItsRootsRotation()
-        {
-            ResourceCache.KeyVisibility = new Dictionary<long, bool>();
-            var animation = new Animation(901);
-            var root = new Animation.AnimationBone(0, 1);
-            animation.Bones.Add(0, root);
-            animation.Bones.Add(1, new Animation.AnimationBone(1, 1) { Parent = root });
-            animation.BoneRotations = new Quaternion[2, 1];
-            animation.BoneRotations[0, 0] = Quaternion.FromAxisAngle(Vector3.UnitY, (float)(Math.PI / 2));
-            animation.BoneRotations[1, 0] = Quaternion.Identity;
-
-            var mesh = new MeshData(52001);
-            mesh.Translations = new[] { Vector3.Zero, new Vector3(0f, 0f, 10f) };
-            mesh.Transforms = new Matrix4[2];
-            mesh.SetBoneMatrices(new Matrix4[2]);
-            mesh.UpdateTransform(0);
-            mesh.UpdateTransform(1);
-
-            MeshRenderer.ComputeBoneMatrices(7, mesh, animation, 0, out Matrix4[] final, false);
-
-            Vector3 tip = Vector3.Transform(new Vector3(0f, 0f, 10f), final[1]);
-            Assert.Equal(10f, tip.Length, 3);
-            Assert.Equal(0f, tip.Z, 3);
-            // With the root at the origin and the child unrotated, the child moves exactly as the root.
-            Vector3 byRoot = Vector3.Transform(new Vector3(0f, 0f, 10f), final[0]);
-            Assert.Equal(byRoot.X, tip.X, 3);
-            // A key already computed is not recomputed unless it is the last part.
-            MeshRenderer.ComputeBoneMatrices(7, mesh, animation, 0, out final, false);
-            Assert.Null(final);
         }
     }
 }

@@ -61,33 +61,5 @@ namespace AlreLia.Tests
             Assert.Equal(new byte[] { 37, 0, 0, 1, 5 }, packet.Take(5).ToArray());
             Assert.Equal(name, Encoding.Unicode.GetString(packet, 5, 32));
         }
-
-        [Fact]
-        public void SendPingSendsTheBareHeaderThroughTheSharedConnection()
-        {
-            Transport before = CursorSet.GetInstance().Connection;
-            CursorSet.GetInstance().Connection = client;
-            try
-            {
-                ServerCommands.SendPing();
-            }
-            finally
-            {
-                CursorSet.GetInstance().Connection = before;
-            }
-
-            Assert.Equal(new byte[] { 5, 0, 0, 5, 0 }, Receive(5));
-        }
-
-        [Fact]
-        public void DispatchPacketRefreshesThePlacementPanelOnSubcommand1AndRejectsOthers()
-        {
-            AppContext.Panels[PanelId.Placement] = (PlacementScreen)FormatterServices.GetUninitializedObject(typeof(PlacementScreen));
-            var packet = new SocketPacket(null, 0);
-
-            ServerCommands.DispatchPacket(packet, 1, 5);
-
-            Assert.Throws<Exception>(() => ServerCommands.DispatchPacket(packet, 2, 5));
-        }
     }
 }

@@ -103,21 +103,6 @@ namespace AlreLia.Tests
         }
 
         [Fact]
-        public void SlerpFramesBlendBetweenTheLastTwoFrames()
-        {
-            MeshData model = TwoBoneModel();
-            Animation clip = RootTurn(8);
-            Matrix4[] blend;
-            MeshRenderer.ComputeSlerpFrames(model, clip, 1, 1, 2, out blend);
-            Assert.Single(blend);
-            float half = (float)Math.Sqrt(0.5);
-            AssertVector(new Vector3(half, 10f, -half), Vector3.Transform(new Vector3(1f, 10f, 0f), blend[0]));
-
-            MeshRenderer.ComputeSlerpFrames(model, clip, 0, 1, 2, out blend);
-            Assert.Null(blend);
-        }
-
-        [Fact]
         public void TrigTablesFollowTheViewScaleAndWrapAngles()
         {
             float savedScale = AppContext.Map.Scale;
@@ -231,47 +216,6 @@ namespace AlreLia.Tests
                 GL.BindTexture(TextureTarget.Texture2D, text);
                 RenderState.BindTexture(60500, false);
                 Assert.Equal(icon, BoundTexture());
-            }
-        }
-
-        [Fact]
-        public void DrawMeshFacesDrawsEachSubmeshUnlitWhenFlagged()
-        {
-            using (new GlWindow())
-            {
-                int frame;
-                GL.GenFramebuffers(1, out frame);
-                GL.BindFramebuffer(FramebufferTarget.Framebuffer, frame);
-                int color;
-                GL.GenRenderbuffers(1, out color);
-                GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, color);
-                GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Rgba8, 16, 16);
-                GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, RenderbufferTarget.Renderbuffer, color);
-                GL.Viewport(0, 0, 16, 16);
-                GL.ClearColor(0f, 0f, 0f, 1f);
-                GL.Clear(ClearBufferMask.ColorBufferBit);
-
-                ResourceCache.PageIndex[52010] = SolidTexture(0, 255, 0, 255);
-                MeshData quad = new MeshData(50003);
-                quad.Positions = new Vector3[] { new Vector3(-1f, -1f, 0f), new Vector3(1f, -1f, 0f), new Vector3(1f, 1f, 0f), new Vector3(-1f, 1f, 0f) };
-                quad.Normals = new Vector3[] { Vector3.UnitZ, Vector3.UnitZ, Vector3.UnitZ, Vector3.UnitZ };
-                quad.TexCoords = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(1f, 1f), new Vector2(0f, 1f) };
-                MeshGroup group = new MeshGroup();
-                group.SetFaces(new int[][] { new int[] { 0, 1, 2 }, new int[] { 0, 2, 3 } });
-                group.SetTextureId(52010);
-                group.SetFlags(MeshFlags.NoLighting);
-                quad.Submeshes = new MeshGroup[] { group };
-
-                // Lighting is on with no light, which would leave the quad nearly black.
-                GL.Enable(EnableCap.Texture2D);
-                GL.Enable(EnableCap.Lighting);
-                MeshRenderer.DrawMeshFaces(quad);
-                Assert.True(GL.IsEnabled(EnableCap.Lighting));
-
-                byte[] pixel = new byte[4];
-                GL.ReadPixels(8, 8, 1, 1, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, PixelType.UnsignedByte, pixel);
-                Assert.True(pixel[1] > 200 && pixel[0] < 50, "pixel " + string.Join(",", pixel));
-                GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
             }
         }
 

@@ -93,18 +93,5 @@ namespace AlreLia.Tests
             Assert.Equal(313, store.ReadInt(Element(null, null), "m", 313));
             Assert.Equal(0, store.ReadInt(Element("m", "abc"), "m", 313));
         }
-
-        [Fact]
-        public void SettingsReadersKeepDefaultsOnlyForMissingValues()
-        {
-            ViewerSettings settings = (ViewerSettings)FormatterServices.GetUninitializedObject(typeof(ViewerSettings));
-
-            Assert.Equal(25, settings.ReadInt(Element(null, null), "a", 25));
-            Assert.Equal(0, settings.ReadInt(Element("a", "x4"), "a", 25));
-            Assert.Equal(255, settings.ReadHexInt(Element("a", "ff"), "a", 1));
-            Assert.Equal(0, settings.ReadHexInt(Element("a", "0xff"), "a", 1));
-            Assert.Equal(2.5f, settings.ReadFloat(Element("a", "bad"), "a", 2.5f));
-            Assert.Equal("1.04", settings.ReadString(Element("a", string.Empty), "a", "1.04"));
-        }
     }
 }

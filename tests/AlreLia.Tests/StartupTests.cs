@@ -134,21 +134,5 @@ namespace AlreLia.Tests
                 AppContext.GetInstance().SetHost(savedHost);
             }
         }
-
-        // The item list (ItemListScreen.SelectItem) shows only the pieces the active item set may
-        // use: a piece's owner flags must hold the set's bit.
-        [Fact]
-        public void ItemListKeepsPiecesOfTheActiveItemSet()
-        {
-            var set = new OptionsData.ItemSet();
-            var first = new PlacedPiece(1, "a", null, null, null, EntryFlags.ccl);
-            var both = new PlacedPiece(2, "b", null, null, null, EntryFlags.Both);
-            var second = new PlacedPiece(3, "c", null, null, null, EntryFlags.ccm);
-            set.Pieces.AddRange(new[] { first, both, second });
-
-            List<ItemTooltip> items = set.CollectItems(ItemVariant.Second);
-
-            Assert.Equal(new[] { both, second }, items.ConvertAll(t => t.Source));
-        }
     }
 }

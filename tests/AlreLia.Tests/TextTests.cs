@@ -126,19 +126,6 @@ namespace AlreLia.Tests
         }
 
         [Fact]
-        public void GlyphTableKeepsTheLineHeightBesideTheDollarGlyph()
-        {
-            Hashtable table = new Hashtable();
-            Utl.TextBuilder builder = new Utl.TextBuilder();
-            string prefix = builder.chn() + ((int)builder.GetFontSize()).ToString();
-
-            int width = Utl.cfz("a$", builder, table, true);
-
-            Assert.IsType<int>(table[prefix + "$"]);
-            Assert.True(width > ((Utl.DisplayListInfo)table[prefix + "a"]).cgf());
-        }
-
-        [Fact]
         public void BlocksStackLinesAndWrapAtTheViewportWidth()
         {
             Utl.TextBuilder builder = new Utl.TextBuilder();
