@@ -640,7 +640,7 @@ public sealed class OverlayRenderer
             float pw = 1f / width * 2, ph = 1f / height * 2, tex = 0.00390625f;
             // The origin is the window centre, so the cursor position is re-based by half the
             // size. The badge sits 32 pixels off the cursor.
-            int x = state.PanOffset.X - (int)(width / 2f), y = state.PanOffset.Y - 32 - (int)(height / 2f);
+            int x = state.CursorPosition.X - (int)(width / 2f), y = state.CursorPosition.Y - 32 - (int)(height / 2f);
             int nI = state.Layer;
             // tex is 1/256. Layers 0-7 take 32-texel cells along row 192, layer 8 takes cell 0 of
             // row 160, and every layer from 9 up shares the cell at (32, 160).

@@ -496,7 +496,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         {
             bool overOtherPanel = false;
             foreach (KeyValuePair<PanelId, DialogScreen> entry in AppContext.Panels)
-                if (entry.Value.IsEnabled() && entry.Value.ContainsPoint(AppContext.GetInstance().GetHost().PanOffset))
+                if (entry.Value.IsEnabled() && entry.Value.ContainsPoint(AppContext.GetInstance().GetHost().CursorPosition))
                 {
                     overOtherPanel = true;
                     break;

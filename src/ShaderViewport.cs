@@ -523,7 +523,8 @@ AppContext.Panels[PanelId.Equipment].OnRender(D, 1f);
 }
 OverlayRenderer.DrawChatBar(AppContext.Map.Bounds, D);
 fx.DrawPanels(D);
-OverlayRenderer.DrawCursorHighlight(SavedViewport, D);
+// Where the name and title lines start (lineY) is not in the source: they start halfway up the view.
+OverlayRenderer.DrawStatusOverlay(SavedViewport, SavedViewport[3] / 2f, D);
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
 GL.MatrixMode(MatrixMode.Projection);
 if (D.IsLocked)

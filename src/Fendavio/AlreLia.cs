@@ -526,8 +526,9 @@ namespace Fendavio
 				return;
 			}
 
-			frameUpdater.bhx();
+			GlView.RenderScene(ViewState, false);
 			FrameCount++;
+			GlView.SwapBuffers();
 
 			kk.cqn(15);
 		}
@@ -1168,7 +1169,7 @@ namespace Fendavio
 
 				case Keys.Up:
 					eaten = false;
-					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.PanOffset))
+					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
 						ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
@@ -1185,7 +1186,7 @@ namespace Fendavio
 
 				case Keys.Down:
 					eaten = false;
-					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.PanOffset))
+					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
 						ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];

@@ -121,11 +121,12 @@ namespace Fendavio
 		/// <summary>
 		/// Makes (or finds) the texture of a button caption: three copies of the text stacked
 		/// downwards, for the normal, hover and pressed looks. Width and Height are those of one
-		/// copy.
+		/// copy. It is kept under the font-size/style key plus the text, the key MessageButtonsDialog
+		/// reads a caption's height by.
 		/// </summary>
 		public static TextureInfo BuildTextTexture(string text, TextBuilder builder, Dictionary<string, TextureInfo> textures)
 		{
-			string key = builder.GetTextureKey() + text;
+			string key = string.Format(StringDecoder.LookupString(-1118859227), builder.GetFontSize(), builder.GetStyle()) + text;
 			TextureInfo info;
 			if (textures.TryGetValue(key, out info))
 			{

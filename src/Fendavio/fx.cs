@@ -11,11 +11,13 @@ namespace Fendavio
 	{
 		/// <summary>
 		/// Panels drawn over the HUD, bottom to top. The HUD itself draws its side panels and the
-		/// equipment bar.
+		/// equipment bar; the item list is drawn here when the HUD's button turned it on without
+		/// making it the HUD's left panel.
 		/// </summary>
 		private static readonly PanelId[] panelOrder = new PanelId[]
 		{
 			PanelId.DebugInfo,
+			PanelId.ItemList,
 			PanelId.Help,
 			PanelId.TileSelection,
 			PanelId.TextureEditor,
@@ -52,7 +54,7 @@ namespace Fendavio
 			foreach (PanelId id in panelOrder)
 			{
 				DialogScreen panel;
-				if (AppContext.Panels.TryGetValue(id, out panel) && panel.IsEnabled())
+				if (AppContext.Panels.TryGetValue(id, out panel) && panel.IsEnabled() && panel != AppContext.MainPanel.ActiveLeftPanel)
 				{
 					panel.OnRender(state, 1f);
 				}

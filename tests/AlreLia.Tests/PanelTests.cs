@@ -266,6 +266,60 @@ namespace AlreLia.Tests
         }
 
         [Fact]
+        public void ADropBesideThePanelIsLeftToThePanelUnderThePointer()
+        {
+            DialogScreen list = Panel(PanelId.ItemList);
+            list.ContentBounds = new Rectangle(400, 0, 100, 100);
+            list.SetEnabled(true);
+            ViewerState savedHost = AppContext.GetInstance().GetHost();
+            AppContext.GetInstance().SetHost(new ViewerState());
+            try
+            {
+                // GlView_MouseDown keeps the pointer in CursorPosition.
+                AppContext.GetInstance().GetHost().CursorPosition = new Point(450, 50);
+                Assert.False(((ActionTarget)screen).TryPlace(new Point(450, 50), Piece(1, 1)));
+                AppContext.GetInstance().GetHost().CursorPosition = new Point(450, 150);
+                Assert.True(((ActionTarget)screen).TryPlace(new Point(450, 150), Piece(1, 1)));
+            }
+            finally
+            {
+                AppContext.GetInstance().SetHost(savedHost);
+            }
+        }
+
+        private sealed class DrawCounter : DialogScreen
+        {
+            public int Draws;
+
+            public DrawCounter() : base(PanelId.ItemList, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked)
+            {
+            }
+
+            public override void OnRender(ViewerState state, float elapsed)
+            {
+                Draws++;
+            }
+        }
+
+        [Fact]
+        public void TheItemListTurnedOnByTheHudButtonIsDrawnOverTheHud()
+        {
+            DrawCounter list = new DrawCounter();
+            AppContext.Panels[PanelId.ItemList] = list;
+
+            // The HUD's item-list button enables the registered list directly.
+            list.SetEnabled(true);
+            Fendavio.fx.DrawPanels(new ViewerState());
+            Assert.Equal(1, list.Draws);
+
+            // Opened as the HUD's left panel, the HUD draws it.
+            list.SetEnabled(false);
+            hud.ShowPanel(PanelId.ItemList);
+            Fendavio.fx.DrawPanels(new ViewerState());
+            Assert.Equal(1, list.Draws);
+        }
+
+        [Fact]
         public void RelativePanelsKeepTheirOffsetFromTheirCornerAndOthersAreCentred()
         {
             DialogScreen right = new DialogScreen(PanelId.Placement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);

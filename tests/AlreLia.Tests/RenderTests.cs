@@ -219,8 +219,11 @@ namespace AlreLia.Tests
             }
         }
 
-        [Fact]
-        public void CaptureFramebufferHoldsTheDrawnScene()
+        // The scene of `state` captured at width x height, with the water textured red, the
+        // preview backdrop clear and a bare HUD and equipment bar. The chat bar
+        // (OverlayRenderer.DrawChatBar) loads its textures and its clock format through hidden
+        // strings, so shadows are turned off and it draws nothing.
+        private static Bitmap Capture(ViewerState state, int width, int height)
         {
             Dictionary<PanelId, DialogScreen> savedPanels = new Dictionary<PanelId, DialogScreen>(AppContext.Panels);
             ViewerSettings savedState = AppContext.GetInstance().GetState();
@@ -231,7 +234,6 @@ namespace AlreLia.Tests
             {
                 using (new GlWindow())
                 {
-                    // The water grid is textured with resource 59998; the preview backdrop is clear.
                     ResourceCache.PageIndex[59998] = SolidTexture(255, 0, 0, 255);
                     TextureAtlas atlas = new TextureAtlas();
                     atlas.TextureIds[TextureAtlas.TextureSlot.Default] = SolidTexture(0, 0, 0, 0);
@@ -242,24 +244,9 @@ namespace AlreLia.Tests
                     AppContext.Panels[PanelId.Hud] = new DialogScreen(PanelId.Hud, new Size(64, 64), MessageBoxButtons.OK, DockMode.Hidden);
                     AppContext.Panels[PanelId.Equipment] = new DialogScreen(PanelId.Equipment, new Size(64, 64), MessageBoxButtons.OK, DockMode.Hidden);
                     AppContext.Map = new AppContext.WorldMap();
-                    AppContext.Map.bpq(64, 64);
-
-                    ShaderViewport view = new ShaderViewport();
-                    // The chat bar (OverlayRenderer.DrawChatBar) loads its textures and its clock
-                    // format through hidden strings; with shadows off it draws nothing.
-                    ViewerState state = new ViewerState();
+                    AppContext.Map.bpq(width, height);
                     state.SetUseShadows(false);
-                    using (Bitmap shot = view.CaptureFramebuffer(64, 64, null, state))
-                    {
-                        int reddest = 0;
-                        for (int x = 0; x < 64; x++)
-                            for (int y = 0; y < 64; y++)
-                            {
-                                Color c = shot.GetPixel(x, y);
-                                reddest = Math.Max(reddest, c.R - c.G);
-                            }
-                        Assert.True(reddest > 60, "no water in the capture: " + reddest);
-                    }
+                    return new ShaderViewport().CaptureFramebuffer(width, height, null, state);
                 }
             }
             finally
@@ -271,6 +258,49 @@ namespace AlreLia.Tests
                 displayField.SetValue(null, savedDisplay);
                 AppContext.Map = savedMap;
             }
+        }
+
+        [Fact]
+        public void CaptureFramebufferHoldsTheDrawnScene()
+        {
+            using (Bitmap shot = Capture(new ViewerState(), 64, 64))
+            {
+                int reddest = 0;
+                for (int x = 0; x < 64; x++)
+                    for (int y = 0; y < 64; y++)
+                    {
+                        Color c = shot.GetPixel(x, y);
+                        reddest = Math.Max(reddest, c.R - c.G);
+                    }
+                Assert.True(reddest > 60, "no water in the capture: " + reddest);
+            }
+        }
+
+        // Pixels of the title's Highlight colour in the rows around the middle of a 240 x 600 view.
+        private static int TitlePixels(ViewerState state)
+        {
+            int count = 0;
+            using (Bitmap shot = Capture(state, 240, 600))
+                for (int x = 0; x < 240; x++)
+                    for (int y = 270; y < 330; y++)
+                    {
+                        Color c = shot.GetPixel(x, y);
+                        if (c.R > 200 && c.G > 150 && c.B < 150) count++;
+                    }
+            return count;
+        }
+
+        [Fact]
+        public void TheCommandLineTitleShowsOverTheSceneForFiveSeconds()
+        {
+            // As InputBox_KeyDown leaves it when a line is entered.
+            ViewerState state = new ViewerState();
+            state.TitleText = "HHHH";
+            state.SetLastUpdateTime(DateTime.Now);
+            Assert.True(TitlePixels(state) > 0);
+
+            state.SetLastUpdateTime(DateTime.Now.AddSeconds(-6));
+            Assert.Equal(0, TitlePixels(state));
         }
     }
 }
