@@ -128,58 +128,18 @@ public sealed class EntryEditorForm : Form
             byte[] dilB = File.ReadAllBytes(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
             int result;
             string fileName = Path.GetFileName(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
-            // The five-digit number taken from the file name picks the decoding below: 60000 and
-            // above uses 4-bit channels, anything lower uses the bit-packed layout.
+            // The five-digit number taken from the file name picks the decoding in
+            // TextureDecoder.DecodePixels: 60000 and above uses 4-bit channels, anything lower uses
+            // the bit-packed layout.
             if (!int.TryParse(fileName, out result))
                 return;
             bool flip = true;
             int width = 256;
             int height = 256;
             int stride = width * 4;
+            pixelBuffer = TextureDecoder.DecodePixels(dilB, result, false);
             fixed (byte* Ptr = &pixelBuffer[0])
             {
-                byte* pixel = Ptr;
-                // Pixel data starts after an 0x12-byte header. There are 65536 two-byte pixels, so
-                // the file must be at least 0x20012 bytes long.
-                for (int i = 0x12; i < 0x20012; i += 2)
-                {
-                    char r, g, b, a;
-                    if (result >= 60000)
-                    {
-                        b = g = r = a = (char)0;
-                        r = (char)(dilB[i + 1] & 0xF0);
-                        // Each 4-bit nibble is scaled by 16, so 0xF becomes 0xF0.
-                        g = (char)((dilB[i + 1] & 0xF) * 0x10);
-                        b = (char)(dilB[i + 0] & 0xF0);
-                        a = (char)((dilB[i + 0] & 0xF) * 0x10);
-                        *pixel++ = (byte)a;
-                        *pixel++ = (byte)b;
-                        *pixel++ = (byte)g;
-                        *pixel++ = (byte)r;
-                    }
-                    else
-                    {
-                        int i1 = (dilB[i + 0] & 0x80) >> 7;
-                        int j1 = (dilB[i + 0] & 0x40) >> 6;
-                        int k1 = (dilB[i + 0] & 0x20) >> 5;
-                        int l1 = dilB[i + 0] & 0x01;
-                        int i2 = (dilB[i + 1] & 0x80) >> 7;
-                        int k2 = (dilB[i + 1] & 0x02) >> 1;
-                        int l2 = dilB[i + 1] & 0x01;
-                        b = (char)((k2 << 7) + (l2 << 6) + (i1 << 5) + (j1 << 4));
-                        a = (char)((dilB[i + 0] & 0x1E) << 3);
-                        g = (char)((dilB[i + 1] & (0x7C + (k1 << 1) + l1)) << 1);
-                        // Red stays at 0xFF unless the top bit of the second byte is clear.
-                        r = (char)0xFF;
-                        if (i2 == 0)
-                            r = (char)((dilB[i + 1] & (0x7C + k1 + (l1 << 1))) << 1);
-                        *pixel++ = (byte)a;
-                        *pixel++ = (byte)b;
-                        *pixel++ = (byte)g;
-                        *pixel++ = (byte)r;
-                    }
-                }
-
                 if (spriteBitmap != null)
                     spriteBitmap.Dispose();
 

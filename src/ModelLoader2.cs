@@ -8,16 +8,23 @@ using Fendavio;
 internal static class ModelLoader2
 {
     /// <summary>
-    /// Decodes texture resourceId into 256x256 RGBA pixels as TextureDecoder does. Null when the
-    /// texture is not present or too short.
+    /// Decodes texture resourceId, read from its id-named file as EntryEditorForm.LoadSprite reads
+    /// it, into 256x256 RGBA pixels. Null when the file is not present or too short.
     /// </summary>
     public static byte[] ExpandPixelData(int resourceId)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(resourceId, ResourcePathResolver.PathKind.モーションファイルだけ検証MTN, out string path))
+        string path = AppContext.Buffer + resourceId.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat";
+        if (!File.Exists(path))
         {
             return null;
         }
-        return TextureDecoder.DecodePixels(File.ReadAllBytes(path));
+        byte[] array = File.ReadAllBytes(path);
+        // Incorrect File Length
+        if (array.Length < 131090)
+        {
+            return null;
+        }
+        return TextureDecoder.DecodePixels(array, resourceId, true);
     }
 
     /// <summary>

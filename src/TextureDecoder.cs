@@ -20,14 +20,7 @@ public sealed class TextureDecoder
             Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118832862), string.Format(StringDecoder.LookupString(-1118832845), StringDecoder.LookupString(-1118832803)), StringDecoder.LookupString(-1118832658), StringDecoder.LookupString(-1118832641), 23);
             throw;
         }
-        return DecodePixels(array);
-    }
-
-    /// <summary>
-    /// The decode of DecodeTextureAtlas, also used for the textures loaded by id.
-    /// </summary>
-    public static unsafe byte[] DecodePixels(byte[] array)
-    {
+        
         // Incorrect File Length
         if (array.Length < 131090)
         {
@@ -50,5 +43,59 @@ public sealed class TextureDecoder
             }
         }
         return array2;
+    }
+
+    /// <summary>
+    /// Decodes a texture file named by its id into 256x256 32-bit pixels: ids from 60000 up hold
+    /// 4-bit channels, lower ids a bit-packed layout. The bytes come in the order of
+    /// EntryEditorForm.LoadSprite's Format32bppArgb bitmap (blue, green, red, alpha), or in GL's
+    /// RGBA order when rgba is set.
+    /// </summary>
+    public static unsafe byte[] DecodePixels(byte[] dilB, int result, bool rgba)
+    {
+        byte[] pixelBuffer = new byte[262144];
+        fixed (byte* Ptr = &pixelBuffer[0])
+        {
+            byte* pixel = Ptr;
+            // Pixel data starts after an 0x12-byte header. There are 65536 two-byte pixels, so
+            // the file must be at least 0x20012 bytes long.
+            for (int i = 0x12; i < 0x20012; i += 2)
+            {
+                char r, g, b, a;
+                if (result >= 60000)
+                {
+                    b = g = r = a = (char)0;
+                    r = (char)(dilB[i + 1] & 0xF0);
+                    // Each 4-bit nibble is scaled by 16, so 0xF becomes 0xF0.
+                    g = (char)((dilB[i + 1] & 0xF) * 0x10);
+                    b = (char)(dilB[i + 0] & 0xF0);
+                    a = (char)((dilB[i + 0] & 0xF) * 0x10);
+                }
+                else
+                {
+                    int i1 = (dilB[i + 0] & 0x80) >> 7;
+                    int j1 = (dilB[i + 0] & 0x40) >> 6;
+                    int k1 = (dilB[i + 0] & 0x20) >> 5;
+                    int l1 = dilB[i + 0] & 0x01;
+                    int i2 = (dilB[i + 1] & 0x80) >> 7;
+                    int k2 = (dilB[i + 1] & 0x02) >> 1;
+                    int l2 = dilB[i + 1] & 0x01;
+                    b = (char)((k2 << 7) + (l2 << 6) + (i1 << 5) + (j1 << 4));
+                    a = (char)((dilB[i + 0] & 0x1E) << 3);
+                    g = (char)((dilB[i + 1] & (0x7C + (k1 << 1) + l1)) << 1);
+                    // Red stays at 0xFF unless the top bit of the second byte is clear.
+                    r = (char)0xFF;
+                    if (i2 == 0)
+                        r = (char)((dilB[i + 1] & (0x7C + k1 + (l1 << 1))) << 1);
+                }
+                // In LoadSprite's bitmap a is the blue byte, b green, g red and r alpha; GL's RGBA
+                // order swaps the first and third byte.
+                *pixel++ = (byte)(rgba ? g : a);
+                *pixel++ = (byte)b;
+                *pixel++ = (byte)(rgba ? a : g);
+                *pixel++ = (byte)r;
+            }
+        }
+        return pixelBuffer;
     }
 }

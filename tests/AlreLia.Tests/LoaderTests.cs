@@ -13,18 +13,16 @@ namespace AlreLia.Tests
     public class LoaderTests
     {
         [Fact]
-        public void TextureDecodeExpandsEachNibbleToTheTopOfItsByteAndRejectsShortFiles()
+        public void TexturesFrom60000UpDecodeFourBitChannelsAndLowerIdsTheBitPackedLayout()
         {
-            // 18-byte header, then 256x256 two-byte pixels.
+            // An id-named texture file: 18-byte header, then 256x256 two-byte pixels.
             byte[] file = new byte[18 + 131072];
             file[18] = 0x21;
             file[19] = 0x43;
 
-            byte[] rgba = TextureDecoder.DecodePixels(file);
-
-            Assert.Equal(256 * 256 * 4, rgba.Length);
-            Assert.Equal(new byte[] { 0x30, 0x20, 0x10, 0x40, 0, 0, 0, 0 }, new ArraySegment<byte>(rgba, 0, 8));
-            Assert.Null(TextureDecoder.DecodePixels(new byte[18 + 131071]));
+            // The decode ExpandPixelData runs, in the RGBA order it hands to GL.
+            Assert.Equal(new byte[] { 0x30, 0x20, 0x10, 0x40 }, new ArraySegment<byte>(TextureDecoder.DecodePixels(file, 62100, true), 0, 4));
+            Assert.Equal(new byte[] { 0x86, 0xC0, 0x00, 0x86 }, new ArraySegment<byte>(TextureDecoder.DecodePixels(file, 59900, true), 0, 4));
         }
 
         [Fact]
