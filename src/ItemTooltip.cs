@@ -26,7 +26,7 @@ public sealed class ItemTooltip
     public int Quantity;
 
     /// <summary>
-    /// Rebuilt by BuildText; empty while the piece carries no element stacks.
+    /// Rebuilt by BuildText; empty while the piece has neither a level nor element stacks.
     /// </summary>
     public string Description = string.Empty;
 
@@ -37,18 +37,20 @@ public sealed class ItemTooltip
     }
 
     /// <summary>
-    /// Rebuilds Description after the level or element changed: the element's bonus chance, scale
-    /// and range for the current stack count, read from the CombatRules tables.
+    /// Rebuilds Description after the level or element changed: the bonus of the level, read from
+    /// HitResolver.StepOffsetsA for weapons and StepOffsetsB for armour, then the element's bonus
+    /// chance, scale and range for the current stack count, read from the CombatRules tables.
     /// </summary>
     public void BuildText()
     {
+        int[] steps = (Source.Flags & ActorFlags.ElementMask) != 0 ? HitResolver.StepOffsetsA : HitResolver.StepOffsetsB;
+        Description = LevelOffset > 0 ? "+" + steps[LevelOffset] : string.Empty;
         if (CategoryIndex <= 0)
         {
-            Description = string.Empty;
             return;
         }
         int stacks = Math.Min(CategoryIndex, CombatRules.ChargeSteps.Length - 1);
-        Description = string.Format("{0}% {1}% {2}", CombatRules.ChargeSteps[stacks], CombatRules.ScaleLimits[stacks], CombatRules.RangeSteps[stacks]);
+        Description = string.Format("{0} {1}% {2}% {3}", Description, CombatRules.ChargeSteps[stacks], CombatRules.ScaleLimits[stacks], CombatRules.RangeSteps[stacks]).TrimStart();
     }
 
     /// <summary>

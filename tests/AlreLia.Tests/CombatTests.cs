@@ -94,6 +94,20 @@ namespace AlreLia.Tests
             }
         }
 
+        [Fact]
+        public void StoneShowsTheLevelBonusOfTheWeaponOrArmourTableOnTheLabel()
+        {
+            ItemTooltip sword = new ItemTooltip(Piece(EntryCategory.Bomb, 1));
+            ItemTooltip armor = new ItemTooltip(Piece(EntryCategory.Attack, 1));
+
+            HitResolver.RollOutcome(sword, HitResolver.PieceFlagMask.WeaponLow);
+            HitResolver.RollOutcome(armor, HitResolver.PieceFlagMask.ArmorLow);
+
+            // Level 1 reads 2 from StepOffsetsA for a weapon and 1 from StepOffsetsB for armour.
+            Assert.Equal("+2", sword.Description);
+            Assert.Equal("+1", armor.Description);
+        }
+
         private static MovementController NewSession()
         {
             ResourceCache.Entries = new Dictionary<int, PlacedPiece>();
