@@ -91,7 +91,7 @@ public sealed class FrameSet :IdentifiedItem {
 		// material phase.
 		WorldObject part = new WorldObject(1003, frame, 0, 0, WorldObject.PartKind.None
 			, new Vector3(0f, 0f, 0f), WorldObject.PartShape.Billboard, 0f, 0
-			, WorldObject.PartKind.Effect, Vector3.Zero, 20, 0, 0, 0, 15, 0f, 1541);
+			, WorldObject.PartKind.Effect, Vector3.Zero, 20, 0, 0, 0, 11, 0f, 1541);
 		return new FrameSet(1003, new WorldObject[] { part }, 0, 11);
 	}
 

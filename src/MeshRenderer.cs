@@ -87,6 +87,9 @@ internal static class MeshRenderer {
 			Quaternion rotation2 = Quaternion.Slerp(preInfo.BoneRotations[0, prevMotFrame - 1], preInfo.BoneRotations[0, prevMotFrame], (i + 1) * num);
 			GeometryUtil.QuaternionToMatrix(ref rotation2, out rotation);
 			Matrix4.Mult(ref rotation, ref model.Transforms[0], out blendJointMatrix[0][i]);
+			if (currentMotFrame == 0) {
+				Matrix4.Mult(ref model.GetBoneMatrices()[0], ref blendJointMatrix[0][i], out blendFinalMatrix[i]);
+			}
 		}
 		for (int j = 1; j <= currentMotFrame; j++) {
 			Matrix4.Mult(ref model.Transforms[j], ref model.GetBoneMatrices()[preInfo.Bones[j].Parent.Index], out preInfo.Bones[j].BindMatrix);

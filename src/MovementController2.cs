@@ -326,7 +326,7 @@ internal sealed class ItemTableLoader : XorKeyBase
 			// The tail covers categories 30-34, but the extra fields are read only for 30-33, so
 			// category 34 skips its last 8 bytes.
 			int tailLength = category >= 30 && category < 35 ? 20 : 12;
-			if (pos + tailLength >= data.Length)
+			if (pos + tailLength > data.Length)
 			{
 				break;
 			}
@@ -350,6 +350,10 @@ internal sealed class ItemTableLoader : XorKeyBase
 				value4 = data[pos++] + (data[pos++] << 8);
 				value3 = data[pos++] + (data[pos++] << 8);
 				value5 = data[pos++] + (data[pos++] << 8);
+			}
+			else if (category == 34)
+			{
+				pos += 8;
 			}
 			try
 			{

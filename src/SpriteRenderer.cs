@@ -128,8 +128,8 @@ internal sealed class SpriteRenderer
 						break;
 					case 2: //縦。
 						float yaw;
-						// Equal X and Z components (zero velocity among them) fall back to yaw 0.
-						if (emitter.Segments[index].Velocity.X == emitter.Segments[index].Velocity.Z)
+						// A velocity with no horizontal part has no heading and falls back to yaw 0.
+						if (emitter.Segments[index].Velocity.X == 0f && emitter.Segments[index].Velocity.Z == 0f)
 						{
 							yaw = 0f;
 						}

@@ -76,15 +76,14 @@ public sealed partial class TextureAtlas
 	public void AddCharMapping(int code)
 	{
 		int value = RenderState.GetTexture(code, true, false);
-		// Both mapping methods add to CharMapPrimary, and Dictionary.Add throws if the code is
-		// already present.
+		// Dictionary.Add throws if the code is already present in the map.
 		this.CharMapPrimary.Add(code, value);
 	}
 
 	public void AddCharMappingAlt(int code)
 	{
 		int value = RenderState.GetTexture(code, true, false);
-		this.CharMapPrimary.Add(code, value);
+		this.CharMapSecondary.Add(code, value);
 	}
 
 	/// <summary>
@@ -396,14 +395,14 @@ public sealed partial class TextureAtlas
 			return false;
 		}
 		System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
-		System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, bitmap.PixelFormat);
+		System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 		GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[(TextureAtlas.TextureSlot)8]);
-		// Scan0 is uploaded as 16 rows of 64 bytes in BGRA order; this only matches when the file
-		// decodes to a 32-bit-per-pixel format with a 64-byte stride.
+		// Scan0 is uploaded as 16 rows of 64 bytes in BGRA order; locking as 32-bit ARGB converts
+		// any file format to that layout.
 		GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, 16, 16, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bitmapData.Scan0);
 		byte[] array = new byte[1024];
 		// Copies exactly 16*16*4 = 1024 bytes, the same 32-bit, 64-byte-stride layout the upload
-		// above relies on.
+		// above uses.
 		System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, array, 0, 1024);
 		bitmap.UnlockBits(bitmapData);
 		bitmap.Dispose();

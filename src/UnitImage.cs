@@ -102,7 +102,7 @@ public class PlacedPiece :IdentifiedItem {
 			// An unknown prefix is logged and then rejected with an ArgumentException, so callers
 			// never get a partial id.
 			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118841312)
-				, string.Format(string.Format(StringDecoder.LookupString(-1118841295), (object)s))
+				, string.Format(StringDecoder.LookupString(-1118841295), (object)s)
 				, StringDecoder.LookupString(-1118841100), StringDecoder.LookupString(-1118841138), 256);
 			throw new ArgumentException();
 		}

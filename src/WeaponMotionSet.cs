@@ -95,6 +95,8 @@ public sealed class WeaponMotionSet
 			catch (Exception)
 			{
 				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840673), string.Format(StringDecoder.LookupString(-1118840352), num2), StringDecoder.LookupString(-1118839968), StringDecoder.LookupString(-1118840385), 487);
+				// As in the loop above, a failed load leaves key 20 absent.
+				return;
 			}
 			this.emotions.Add(20, value2);
 		}

@@ -25,7 +25,8 @@ static class XmlAttributes
         string[] ss = s.Split(',');
 
         Vector3 v = new Vector3();
-        if (float.TryParse(ss[0], out v.X) &&
+        if (ss.Length >= 3 &&
+            float.TryParse(ss[0], out v.X) &&
             float.TryParse(ss[1], out v.Y) &&
             float.TryParse(ss[2], out v.Z))
         {

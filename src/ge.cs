@@ -77,7 +77,7 @@ internal static class ResourceCache
         NameLookup secondaryLookup;
         if (Levels.apc(2550, out secondaryLookup))
         {
-            SecondarySprite = new MenuItem(2540, StringDecoder.LookupString(-1118842550), null, secondaryLookup.Kind, new WeaponMotionSet(secondaryLookup.Row));
+            SecondarySprite = new MenuItem(2550, StringDecoder.LookupString(-1118842550), null, secondaryLookup.Kind, new WeaponMotionSet(secondaryLookup.Row));
             Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842814), string.Format(StringDecoder.LookupString(-1118842797)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 79);
         }
         else

@@ -45,6 +45,8 @@ namespace AlreLia.Tests
             FrameSet walk = FrameSet.CreateWalkFrames();
 
             Assert.Equal(11, walk.FrameCount);
+            // The part plays as many steps as the set has frames.
+            Assert.Equal(walk.FrameCount, walk.Frames[0].Seed);
             SpriteFrame effect = walk.Frames[0].Model;
             Assert.Equal(ColorFormat.Secondary, effect.Kind);
             Assert.Equal(AlphaMode.Blended, effect.Mode);

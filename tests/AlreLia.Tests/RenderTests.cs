@@ -103,6 +103,33 @@ namespace AlreLia.Tests
         }
 
         [Fact]
+        public void SlerpFramesOfTheRootJointBlendItsTurn()
+        {
+            Matrix4[] blend;
+            MeshRenderer.ComputeSlerpFrames(TwoBoneModel(), RootTurn(8), 1, 0, 2, out blend);
+            // Halfway through the 90 degree turn about Y, +X points to (0.707,0,-0.707).
+            AssertVector(new Vector3(0.7071f, 0f, -0.7071f), Vector3.Transform(Vector3.UnitX, blend[0]));
+        }
+
+        [Fact]
+        public void AlternateCharMappingFillsTheSecondaryMap()
+        {
+            Dictionary<int, int> savedPages = ResourceCache.PageIndex;
+            try
+            {
+                ResourceCache.PageIndex = new Dictionary<int, int> { { 59998, 7 } };
+                TextureAtlas atlas = new TextureAtlas();
+                atlas.AddCharMapping(59998);
+                atlas.AddCharMappingAlt(59998);
+                Assert.Equal(7, atlas.CharMapSecondary[59998]);
+            }
+            finally
+            {
+                ResourceCache.PageIndex = savedPages;
+            }
+        }
+
+        [Fact]
         public void TrigTablesFollowTheViewScaleAndWrapAngles()
         {
             float savedScale = AppContext.Map.Scale;
