@@ -50,12 +50,20 @@ public sealed partial class AudioManager {
     }
 
     /// <summary>
-    /// Cached effect buffers are disposed before the device, since each buffer was created from it.
+    /// Cached effect buffers, their playing duplicates and the primary buffer are disposed before
+    /// the device, since each buffer was created from it.
     /// </summary>
     public void OnFormClosing(object sender, FormClosingEventArgs e) {
         foreach (var t in ResourceCache.SoundBuffers) {
             t.Value.Dispose();
         }
+        lock (ResourceCache.ActiveSounds) {
+            foreach (var t in ResourceCache.ActiveSounds) {
+                t.Dispose();
+            }
+            ResourceCache.ActiveSounds.Clear();
+        }
+        primaryBuffer?.Dispose();
 
         ReleaseDevice();
     }
@@ -112,6 +120,7 @@ public sealed partial class AudioManager {
     /// restart it from the start.
     /// </summary>
     public static void PlaySound(int id) {
+        if (directSound == null) return;
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
             var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
@@ -158,6 +167,7 @@ public sealed partial class AudioManager {
     /// positioning here.
     /// </summary>
     public static void PlaySound3D(int id, Vector3 position, int maxDistance, int volume) {
+        if (directSound == null) return;
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
             var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
@@ -185,32 +195,44 @@ public sealed partial class AudioManager {
         }
 
         if (sound != null) {
+            // A buffer cached by PlaySound has no 3D control, so it plays without positioning.
+            bool has3D = (sound.Capabilities.Flags & BufferFlags.Control3D) != 0;
             // A buffer that is already playing is left alone and a duplicate plays instead, so
             // overlapping calls for one id sound together.
             if (sound.Status != (int)BufferStatus.Playing) {
                 sound.CurrentPosition = 0;
                 sound.Volume = volume;
 
-                var sound3D = new SoundBuffer3D(sound);
-                // Distances scale with maxDistance; for example maxDistance 5 gives full volume
-                // within 50 units and no further fading past 500.
-                sound3D.MinDistance = 10 * maxDistance;
-                sound3D.MaxDistance = 100 * maxDistance;
-                // Height is forced to zero, so only the horizontal distance to the listener
-                // counts.
-                sound3D.Position = new SharpDX.Vector3(position.X, 0, position.Z);
+                if (has3D) {
+                    var sound3D = new SoundBuffer3D(sound);
+                    // Distances scale with maxDistance; for example maxDistance 5 gives full volume
+                    // within 50 units and no further fading past 500.
+                    sound3D.MinDistance = 10 * maxDistance;
+                    sound3D.MaxDistance = 100 * maxDistance;
+                    // Height is forced to zero, so only the horizontal distance to the listener
+                    // counts.
+                    sound3D.Position = new SharpDX.Vector3(position.X, 0, position.Z);
+                    sound3D.Dispose();
+                }
 
                 sound.Play(0, PlayFlags.None);
             }
             else {
-                var duplicate = directSound.DuplicateSoundBuffer(sound) as SecondarySoundBuffer;
+                // The device hands the duplicate back as a plain buffer; its secondary buffer
+                // interface is asked for, and the plain one released.
+                var copy = directSound.DuplicateSoundBuffer(sound);
+                var duplicate = copy.QueryInterface<SecondarySoundBuffer>();
+                copy.Dispose();
                 // One step quieter than the requested volume, in hundredths of a decibel.
                 duplicate.Volume = volume - 1;
 
-                var sound3D = new SoundBuffer3D(duplicate);
-                sound3D.MinDistance = 10 * maxDistance;
-                sound3D.MaxDistance = 100 * maxDistance;
-                sound3D.Position = new SharpDX.Vector3(position.X, 0, position.Z);
+                if (has3D) {
+                    var sound3D = new SoundBuffer3D(duplicate);
+                    sound3D.MinDistance = 10 * maxDistance;
+                    sound3D.MaxDistance = 100 * maxDistance;
+                    sound3D.Position = new SharpDX.Vector3(position.X, 0, position.Z);
+                    sound3D.Dispose();
+                }
 
                 duplicate.Play(0, PlayFlags.None);
                 // Duplicates are kept in a shared list under a lock, so another thread may read or
@@ -223,8 +245,8 @@ public sealed partial class AudioManager {
     }
 
     /// <summary>
-    /// Returns false and releases the device if any step fails, leaving later sound calls without a
-    /// device.
+    /// Returns false and releases the device if any step fails; later sound calls then play
+    /// nothing.
     /// </summary>
     bool Initialize() {
         try {
@@ -327,6 +349,7 @@ public sealed partial class AudioManager {
             string command = $"{StringDecoder.LookupString(-1118861148)}{alias}";
 
             MciSendString(command, null, 0, IntPtr.Zero);
+            isOpen = false;
         }
     }
 

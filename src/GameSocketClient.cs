@@ -25,7 +25,12 @@ internal sealed class GameSocketClient : Transport {
         socketPacket = new SocketPacket(socket, 0);
         // Connects to the first IPv4 address of this host, on port 20000.
         var endPoint = new IPEndPoint(address, 20000);
-        socket.Connect(endPoint);
+        try {
+            socket.Connect(endPoint);
+        } catch (SocketException) {
+            socket.Close();
+            throw;
+        }
 
         if (socket.Connected) {
             WaitForData(socketPacket);
@@ -54,9 +59,12 @@ internal sealed class GameSocketClient : Transport {
                 }
             }
 
-            // Re-arms the receive so the loop keeps running; a disposed or failed socket ends it
-            // by the catches below.
-            WaitForData(packet);
+            // Re-arms the receive so the loop keeps running; zero bytes means the server closed
+            // the connection, which ends it, as a disposed or failed socket does by the catches
+            // below.
+            if (receivedSize > 0) {
+                WaitForData(packet);
+            }
         } catch (ObjectDisposedException) {
         } catch (SocketException) {
         }

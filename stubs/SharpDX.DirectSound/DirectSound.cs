@@ -75,12 +75,14 @@ namespace SharpDX.DirectSound
         }
 
         /// <summary>
-        /// The duplicate shares the original's bytes and format and starts stopped at position 0
-        /// with the original's volume; it plays independently of the original.
+        /// The duplicate shares the original's bytes, format and flags and starts stopped at
+        /// position 0 with the original's volume; it plays independently of the original. As in
+        /// SharpDX, it comes back as a plain SoundBuffer (the device's IDirectSoundBuffer): a
+        /// SecondarySoundBuffer for it is got through QueryInterface.
         /// </summary>
         public SoundBuffer DuplicateSoundBuffer(SoundBuffer original)
         {
-            return new SecondarySoundBuffer(this, original);
+            return new SoundBuffer(this, original);
         }
 
         public void Dispose()
@@ -89,33 +91,76 @@ namespace SharpDX.DirectSound
         }
     }
 
-    public abstract class SoundBuffer : IDisposable
+    public struct BufferCapabilities
     {
-        private readonly byte[] data;
-        private readonly Stopwatch clock = new Stopwatch();
-        private int startPosition;
-        private readonly WaveFormat format;
-        private bool playing;
+        public BufferFlags Flags;
+    }
 
-        /// <summary>Attenuation in hundredths of a decibel (0 is full level).</summary>
-        public int Volume { get; set; }
+    /// <summary>
+    /// The device's buffer itself. Every interface got for it through QueryInterface shares it,
+    /// and it is released, which stops it, when the last of them is disposed.
+    /// </summary>
+    internal sealed class BufferState
+    {
+        internal byte[] Data;
+        internal readonly Stopwatch Clock = new Stopwatch();
+        internal int StartPosition;
+        internal WaveFormat Format;
+        internal BufferFlags Flags;
+        internal bool Playing;
+        internal int Volume;
+        internal int References = 1;
 
         // Values set through SoundBuffer3D or, on a primary buffer, SoundListener3D.
         internal RawVector3 Position3D;
         internal float MinDistance3D;
         internal float MaxDistance3D;
+    }
+
+    public class SoundBuffer : IDisposable
+    {
+        internal readonly BufferState State;
+        private bool released;
+
+        /// <summary>Attenuation in hundredths of a decibel (0 is full level).</summary>
+        public int Volume
+        {
+            get { return State.Volume; }
+            set { State.Volume = value; }
+        }
+
+        public BufferCapabilities Capabilities
+        {
+            get { return new BufferCapabilities { Flags = State.Flags }; }
+        }
 
         protected SoundBuffer(DirectSound device, SoundBufferDescription description)
         {
-            format = description.Format;
-            data = new byte[description.BufferBytes];
+            State = new BufferState { Format = description.Format, Flags = description.Flags, Data = new byte[description.BufferBytes] };
         }
 
-        protected SoundBuffer(DirectSound device, SoundBuffer original)
+        internal SoundBuffer(DirectSound device, SoundBuffer original)
         {
-            format = original.format;
-            data = original.data;
-            Volume = original.Volume;
+            State = new BufferState { Format = original.State.Format, Flags = original.State.Flags, Data = original.State.Data, Volume = original.Volume };
+        }
+
+        internal SoundBuffer(BufferState state)
+        {
+            State = state;
+            State.References++;
+        }
+
+        /// <summary>
+        /// Another interface of this same buffer. Only SecondarySoundBuffer (IDirectSoundBuffer8)
+        /// is stood in for, and a primary buffer has none, as on the device.
+        /// </summary>
+        public T QueryInterface<T>() where T : SoundBuffer
+        {
+            if (typeof(T) != typeof(SecondarySoundBuffer) || (State.Flags & BufferFlags.PrimaryBuffer) != 0)
+            {
+                throw new SharpDXException(Result.NoInterface);
+            }
+            return (T)(SoundBuffer)new SecondarySoundBuffer(State);
         }
 
         /// <summary>
@@ -124,13 +169,13 @@ namespace SharpDX.DirectSound
         /// </summary>
         public int CurrentPosition
         {
-            get { return playing ? Math.Min(startPosition + PlayedBytes(), data.Length) : startPosition; }
+            get { return State.Playing ? Math.Min(State.StartPosition + PlayedBytes(), State.Data.Length) : State.StartPosition; }
             set
             {
-                startPosition = value;
-                if (playing)
+                State.StartPosition = value;
+                if (State.Playing)
                 {
-                    clock.Restart();
+                    State.Clock.Restart();
                 }
             }
         }
@@ -142,15 +187,15 @@ namespace SharpDX.DirectSound
 
         public void Play(int priority, PlayFlags flags)
         {
-            playing = true;
-            clock.Restart();
+            State.Playing = true;
+            State.Clock.Restart();
         }
 
         public void Stop()
         {
-            startPosition = CurrentPosition;
-            playing = false;
-            clock.Reset();
+            State.StartPosition = CurrentPosition;
+            State.Playing = false;
+            State.Clock.Reset();
         }
 
         /// <summary>
@@ -159,25 +204,35 @@ namespace SharpDX.DirectSound
         /// </summary>
         public void Write(byte[] source, int bufferOffset, LockFlags flags)
         {
-            Array.Copy(source, 0, data, bufferOffset, source.Length);
+            Array.Copy(source, 0, State.Data, bufferOffset, source.Length);
         }
 
+        /// <summary>
+        /// Releases this interface; the buffer stops once no interface of it is left.
+        /// </summary>
         public void Dispose()
         {
-            playing = false;
+            if (!released)
+            {
+                released = true;
+                if (--State.References == 0)
+                {
+                    State.Playing = false;
+                }
+            }
         }
 
         private bool IsPlaying()
         {
-            if (!playing)
+            if (!State.Playing)
             {
                 return false;
             }
-            if (format == null || format.AverageBytesPerSecond <= 0)
+            if (State.Format == null || State.Format.AverageBytesPerSecond <= 0)
             {
                 return true;
             }
-            if (startPosition + PlayedBytes() < data.Length)
+            if (State.StartPosition + PlayedBytes() < State.Data.Length)
             {
                 return true;
             }
@@ -188,11 +243,11 @@ namespace SharpDX.DirectSound
 
         private int PlayedBytes()
         {
-            if (format == null || format.AverageBytesPerSecond <= 0)
+            if (State.Format == null || State.Format.AverageBytesPerSecond <= 0)
             {
                 return 0;
             }
-            return (int)Math.Min(int.MaxValue, clock.Elapsed.TotalSeconds * format.AverageBytesPerSecond);
+            return (int)Math.Min(int.MaxValue, State.Clock.Elapsed.TotalSeconds * State.Format.AverageBytesPerSecond);
         }
     }
 
@@ -211,23 +266,36 @@ namespace SharpDX.DirectSound
         {
         }
 
-        internal SecondarySoundBuffer(DirectSound device, SoundBuffer original)
-            : base(device, original)
+        internal SecondarySoundBuffer(BufferState state)
+            : base(state)
         {
         }
     }
 
     /// <summary>
     /// The 3D view of a buffer: its values live on the buffer, so every SoundBuffer3D made for one
-    /// buffer sees the same position and distances.
+    /// buffer sees the same position and distances. A buffer made without Control3D has none, so
+    /// making one for it throws, as the device refuses that interface.
     /// </summary>
-    public class SoundBuffer3D
+    public class SoundBuffer3D : IDisposable
     {
-        private readonly SoundBuffer buffer;
+        private BufferState buffer;
 
         public SoundBuffer3D(SoundBuffer buffer)
         {
-            this.buffer = buffer;
+            if ((buffer.State.Flags & BufferFlags.Control3D) == 0)
+            {
+                throw new SharpDXException(Result.NoInterface);
+            }
+            this.buffer = buffer.State;
+        }
+
+        /// <summary>
+        /// Releases this interface; the values stay on the buffer, and this view is no longer usable.
+        /// </summary>
+        public void Dispose()
+        {
+            buffer = null;
         }
 
         public float MinDistance
@@ -254,11 +322,11 @@ namespace SharpDX.DirectSound
     /// </summary>
     public class SoundListener3D
     {
-        private readonly SoundBuffer primary;
+        private readonly BufferState primary;
 
         public SoundListener3D(SoundBuffer primary)
         {
-            this.primary = primary;
+            this.primary = primary.State;
         }
 
         public RawVector3 Position

@@ -49,6 +49,28 @@ namespace AlreLia.Tests
         }
 
         [Fact]
+        public void PlaySound3DPlaysAPlayingSoundAgainThroughAPositionedDuplicateAndAFlatSoundUnpositioned()
+        {
+            var sound = CacheSound(1, BufferFlags.GlobalFocus | BufferFlags.ControlVolume | BufferFlags.Control3D);
+            var flat = CacheSound(2, BufferFlags.GlobalFocus | BufferFlags.ControlVolume);
+
+            AudioManager.PlaySound3D(1, new OpenTK.Vector3(5, 7, 9), 5, -870);
+            AudioManager.PlaySound3D(1, new OpenTK.Vector3(15, 7, 19), 5, -870);
+            AudioManager.PlaySound3D(2, OpenTK.Vector3.Zero, 5, -870);
+            AudioManager.PlaySound3D(2, OpenTK.Vector3.Zero, 5, -870);
+
+            Assert.Equal((int)BufferStatus.Playing, sound.Status);
+            Assert.Equal((int)BufferStatus.Playing, flat.Status);
+            Assert.Equal(2, ResourceCache.ActiveSounds.Count);
+            var duplicate = ResourceCache.ActiveSounds[0];
+            Assert.Equal((int)BufferStatus.Playing, duplicate.Status);
+            Assert.Equal(-871, duplicate.Volume);
+            Assert.Equal(15f, new SoundBuffer3D(duplicate).Position.X);
+            Assert.Equal(9f, new SoundBuffer3D(sound).Position.Z);
+            Assert.Equal((int)BufferStatus.Playing, ResourceCache.ActiveSounds[1].Status);
+        }
+
+        [Fact]
         public void TheListenerFollowsTheMapPositionOnceInitialized()
         {
             var audio = (AudioManager)FormatterServices.GetUninitializedObject(typeof(AudioManager));

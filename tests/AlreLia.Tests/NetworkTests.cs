@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
+using System.Threading;
 using DilmunCommon.Net;
 using Xunit;
 
@@ -60,6 +61,21 @@ namespace AlreLia.Tests
             byte[] packet = Receive(37);
             Assert.Equal(new byte[] { 37, 0, 0, 1, 5 }, packet.Take(5).ToArray());
             Assert.Equal(name, Encoding.Unicode.GetString(packet, 5, 32));
+        }
+
+        [Fact]
+        public void TheReceiveLoopEndsWhenTheServerClosesTheConnection()
+        {
+            var packet = (SocketPacket)typeof(GameSocketClient).GetField("socketPacket", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            int receives = 0;
+            client.ReceiveCallback = result => { Interlocked.Increment(ref receives); client.OnReceive(result); };
+            typeof(GameSocketClient).GetMethod("WaitForData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(client, new object[] { packet });
+
+            server.Shutdown(SocketShutdown.Both);
+            Thread.Sleep(500);
+            packet.Socket.Close();
+
+            Assert.Equal(1, receives);
         }
     }
 }
