@@ -90,6 +90,8 @@ public sealed class ConfirmDialog : DialogScreen
         // The main panel's selection is confirmed after either operation, so the source piece is
         // removed from the panel the drag came from.
         AppContext.MainPanel.Mouse.ConfirmSelection();
+        // Shows the target again, undoing the hiding done in StartAction.
+        target.isVisible = true;
         SetEnabled(false);
         // Clearing the host context releases the input focus that StartAction gave to this dialog.
         AppContext.GetInstance().GetHost().Context = PanelId.None;

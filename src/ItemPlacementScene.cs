@@ -115,8 +115,9 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     public bool TryMoveItemToCell(CursorState item, int column, int row)
     {
         // The item is added to PlacedItems before the placement is tried, so it stays in the list
-        // even if the placement fails, and calling this again adds it again.
-        this.PlacedItems.Add(item);
+        // even if the placement fails; an item already in the list is not added again.
+        if (!this.PlacedItems.Contains(item))
+            this.PlacedItems.Add(item);
         return TryPlaceItemInCell(item, column, row, null);
     }
     /// <summary>

@@ -322,7 +322,7 @@ public sealed partial class MovementController : MotionController
 
     /// <summary>
     /// Swaps the rings in the session's slots, not in this controller's own Slots, then recentres
-    /// both rings.
+    /// the rings; a slot left empty by the swap is skipped.
     /// </summary>
     public void SwapSlots()
     {
@@ -330,8 +330,14 @@ public sealed partial class MovementController : MotionController
         CursorState left = sessionSlots.GetLeftRing();
         sessionSlots.SetLeftRing(sessionSlots.GetRightRing());
         sessionSlots.SetRightRing(left);
-        CenterInSlot(PlacementScreen.SlotFlag.LeftRing, sessionSlots.GetLeftRing());
-        CenterInSlot(PlacementScreen.SlotFlag.RightRing, sessionSlots.GetRightRing());
+        if (sessionSlots.GetLeftRing() != null)
+        {
+            CenterInSlot(PlacementScreen.SlotFlag.LeftRing, sessionSlots.GetLeftRing());
+        }
+        if (sessionSlots.GetRightRing() != null)
+        {
+            CenterInSlot(PlacementScreen.SlotFlag.RightRing, sessionSlots.GetRightRing());
+        }
     }
 
     /// <summary>
@@ -466,8 +472,8 @@ public sealed partial class MovementController : MotionController
         cursor.isHovered = true;
         cursor.kind = CursorState.PlacementMode.None;
         AppContext.GetInstance().GetSession().Slots.Set(slot, cursor);
-        // Equipped flags are OR-ed in here and XOR-ed out in TryUnequip, so this pairing depends
-        // on no two equipped items sharing a flag bit.
+        // Equipped flags are OR-ed in here; TryUnequip clears them only when no other equipped
+        // item, such as the second ring, still carries them.
         SetFlags(GetFlags() | cursor.Unit.Source.Flags);
         CenterInSlot(slot, cursor);
         return true;
@@ -495,7 +501,15 @@ public sealed partial class MovementController : MotionController
             {
                 cursor.isHovered = false;
                 AppContext.GetInstance().GetSession().Slots.Set(pair.Key, null);
-                SetFlags(GetFlags() ^ cursor.Unit.Source.Flags);
+                ActorFlags worn = ActorFlags.None;
+                foreach (KeyValuePair<PlacementScreen.SlotFlag, CursorState> other in AppContext.GetInstance().GetSession().Slots)
+                {
+                    if (other.Value != null)
+                    {
+                        worn |= other.Value.Unit.Source.Flags;
+                    }
+                }
+                SetFlags((GetFlags() & ~cursor.Unit.Source.Flags) | worn);
                 return true;
             }
         }

@@ -108,11 +108,12 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         {
             ConfirmSelection();
         }
-        else if (caption == StringDecoder.LookupString(-1118859193))
+        else if (caption == StringDecoder.LookupString(-1118859182) || caption == StringDecoder.LookupString(-1118859193))
         {
-            // The action button closes this panel; the cancel button's caption matches no branch,
-            // so it does nothing here.
+            // The cancel and action buttons close this panel, whether the HUD opened it as its
+            // left panel or its item-list button enabled it directly.
             AppContext.MainPanel.ClosePanel(PanelId.ItemList);
+            SetEnabled(false);
         }
         else if (caption == StringDecoder.LookupString(-1118857876))
         {

@@ -144,6 +144,16 @@ namespace AlreLia.Tests
             Assert.Same(second, session.Slots.GetRightRing());
             Assert.Same(first, session.Slots.GetLeftRing());
             Assert.Equal(PlacementScreen.Layout.GetSlotRect(PlacementScreen.SlotFlag.LeftRing).X + (PlacementScreen.Layout.GetSlotRect(PlacementScreen.SlotFlag.LeftRing).Width - 32) / 2, first.bounds.X);
+
+            // One ring off: the other still sets the ring flag.
+            Assert.True(session.TryUnequip(first));
+            Assert.Equal(ActorFlags.Shield | ActorFlags.Ring, session.GetFlags());
+            // The worn ring dropped on the empty other ring slot moves there.
+            Assert.True(session.TryEquip(second, PlacementScreen.SlotFlag.LeftRing));
+            Assert.Same(second, session.Slots.GetLeftRing());
+            Assert.Null(session.Slots.GetRightRing());
+            Assert.True(session.TryUnequip(second));
+            Assert.Equal(ActorFlags.Shield, session.GetFlags());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using Xunit;
@@ -227,6 +228,35 @@ namespace AlreLia.Tests
             Assert.Contains(first, storage.PlacedItems);
             Assert.False(((ActionTarget)storage).TryPlace(new Point(86, 91), second));
             Assert.False(((ActionTarget)storage).TryPlace(new Point(3, 91), second));
+            // Moving a placed item to another cell keeps it in the list once.
+            Assert.True(storage.TryMoveItemToCell(first, 3, 0));
+            Assert.Single(storage.PlacedItems);
+        }
+
+        [Fact]
+        public void ConfirmingAStoneOnAPieceRaisesItAndShowsTheHiddenStoneAgain()
+        {
+            CursorState weapon = Put(1, 1, 0, 0);
+            CursorState stone = new CursorState(new ItemTooltip(new PlacedPiece(25616, "stone", null, new SpriteSheetInfo(0, 0, new Size(1, 1)), null, EntryFlags.Both)));
+            screen.Attach(stone);
+            handler.SetSelectedUnit(stone);
+            handler.lastState = PanelId.Placement;
+            ConfirmDialog dialog = Make<ConfirmDialog>();
+            ViewerState savedHost = AppContext.GetInstance().GetHost();
+            AppContext.GetInstance().SetHost(new ViewerState());
+            try
+            {
+                dialog.StartAction(weapon, stone);
+                Assert.False(stone.isVisible);
+                typeof(ConfirmDialog).GetMethod("OnConfirm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null });
+                Assert.Equal(1, weapon.Unit.LevelOffset);
+                Assert.DoesNotContain(stone, screen.pieces);
+                Assert.True(stone.isVisible);
+            }
+            finally
+            {
+                AppContext.GetInstance().SetHost(savedHost);
+            }
         }
 
         [Fact]
