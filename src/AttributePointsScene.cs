@@ -97,20 +97,25 @@ public sealed class AttributePointsScene : DialogScreen {
         else if (caption == StringDecoder.LookupString(-1118858196)) this.ESpinner.valueBox.Value++;
     }
     /// <summary>
-    /// Spinner_ValueChanged(null) runs first so each Maximum is widened from the current values
-    /// before the session values are written in; with null it recomputes limits and level but
-    /// writes nothing to the session.
+    /// The spinners are cleared and Spinner_ValueChanged(null) runs before the session values are
+    /// written in, so each Maximum spans the whole pool whatever the spinners held before; with
+    /// null it recomputes limits and level but writes nothing to the session. Clearing a spinner
+    /// writes 0 into the session, so the session values are read first.
     /// </summary>
     public override void OnInitialize() {
+        MovementController.CharacterStats stats = AppContext.GetInstance().GetSession().Stats;
+        decimal power = stats.Power, defense = stats.Defense, speed = stats.Speed, skill = stats.Skill, luck = stats.Luck;
+        this.ASpinner.valueBox.Value = 0; this.BSpinner.valueBox.Value = 0; this.CSpinner.valueBox.Value = 0;
+        this.DSpinner.valueBox.Value = 0; this.ESpinner.valueBox.Value = 0;
         Spinner_ValueChanged(null);
-        // When reading the session attributes throws, all five spinners fall back to 5 each, 25 in
-        // total.
+        // When the session values do not fit in the pool, all five spinners fall back to 5 each,
+        // 25 in total.
         try {
-            this.ASpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Power;
-            this.BSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Defense;
-            this.CSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Speed;
-            this.DSpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Skill;
-            this.ESpinner.valueBox.Value = (decimal)AppContext.GetInstance().GetSession().Stats.Luck;
+            this.ASpinner.valueBox.Value = power;
+            this.BSpinner.valueBox.Value = defense;
+            this.CSpinner.valueBox.Value = speed;
+            this.DSpinner.valueBox.Value = skill;
+            this.ESpinner.valueBox.Value = luck;
         } catch {
             this.ASpinner.valueBox.Value = new decimal(5); this.BSpinner.valueBox.Value = new decimal(5);
             this.CSpinner.valueBox.Value = new decimal(5); this.DSpinner.valueBox.Value = new decimal(5);
@@ -159,9 +164,9 @@ public sealed class AttributePointsScene : DialogScreen {
         // Level is 1 up to a sum of 30 and then goes up one for every 3 points: sum 31 gives level
         // 2, sum 34 gives level 3. Example: sum 40 gives (9 / 3) + 2 = 5.
         AppContext.GetInstance().GetSession().Stats.Level = sum > 30 ? ((sum - 31) / 3) + 2 : 1;
-        // Points still needed to reach the next level: sum 31 needs 2, sum 32 needs 1, sum 33
-        // needs 0, and the cycle repeats every 3. Up to a sum of 30 it shows 0.
-        AppContext.GetInstance().GetSession().Stats.PointsToNextLevel = sum > 30 ? 2 - ((sum - 31) % 3) : 0;
+        // Points still needed to reach the next level: sum 31 needs 3, sum 32 needs 2, sum 33
+        // needs 1, and the cycle repeats every 3. Up to a sum of 30 it is the gap to 31.
+        AppContext.GetInstance().GetSession().Stats.PointsToNextLevel = sum > 30 ? 3 - ((sum - 31) % 3) : 31 - sum;
         // A null sender means a refresh only, as called from OnInitialize; no spinner value is
         // stored.
         if (sender == null) return;

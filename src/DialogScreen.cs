@@ -73,14 +73,14 @@ public class DialogScreen : ViewportScreen
         {
             case PanelId.DebugInfo:
                 // DialogButtonWindow is null unless ButtonSet is OK or YesNo, so this comparison
-                // needs one of those sets on a DebugInfo dialog.
+                // needs one of those sets on a DebugInfo dialog. The OK set has no second button.
                 if (win == this.DialogButtonWindow[0])
                 {
                     AppContext.GetInstance().GetHost().IsSnapEnabled = true;
                     this.SetEnabled(false);
                     break;
                 }
-                if (win == this.DialogButtonWindow[1])
+                if (this.DialogButtonWindow.Length > 1 && win == this.DialogButtonWindow[1])
                 {
                     this.SetEnabled(false);
                     break;

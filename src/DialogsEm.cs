@@ -52,8 +52,8 @@ public sealed class CandidateListScreen : DialogScreen
         // Throws if the sender is not a TextEditor.
         TextEditor editor = (TextEditor)sender;
         this._SelIndex = e.SeletedIndex;
-        // _ListMax is used as a divisor in OnRender. An empty candidate list would make it zero
-        // while the dialog is still enabled.
+        // _ListMax is used as a divisor in OnRender, so an empty candidate list hides the dialog
+        // instead of enabling it.
         this._ListMax = e.candidates.Length;
         this.str = string.Empty;
         for (int index = 0; index < e.candidates.Length; ++index)
@@ -66,7 +66,7 @@ public sealed class CandidateListScreen : DialogScreen
         this.ViewBounds.Height = 30 + size.Height;
         // Positioning needs the new ViewBounds, so it must come after sizing.
         this.PositionCandidateWindow(editor);
-        this.SetEnabled(true);
+        this.SetEnabled(e.candidates.Length > 0);
     }
 
     public void PositionCandidateWindow(TextEditor mi)

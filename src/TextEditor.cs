@@ -154,8 +154,8 @@ public sealed partial class TextEditor : UiElement
             // space is measured so the caret has a width after the last character.
             string prefix = textBuilder.chn() + ((int)textBuilder.GetFontSize()).ToString(), measured = Content + " ";
             Utl.cfz(measured, textBuilder, AppContext.GetInstance().GetHost().displayLists, true);
-            // Only the first 256 characters get widths; longer content keeps the widths left from
-            // earlier texts.
+            // The width table grows to hold every measured character, the trailing space included.
+            if (CharWidths.Length < measured.Length) Array.Resize(ref CharWidths, measured.Length);
             for (int i = 0; i < measured.Length && i < CharWidths.Length; i++)
             {
                 if (AppContext.GetInstance().GetHost().displayLists.ContainsKey(prefix + measured[i].ToString()))

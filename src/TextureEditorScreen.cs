@@ -72,7 +72,7 @@ public sealed class TextureEditorScreen : DialogScreen
 
     private void OnReloadClick(ButtonControl iButton)
     {
-        // Input stays disabled after a reload, because nothing in this method enables it again.
+        // Input is disabled while the palette reloads and enabled again once it is done.
         SetEnabled(false);
         if (!TextureAtlas.LoadIconBitmap())
         {
@@ -88,6 +88,7 @@ public sealed class TextureEditorScreen : DialogScreen
         }
 
         iTextBoxTest.SetText(AppContext.GetInstance().GetSession().PaletteName);
+        SetEnabled(true);
     }
 
     private void OnSaveClick(ButtonControl iButton)
@@ -100,9 +101,15 @@ public sealed class TextureEditorScreen : DialogScreen
         RenderState.BindTexture(TextureAtlas.TextureSlot.PaletteTest);
         GL.GetTexImage(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, testBitmapData.Scan0);
         testBitmap.UnlockBits(testBitmapData);
-        testBitmap.Save("customizations\\palettes\\materialDefault.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
-        testBitmapData = null;
-        testBitmap.Dispose();
+        try
+        {
+            testBitmap.Save("customizations\\palettes\\materialDefault.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
+            testBitmapData = null;
+        }
+        finally
+        {
+            testBitmap.Dispose();
+        }
         // The typed name is only stored in the session. The bitmap is always written to the same
         // fixed file name.
         AppContext.GetInstance().GetSession().PaletteName = iTextBoxTest.Content;

@@ -352,5 +352,84 @@ namespace AlreLia.Tests
             Assert.True(button.IsEnabledState());
             Assert.False(button.IsHighlighted());
         }
+
+        // Runs a test on the attribute screen with plain spinners and plus buttons, over a session
+        // of its own. The spinners get no change handler: the real one compares hidden captions.
+        private static void WithAttributes(Action<AttributePointsScene, SpinnerControl[], MovementController.CharacterStats> test)
+        {
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            AttributePointsScene scene = Make<AttributePointsScene>();
+            SpinnerControl[] spinners = new SpinnerControl[5];
+            string[] names = { "A", "B", "C", "D", "E" };
+            for (int i = 0; i < 5; i++)
+            {
+                spinners[i] = new SpinnerControl(names[i], string.Empty, Rectangle.Empty, 0, false, null, null);
+                typeof(AttributePointsScene).GetField(names[i] + "Spinner", flags).SetValue(scene, spinners[i]);
+                typeof(AttributePointsScene).GetField(names[i] + "Increase", flags).SetValue(scene, new ButtonControl(names[i], string.Empty, RectangleF.Empty, scene));
+            }
+            MovementController savedSession = AppContext.GetInstance().GetSession();
+            MovementController session = Make<MovementController>();
+            session.Stats = new MovementController.CharacterStats();
+            AppContext.GetInstance().SetSession(session);
+            try
+            {
+                test(scene, spinners, session.Stats);
+            }
+            finally
+            {
+                AppContext.GetInstance().SetSession(savedSession);
+            }
+        }
+
+        [Fact]
+        public void AttributeSpinnersTakeTheSessionValuesWhateverTheyHeldBefore()
+        {
+            WithAttributes((scene, spinners, stats) =>
+            {
+                stats.Defense = 400;
+                scene.OnInitialize();
+                // Shown again for a session whose Power is above the 152 left over from before.
+                stats.Power = 300;
+                stats.Defense = 5;
+                scene.OnInitialize();
+                Assert.Equal(new[] { 300m, 5m, 5m, 5m, 5m }, Array.ConvertAll(spinners, s => s.valueBox.Value));
+            });
+        }
+
+        [Fact]
+        public void PointsToTheNextLevelCountTheWholeGap()
+        {
+            WithAttributes((scene, spinners, stats) =>
+            {
+                System.Reflection.MethodInfo refresh = typeof(AttributePointsScene).GetMethod("Spinner_ValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                // Level 2 starts at a sum of 31 and level 3 at 34.
+                spinners[0].valueBox.Value = 33;
+                refresh.Invoke(scene, new object[] { null });
+                Assert.Equal(new[] { 2, 1 }, new[] { stats.Level, stats.PointsToNextLevel });
+                spinners[0].valueBox.Value = 30;
+                refresh.Invoke(scene, new object[] { null });
+                Assert.Equal(new[] { 1, 1 }, new[] { stats.Level, stats.PointsToNextLevel });
+            });
+        }
+
+        [Fact]
+        public void AnEmptyCandidateListIsNotShown()
+        {
+            CandidateListScreen list = new CandidateListScreen(PanelId.CandidateList, new Size(150, 250), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+            TextEditor editor = new TextEditor("name", string.Empty, new Rectangle(0, 0, 200, 20), 0, false, screen);
+            Size savedClient = AppContext.Map.ClientSize;
+            AppContext.Map.ClientSize = Area.Size;
+            try
+            {
+                list.OnCandidatesChanged(editor, new Fendavio.Utl.myTextBox.ImeCandidateEventArgs(0, new string[0]));
+                // OnRender divides by the number of candidates.
+                Assert.False(list.IsEnabled());
+            }
+            finally
+            {
+                editor.GetTextBox().Dispose();
+                AppContext.Map.ClientSize = savedClient;
+            }
+        }
     }
 }

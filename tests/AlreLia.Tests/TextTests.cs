@@ -188,5 +188,23 @@ namespace AlreLia.Tests
                 Assert.Single(cache);
             }
         }
+
+        [Fact]
+        public void TextPastThe256thCharacterIsMeasuredAndDrawn()
+        {
+            editor.GetTextBox().Text = "[1]" + new string('i', 299);
+            // A failed measure would keep the marker in Content and drop the run.
+            Assert.Equal(299, editor.Content.Length);
+            Assert.Single(Runs());
+            editor.Theme = new DialogScreen(PanelId.Help, new Size(200, 20), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+            editor.OnUpdate();
+
+            editor.GetTextBox().SelectionStart = 299;
+            using (GameWindow window = new GameWindow(64, 64))
+            {
+                window.MakeCurrent();
+                editor.Draw(2f / 64, 2f / 64);
+            }
+        }
     }
 }
