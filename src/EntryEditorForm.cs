@@ -167,8 +167,8 @@ public sealed class EntryEditorForm : Form
 
     private void TypeComboBox_SelectedIndexChanged(object sender, EventArgs e)
     {
-        // Only the first two characters are read, so the three- and four-character cases below can
-        // never match. Those types leave the item list unchanged.
+        // The first two characters are the item's 1-based position ("01" to "14", see RefreshText),
+        // in the order of the type items.
         string tag = typeComboBox.Text.Substring(0, 2);
         switch (tag)
         {
@@ -178,40 +178,40 @@ public sealed class EntryEditorForm : Form
             case "02":
                 itemComboBox.DataSource = bowList;
                 break;
-            case "04":
+            case "03":
                 itemComboBox.DataSource = axeList;
                 break;
-            case "08":
+            case "04":
                 itemComboBox.DataSource = spearList;
                 break;
-            case "10":
+            case "05":
                 itemComboBox.DataSource = lanceList;
                 break;
-            case "20":
+            case "06":
                 itemComboBox.DataSource = swordList;
                 break;
-            case "40":
+            case "07":
                 itemComboBox.DataSource = hammerList;
                 break;
-            case "80":
+            case "08":
                 itemComboBox.DataSource = knifeList;
                 break;
-            case "100":
+            case "09":
                 itemComboBox.DataSource = katanaList;
                 break;
-            case "200":
+            case "10":
                 itemComboBox.DataSource = nunchakuList;
                 break;
-            case "400":
+            case "11":
                 itemComboBox.DataSource = flailList;
                 break;
-            case "1000":
+            case "12":
                 itemComboBox.DataSource = staffList;
                 break;
-            case "2000":
+            case "13":
                 itemComboBox.DataSource = fanList;
                 break;
-            case "4000":
+            case "14":
                 itemComboBox.DataSource = shieldList;
                 break;
             default:

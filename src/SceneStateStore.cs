@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -271,9 +272,9 @@ public sealed class SceneStateStore
 
 		node = xml.CreateElement(StringDecoder.LookupString(-1118856790));
 		node.SetAttribute(StringDecoder.LookupString(-1118856773), AppContext.Map.GetMapId().ToString());
-		// Vector3.ToString output is read back by ReadVector3, which strips the first and last
-		// characters and splits on commas.
-		node.SetAttribute(StringDecoder.LookupString(-1118856790), AppContext.Map.Position.ToString());
+		// Written as Vector3.ToString writes it in an English locale, whatever the current one, and
+		// read back by ReadVector3, which strips the first and last characters and splits on commas.
+		node.SetAttribute(StringDecoder.LookupString(-1118856790), string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})", AppContext.Map.Position.X, AppContext.Map.Position.Y, AppContext.Map.Position.Z));
 		node.SetAttribute(StringDecoder.LookupString(-1118856817), AppContext.GetInstance().GetHost().Camera.GetDegrees().ToString());
 		node.SetAttribute(StringDecoder.LookupString(-1118857113), AppContext.GetInstance().GetHost().Camera.Turns.ToString());
 
@@ -387,7 +388,8 @@ public sealed class SceneStateStore
 
 	/// <summary>
 	/// Text shorter than 3 characters returns the default. For example, "(1, 2, 3)" becomes "1, 2,
-	/// 3", and each part parses because leading spaces are allowed.
+	/// 3", and each part parses because leading spaces are allowed. The parts are read with a
+	/// point as decimal mark, as SaveState writes them, whatever the current locale.
 	/// </summary>
 	public Vector3 ReadVector3(XmlNode node, string attr, Vector3 value)
 	{
@@ -404,7 +406,7 @@ public sealed class SceneStateStore
 
 		Vector3 result = Vector3.Zero;
 
-		if (float.TryParse(parts[0], out result.X) && float.TryParse(parts[1], out result.Y) && float.TryParse(parts[2], out result.Z))
+		if (float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.X) && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Y) && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Z))
 		{
 			return result;
 		}

@@ -425,13 +425,13 @@ public sealed class ViewerOptionsForm : Form
 		this.shadowsCheck.Checked = AppContext.GetInstance().GetState().Antialias;
 		this.showHudCheck.Checked = AppContext.GetInstance().GetState().VSync;
 
-		// The stored rate is shown as "x" followed by the number. Any value that is not among the
-		// combo items falls back to "x0".
-		string attackRate = "x" + AppContext.GetInstance().GetState().TextureQuality.ToString();
+		// The stored rate is shown as "x" followed by its position among 0, 2, 4, 8 and 16, the
+		// reverse of the mapping in OnDisplayOptionChanged. Any other value falls back to "x0".
+		string attackRate = "x" + Array.IndexOf(new int[] { 0, 2, 4, 8, 16 }, AppContext.GetInstance().GetState().TextureQuality).ToString();
 
 		if (this.attackRateCombo.Items.Contains(attackRate))
 		{
-			this.attackRateCombo.SelectedItem = "x" + AppContext.GetInstance().GetState().TextureQuality.ToString();
+			this.attackRateCombo.SelectedItem = attackRate;
 		}
 		else
 		{
@@ -672,8 +672,9 @@ public sealed class ViewerOptionsForm : Form
 	private void OnAnimationSelected(object sender, System.EventArgs e)
 	{
 		// Animation names take the form weapon_motion_frame for sprites or motion_frame for stage
-		// objects. Single-part names are ignored. Enum.Parse and int.Parse throw on text that does
-		// not match.
+		// objects. Single-part names are ignored, and so are sprite names whose weapon or motion
+		// part, in any letter case, is no member (as in the unit list's "peace_stand_1").
+		// Enum.Parse and int.Parse throw on other text that does not match.
 		string[] parts = ((string)this.animationCombo.SelectedItem).Split(new char[] { '_' });
 
 		EnumWeaponType weaponType = EnumWeaponType.PEACE;
@@ -683,8 +684,11 @@ public sealed class ViewerOptionsForm : Form
 
 		if (parts.Length == 3)
 		{
-			weaponType = (EnumWeaponType)Enum.Parse(typeof(EnumWeaponType), parts[0]);
-			motionType = (EnumMotionType)Enum.Parse(typeof(EnumMotionType), parts[1]);
+			if (Enum.TryParse(parts[0], true, out weaponType) == false || Enum.TryParse(parts[1], true, out motionType) == false)
+			{
+				return;
+			}
+
 			frame = int.Parse(parts[2]);
 
 			int code;
@@ -745,9 +749,10 @@ public sealed class ViewerOptionsForm : Form
 
 			int code;
 
-			// When the typed code names an entry, the name is added only to the local text, while
-			// a level name is also written back to the box. The apply handler then uses the box
-			// text, which must match a list item exactly.
+			// When the typed code names an entry or a level, its name is added and the text is
+			// written back to the box; an entry's text only when it is listed, since two entries are
+			// listed as bare codes. The apply handler then uses the box text, which must match a
+			// list item exactly.
 			if (text.Length >= 5 && int.TryParse(text.Substring(0, 5), out code))
 			{
 				int id;
@@ -755,6 +760,11 @@ public sealed class ViewerOptionsForm : Form
 				if (this.pieceIdsByModel.TryGetValue(code, out id))
 				{
 					text += "\t(" + ResourceCache.Entries[id].GetName() + ")";
+
+					if (this.modelComboBox.Items.Contains(text) == true)
+					{
+						this.modelComboBox.Text = text;
+					}
 				}
 				else if (this.levelIdsByColumn.TryGetValue(code, out id))
 				{

@@ -202,6 +202,7 @@ public sealed class ViewerSettings
 					this.Top = this.ReadInt(node, StringDecoder.LookupString(-1118857627), this.Top);
 					this.WindowWidth = this.ReadInt(node, StringDecoder.LookupString(-1118857621), this.WindowWidth);
 					this.WindowHeight = this.ReadInt(node, StringDecoder.LookupString(-1118859235), this.WindowHeight);
+					this.IsFullscreen = this.ReadBool(node, StringDecoder.LookupString(-1118856950), this.IsFullscreen);
 					
 					this.DeviceType = this.ReadString(node, StringDecoder.LookupString(-1118857601), this.DeviceType);
 					this.RendererName = this.ReadString(node, StringDecoder.LookupString(-1118857664), this.RendererName);

@@ -167,11 +167,15 @@ namespace Fendavio
 				mc.Dispose();
 
 				ManagementObjectSearcher mos = new ManagementObjectSearcher(new SelectQuery(StringDecoder.LookupString(-1118839800)));
-				foreach (ManagementBaseObject mo in mos.Get())
+				ManagementObjectCollection found = mos.Get();
+				foreach (ManagementBaseObject mo in found)
 				{
 					Logger.GetInstance().Write(Logger.LogLevel.Message, StringDecoder.LookupString(-1118839572), string.Format(StringDecoder.LookupString(-1118839555), mo[StringDecoder.LookupString(-1118839594)].ToString()), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 221);
 					Logger.GetInstance().Write(Logger.LogLevel.Message, StringDecoder.LookupString(-1118839589), string.Format(StringDecoder.LookupString(-1118839636), mo[StringDecoder.LookupString(-1118839665)].ToString()), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 222);
 				}
+
+				found.Dispose();
+				mos.Dispose();
 
 				string culture = AppContext.GetInstance().GetState().Culture;
 				// If the stored culture is not one of the four known values, it is derived from
