@@ -29,7 +29,8 @@ public sealed partial class MovementController
     }
 
     /// <summary>
-    /// Puts the five stats back to their starting value of 5; level and points follow from them.
+    /// Puts the five stats back to their starting value of 5; level and points follow from them:
+    /// a sum of 25 is level 1, 6 points short of level 2 at 31.
     /// </summary>
     public void ResetProgress()
     {
@@ -39,7 +40,7 @@ public sealed partial class MovementController
         Stats.Skill = 5;
         Stats.Luck = 5;
         Stats.Level = 1;
-        Stats.PointsToNextLevel = 0;
+        Stats.PointsToNextLevel = 6;
     }
 
     /// <summary>
@@ -54,7 +55,7 @@ public sealed partial class MovementController
         public int Skill = 5;
         public int Luck = 5;
         public int Level = 1;
-        public int PointsToNextLevel;
+        public int PointsToNextLevel = 6;
         public int Rank;
 
         /// <summary>

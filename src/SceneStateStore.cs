@@ -406,7 +406,7 @@ public sealed class SceneStateStore
 
 		Vector3 result = Vector3.Zero;
 
-		if (float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.X) && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Y) && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Z))
+		if (parts.Length >= 3 && float.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out result.X) && float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Y) && float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out result.Z))
 		{
 			return result;
 		}
