@@ -387,7 +387,7 @@ namespace AlreLia.Tests
         // of its own. The spinners get no change handler: the real one compares hidden captions.
         private static void WithAttributes(Action<AttributePointsScene, SpinnerControl[], MovementController.CharacterStats> test)
         {
-            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
             AttributePointsScene scene = Make<AttributePointsScene>();
             SpinnerControl[] spinners = new SpinnerControl[5];
             string[] names = { "A", "B", "C", "D", "E" };
@@ -431,7 +431,7 @@ namespace AlreLia.Tests
         {
             WithAttributes((scene, spinners, stats) =>
             {
-                System.Reflection.MethodInfo refresh = typeof(AttributePointsScene).GetMethod("Spinner_ValueChanged", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                MethodInfo refresh = typeof(AttributePointsScene).GetMethod("Spinner_ValueChanged", BindingFlags.NonPublic | BindingFlags.Instance);
                 // Level 2 starts at a sum of 31 and level 3 at 34.
                 spinners[0].valueBox.Value = 33;
                 refresh.Invoke(scene, new object[] { null });
