@@ -129,7 +129,7 @@ public sealed partial class AppContext
         debugInfo.IsPinned = true;
         // Each key is an integer formatted with one shared format string; the chosen keys are 1,
         // 2, 3, 6, 17, 16, 13 and 14, in that display order.
-        debugInfo.Options = new String[8] { GetInstance().Localization.cat[1.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[2.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[3.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[6.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[17.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[16.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[13.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.cat[14.ToString(StringDecoder.LookupString(-1118840505))].GetText() };
+        debugInfo.Options = new String[8] { GetInstance().Localization.ToolNames[1.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[2.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[3.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[6.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[17.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[16.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[13.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[14.ToString(StringDecoder.LookupString(-1118840505))].GetText() };
         debugInfo.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Right);
         debugInfo.BaseOffset = 2;
         debugInfo.ExtraOffset = 2;
@@ -144,7 +144,7 @@ public sealed partial class AppContext
         {
             for (int i = 0; i < 28; i++)
             {
-                equipment.Options[i] = GetInstance().Localization.cas[i.ToString(StringDecoder.LookupString(-1118840505))].GetText();
+                equipment.Options[i] = GetInstance().Localization.OptionTexts[i.ToString(StringDecoder.LookupString(-1118840505))].GetText();
             }
         }
         equipment.Margin = 1;

@@ -18,13 +18,13 @@ public sealed class ChannelRouter {
     /// <summary>
     /// Variants other than Plain and Weapon are ignored.
     /// </summary>
-    public void SetHandler(ItemVariant slot, EffectHandler anim) {
-        switch (slot) {
+    public void SetHandler(ItemVariant variant, EffectHandler handler) {
+        switch (variant) {
         case ItemVariant.Plain:
-            this.handler = anim;
+            this.handler = handler;
             break;
         case ItemVariant.Weapon:
-            this.weaponHandler = anim;
+            this.weaponHandler = handler;
             break;
         default:
             break;
@@ -32,11 +32,11 @@ public sealed class ChannelRouter {
     }
 
     public ItemModel GetCurrentSlot() {
-        ItemVariant slot = AppContext.GetInstance().GetSession().GetVariant();
+        ItemVariant variant = AppContext.GetInstance().GetSession().GetVariant();
         // The phase is fixed to Animation here, so the effect models are never returned by this
         // method.
         SlotIndex phase = SlotIndex.Animation;
-        switch (slot) {
+        switch (variant) {
         case ItemVariant.Plain:
             switch (phase) {
             case SlotIndex.Animation:

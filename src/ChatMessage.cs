@@ -10,7 +10,7 @@ public partial class ChatMessage
     /// <summary>
     /// Text colours picked by a leading digit 0-7 in a line or by a style index.
     /// </summary>
-    public static Vector4[] ccu = new Vector4[]
+    public static Vector4[] TextColors = new Vector4[]
     {
         new Vector4(1f, 1f, 1f, 1f),
         new Vector4(1f, 0.3f, 0.3f, 1f),
@@ -22,13 +22,13 @@ public partial class ChatMessage
         new Vector4(1f, 0.5f, 0f, 1f)
     };
 
-    public string ccr;
-    public DateTime ccq;
+    public string Text;
+    public DateTime Time;
     public string Sender;
 
     public ChatMessage(string text, DateTime time)
     {
-        ccr = text;
-        ccq = time;
+        Text = text;
+        Time = time;
     }
 }

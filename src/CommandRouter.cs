@@ -433,12 +433,12 @@ public sealed partial class CommandRouter
 	public static bool TryWarpToZone(int x, int y)
 	{
 		int zone = AppContext.Map.GetZone();
-		string mode = AppContext.GetInstance().GetState().Culture;
+		string edition = AppContext.GetInstance().GetState().Culture;
 		foreach (WarpRegion region in WarpRegions)
 		{
 			// Restricted regions take part only in one view mode; in any other mode they are
 			// skipped as if absent.
-			if (region.Restricted && mode != StringDecoder.LookupString(-1118838969))
+			if (region.Restricted && edition != StringDecoder.LookupString(-1118838969))
 			{
 				continue;
 			}

@@ -45,7 +45,7 @@ public sealed class CandidateListScreen : DialogScreen
         this.Sync.SetAlignment(Utl.TextAlignment.Left);
     }
 
-    public void OnCandidatesChanged(object sender, Utl.myTextBox.ImeCandidateEventArgs e)
+    public void OnCandidatesChanged(object sender, Utl.ImeTextBox.ImeCandidateEventArgs e)
     {
         if (sender == null)
             return;
@@ -88,7 +88,7 @@ public sealed class CandidateListScreen : DialogScreen
         base.OnResize(AppContext.Map.ClientSize.Width, AppContext.Map.ClientSize.Height);
     }
 
-    public void OnCandidateListClosed(object sender, Utl.myTextBox.ImeCandidateEventArgs e)
+    public void OnCandidateListClosed(object sender, Utl.ImeTextBox.ImeCandidateEventArgs e)
     {
         this.SetEnabled(false);
     }

@@ -51,11 +51,11 @@ internal sealed class GameSocketClient : Transport {
             if (receivedSize > 0) {
                 // Byte 3 holds the group and byte 4 the subcommand; only group 5 is dispatched,
                 // other packets are read and ignored.
-                var opcode = packet.ReceiveDataBuffer[3];
-                var packetType = packet.ReceiveDataBuffer[4];
+                var group = packet.ReceiveDataBuffer[3];
+                var command = packet.ReceiveDataBuffer[4];
 
-                if (opcode == 5) {
-                    ServerCommands.DispatchPacket(packet, packetType, receivedSize);
+                if (group == 5) {
+                    ServerCommands.DispatchPacket(packet, command, receivedSize);
                 }
             }
 

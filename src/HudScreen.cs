@@ -695,7 +695,7 @@ public sealed class HudScreen : DialogScreen
       textBuilder.SetStyle(1);
       // This looks up the current tool's numeric id as a key in cat. An id missing from cat throws
       // KeyNotFoundException.
-      Utl.DrawText(AppContext.GetInstance().Localization.cat[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText(), textBuilder, AppContext.GetInstance().GetHost().Textures);
+      Utl.DrawText(AppContext.GetInstance().Localization.ToolNames[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText(), textBuilder, AppContext.GetInstance().GetHost().Textures);
     }
   }
 }

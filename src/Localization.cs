@@ -50,12 +50,12 @@ public sealed class Localization
     /// <summary>
     /// Tool names, keyed by the tool's integer value.
     /// </summary>
-    public Dictionary<string, CacheEntry> cat = new Dictionary<string, CacheEntry>();
+    public Dictionary<string, CacheEntry> ToolNames = new Dictionary<string, CacheEntry>();
 
     /// <summary>
     /// Option menu texts, keyed by option index 0 to 27.
     /// </summary>
-    public Dictionary<string, CacheEntry> cas = new Dictionary<string, CacheEntry>();
+    public Dictionary<string, CacheEntry> OptionTexts = new Dictionary<string, CacheEntry>();
 
     /// <summary>
     /// Names of items and objects, keyed by their id.
@@ -65,7 +65,7 @@ public sealed class Localization
     /// <summary>
     /// Text the overlay hands to its text builder before the slot labels.
     /// </summary>
-    public CacheEntry cao = new CacheEntry(new Dictionary<string, string>());
+    public CacheEntry SlotLabelFont = new CacheEntry(new Dictionary<string, string>());
 
     public Localization()
     {
@@ -75,7 +75,7 @@ public sealed class Localization
     /// Applies the current language to every registered panel, so the panels that take texts
     /// from these tables relabel themselves.
     /// </summary>
-    public void cav()
+    public void ApplyTranslation()
     {
         foreach (DialogScreen panel in AppContext.Panels.Values)
         {

@@ -46,18 +46,18 @@ internal sealed class LocalizedResources
         return ((System.Drawing.Bitmap)(obj));
     }
 
-    internal static string GetString2()
+    internal static string GetVersionString()
     {
         return GetResourceManager().GetString("version", resourceCulture);
     }
 
-    internal static byte[] GetRawBytes()
+    internal static byte[] GetFragmentShaderBytes()
     {
         object obj = GetResourceManager().GetObject("alrelia", resourceCulture);
         return ((byte[])(obj));
     }
 
-    internal static byte[] GetDataBytes()
+    internal static byte[] GetVertexShaderBytes()
     {
         object obj = GetResourceManager().GetObject("dilmun", resourceCulture);
         return ((byte[])(obj));

@@ -75,7 +75,7 @@ public sealed partial class Logger
     }
 
     var currentThread = System.Threading.Thread.CurrentThread;
-    var threadName = currentThread.ManagedThreadId;
+    var threadId = currentThread.ManagedThreadId;
   }
 
   /// <summary>

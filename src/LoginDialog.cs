@@ -16,8 +16,8 @@ public sealed class LoginDialog : DialogScreen
     public TextEditor usernameBox;
     public TextEditor passwordBox;
 
-    public LoginDialog(PanelId o, System.Drawing.Size size, MessageBoxButtons buttons, DockMode a)
-        : base(o, size, buttons, a)
+    public LoginDialog(PanelId panelId, System.Drawing.Size size, MessageBoxButtons buttons, DockMode dockMode)
+        : base(panelId, size, buttons, dockMode)
     {
         confirmButton = new ButtonControl(StringDecoder.LookupString(-1118858493), string.Empty, new System.Drawing.Rectangle(144, 84, 86, 38), this, null, null);
         cancelButton = new ButtonControl(StringDecoder.LookupString(-1118858473), string.Empty, new System.Drawing.Rectangle(20, 84, 86, 38), this, null, null);
@@ -55,15 +55,15 @@ public sealed class LoginDialog : DialogScreen
         passwordLabel.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62102, new Rectangle(0, 68, 189, 30), 256, 256);
         // Both fields forward candidate changes and closes to the shared candidate-list panel,
         // which must already be in AppContext.Panels.
-        usernameBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.myTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        usernameBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.myTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
-        passwordBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.myTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        passwordBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.myTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        usernameBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        usernameBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        passwordBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        passwordBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
     }
 
 
 
-    public override void OnRender(ViewerState mv, float ks)
+    public override void OnRender(ViewerState state, float delta)
     {
         // One quad fills the content viewport; the texture coordinates cut the used part of the
         // panel image out of the atlas.

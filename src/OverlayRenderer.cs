@@ -39,7 +39,7 @@ public sealed class OverlayRenderer
         // The info panel appears while dragging, while blending is on, or until the newest notice
         // is 15 seconds old.
         if (state.GetDragging() || state.GetUseBlending() ||
-            (state.Primitives.Count > 0 && state.Primitives[0].ccq.AddSeconds(15) > DateTime.Now))
+            (state.Primitives.Count > 0 && state.Primitives[0].Time.AddSeconds(15) > DateTime.Now))
         {
             OpenTK.Graphics.OpenGL.GL.PushMatrix();
             OpenTK.Graphics.OpenGL.GL.LoadIdentity();
@@ -71,17 +71,17 @@ public sealed class OverlayRenderer
                 string z_str = StringDecoder.LookupString(-1118859050) + state.ZoomLevel.ToString(StringDecoder.LookupString(-1118859070));
                 Utl.DrawText(AppContext.Map.GetMapId().ToString() + StringDecoder.LookupString(-1118859098) + x_str + StringDecoder.LookupString(-1118859090) + y_str + StringDecoder.LookupString(-1118832311) + z_str, info, state.Textures);
             }
-            if (state.Primitives.Count > 0 && state.Primitives[0].ccq.AddSeconds(15) > DateTime.Now)
+            if (state.Primitives.Count > 0 && state.Primitives[0].Time.AddSeconds(15) > DateTime.Now)
             {
                 info.Position = new OpenTK.Vector3(-1, -1 + 20 * y, 0);
                 ChatMessage item = state.Primitives[0];
-                System.TimeSpan span = item.ccq.AddSeconds(15) - DateTime.Now;
+                System.TimeSpan span = item.Time.AddSeconds(15) - DateTime.Now;
                 info.SetColor(new OpenTK.Vector4(1f, 0.3f, 0f, 1f));
                 // The fade uses only the whole-second part of the remaining span. Alpha stays 1
                 // until under a second is left, then falls linearly: 400 ms left gives 0.4.
-                info.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                info.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
                 info.SetFontSize((float)10);
-                Utl.DrawText(item.ccr, info, state.Textures);
+                Utl.DrawText(item.Text, info, state.Textures);
             }
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
         }
@@ -113,7 +113,7 @@ public sealed class OverlayRenderer
                 System.TimeSpan span = state.GetLastSaveTime().AddSeconds(5) - now;
                 // Same fade as the notice: full alpha until the last second of the 5-second
                 // window, then milliseconds/1000.
-                n.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                n.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
                 n.SetTextColor(Utl.TextColor.Info);
                 // (viewWidth/2)*pw lands on the horizontal centre. Integer halving leaves odd
                 // widths half a pixel left.
@@ -134,7 +134,7 @@ public sealed class OverlayRenderer
                     // and takes the text's current alpha. Line 126 restores GL_REPLACE (7681) so
                     // later text draws unaffected.
                     OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 8448);
-                    OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, n.cqz().W);
+                    OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, n.GetColor().W);
                     RenderState.apy(TextureAtlas.TextureSlot.TagIcon);
                     OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(0f, 1f);
@@ -163,7 +163,7 @@ public sealed class OverlayRenderer
                 System.TimeSpan span = state.GetLastUpdateTime().AddSeconds(5) - now;
                 // Same last-second fade for the title, based on the last update time rather than
                 // the save time.
-                n.chq(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                n.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
                 n.SetTextColor(Utl.TextColor.Highlight);
                 n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
                 Utl.DrawText(state.TitleText, n, state.Textures);
@@ -392,7 +392,7 @@ public sealed class OverlayRenderer
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
 
             // The localisation key is the tool's integer value in the decoded format.
-            string nName = AppContext.GetInstance().Localization.cat[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText();
+            string nName = AppContext.GetInstance().Localization.ToolNames[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText();
             OpenTK.Graphics.OpenGL.GL.Viewport(viewport[0], height - 136, 136, 136);
             // 0.014705882 is 2/136, one pixel in the 136-pixel label viewport set just above.
             ph = 0.014705882f;
@@ -523,7 +523,7 @@ public sealed class OverlayRenderer
             {
                 if ((instance.GetFlags() & (ActorFlags.Primary | ActorFlags.Secondary | ActorFlags.Tertiary | ActorFlags.Special)) != 0)
                 {
-                    text.chn(StringDecoder.LookupString(-1118834807));
+                    text.SetFontName(StringDecoder.LookupString(-1118834807));
                     text.SetScaleY(ph);
                     text.SetScaleX(pw);
                     text.SetFontSize((float)(int)(10 * pa));
@@ -541,7 +541,7 @@ public sealed class OverlayRenderer
                             text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
                             Utl.DrawText(StringDecoder.LookupString(-1118859086), text, state.Textures);
                         }
-                    text.chn(AppContext.GetInstance().Localization.cao.GetText());
+                    text.SetFontName(AppContext.GetInstance().Localization.SlotLabelFont.GetText());
                     text.SetFontSize((float)(int)(9 * pa));
                     text.SetColor(new OpenTK.Vector4(1f, 0.9f, 0.8f, 0.7f));
                     text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
@@ -593,14 +593,14 @@ public sealed class OverlayRenderer
                                 if (j > 7) j = 0;
                                 strings[i] = strings[i].Substring(1);
                             } //Grab the color
-                            text.SetColor(ChatMessage.ccu[j]);
+                            text.SetColor(ChatMessage.TextColors[j]);
                         }
                         catch
                         {
                         }
                         // lL accumulates drawn widths so each segment continues where the last
                         // ended.
-                        lL += Utl.cfz(strings[i], text, state.displayLists, false);
+                        lL += Utl.DrawDisplayListText(strings[i], text, state.displayLists, false);
                     }
                 OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             }
@@ -620,7 +620,7 @@ public sealed class OverlayRenderer
                         width = Utl.DrawText(AppContext.GetInstance().GetSession().PlayerName + StringDecoder.LookupString(-1118859117), text, state.Textures);
                     else width = Utl.DrawText(StringDecoder.LookupString(-1118859110) + state.Overlays[index].Sender + StringDecoder.LookupString(-1118859117), text, state.Textures);
                     text.Position = new OpenTK.Vector3(-1f + (x + width) * pw, -1f + (y) * ph, 0);
-                    Utl.DrawText(state.Overlays[index].ccr, text, state.Textures);
+                    Utl.DrawText(state.Overlays[index].Text, text, state.Textures);
                 }
             }
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -671,7 +671,7 @@ public sealed class OverlayRenderer
             d.SetScaleY(ph);
             d.SetColor(new OpenTK.Vector4(1f, 1f, 1f, 1f));
             d.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            Utl.cfz(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858399)].GetText(), d, state.displayLists, false);
+            Utl.DrawDisplayListText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858399)].GetText(), d, state.displayLists, false);
             OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
         }

@@ -10,9 +10,9 @@ internal sealed class ServerCommands {
     /// Only subcommand 1 is handled; any other value throws, and OnReceive does not catch that
     /// exception type.
     /// </summary>
-    public static void DispatchPacket(SocketPacket packet, int opcode,
+    public static void DispatchPacket(SocketPacket packet, int command,
         int receivedSize) {
-        if (opcode == 1) {
+        if (command == 1) {
             SendRefresh(packet, receivedSize);
         } else {
             throw new Exception();
@@ -24,7 +24,7 @@ internal sealed class ServerCommands {
         TelegraphBase.WriteHeaderData(packet, (byte) 5, (byte) 0);
         CursorSet.GetInstance().Connection.Send(packet);
     }
-    public static void SendRefresh(SocketPacket packet, int opcode) {
+    public static void SendRefresh(SocketPacket packet, int receivedSize) {
         ((PlacementScreen) AppContext.Panels[PanelId.Placement]).Reset();
     }
 }

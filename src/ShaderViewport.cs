@@ -522,7 +522,7 @@ if (((ViewportScreen)AppContext.Panels[PanelId.Equipment]).IsEnabled())
 AppContext.Panels[PanelId.Equipment].OnRender(D, 1f);
 }
 OverlayRenderer.DrawChatBar(AppContext.Map.Bounds, D);
-fx.DrawPanels(D);
+FrameUpdater.DrawPanels(D);
 // Where the name and title lines start (lineY) is not in the source: they start halfway up the view.
 OverlayRenderer.DrawStatusOverlay(SavedViewport, SavedViewport[3] / 2f, D);
 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);

@@ -9,7 +9,7 @@ using Fendavio;
 
 public sealed partial class TextEditor : UiElement
 {
-    Utl.myTextBox textBox;
+    Utl.ImeTextBox textBox;
     bool optionFlag;
     private Utl.TextBuilder textBuilder = new Utl.TextBuilder();
     
@@ -31,21 +31,21 @@ public sealed partial class TextEditor : UiElement
         : base(name, area)
     {
         Theme = dialog;
-        textBox = new Utl.myTextBox(this);
+        textBox = new Utl.ImeTextBox(this);
         Content = text;
         LeftPadding = padding;
         optionFlag = flag;
         textBox.Location = new Point(5000, 5000);
         textBox.TextChanged += new EventHandler(TextBoxTextChanged);
         textBox.Leave += new EventHandler(TextBoxLeave);
-        textBox.ckb(new Utl.myTextBox.ActionHandler(TextBoxImeComposition));
+        textBox.AddCompositionChangedHandler(new Utl.ImeTextBox.CompositionEventHandler(TextBoxImeComposition));
         textBox.KeyDown += new KeyEventHandler(StoreSelection);
 
         textBuilder.SetColor(new Vector4(1, 1, 1, 1));
         textBuilder.LineSize = 0;
         textBuilder.SetDrop(Utl.DropResult.Shadow);
     }
-    public Utl.myTextBox GetTextBox() { return textBox; }
+    public Utl.ImeTextBox GetTextBox() { return textBox; }
     public void SetText(string text)
     {
         Content = string.Empty;
@@ -66,10 +66,10 @@ public sealed partial class TextEditor : UiElement
     {
         OnLeave();
     }
-    void TextBoxImeComposition(object sender, Utl.myTextBox.ImeCompositionEventArgs e)
+    void TextBoxImeComposition(object sender, Utl.ImeTextBox.ImeCompositionEventArgs e)
     {
-        imeText = e.ckj();
-        Content = textBox.Text.Substring(0, textBox.SelectionStart) + e.ckj() + textBox.Text.Substring(textBox.SelectionStart);
+        imeText = e.GetComposition();
+        Content = textBox.Text.Substring(0, textBox.SelectionStart) + e.GetComposition() + textBox.Text.Substring(textBox.SelectionStart);
     }
 
     public override void OnUpdate()
@@ -152,14 +152,14 @@ public sealed partial class TextEditor : UiElement
         {
             // Glyph widths are looked up by font key, then size, then the character. A trailing
             // space is measured so the caret has a width after the last character.
-            string prefix = textBuilder.chn() + ((int)textBuilder.GetFontSize()).ToString(), measured = Content + " ";
-            Utl.cfz(measured, textBuilder, AppContext.GetInstance().GetHost().displayLists, true);
+            string prefix = textBuilder.GetFontName() + ((int)textBuilder.GetFontSize()).ToString(), measured = Content + " ";
+            Utl.DrawDisplayListText(measured, textBuilder, AppContext.GetInstance().GetHost().displayLists, true);
             // The width table grows to hold every measured character, the trailing space included.
             if (CharWidths.Length < measured.Length) Array.Resize(ref CharWidths, measured.Length);
             for (int i = 0; i < measured.Length && i < CharWidths.Length; i++)
             {
                 if (AppContext.GetInstance().GetHost().displayLists.ContainsKey(prefix + measured[i].ToString()))
-                    CharWidths[i] = ((Utl.DisplayListInfo)AppContext.GetInstance().GetHost().displayLists[prefix + measured[i].ToString()]).cgf() + textBuilder.crd();
+                    CharWidths[i] = ((Utl.DisplayListInfo)AppContext.GetInstance().GetHost().displayLists[prefix + measured[i].ToString()]).GetWidth() + textBuilder.GetMargin();
             }
             // The first and last characters each get one extra pixel.
             CharWidths[0]++;
@@ -182,7 +182,7 @@ public sealed partial class TextEditor : UiElement
         {
             int selectionWidth = 0;
             for (int i = 0; i < GetTextBox().SelectionLength; i++) selectionWidth += CharWidths[GetTextBox().SelectionStart + i];
-            string heightKey = textBuilder.chn() + ((int)textBuilder.GetFontSize()).ToString() + "$";
+            string heightKey = textBuilder.GetFontName() + ((int)textBuilder.GetFontSize()).ToString() + "$";
             if (AppContext.GetInstance().GetHost().displayLists.ContainsKey(heightKey))
             {
                 int lineHeight = (int)AppContext.GetInstance().GetHost().displayLists[heightKey];
@@ -249,8 +249,8 @@ public sealed partial class TextEditor : UiElement
             if (i > 0) style = styleRuns[i - 1].StyleIndex;
             // Each segment starts where the previous one ended; cfz returns the width it drew.
             textBuilder.Position.X += advance * scaleX;
-            textBuilder.SetColor(ChatMessage.ccu[style]);
-            advance = Utl.cfz(segments[i], textBuilder, AppContext.GetInstance().GetHost().displayLists, false);
+            textBuilder.SetColor(ChatMessage.TextColors[style]);
+            advance = Utl.DrawDisplayListText(segments[i], textBuilder, AppContext.GetInstance().GetHost().displayLists, false);
         }
         GL.Color4(1f, 1f, 1f, 1f);
         GL.Enable(EnableCap.Texture2D);
@@ -311,9 +311,9 @@ public sealed partial class TextEditor : UiElement
 
         // Content is copied from the text box between the ckd and ckc calls on leave, which throws
         // away any IME composition text that was merged in.
-        textBox.ckd();
+        textBox.SuspendIme();
         Content = textBox.Text;
-        textBox.ckc();
+        textBox.ResumeIme();
     }
     sealed class StyleRun
     {

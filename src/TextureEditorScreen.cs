@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using static Fendavio.Utl;
-using static Fendavio.Utl.myTextBox;
+using static Fendavio.Utl.ImeTextBox;
 using OpenTK.Graphics.OpenGL;
 
 /// <summary>

@@ -528,21 +528,21 @@ public sealed class ViewerOptionsForm : Form
 
 			this.UpdateLabels();
 
-			this.viewer.DebugPanel.RefreshText();
+			this.viewer.EntryEditor.RefreshText();
 			this.viewer.ResetCaches();
 
 			for (int index = 0; index < AppContext.Panels[PanelId.Equipment].Options.Length; index++)
 			{
-				AppContext.Panels[PanelId.Equipment].Options[index] = AppContext.GetInstance().Localization.cas[index.ToString()].GetText();
+				AppContext.Panels[PanelId.Equipment].Options[index] = AppContext.GetInstance().Localization.OptionTexts[index.ToString()].GetText();
 			}
 
 			AppContext.Panels[PanelId.DebugInfo].Title = AppContext.GetInstance().Localization.Entries["s216"].GetText();
 
-			AppContext.Panels[PanelId.DebugInfo].Options = new string[] { AppContext.GetInstance().Localization.cat[1.ToString()].GetText(), AppContext.GetInstance().Localization.cat[2.ToString()].GetText(),
-			AppContext.GetInstance().Localization.cat[3.ToString()].GetText(), AppContext.GetInstance().Localization.cat[6.ToString()].GetText(), AppContext.GetInstance().Localization.cat[17.ToString()].GetText(),
-			AppContext.GetInstance().Localization.cat[16.ToString()].GetText(), AppContext.GetInstance().Localization.cat[13.ToString()].GetText(), AppContext.GetInstance().Localization.cat[14.ToString()].GetText() };
+			AppContext.Panels[PanelId.DebugInfo].Options = new string[] { AppContext.GetInstance().Localization.ToolNames[1.ToString()].GetText(), AppContext.GetInstance().Localization.ToolNames[2.ToString()].GetText(),
+			AppContext.GetInstance().Localization.ToolNames[3.ToString()].GetText(), AppContext.GetInstance().Localization.ToolNames[6.ToString()].GetText(), AppContext.GetInstance().Localization.ToolNames[17.ToString()].GetText(),
+			AppContext.GetInstance().Localization.ToolNames[16.ToString()].GetText(), AppContext.GetInstance().Localization.ToolNames[13.ToString()].GetText(), AppContext.GetInstance().Localization.ToolNames[14.ToString()].GetText() };
 
-			AppContext.GetInstance().Localization.cav();
+			AppContext.GetInstance().Localization.ApplyTranslation();
 		}
 
 		// Every placed piece and placed item runs BuildText again after a change to the calculation

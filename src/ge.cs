@@ -801,7 +801,7 @@ public sealed partial class ButtonControl : UiElement
             // Text size is 9 scaled by the display factor when following the viewport, and a fixed
             // 10 otherwise.
             this.TextMesh.SetFontSize((float)(this.Layout.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10));
-            Fendavio.Utl.cfz(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().displayLists, false);
+            Fendavio.Utl.DrawDisplayListText(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().displayLists, false);
             // Restores white colour and Replace mode so that later draws are not tinted by the
             // settings above.
             if (flag)
@@ -839,8 +839,8 @@ public sealed partial class ButtonControl : UiElement
         public StateRegion(Fendavio.Utl.TextureInfo texture, System.Drawing.RectangleF area)
         {
             this.Source = StateRegion.RegionSource.Glyph;
-            this.TextureId = texture.cil;
-            this.UvRect = new System.Drawing.RectangleF(area.X / texture.cim, area.Y / texture.cin, area.Width / texture.cim, area.Height / texture.cin);
+            this.TextureId = texture.TextureId;
+            this.UvRect = new System.Drawing.RectangleF(area.X / texture.TextureWidth, area.Y / texture.TextureHeight, area.Width / texture.TextureWidth, area.Height / texture.TextureHeight);
         }
     }
 }

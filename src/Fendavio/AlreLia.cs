@@ -137,7 +137,7 @@ namespace Fendavio
 
 			((LoginDialog)AppContext.Panels[PanelId.Login]).confirmButton.AddClickHandler(new ButtonControl.ClickHandler(OnConfirmClicked));
 			((LoginDialog)AppContext.Panels[PanelId.Login]).cancelButton.AddClickHandler(new ButtonControl.ClickHandler(OnQuitClicked));
-			AppContext.GetInstance().Localization.cav();
+			AppContext.GetInstance().Localization.ApplyTranslation();
 
 			AppContext.GetInstance().GetState().SaveSettings();
 			// A multisample count above 0 needs a new viewport, because the designer-created one
@@ -149,8 +149,8 @@ namespace Fendavio
 
 			CursorSet.GetInstance().bhj(GlView);
 			GlView.MouseWheel += GlView_MouseWheel;
-			myTextBox1.ckf(new Utl.myTextBox.ActionHandler(OnImeCompositionStart));
-			myTextBox1.ckb(new Utl.myTextBox.ActionHandler(OnImeCompositionUpdate));
+			inputBox.AddCompositionStartedHandler(new Utl.ImeTextBox.CompositionEventHandler(OnImeCompositionStart));
+			inputBox.AddCompositionChangedHandler(new Utl.ImeTextBox.CompositionEventHandler(OnImeCompositionUpdate));
 
 			try
 			{
@@ -182,21 +182,21 @@ namespace Fendavio
 				// the detected game variant.
 				if (culture == string.Empty || (culture != StringDecoder.LookupString(-1118839653) && culture != StringDecoder.LookupString(-1118838943) && culture != StringDecoder.LookupString(-1118838921) && culture != StringDecoder.LookupString(-1118838969)))
 				{
-					switch (Utl.cfz(AppContext.GetInstance().GetState().RecentFile))
+					switch (Utl.DetectEdition(AppContext.GetInstance().GetState().RecentFile))
 					{
-						case fw.Original:
+						case GameEdition.Original:
 							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118839653);
 							break;
 
-						case fw.Expansion:
+						case GameEdition.Expansion:
 							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838943);
 							break;
 
-						case fw.Remaster:
+						case GameEdition.Remaster:
 							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838921);
 							break;
 
-						case fw.Enhanced:
+						case GameEdition.Enhanced:
 							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838969);
 							break;
 					}
@@ -247,7 +247,7 @@ namespace Fendavio
 				ChatMessage line = new ChatMessage(StringDecoder.LookupString(-1118838790), DateTime.Now);
 				ViewState.Primitives.Add(line);
 
-				Utl.TextBuilder.chn(CreateGraphics());
+				Utl.TextBuilder.SetMeasureGraphics(CreateGraphics());
 
 				string sound = AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118838905);
 				ViewState.Player = new SoundPlayer(sound);
@@ -279,12 +279,12 @@ namespace Fendavio
 		public List<string> ShortCodes = new List<string>();
 		public List<string> LongCodes = new List<string>();
 		public ViewerOptionsForm OptionsPanel;
-		public EntryEditorForm DebugPanel;
+		public EntryEditorForm EntryEditor;
 		public int FrameCount;
 		public bool RefreshPending = true;
-		public TileLoader workerHost;
+		public TileLoader tileLoader;
 		public bool IsCaptureEnabled;
-		public ah ResolutionDialog;
+		public ResolutionDialog ResolutionDialog;
 		public ActionRequest PendingAction;
 		public System.Windows.Forms.Timer RefreshTimer;
 		public ShaderViewport GlView;
@@ -292,36 +292,36 @@ namespace Fendavio
 		public System.Windows.Forms.Timer AnimationTimer;
 
 		private string musicFolder;
-		private bool NoScreen;
+		private bool isFullscreen;
 		private int lastMouseX;
 		private int lastMouseY;
-		private int MainAccumulator;
-		private DateTime imgDrawTimer;
+		private int wheelAccumulator;
+		private DateTime fpsSampleTime;
 		private int lastFrameCount;
 		private AudioManager audioManager;
 		private Thread threadWorker;
-		private fx frameUpdater;
+		private FrameUpdater frameUpdater;
 		private bool loginConfirmed;
 		private bool loadComplete;
 		private Point contextMenuLocation;
 		private ViewChangedDelegate viewChanged;
-		private bool didClick;
-		string info = string.Empty;
+		private bool inputLineClicked;
+		string wglExtensions = string.Empty;
 		private IContainer components;
-		private Utl.myTextBox myTextBox1;
+		private Utl.ImeTextBox inputBox;
 
 		private static GetExtensionsDelegate getExtensionsString;
 		private static SetSwapIntervalDelegate setSwapInterval;
 		private static int customMessageId = 953;
 		private static int customMessageParam = 1;
 
-		public void OnImeCompositionStart(object sender, Utl.myTextBox.ImeCompositionEventArgs e)
+		public void OnImeCompositionStart(object sender, Utl.ImeTextBox.ImeCompositionEventArgs e)
 		{
 		}
 
-		public void OnImeCompositionUpdate(object sender, Utl.myTextBox.ImeCompositionEventArgs e)
+		public void OnImeCompositionUpdate(object sender, Utl.ImeTextBox.ImeCompositionEventArgs e)
 		{
-			ViewState.StatusText = myTextBox1.Text.Substring(0, myTextBox1.SelectionStart) + e.ckj() + myTextBox1.Text.Substring(myTextBox1.SelectionStart);
+			ViewState.StatusText = inputBox.Text.Substring(0, inputBox.SelectionStart) + e.GetComposition() + inputBox.Text.Substring(inputBox.SelectionStart);
 		}
 
 		/// <summary>
@@ -403,32 +403,32 @@ namespace Fendavio
 				OptionsPanel = new ViewerOptionsForm(this);
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839151), StringDecoder.LookupString(-1118846622), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 391);
 
-				DebugPanel = new EntryEditorForm();
+				EntryEditor = new EntryEditorForm();
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846654), StringDecoder.LookupString(-1118846637), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 393);
 
-				ResolutionDialog = new ah(this);
+				ResolutionDialog = new ResolutionDialog(this);
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846667), StringDecoder.LookupString(-1118846714), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 395);
 
-				ViewState.SetCurrentMode(DebugPanel);
+				ViewState.SetCurrentMode(EntryEditor);
 
-				IntPtr procController = GetProcAddress(StringDecoder.LookupString(-1118846491));
+				IntPtr procAddress = GetProcAddress(StringDecoder.LookupString(-1118846491));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846523), StringDecoder.LookupString(-1118846506), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 400);
 				// wglGetProcAddress returns zero when the function is unavailable, so info stays
 				// empty and swap-interval control is skipped.
-				if (procController != IntPtr.Zero)
+				if (procAddress != IntPtr.Zero)
 				{
-					getExtensionsString = (GetExtensionsDelegate)Marshal.GetDelegateForFunctionPointer(procController, typeof(GetExtensionsDelegate));
+					getExtensionsString = (GetExtensionsDelegate)Marshal.GetDelegateForFunctionPointer(procAddress, typeof(GetExtensionsDelegate));
 					Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846537), StringDecoder.LookupString(-1118846536), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 405);
-					info = getExtensionsString();
+					wglExtensions = getExtensionsString();
 					Logger.GetInstance().Write(Logger.LogLevel.Debug, string.Empty, StringDecoder.LookupString(-1118846871), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 407);
 				}
 
 				if (AppContext.GetInstance().GetState().VSync)
 				{
-					if (info.Contains(StringDecoder.LookupString(-1118846851)))
+					if (wglExtensions.Contains(StringDecoder.LookupString(-1118846851)))
 					{
-						procController = GetProcAddress(StringDecoder.LookupString(-1118846894));
-						setSwapInterval = (SetSwapIntervalDelegate)Marshal.GetDelegateForFunctionPointer(procController, typeof(SetSwapIntervalDelegate));
+						procAddress = GetProcAddress(StringDecoder.LookupString(-1118846894));
+						setSwapInterval = (SetSwapIntervalDelegate)Marshal.GetDelegateForFunctionPointer(procAddress, typeof(SetSwapIntervalDelegate));
 						Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846935), StringDecoder.LookupString(-1118846918), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 417);
 						setSwapInterval(1);
 						Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846741), StringDecoder.LookupString(-1118846724), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 419);
@@ -447,7 +447,7 @@ namespace Fendavio
 			Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846816), StringDecoder.LookupString(-1118846799), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 443);
 			try
 			{
-				GlView.PassIndex = Utl.cfz(Encoding.UTF8.GetString(LocalizedResources.GetDataBytes()), Encoding.UTF8.GetString(LocalizedResources.GetRawBytes()));
+				GlView.PassIndex = Utl.CreateShaderProgram(Encoding.UTF8.GetString(LocalizedResources.GetVertexShaderBytes()), Encoding.UTF8.GetString(LocalizedResources.GetFragmentShaderBytes()));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846818), StringDecoder.LookupString(-1118846097), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 449);
 				ViewState.IsActive = true;
 				CursorSet.GetInstance().bhf = true;
@@ -480,9 +480,9 @@ namespace Fendavio
 
 			PlacedObjectStore.LoadObjects();
 
-			workerHost = new TileLoader(this);
+			tileLoader = new TileLoader(this);
 
-			frameUpdater = new fx(this);
+			frameUpdater = new FrameUpdater(this);
 
 			AppContext.Map.Registry.Owner = new AppContext.ItemGroup(null, null);
 		}
@@ -534,7 +534,7 @@ namespace Fendavio
 			FrameCount++;
 			GlView.SwapBuffers();
 
-			kk.cqn(15);
+			FramePacer.Wait(15);
 		}
 
 		private void OnQuitClicked(ButtonControl button)
@@ -559,7 +559,7 @@ namespace Fendavio
 		/// fine-grained wheels add up: 40, 40, 40 return 0, 0, 120. A single delta of 120 or more
 		/// is passed straight through without touching the accumulator.
 		/// </summary>
-		private int PollEdge(int deltaIn)
+		private int AccumulateWheelDelta(int deltaIn)
 		{
 			int result = 0;
 			if (Math.Abs(deltaIn) >= 120)
@@ -568,11 +568,11 @@ namespace Fendavio
 			}
 			else
 			{
-				MainAccumulator += deltaIn;
-				if (Math.Abs(MainAccumulator) >= 120)
+				wheelAccumulator += deltaIn;
+				if (Math.Abs(wheelAccumulator) >= 120)
 				{
-					result = MainAccumulator;
-					MainAccumulator = 0;
+					result = wheelAccumulator;
+					wheelAccumulator = 0;
 				}
 			}
 
@@ -656,16 +656,16 @@ namespace Fendavio
 					if (ViewState.GetUseShadows() && localMouse.X > 150.0f * AppContext.Map.Scale && localMouse.X < GlView.Width - 150.0f * AppContext.Map.Scale && localMouse.Y > GlView.Height - 32.0f * AppContext.Map.Scale && localMouse.Y < GlView.Height - 12.0f * AppContext.Map.Scale)
 					{
 						ViewState.SetNeedsRelayout(true);
-						didClick = true;
+						inputLineClicked = true;
 					}
 					else
 					{
-						didClick = false;
+						inputLineClicked = false;
 					}
 
-					if (didClick)
+					if (inputLineClicked)
 					{
-						myTextBox1.Focus();
+						inputBox.Focus();
 						ViewState.IsSelecting = true;
 					}
 					else
@@ -723,7 +723,7 @@ namespace Fendavio
 						NotifyViewChanged();
 					}
 
-					kk.cqn(15);
+					FramePacer.Wait(15);
 				}
 			}
 
@@ -735,9 +735,9 @@ namespace Fendavio
 					{
 						// Right-drag pans the map position along the camera heading. Otherwise it
 						// rotates the camera at 0.2 degrees per pixel.
-						int leftAndRight = (int)ViewState.Camera.GetDegrees(); // camera angle in degrees
-						float x = AppContext.Map.Position.X + (float)deltaX * 1f * Display.Trig.Cos(leftAndRight) + (float)deltaY * 1f * Display.Trig.Sin(leftAndRight);
-						float z = AppContext.Map.Position.Z + (float)deltaX * 1f * Display.Trig.Sin(leftAndRight) + (float)deltaY * 1f * Display.Trig.Cos(leftAndRight);
+						int cameraDegrees = (int)ViewState.Camera.GetDegrees(); // camera angle in degrees
+						float x = AppContext.Map.Position.X + (float)deltaX * 1f * Display.Trig.Cos(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Sin(cameraDegrees);
+						float z = AppContext.Map.Position.Z + (float)deltaX * 1f * Display.Trig.Sin(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Cos(cameraDegrees);
 						AppContext.Map.bpq(x, z);
 					}
 					else
@@ -746,7 +746,7 @@ namespace Fendavio
 					}
 				}
 
-				kk.cqn(15);
+				FramePacer.Wait(15);
 			}
 			else if (e.Button == MouseButtons.Middle)
 			{
@@ -772,15 +772,15 @@ namespace Fendavio
 
 			// The wheel handlers further down only act on whole notches, because toggle is 0 until
 			// 120 units have accumulated.
-			int toggle = PollEdge(e.Delta);
+			int wheelDelta = AccumulateWheelDelta(e.Delta);
 
 			if ((Control.ModifierKeys & Keys.Control) == Keys.Control)
 			{
-				if (toggle < 0)
+				if (wheelDelta < 0)
 				{
 					ViewState.SetDisplayMode(ViewState.GetDisplayMode() - 1);
 				}
-				else if (toggle > 0)
+				else if (wheelDelta > 0)
 				{
 					ViewState.SetDisplayMode(ViewState.GetDisplayMode() + 1);
 				}
@@ -793,21 +793,21 @@ namespace Fendavio
 			bool eaten = false;
 			if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(e.Location))
 			{
-				if (toggle < 0)
+				if (wheelDelta < 0)
 				{
-					ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-					temp.SetSelectedIndex(temp.GetSelectedIndex() + 1);
+					ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
+					itemList.SetSelectedIndex(itemList.GetSelectedIndex() + 1);
 				}
-				else if (toggle > 0)
+				else if (wheelDelta > 0)
 				{
-					ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-					temp.SetSelectedIndex(temp.GetSelectedIndex() - 1);
+					ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
+					itemList.SetSelectedIndex(itemList.GetSelectedIndex() - 1);
 				}
 
 				eaten = true;
 			}
 
-			((HudScreen)AppContext.Panels[PanelId.Hud]).ForwardMouseMove(((HudScreen)AppContext.Panels[PanelId.Hud]).TransformToAbsoluteMousePos(e.Location), toggle);
+			((HudScreen)AppContext.Panels[PanelId.Hud]).ForwardMouseMove(((HudScreen)AppContext.Panels[PanelId.Hud]).TransformToAbsoluteMousePos(e.Location), wheelDelta);
 
 			if (eaten)
 			{
@@ -817,14 +817,14 @@ namespace Fendavio
 			if (((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).ContainsPoint(e.Location))
 			{
 				AttributePointsScene scene = (AttributePointsScene)AppContext.Panels[PanelId.AttributePoints];
-				scene.OnMouseWheelAdjust(scene.TransformToAbsoluteMousePos(e.Location), toggle);
+				scene.OnMouseWheelAdjust(scene.TransformToAbsoluteMousePos(e.Location), wheelDelta);
 				return;
 			}
 
 			Vector3 cachedTint = ViewState.Tint;
 			if (ViewState.IsSmooth)
 			{
-				if (toggle != 0)
+				if (wheelDelta != 0)
 				{
 					ViewState.Index = 1;
 				}
@@ -833,7 +833,7 @@ namespace Fendavio
 					return;
 				}
 
-				frameUpdater.bhx();
+				frameUpdater.DrawFrame();
 				FrameCount++;
 				return;
 			}
@@ -841,7 +841,7 @@ namespace Fendavio
 			// Each notch scales Tint by 0.9 or 1.1. With depth test on, a shrinking Tint is
 			// clamped at 0.9: 1.0 becomes 0.9, and the next 0.81 is clamped back to 0.9. A growth
 			// past 2.5 is undone.
-			if (toggle < 0)
+			if (wheelDelta < 0)
 			{
 				ViewState.Tint = Vector3.Subtract(ViewState.Tint, ViewState.Tint * 0.1f);
 
@@ -853,7 +853,7 @@ namespace Fendavio
 					}
 				}
 			}
-			else if (toggle > 0)
+			else if (wheelDelta > 0)
 			{
 				ViewState.Tint = Vector3.Add(ViewState.Tint, ViewState.Tint * 0.1f);
 
@@ -875,7 +875,7 @@ namespace Fendavio
 				if (IsSessionActive)
 				{
 					NotifyViewChanged();
-					kk.cqn(15);
+					FramePacer.Wait(15);
 				}
 			}
 		}
@@ -954,7 +954,7 @@ namespace Fendavio
 			{
 				GlView.RenderScene(ViewState, true);
 				CursorSet.GetInstance().bhg.SwapBuffers();
-				kk.cqn(15);
+				FramePacer.Wait(15);
 			}
 
 			if (IsSessionActive)
@@ -983,7 +983,7 @@ namespace Fendavio
 
 			if (IsSessionActive)
 			{
-				frameUpdater.bhy();
+				frameUpdater.OnViewResized();
 			}
 		}
 
@@ -1007,22 +1007,22 @@ namespace Fendavio
 
 			int width = 0;
 			int height = 0;
-			if (ResolutionDialog.aad.Checked)
+			if (ResolutionDialog.size720Radio.Checked)
 			{
 				width = 1280;
 				height = 720;
 			}
-			else if (ResolutionDialog.aae.Checked)
+			else if (ResolutionDialog.size1080Radio.Checked)
 			{
 				width = 1920;
 				height = 1080;
 			}
-			else if (ResolutionDialog.aaf.Checked)
+			else if (ResolutionDialog.size2160Radio.Checked)
 			{
 				width = 3840;
 				height = 2160;
 			}
-			else if (ResolutionDialog.aag.Checked)
+			else if (ResolutionDialog.viewSizeRadio.Checked)
 			{
 				width = AppContext.Map.Bounds.Width;
 				height = AppContext.Map.Bounds.Height;
@@ -1058,7 +1058,7 @@ namespace Fendavio
 
 		private void RefreshTimer_Tick(object sender, EventArgs e)
 		{
-			frameUpdater.bhx();
+			frameUpdater.DrawFrame();
 			FrameCount++;
 		}
 
@@ -1117,12 +1117,12 @@ namespace Fendavio
 			audioManager.ResumeMusic();
 		}
 
-		public void ShowProgressWindow()
+		public void PauseMusic()
 		{
 			audioManager.PauseMusic();
 		}
 
-		public void HideProgressWindow()
+		public void ResumeMusic()
 		{
 			audioManager.ResumeMusic();
 		}
@@ -1158,7 +1158,7 @@ namespace Fendavio
 					if (ViewState.GetUseShadows())
 					{
 						ViewState.IsSelecting = true;
-						myTextBox1.Focus();
+						inputBox.Focus();
 					}
 
 					break;
@@ -1176,8 +1176,8 @@ namespace Fendavio
 					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
-						ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-						temp.SetSelectedIndex(temp.GetSelectedIndex() - 1);
+						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
+						itemList.SetSelectedIndex(itemList.GetSelectedIndex() - 1);
 					}
 
 					if (eaten)
@@ -1193,8 +1193,8 @@ namespace Fendavio
 					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
-						ItemListScreen temp = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-						temp.SetSelectedIndex(temp.GetSelectedIndex() + 1);
+						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
+						itemList.SetSelectedIndex(itemList.GetSelectedIndex() + 1);
 					}
 
 					if (eaten)
@@ -1272,10 +1272,10 @@ namespace Fendavio
 						// The message is built from the Antialias value before it is flipped on
 						// the next line. The on/off strings are therefore swapped between the two
 						// positions.
-						ChatMessage simpleBasicMessage = new ChatMessage(string.Concat(StringDecoder.LookupString(-1118846041), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846078) : StringDecoder.LookupString(-1118846032), StringDecoder.LookupString(-1118846059), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846032) : StringDecoder.LookupString(-1118846078)), DateTime.Now);
+						ChatMessage notice = new ChatMessage(string.Concat(StringDecoder.LookupString(-1118846041), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846078) : StringDecoder.LookupString(-1118846032), StringDecoder.LookupString(-1118846059), AppContext.GetInstance().GetState().Antialias ? StringDecoder.LookupString(-1118846032) : StringDecoder.LookupString(-1118846078)), DateTime.Now);
 						AppContext.GetInstance().GetState().Antialias = !AppContext.GetInstance().GetState().Antialias;
-						simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
-						AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
+						notice.Sender = StringDecoder.LookupString(-1118846054);
+						AppContext.GetInstance().GetHost().Overlays.Add(notice);
 					}
 
 					break;
@@ -1289,13 +1289,13 @@ namespace Fendavio
 					break;
 
 				case Keys.T:
-					if (!DebugPanel.Visible)
+					if (!EntryEditor.Visible)
 					{
-						DebugPanel.Show();
+						EntryEditor.Show();
 					}
 					else
 					{
-						DebugPanel.Hide();
+						EntryEditor.Hide();
 					}
 					break;
 
@@ -1320,8 +1320,8 @@ namespace Fendavio
 				// Fullscreen is emulated with a borderless, maximized, topmost window.
 				case Keys.F11:
 					// flip fullscreen
-					NoScreen = !NoScreen;
-					if (NoScreen)
+					isFullscreen = !isFullscreen;
+					if (isFullscreen)
 					{
 						FormBorderStyle = FormBorderStyle.None;
 						WindowState = FormWindowState.Maximized;
@@ -1514,24 +1514,24 @@ namespace Fendavio
 		/// </summary>
 		public void ToggleVSync()
 		{
-			if (info.Contains(StringDecoder.LookupString(-1118846851)))
+			if (wglExtensions.Contains(StringDecoder.LookupString(-1118846851)))
 			{
 				setSwapInterval = (SetSwapIntervalDelegate)Marshal.GetDelegateForFunctionPointer(GetProcAddress(StringDecoder.LookupString(-1118846894)), typeof(SetSwapIntervalDelegate));
 				if (AppContext.GetInstance().GetState().VSync)
 				{
 					setSwapInterval(0);
 					AppContext.GetInstance().GetState().VSync = false;
-					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
-					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
-					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
+					ChatMessage notice = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
+					notice.Sender = StringDecoder.LookupString(-1118846054);
+					AppContext.GetInstance().GetHost().Overlays.Add(notice);
 				}
 				else
 				{
 					setSwapInterval(1);
 					AppContext.GetInstance().GetState().VSync = true;
-					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
-					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
-					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
+					ChatMessage notice = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
+					notice.Sender = StringDecoder.LookupString(-1118846054);
+					AppContext.GetInstance().GetHost().Overlays.Add(notice);
 				}
 			}
 			else
@@ -1540,17 +1540,17 @@ namespace Fendavio
 				{
 					GlView.VSync = false;
 					AppContext.GetInstance().GetState().VSync = false;
-					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
-					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
-					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
+					ChatMessage notice = new ChatMessage(StringDecoder.LookupString(-1118846354), DateTime.Now);
+					notice.Sender = StringDecoder.LookupString(-1118846054);
+					AppContext.GetInstance().GetHost().Overlays.Add(notice);
 				}
 				else
 				{
 					GlView.VSync = true;
 					AppContext.GetInstance().GetState().VSync = true;
-					ChatMessage simpleBasicMessage = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
-					simpleBasicMessage.Sender = StringDecoder.LookupString(-1118846054);
-					AppContext.GetInstance().GetHost().Overlays.Add(simpleBasicMessage);
+					ChatMessage notice = new ChatMessage(StringDecoder.LookupString(-1118846379), DateTime.Now);
+					notice.Sender = StringDecoder.LookupString(-1118846054);
+					AppContext.GetInstance().GetHost().Overlays.Add(notice);
 				}
 			}
 		}
@@ -1582,7 +1582,7 @@ namespace Fendavio
 		{
 			try
 			{
-				int arg = 0;
+				int passCount = 0;
 				while (!IsDisposed)
 				{
 					UpdateCursorZone();
@@ -1604,20 +1604,20 @@ namespace Fendavio
 						case ActionRequest.Resume:
 							PendingAction = ActionRequest.None;
 
-							HideProgressWindow();
+							ResumeMusic();
 							break;
 
 						case ActionRequest.Pause:
 							PendingAction = ActionRequest.None;
 
-							ShowProgressWindow();
+							PauseMusic();
 							break;
 					}
 
 					// release finished sounds
-					if (arg == 100)
+					if (passCount == 100)
 					{
-						arg = 0;
+						passCount = 0;
 
 						lock (ResourceCache.ActiveSounds)
 						{
@@ -1645,7 +1645,7 @@ namespace Fendavio
 							Logger.GetInstance().Write(Logger.LogLevel.Message, StringDecoder.LookupString(-1118846404), string.Format(StringDecoder.LookupString(-1118846451), count), StringDecoder.LookupString(-1118846218), StringDecoder.LookupString(-1118839310), 1984);
 						}
 					}
-					arg++;
+					passCount++;
 
 					Thread.Sleep(150);
 				}
@@ -1932,7 +1932,7 @@ namespace Fendavio
 
 		private void InputBox_TextChanged(object sender, EventArgs e)
 		{
-			ViewState.StatusText = myTextBox1.Text;
+			ViewState.StatusText = inputBox.Text;
 		}
 
 		private void InputBox_KeyDown(object sender, KeyEventArgs e)
@@ -1959,7 +1959,7 @@ namespace Fendavio
 
 				ChatMessage message = new ChatMessage(ViewState.StatusText, DateTime.Now);
 				ViewState.Overlays.Add(message);
-				myTextBox1.Text = string.Empty;
+				inputBox.Text = string.Empty;
 			}
 		}
 
@@ -1979,7 +1979,7 @@ namespace Fendavio
 		private void Form_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			threadWorker.Abort();
-			workerHost.WorkerThread.Abort();
+			tileLoader.WorkerThread.Abort();
 			AppContext.GetInstance().GetState().WindowWidth = this.Width;
 			AppContext.GetInstance().GetState().WindowHeight = this.Height;
 			AppContext.GetInstance().GetState().Left = this.Bounds.Left;
@@ -1993,9 +1993,9 @@ namespace Fendavio
 		{
 			// Computes frames per second. Once at least 1000 ms have passed, the frames counted
 			// since the previous sample are stored in ActiveIndex.
-			if (DateTime.Now >= imgDrawTimer.AddMilliseconds(1000))
+			if (DateTime.Now >= fpsSampleTime.AddMilliseconds(1000))
 			{
-				imgDrawTimer = DateTime.Now;
+				fpsSampleTime = DateTime.Now;
 				ViewState.ActiveIndex = FrameCount - lastFrameCount;
 				lastFrameCount = FrameCount;
 			}
@@ -2030,7 +2030,7 @@ namespace Fendavio
 			components = new Container();
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(AlreLia));
 			RefreshTimer = new System.Windows.Forms.Timer(components);
-			myTextBox1 = new Utl.myTextBox();
+			inputBox = new Utl.ImeTextBox();
 			GlView = new ShaderViewport();
 			FpsTimer = new System.Windows.Forms.Timer(components);
 			AnimationTimer = new System.Windows.Forms.Timer(components);
@@ -2039,15 +2039,15 @@ namespace Fendavio
 			RefreshTimer.Interval = 30;
 			RefreshTimer.Tick += RefreshTimer_Tick;
 
-			myTextBox1.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-			myTextBox1.Font = new Font(StringDecoder.LookupString(-1118846308), 14.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)128);
-			myTextBox1.Location = new Point(5000, 5000);
-			myTextBox1.Name = StringDecoder.LookupString(-1118845591);
-			myTextBox1.Size = new Size(21, 26);
-			myTextBox1.TabIndex = 5;
-			myTextBox1.TextChanged += InputBox_TextChanged;
-			myTextBox1.KeyDown += InputBox_KeyDown;
-			myTextBox1.KeyPress += InputBox_KeyPress;
+			inputBox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+			inputBox.Font = new Font(StringDecoder.LookupString(-1118846308), 14.25f, FontStyle.Regular, GraphicsUnit.Point, (byte)128);
+			inputBox.Location = new Point(5000, 5000);
+			inputBox.Name = StringDecoder.LookupString(-1118845591);
+			inputBox.Size = new Size(21, 26);
+			inputBox.TabIndex = 5;
+			inputBox.TextChanged += InputBox_TextChanged;
+			inputBox.KeyDown += InputBox_KeyDown;
+			inputBox.KeyPress += InputBox_KeyPress;
 
 			GlView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			GlView.BackColor = Color.Black;
@@ -2076,7 +2076,7 @@ namespace Fendavio
 			this.AutoScaleDimensions = new SizeF(6f, 12f);
 			this.AutoScaleMode = AutoScaleMode.Font;
 			ClientSize = new Size(1280, 720);
-			this.Controls.Add(myTextBox1);
+			this.Controls.Add(inputBox);
 			this.Controls.Add(GlView);
 			Icon = (Icon)resources.GetObject(StringDecoder.LookupString(-1118845574));
 			this.MinimumSize = new Size(640, 480);

@@ -42,7 +42,7 @@ namespace Fendavio
 		internal static int LineWidth(string line, TextBuilder builder, Font font)
 		{
 			int width = 0;
-			foreach (char c in line) width += CharAdvance(font, c) + builder.crd();
+			foreach (char c in line) width += CharAdvance(font, c) + builder.GetMargin();
 			return width;
 		}
 
@@ -130,8 +130,8 @@ namespace Fendavio
 			TextureInfo info;
 			if (textures.TryGetValue(key, out info))
 			{
-				if (info.cin >= info.Height * 3) return info;
-				GL.DeleteTexture(info.cil);
+				if (info.TextureHeight >= info.Height * 3) return info;
+				GL.DeleteTexture(info.TextureId);
 			}
 			info = CreateTextTexture(text, builder, 3);
 			textures[key] = info;
@@ -155,7 +155,7 @@ namespace Fendavio
 					g.Clear(Color.Transparent);
 					g.TextRenderingHint = TextRenderingHint.AntiAlias;
 					// Opacity is applied when the texture is drawn, so the fill is opaque here.
-					Vector4 fill = builder.cqz();
+					Vector4 fill = builder.GetColor();
 					Vector4 baseColor = new Vector4(fill.X, fill.Y, fill.Z, 1f);
 					Vector4[] colors = new Vector4[]
 					{
@@ -202,7 +202,7 @@ namespace Fendavio
 								if (builder.GetDrop() == DropResult.Shadow) g.DrawString(s, font, outlineBrush, x + 1, y + 1, format);
 							}
 							else g.DrawString(s, font, fillBrush, x, y, format);
-							x += CharAdvance(font, c) + builder.crd();
+							x += CharAdvance(font, c) + builder.GetMargin();
 						}
 					}
 				}
@@ -301,10 +301,10 @@ namespace Fendavio
 			float left = builder.Position.X + AlignOffset(builder, info.Width) * sx;
 			float top = builder.Position.Y + DropOffset(builder, info.Height) * sy;
 			float right = left + info.Width * sx, bottom = top - info.Height * sy;
-			float u = info.Width / info.cim, v = info.Height / info.cin;
+			float u = info.Width / info.TextureWidth, v = info.Height / info.TextureHeight;
 			bool textureWasOff;
-			int mode = BeginTextDraw(new Vector4(1f, 1f, 1f, builder.cqz().W), out textureWasOff);
-			RenderState.aqa(info.cil);
+			int mode = BeginTextDraw(new Vector4(1f, 1f, 1f, builder.GetColor().W), out textureWasOff);
+			RenderState.aqa(info.TextureId);
 			GL.Begin(PrimitiveType.Quads);
 			GL.TexCoord2(0f, 0f);
 			GL.Vertex2(left, top);
@@ -324,7 +324,7 @@ namespace Fendavio
 		/// line height under prefix + "$". With measureOnly the widths are recorded and nothing is
 		/// drawn, so no GL context is needed.
 		/// </summary>
-		public static int cfz(string text, TextBuilder builder, Hashtable lists, bool measureOnly)
+		public static int DrawDisplayListText(string text, TextBuilder builder, Hashtable lists, bool measureOnly)
 		{
 			if (string.IsNullOrEmpty(text)) return 0;
 			string prefix = builder.GetGlyphPrefix();
@@ -341,7 +341,7 @@ namespace Fendavio
 					glyphs[i] = new DisplayListInfo(CharAdvance(font, text[i]), lineHeight);
 					StoreGlyph(lists, prefix, text[i], glyphs[i]);
 				}
-				width += glyphs[i].cgf() + builder.crd();
+				width += glyphs[i].GetWidth() + builder.GetMargin();
 			}
 			if (measureOnly) return width;
 
@@ -349,7 +349,7 @@ namespace Fendavio
 				if (!glyphs[i].IsBuilt()) BuildGlyph(glyphs[i], text[i], font);
 
 			float sx = builder.GetScaleX(), sy = builder.GetScaleY();
-			Vector4 color = builder.cqz();
+			Vector4 color = builder.GetColor();
 			bool textureWasOff;
 			int mode = BeginTextDraw(color, out textureWasOff);
 			GL.PushMatrix();
@@ -399,7 +399,7 @@ namespace Fendavio
 			foreach (DisplayListInfo glyph in glyphs)
 			{
 				GL.CallList(glyph.GetListId());
-				GL.Translate(glyph.cgf() + builder.crd(), 0f, 0f);
+				GL.Translate(glyph.GetWidth() + builder.GetMargin(), 0f, 0f);
 			}
 			GL.PopMatrix();
 		}
@@ -410,7 +410,7 @@ namespace Fendavio
 		/// </summary>
 		private static void BuildGlyph(DisplayListInfo glyph, char c, Font font)
 		{
-			int width = glyph.cgf() + 2, height = glyph.GetHeight();
+			int width = glyph.GetWidth() + 2, height = glyph.GetHeight();
 			int textureWidth = NextPowerOfTwo(width), textureHeight = NextPowerOfTwo(height);
 			int texture;
 			using (Bitmap bitmap = new Bitmap(textureWidth, textureHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb))

@@ -10,7 +10,7 @@ namespace Fendavio
 		/// returned. A shader that does not compile or a program that does not link throws with
 		/// GL's log.
 		/// </summary>
-		public static int cfz(string vertexSource, string fragmentSource)
+		public static int CreateShaderProgram(string vertexSource, string fragmentSource)
 		{
 			int vertex = CompileShader(ShaderType.VertexShader, vertexSource);
 			int fragment = CompileShader(ShaderType.FragmentShader, fragmentSource);

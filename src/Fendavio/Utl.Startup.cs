@@ -11,29 +11,29 @@ namespace Fendavio
 		/// runs). The richest set present decides; a missing folder or no extra set means the
 		/// original edition.
 		/// </summary>
-		public static fw cfz(string dataFolder)
+		public static GameEdition DetectEdition(string dataFolder)
 		{
 			if (string.IsNullOrEmpty(dataFolder) || !Directory.Exists(dataFolder))
 			{
-				return fw.Original;
+				return GameEdition.Original;
 			}
 
 			if (AppContext.VisibleKeys.Count > 0)
 			{
-				return fw.Enhanced;
+				return GameEdition.Enhanced;
 			}
 
 			if (AppContext.ExpandedKeys.Count > 0)
 			{
-				return fw.Expansion;
+				return GameEdition.Expansion;
 			}
 
 			if (AppContext.ActiveKeys.Count > 0)
 			{
-				return fw.Remaster;
+				return GameEdition.Remaster;
 			}
 
-			return fw.Original;
+			return GameEdition.Original;
 		}
 	}
 }

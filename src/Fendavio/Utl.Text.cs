@@ -57,17 +57,17 @@ namespace Fendavio
 		/// </summary>
 		public class TextureInfo
 		{
-			public int cil;
-			public int cim;
-			public int cin;
+			public int TextureId;
+			public int TextureWidth;
+			public int TextureHeight;
 			public float Width;
 			public float Height;
 
 			public TextureInfo(int textureId, int textureWidth, int textureHeight, float width, float height)
 			{
-				cil = textureId;
-				cim = textureWidth;
-				cin = textureHeight;
+				TextureId = textureId;
+				TextureWidth = textureWidth;
+				TextureHeight = textureHeight;
 				Width = width;
 				Height = height;
 			}
@@ -94,7 +94,7 @@ namespace Fendavio
 			/// <summary>
 			/// Advance width of the glyph in pixels.
 			/// </summary>
-			public int cgf() { return width; }
+			public int GetWidth() { return width; }
 
 			public int GetHeight() { return height; }
 
@@ -149,7 +149,7 @@ namespace Fendavio
 			/// Sets the Graphics that text is measured with (the main window's); until then a
 			/// Graphics of a 1x1 bitmap is used.
 			/// </summary>
-			public static void chn(Graphics graphics)
+			public static void SetMeasureGraphics(Graphics graphics)
 			{
 				measureGraphics = graphics;
 			}
@@ -162,8 +162,8 @@ namespace Fendavio
 			}
 
 			/// <summary>Font face name.</summary>
-			public string chn() { return fontName; }
-			public void chn(string name) { fontName = name; }
+			public string GetFontName() { return fontName; }
+			public void SetFontName(string name) { fontName = name; }
 
 			public float GetFontSize() { return fontSize; }
 			public void SetFontSize(float size) { fontSize = size; }
@@ -173,7 +173,7 @@ namespace Fendavio
 			public void SetStyle(int fontStyle) { style = fontStyle; }
 
 			/// <summary>Extra pixels after each character.</summary>
-			public int crd() { return margin; }
+			public int GetMargin() { return margin; }
 			public void SetMargin(int pixels) { margin = pixels; }
 
 			public void SetColor(Vector4 rgba) { color = rgba; }
@@ -181,10 +181,10 @@ namespace Fendavio
 			public Vector4 GetOutlineColor() { return outlineColor; }
 
 			/// <summary>Opacity the whole text is drawn with, on top of the colour's own alpha.</summary>
-			public void chq(float opacity) { alpha = opacity; }
+			public void SetAlpha(float opacity) { alpha = opacity; }
 
 			/// <summary>The text colour with the opacity applied.</summary>
-			public Vector4 cqz() { return new Vector4(color.X, color.Y, color.Z, color.W * alpha); }
+			public Vector4 GetColor() { return new Vector4(color.X, color.Y, color.Z, color.W * alpha); }
 
 			/// <summary>Draws an outline in the outline colour around the characters.</summary>
 			public void SetShadow(bool outline) { shadow = outline; }
@@ -271,7 +271,7 @@ namespace Fendavio
 			/// </summary>
 			internal string GetGlyphPrefix()
 			{
-				return chn() + ((int)GetFontSize()).ToString();
+				return GetFontName() + ((int)GetFontSize()).ToString();
 			}
 		}
 	}

@@ -10,9 +10,9 @@ namespace Fendavio
 		/// A TextBox that reports input-method composition and candidate-list changes from its
 		/// window messages. The events name the owning TextEditor as sender when there is one.
 		/// </summary>
-		public class myTextBox : TextBox
+		public class ImeTextBox : TextBox
 		{
-			public delegate void ActionHandler(object sender, ImeCompositionEventArgs e);
+			public delegate void CompositionEventHandler(object sender, ImeCompositionEventArgs e);
 			public delegate void CandidateEventHandler(object sender, ImeCandidateEventArgs e);
 
 			public class ImeCompositionEventArgs : EventArgs
@@ -27,7 +27,7 @@ namespace Fendavio
 				/// <summary>
 				/// The text being composed, not yet part of Text.
 				/// </summary>
-				public string ckj() { return composition; }
+				public string GetComposition() { return composition; }
 			}
 
 			public class ImeCandidateEventArgs : EventArgs
@@ -65,18 +65,18 @@ namespace Fendavio
 			private static extern bool ImmNotifyIME(IntPtr hIMC, int dwAction, int dwIndex, int dwValue);
 
 			private readonly object owner;
-			private ActionHandler compositionStarted;
-			private ActionHandler compositionChanged;
+			private CompositionEventHandler compositionStarted;
+			private CompositionEventHandler compositionChanged;
 			private CandidateEventHandler candidatesChanged;
 			private CandidateEventHandler candidateListClosed;
 			private bool suspended;
 
-			public myTextBox()
+			public ImeTextBox()
 			{
 				owner = this;
 			}
 
-			public myTextBox(TextEditor owner)
+			public ImeTextBox(TextEditor owner)
 			{
 				this.owner = owner;
 			}
@@ -84,12 +84,12 @@ namespace Fendavio
 			/// <summary>
 			/// Registers a handler for the start of a composition.
 			/// </summary>
-			public void ckf(ActionHandler handler) { compositionStarted += handler; }
+			public void AddCompositionStartedHandler(CompositionEventHandler handler) { compositionStarted += handler; }
 
 			/// <summary>
 			/// Registers a handler for every change of the composition string.
 			/// </summary>
-			public void ckb(ActionHandler handler) { compositionChanged += handler; }
+			public void AddCompositionChangedHandler(CompositionEventHandler handler) { compositionChanged += handler; }
 
 			public void AddCandidatesChangedHandler(CandidateEventHandler handler) { candidatesChanged += handler; }
 
@@ -98,7 +98,7 @@ namespace Fendavio
 			/// <summary>
 			/// Cancels the open composition and holds back the IME events until ckc.
 			/// </summary>
-			public void ckd()
+			public void SuspendIme()
 			{
 				suspended = true;
 				if (!IsHandleCreated) return;
@@ -108,7 +108,7 @@ namespace Fendavio
 			/// <summary>
 			/// Lets the IME events through again after ckd.
 			/// </summary>
-			public void ckc()
+			public void ResumeIme()
 			{
 				suspended = false;
 			}

@@ -10,16 +10,16 @@ namespace Fendavio
 	/// writes the picture through AlreLia.SaveScreenshotFile, which reads the choice from
 	/// aad-aag. Closing only hides the form, so the same instance is shown again.
 	/// </summary>
-	public sealed class ah : Form
+	public sealed class ResolutionDialog : Form
 	{
-		public RadioButton aad;
-		public RadioButton aae;
-		public RadioButton aaf;
-		public RadioButton aag;
+		public RadioButton size720Radio;
+		public RadioButton size1080Radio;
+		public RadioButton size2160Radio;
+		public RadioButton viewSizeRadio;
 		private Button saveButton;
 		private AlreLia viewer;
 
-		public ah(AlreLia viewer)
+		public ResolutionDialog(AlreLia viewer)
 		{
 			this.viewer = viewer;
 			InitializeComponent();
@@ -27,28 +27,28 @@ namespace Fendavio
 
 		private void InitializeComponent()
 		{
-			aad = new RadioButton();
-			aae = new RadioButton();
-			aaf = new RadioButton();
-			aag = new RadioButton();
+			size720Radio = new RadioButton();
+			size1080Radio = new RadioButton();
+			size2160Radio = new RadioButton();
+			viewSizeRadio = new RadioButton();
 			saveButton = new Button();
 			SuspendLayout();
 
-			aad.Location = new Point(12, 12);
-			aad.Size = new Size(160, 20);
-			aad.Text = "1280 x 720";
-			aad.Checked = true;
+			size720Radio.Location = new Point(12, 12);
+			size720Radio.Size = new Size(160, 20);
+			size720Radio.Text = "1280 x 720";
+			size720Radio.Checked = true;
 
-			aae.Location = new Point(12, 36);
-			aae.Size = new Size(160, 20);
-			aae.Text = "1920 x 1080";
+			size1080Radio.Location = new Point(12, 36);
+			size1080Radio.Size = new Size(160, 20);
+			size1080Radio.Text = "1920 x 1080";
 
-			aaf.Location = new Point(12, 60);
-			aaf.Size = new Size(160, 20);
-			aaf.Text = "3840 x 2160";
+			size2160Radio.Location = new Point(12, 60);
+			size2160Radio.Size = new Size(160, 20);
+			size2160Radio.Text = "3840 x 2160";
 
-			aag.Location = new Point(12, 84);
-			aag.Size = new Size(160, 20);
+			viewSizeRadio.Location = new Point(12, 84);
+			viewSizeRadio.Size = new Size(160, 20);
 
 			saveButton.Location = new Point(12, 112);
 			saveButton.Size = new Size(160, 24);
@@ -56,10 +56,10 @@ namespace Fendavio
 			saveButton.Click += OnSaveClick;
 
 			ClientSize = new Size(184, 148);
-			Controls.Add(aad);
-			Controls.Add(aae);
-			Controls.Add(aaf);
-			Controls.Add(aag);
+			Controls.Add(size720Radio);
+			Controls.Add(size1080Radio);
+			Controls.Add(size2160Radio);
+			Controls.Add(viewSizeRadio);
 			Controls.Add(saveButton);
 			FormBorderStyle = FormBorderStyle.FixedToolWindow;
 			MaximizeBox = false;
@@ -79,7 +79,7 @@ namespace Fendavio
 		{
 			if (Visible)
 			{
-				aag.Text = AppContext.Map.Bounds.Width + " x " + AppContext.Map.Bounds.Height;
+				viewSizeRadio.Text = AppContext.Map.Bounds.Width + " x " + AppContext.Map.Bounds.Height;
 			}
 		}
 

@@ -3,7 +3,7 @@ namespace Fendavio
 	/// <summary>
 	/// Edition of the game whose data folder is in use; each has its own culture setting.
 	/// </summary>
-	public enum fw
+	public enum GameEdition
 	{
 		Original,
 		Expansion,

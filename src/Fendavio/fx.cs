@@ -7,7 +7,7 @@ namespace Fendavio
 	/// Draws one frame of the viewer: the scene (which also draws the HUD and, through DrawPanels,
 	/// the other screen panels), then shows the frame.
 	/// </summary>
-	public sealed class fx
+	public sealed class FrameUpdater
 	{
 		/// <summary>
 		/// Panels drawn over the HUD, bottom to top. The HUD itself draws its side panels and the
@@ -28,7 +28,7 @@ namespace Fendavio
 
 		private AlreLia viewer;
 
-		public fx(AlreLia viewer)
+		public FrameUpdater(AlreLia viewer)
 		{
 			this.viewer = viewer;
 		}
@@ -37,7 +37,7 @@ namespace Fendavio
 		/// One frame. The models are drawn again only when a refresh is pending; otherwise the
 		/// scene shows their last picture.
 		/// </summary>
-		public void bhx()
+		public void DrawFrame()
 		{
 			viewer.GlView.RenderScene(viewer.ViewState, viewer.RefreshPending);
 			viewer.RefreshPending = false;
@@ -64,10 +64,10 @@ namespace Fendavio
 		/// <summary>
 		/// The view changed size: the models are drawn again at the new size.
 		/// </summary>
-		public void bhy()
+		public void OnViewResized()
 		{
 			viewer.RefreshPending = true;
-			bhx();
+			DrawFrame();
 		}
 	}
 }

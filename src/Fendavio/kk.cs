@@ -5,9 +5,9 @@ namespace Fendavio
 	/// <summary>
 	/// Frame pacing: after a frame is drawn the UI thread yields for a few milliseconds.
 	/// </summary>
-	public static class kk
+	public static class FramePacer
 	{
-		public static void cqn(int milliseconds)
+		public static void Wait(int milliseconds)
 		{
 			Thread.Sleep(milliseconds);
 		}

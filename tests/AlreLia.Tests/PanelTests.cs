@@ -339,13 +339,13 @@ namespace AlreLia.Tests
 
             // The HUD's item-list button enables the registered list directly.
             list.SetEnabled(true);
-            Fendavio.fx.DrawPanels(new ViewerState());
+            Fendavio.FrameUpdater.DrawPanels(new ViewerState());
             Assert.Equal(1, list.Draws);
 
             // Opened as the HUD's left panel, the HUD draws it.
             list.SetEnabled(false);
             hud.ShowPanel(PanelId.ItemList);
-            Fendavio.fx.DrawPanels(new ViewerState());
+            Fendavio.FrameUpdater.DrawPanels(new ViewerState());
             Assert.Equal(1, list.Draws);
         }
 
@@ -451,7 +451,7 @@ namespace AlreLia.Tests
             AppContext.Map.ClientSize = Area.Size;
             try
             {
-                list.OnCandidatesChanged(editor, new Fendavio.Utl.myTextBox.ImeCandidateEventArgs(0, new string[0]));
+                list.OnCandidatesChanged(editor, new Fendavio.Utl.ImeTextBox.ImeCandidateEventArgs(0, new string[0]));
                 // OnRender divides by the number of candidates.
                 Assert.False(list.IsEnabled());
             }

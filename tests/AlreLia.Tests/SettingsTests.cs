@@ -123,7 +123,7 @@ namespace AlreLia.Tests
             AppContext.Panels.Add(PanelId.None, panel);
             try
             {
-                new Localization().cav();
+                new Localization().ApplyTranslation();
                 Assert.Equal(1, panel.Relabelled);
             }
             finally

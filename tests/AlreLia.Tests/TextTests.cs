@@ -98,12 +98,12 @@ namespace AlreLia.Tests
 
             Hashtable table = AppContext.GetInstance().GetHost().displayLists;
             Utl.TextBuilder builder = new Utl.TextBuilder();
-            string prefix = builder.chn() + ((int)builder.GetFontSize()).ToString();
-            int i = ((Utl.DisplayListInfo)table[prefix + "i"]).cgf(), w = ((Utl.DisplayListInfo)table[prefix + "W"]).cgf();
+            string prefix = builder.GetFontName() + ((int)builder.GetFontSize()).ToString();
+            int i = ((Utl.DisplayListInfo)table[prefix + "i"]).GetWidth(), w = ((Utl.DisplayListInfo)table[prefix + "W"]).GetWidth();
             Assert.True(w > i);
             // The first and last characters get one extra pixel.
             Assert.Equal(new[] { i + 1, w, i + 1 }, new[] { editor.CharWidths[0], editor.CharWidths[1], editor.CharWidths[2] });
-            Assert.Equal(2 * i + w + 3 * builder.crd(), Utl.cfz("iWi", builder, table, true));
+            Assert.Equal(2 * i + w + 3 * builder.GetMargin(), Utl.DrawDisplayListText("iWi", builder, table, true));
         }
 
         [Fact]
