@@ -64,7 +64,7 @@ public partial class ActorBase {
     /// </summary>
     public int Progress;
 
-    public hp[] Segments;
+    public EffectParticle[] Segments;
 
     public bool IsActive;
 

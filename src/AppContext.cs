@@ -90,7 +90,7 @@ public sealed partial class AppContext
     /// </summary>
     public static void Start()
     {
-        Display.ckn();
+        Display.Initialize();
         BuildPanels();
         // The session is created only after the panels exist, from the two sprites held by
         // ResourceCache.

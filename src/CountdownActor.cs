@@ -15,8 +15,8 @@ internal sealed class CountdownActor : ActorBase {
     /// </summary>
     public override void Initialize() {
         base.Initialize();
-        this.Segments = new hp[1];
-        Segments[0] = new hp();
+        this.Segments = new EffectParticle[1];
+        Segments[0] = new EffectParticle();
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ public sealed partial class Display
     /// Creates the single Display with its texture atlas, object registry and entry table. The
     /// entry table reads its tile tables while it is built.
     /// </summary>
-    public static void ckn()
+    public static void Initialize()
     {
         Display display = new Display();
         display.textureAtlas = new TextureAtlas();
@@ -20,7 +20,7 @@ public sealed partial class Display
     /// <summary>
     /// The single Display made by ckn.
     /// </summary>
-    public static Display ckm()
+    public static Display GetInstance()
     {
         return instance;
     }
@@ -28,7 +28,7 @@ public sealed partial class Display
     /// <summary>
     /// The texture atlas of the single Display.
     /// </summary>
-    public static TextureAtlas oh()
+    public static TextureAtlas GetTextureAtlas()
     {
         return instance.textureAtlas;
     }
@@ -44,7 +44,7 @@ public sealed partial class Display
     /// <summary>
     /// The item models registered on this Display.
     /// </summary>
-    public ObjectRegistry ok
+    public ObjectRegistry ObjectRegistry
     {
         get { return this.objectRegistry; }
     }
@@ -80,7 +80,7 @@ public sealed partial class Display
         /// pixels of the view, as a float and rounded down. Runs whenever the view changes size,
         /// after AppContext.Map has taken the new size.
         /// </summary>
-        public static void cce()
+        public static void RefreshScale()
         {
             float scale = AppContext.Map.Scale;
             for (int i = 0; i < Trig.Weights.Length; i++)

@@ -60,7 +60,7 @@ public sealed partial class GeometryUtil
         camera.farPoints[i] = Vector3.Transform(new Vector3(x, y, max.Z), camera.matrix);
       }
       camera.Corners = new Vector3[8];
-      camera.amg(1f);
+      camera.SetScale(1f);
       // Outward face normals: -Z, +Z, -Y, +Y, -X, +X of the placed box.
       camera.Normals = new Vector3[]
       {
@@ -73,7 +73,7 @@ public sealed partial class GeometryUtil
     /// Sets the volume's size to scale times the placed box, keeping its position; Corners are
     /// rebuilt from the unscaled corner offsets.
     /// </summary>
-    public void amg(float scale)
+    public void SetScale(float scale)
     {
       for (int i = 0; i < 4; i++)
       {

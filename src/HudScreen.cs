@@ -308,7 +308,7 @@ public sealed class HudScreen : DialogScreen
     // The viewport is reset to the full map bounds after the panels render, because they may have
     // changed it.
     GL.Viewport(AppContext.Map.Bounds);
-    RenderState.apy(TextureAtlas.TextureSlot.Hud);
+    RenderState.BindTexture(TextureAtlas.TextureSlot.Hud);
     // The player marker shares the left area and the minimap shares the right area, so each is
     // skipped while a panel covers its side.
     if (ActiveLeftPanel == null)

@@ -133,7 +133,7 @@ public sealed class ItemModel
     {
         this.scale = scale;
         // Renderer must be assigned before SetScale is called.
-        this.Renderer.amg(scale);
+        this.Renderer.SetScale(scale);
     }
 
     public Vector3 GetOffset()

@@ -2,29 +2,29 @@ using OpenTK;
 using OpenTK.Graphics.OpenGL;
 
 internal static class MeshRenderer {
-	public static void DrawMeshFaces(MeshData noCollisionData) {
+	public static void DrawMeshFaces(MeshData mesh) {
 		// Submesh 0's texture is bound first with the second argument true, before the loop binds
 		// each submesh's texture again with false; an empty submesh array throws here.
-		RenderState.BindTexture(noCollisionData.Submeshes[0].GetTextureId(), true);
-		for (int i = 0; i < noCollisionData.Submeshes.Length; i++) {
-			RenderState.BindTexture(noCollisionData.Submeshes[i].GetTextureId(), false);
+		RenderState.BindTexture(mesh.Submeshes[0].GetTextureId(), true);
+		for (int i = 0; i < mesh.Submeshes.Length; i++) {
+			RenderState.BindTexture(mesh.Submeshes[i].GetTextureId(), false);
 			// Each submesh's flag state is applied before its triangles and reverted after them,
 			// so the state does not leak into the next submesh.
-			GlAttributeGuard.Apply(noCollisionData.Submeshes[i].GetFlags());
-			for (int j = 0; j < noCollisionData.Submeshes[i].GetFaces().Length; j++) {
+			GlAttributeGuard.Apply(mesh.Submeshes[i].GetFlags());
+			for (int j = 0; j < mesh.Submeshes[i].GetFaces().Length; j++) {
 				GL.Begin(PrimitiveType.Triangles);
-				GL.Normal3(noCollisionData.Normals[noCollisionData.Submeshes[i].GetFaces()[j][0]]);
-				GL.TexCoord2(noCollisionData.TexCoords[noCollisionData.Submeshes[i].GetFaces()[j][0]]);
-				GL.Vertex3(noCollisionData.Positions[noCollisionData.Submeshes[i].GetFaces()[j][0]]);
-				GL.Normal3(noCollisionData.Normals[noCollisionData.Submeshes[i].GetFaces()[j][1]]);
-				GL.TexCoord2(noCollisionData.TexCoords[noCollisionData.Submeshes[i].GetFaces()[j][1]]);
-				GL.Vertex3(noCollisionData.Positions[noCollisionData.Submeshes[i].GetFaces()[j][1]]);
-				GL.Normal3(noCollisionData.Normals[noCollisionData.Submeshes[i].GetFaces()[j][2]]);
-				GL.TexCoord2(noCollisionData.TexCoords[noCollisionData.Submeshes[i].GetFaces()[j][2]]);
-				GL.Vertex3(noCollisionData.Positions[noCollisionData.Submeshes[i].GetFaces()[j][2]]);
+				GL.Normal3(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][0]]);
+				GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][0]]);
+				GL.Vertex3(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][0]]);
+				GL.Normal3(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][1]]);
+				GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][1]]);
+				GL.Vertex3(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][1]]);
+				GL.Normal3(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][2]]);
+				GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][2]]);
+				GL.Vertex3(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][2]]);
 				GL.End();
 			}
-			GlAttributeGuard.Revert(noCollisionData.Submeshes[i].GetFlags());
+			GlAttributeGuard.Revert(mesh.Submeshes[i].GetFlags());
 		}
 	}
 
@@ -34,25 +34,25 @@ internal static class MeshRenderer {
 	/// and every joint's parent must have a lower index so that array[parent] is filled before it
 	/// is used.
 	/// </summary>
-	public static void ComputeBoneMatrices(long partsCacheKey, MeshData model, Animation preInfo, int currentMotionFrame, out Matrix4[] finalMatrix, bool isLastParts) {
-		long num = MakeListKey(partsCacheKey, preInfo.Id, currentMotionFrame);
+	public static void ComputeBoneMatrices(long partsCacheKey, MeshData model, Animation animation, int currentMotionFrame, out Matrix4[] finalMatrix, bool isLastParts) {
+		long num = MakeListKey(partsCacheKey, animation.Id, currentMotionFrame);
 		if (!isLastParts && ResourceCache.KeyVisibility.ContainsKey(num)) {
 			finalMatrix = null;
 			return;
 		}
 		Matrix4 rotation;
-		GeometryUtil.QuaternionToMatrix(ref preInfo.BoneRotations[0, currentMotionFrame], out rotation);
-		Matrix4[] array = new Matrix4[preInfo.Bones.Count];
-		finalMatrix = new Matrix4[preInfo.Bones.Count];
+		GeometryUtil.QuaternionToMatrix(ref animation.BoneRotations[0, currentMotionFrame], out rotation);
+		Matrix4[] array = new Matrix4[animation.Bones.Count];
+		finalMatrix = new Matrix4[animation.Bones.Count];
 		Matrix4.Mult(ref rotation, ref model.Transforms[0], out array[0]);
 		Matrix4.Mult(ref model.GetBoneMatrices()[0], ref array[0], out finalMatrix[0]);
-		for (int i = 1; i < preInfo.Bones.Count; i++) {
+		for (int i = 1; i < animation.Bones.Count; i++) {
 			// Writes the parent-relative bind matrix back into the shared joint, so this changes
 			// the Animation object itself.
-			Matrix4.Mult(ref model.Transforms[i], ref model.GetBoneMatrices()[preInfo.Bones[i].Parent.Index], out preInfo.Bones[i].BindMatrix);
-			GeometryUtil.QuaternionToMatrix(ref preInfo.BoneRotations[i, currentMotionFrame], out rotation);
-			Matrix4.Mult(ref rotation, ref preInfo.Bones[i].BindMatrix, out array[i]);
-			Matrix4.Mult(ref array[i], ref array[preInfo.Bones[i].Parent.Index], out array[i]);
+			Matrix4.Mult(ref model.Transforms[i], ref model.GetBoneMatrices()[animation.Bones[i].Parent.Index], out animation.Bones[i].BindMatrix);
+			GeometryUtil.QuaternionToMatrix(ref animation.BoneRotations[i, currentMotionFrame], out rotation);
+			Matrix4.Mult(ref rotation, ref animation.Bones[i].BindMatrix, out array[i]);
+			Matrix4.Mult(ref array[i], ref array[animation.Bones[i].Parent.Index], out array[i]);
 			Matrix4.Mult(ref model.GetBoneMatrices()[i], ref array[i], out finalMatrix[i]);
 		}
 		if (!ResourceCache.KeyVisibility.ContainsKey(num)) {
@@ -66,7 +66,7 @@ internal static class MeshRenderer {
 	/// blendFrame 4 gives weights 0.25, 0.5 and 0.75. Joints 0 to currentMotFrame are computed
 	/// because parents come first.
 	/// </summary>
-	public static void ComputeSlerpFrames(MeshData model, Animation preInfo, int prevMotFrame, int currentMotFrame, int blendFrame, out Matrix4[] blendFinalMatrix) {
+	public static void ComputeSlerpFrames(MeshData model, Animation animation, int prevMotFrame, int currentMotFrame, int blendFrame, out Matrix4[] blendFinalMatrix) {
 		if (prevMotFrame == 0) {
 			blendFinalMatrix = null;
 			return;
@@ -84,20 +84,20 @@ internal static class MeshRenderer {
 		blendFinalMatrix = new Matrix4[bound];
 		float num = 1f / blendFrame;
 		for (int i = 0; i < bound; i++) {
-			Quaternion rotation2 = Quaternion.Slerp(preInfo.BoneRotations[0, prevMotFrame - 1], preInfo.BoneRotations[0, prevMotFrame], (i + 1) * num);
-			GeometryUtil.QuaternionToMatrix(ref rotation2, out rotation);
+			Quaternion blendedRotation = Quaternion.Slerp(animation.BoneRotations[0, prevMotFrame - 1], animation.BoneRotations[0, prevMotFrame], (i + 1) * num);
+			GeometryUtil.QuaternionToMatrix(ref blendedRotation, out rotation);
 			Matrix4.Mult(ref rotation, ref model.Transforms[0], out blendJointMatrix[0][i]);
 			if (currentMotFrame == 0) {
 				Matrix4.Mult(ref model.GetBoneMatrices()[0], ref blendJointMatrix[0][i], out blendFinalMatrix[i]);
 			}
 		}
 		for (int j = 1; j <= currentMotFrame; j++) {
-			Matrix4.Mult(ref model.Transforms[j], ref model.GetBoneMatrices()[preInfo.Bones[j].Parent.Index], out preInfo.Bones[j].BindMatrix);
+			Matrix4.Mult(ref model.Transforms[j], ref model.GetBoneMatrices()[animation.Bones[j].Parent.Index], out animation.Bones[j].BindMatrix);
 			for (int i = 0; i < bound; i++) {
-				Quaternion rotation3 = Quaternion.Slerp(preInfo.BoneRotations[j, prevMotFrame - 1], preInfo.BoneRotations[j, prevMotFrame], (i + 1) * num);
-				GeometryUtil.QuaternionToMatrix(ref rotation3, out rotation);
-				Matrix4.Mult(ref rotation, ref preInfo.Bones[j].BindMatrix, out blendJointMatrix[j][i]);
-				Matrix4.Mult(ref blendJointMatrix[j][i], ref blendJointMatrix[preInfo.Bones[j].Parent.Index][i], out blendJointMatrix[j][i]);
+				Quaternion blendedRotation = Quaternion.Slerp(animation.BoneRotations[j, prevMotFrame - 1], animation.BoneRotations[j, prevMotFrame], (i + 1) * num);
+				GeometryUtil.QuaternionToMatrix(ref blendedRotation, out rotation);
+				Matrix4.Mult(ref rotation, ref animation.Bones[j].BindMatrix, out blendJointMatrix[j][i]);
+				Matrix4.Mult(ref blendJointMatrix[j][i], ref blendJointMatrix[animation.Bones[j].Parent.Index][i], out blendJointMatrix[j][i]);
 				if (j == currentMotFrame) {
 					Matrix4.Mult(ref model.GetBoneMatrices()[j], ref blendJointMatrix[j][i], out blendFinalMatrix[i]);
 				}
@@ -110,9 +110,9 @@ internal static class MeshRenderer {
 	/// and replayed after that. The list records the vertices already skinned, so a later change to
 	/// finalMatrix for the same key is not seen.
 	/// </summary>
-	public static void DrawCachedMeshLists(MeshData model, Animation preInfo, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight, bool isCalledFromInLoopObjectPosition) {
+	public static void DrawCachedMeshLists(MeshData model, Animation animation, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight, bool isCalledFromInLoopObjectPosition) {
 		for (int i = 0; i < model.Submeshes.Length; i++) {
-			long num = MakeCacheKey(model.GetSize(), i, preInfo.Id, currentMotionFrame);
+			long num = MakeCacheKey(model.GetSize(), i, animation.Id, currentMotionFrame);
 			if (modelLight != 0 && (model.Submeshes[i].GetFlags() & MeshFlags.NoLighting) != MeshFlags.NoLighting) {
 				GlAttributeGuard.Apply(modelLight);
 			}
@@ -130,33 +130,33 @@ internal static class MeshRenderer {
 				RenderState.BindTexture(model.Submeshes[i].GetTextureId(), i == 0, true, false);
 				GlAttributeGuard.Apply(model.Submeshes[i].GetFlags());
 				for (int j = 0; j < model.Submeshes[i].GetFaces().Length; j++) {
-					int index = model.Submeshes[i].GetFaces()[j][0];
-					int index2 = model.Submeshes[i].GetFaces()[j][1];
-					int index3 = model.Submeshes[i].GetFaces()[j][2];
+					int vertex0 = model.Submeshes[i].GetFaces()[j][0];
+					int vertex1 = model.Submeshes[i].GetFaces()[j][1];
+					int vertex2 = model.Submeshes[i].GetFaces()[j][2];
 					GL.Begin(PrimitiveType.Triangles);
 					GL.TexCoord2(model.TexCoords[model.Submeshes[i].GetFaces()[j][0]]);
-					Matrix4 matrix = BlendBoneMatrix(model, preInfo, finalMatrix, index);
+					Matrix4 matrix = BlendBoneMatrix(model, animation, finalMatrix, vertex0);
 					// Normals must not be moved, so the translation row is cleared for the normal
 					// and restored for the position.
 					Vector4 row = matrix.Row3;
 					ClearTranslation(ref matrix);
-					GL.Normal3(Vector3.Transform(model.Normals[index], matrix));
+					GL.Normal3(Vector3.Transform(model.Normals[vertex0], matrix));
 					SetTranslation(ref matrix, ref row);
-					GL.Vertex3(Vector3.Transform(model.Positions[index], matrix));
+					GL.Vertex3(Vector3.Transform(model.Positions[vertex0], matrix));
 					GL.TexCoord2(model.TexCoords[model.Submeshes[i].GetFaces()[j][1]]);
-					matrix = BlendBoneMatrix(model, preInfo, finalMatrix, index2);
+					matrix = BlendBoneMatrix(model, animation, finalMatrix, vertex1);
 					row = matrix.Row3;
 					ClearTranslation(ref matrix);
-					GL.Normal3(Vector3.Transform(model.Normals[index2], matrix));
+					GL.Normal3(Vector3.Transform(model.Normals[vertex1], matrix));
 					SetTranslation(ref matrix, ref row);
-					GL.Vertex3(Vector3.Transform(model.Positions[index2], matrix));
+					GL.Vertex3(Vector3.Transform(model.Positions[vertex1], matrix));
 					GL.TexCoord2(model.TexCoords[model.Submeshes[i].GetFaces()[j][2]]);
-					matrix = BlendBoneMatrix(model, preInfo, finalMatrix, index3);
+					matrix = BlendBoneMatrix(model, animation, finalMatrix, vertex2);
 					row = matrix.Row3;
 					ClearTranslation(ref matrix);
-					GL.Normal3(Vector3.Transform(model.Normals[index3], matrix));
+					GL.Normal3(Vector3.Transform(model.Normals[vertex2], matrix));
 					SetTranslation(ref matrix, ref row);
-					GL.Vertex3(Vector3.Transform(model.Positions[index3], matrix));
+					GL.Vertex3(Vector3.Transform(model.Positions[vertex2], matrix));
 					GL.End();
 				}
 				GlAttributeGuard.Revert(model.Submeshes[i].GetFlags());
@@ -176,10 +176,10 @@ internal static class MeshRenderer {
 	/// Like DrawCachedMeshLists, but every vertex goes through the part's own matrix and then one
 	/// joint matrix, with no per-vertex blending.
 	/// </summary>
-	public static void DrawCachedSkinnedLists(ExtendedPiece modelParts, Animation preInfo, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight) {
+	public static void DrawCachedSkinnedLists(ExtendedPiece modelParts, Animation animation, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight) {
 		MeshData mesh = modelParts.Texture;
 		for (int i = 0; i < mesh.Submeshes.Length; i++) {
-			long num = MakeCacheKey(mesh.GetSize(), i, preInfo.Id, currentMotionFrame);
+			long num = MakeCacheKey(mesh.GetSize(), i, animation.Id, currentMotionFrame);
 			if (modelLight != 0) {
 				GlAttributeGuard.Apply(modelLight);
 			}
@@ -192,20 +192,20 @@ internal static class MeshRenderer {
 				RenderState.BindTexture(mesh.Submeshes[i].GetTextureId(), i == 0, true, false);
 				GlAttributeGuard.Apply(mesh.Submeshes[i].GetFlags());
 				Matrix4 subject = finalMatrix[modelParts.Extra.GetVertexCount()];
-				Matrix4 matrix = modelParts.Extra.GetTransform();
-				ClearTranslation(ref matrix);
-				Matrix4 matrix2 = subject;
-				ClearTranslation(ref matrix2);
+				Matrix4 extraRotation = modelParts.Extra.GetTransform();
+				ClearTranslation(ref extraRotation);
+				Matrix4 subjectRotation = subject;
+				ClearTranslation(ref subjectRotation);
 				for (int j = 0; j < mesh.Submeshes[i].GetFaces().Length; j++) {
 					GL.Begin(PrimitiveType.Triangles);
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][0]]);
-					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][0]], matrix), matrix2));
+					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][0]], extraRotation), subjectRotation));
 					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][0]], modelParts.Extra.GetTransform()), subject));
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][1]]);
-					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][1]], matrix), matrix2));
+					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][1]], extraRotation), subjectRotation));
 					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][1]], modelParts.Extra.GetTransform()), subject));
 					GL.TexCoord2(mesh.TexCoords[mesh.Submeshes[i].GetFaces()[j][2]]);
-					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][2]], matrix), matrix2));
+					GL.Normal3(Vector3.Transform(Vector3.Transform(mesh.Normals[mesh.Submeshes[i].GetFaces()[j][2]], extraRotation), subjectRotation));
 					GL.Vertex3(Vector3.Transform(Vector3.Transform(mesh.Positions[mesh.Submeshes[i].GetFaces()[j][2]], modelParts.Extra.GetTransform()), subject));
 					GL.End();
 				}
@@ -223,7 +223,7 @@ internal static class MeshRenderer {
 	/// Linear blend of two bones: a weight of 1 uses only the Indices bone, and a weight of 0.25
 	/// gives 25% of it and 75% of the BoneIndices bone.
 	/// </summary>
-	private static Matrix4 BlendBoneMatrix(MeshData model, Animation preInfo, Matrix4[] finalMatrix, int meshIndex) {
+	private static Matrix4 BlendBoneMatrix(MeshData model, Animation animation, Matrix4[] finalMatrix, int meshIndex) {
 		return finalMatrix[model.Indices[meshIndex]] * model.BoneWeights[meshIndex] + finalMatrix[model.BoneIndices[meshIndex]] * (1f - model.BoneWeights[meshIndex]);
 	}
 
@@ -233,10 +233,10 @@ internal static class MeshRenderer {
 		matrix.M43 = 0f;
 	}
 
-	private static void SetTranslation(ref Matrix4 matrix, ref Vector4 mtx3) {
-		matrix.M41 = mtx3.X;
-		matrix.M42 = mtx3.Y;
-		matrix.M43 = mtx3.Z;
+	private static void SetTranslation(ref Matrix4 matrix, ref Vector4 translation) {
+		matrix.M41 = translation.X;
+		matrix.M42 = translation.Y;
+		matrix.M43 = translation.Z;
 	}
 
 	public static long MakeListKey(long partsCacheKey, int animationId, int frame) {

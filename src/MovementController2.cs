@@ -176,10 +176,10 @@ internal sealed class ParticleEmitter : ActorBase
 	public override void Initialize()
 	{
 		base.Initialize();
-		this.Segments = new hp[Owner.Model.Category];
+		this.Segments = new EffectParticle[Owner.Model.Category];
 		for (int i = 0; i < Owner.Model.Category; i++)
 		{
-			this.Segments[i] = new hp();
+			this.Segments[i] = new EffectParticle();
 		}
 	}
 

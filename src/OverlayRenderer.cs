@@ -89,84 +89,84 @@ public sealed class OverlayRenderer
         DateTime now = DateTime.Now;
         // The title shows only when it is non-empty and updated within the last 5 seconds. The
         // label shows for 5 seconds after a save.
-        bool ok = state.TitleText != string.Empty && state.GetLastUpdateTime().AddSeconds(5) > now,
-            saved_state = state.GetLastSaveTime().AddSeconds(5) > now;
+        bool showTitle = state.TitleText != string.Empty && state.GetLastUpdateTime().AddSeconds(5) > now,
+            showSaved = state.GetLastSaveTime().AddSeconds(5) > now;
         OpenTK.Graphics.OpenGL.GL.PushMatrix();
         OpenTK.Graphics.OpenGL.GL.LoadIdentity();
         // Restores a full-window viewport for the centred text.
         OpenTK.Graphics.OpenGL.GL.Viewport(viewport[0], 0, viewWidth, viewHeight);
 
-        if (ok || saved_state)
+        if (showTitle || showSaved)
         {
             // 2/width and 2/height convert pixels to clip space: an 800-wide window gives pw =
             // 0.0025.
             float pw = 1f / viewWidth * 2, ph = 1f / viewHeight * 2;
-            Utl.TextBuilder n = new Utl.TextBuilder();
-            n.SetScaleX(pw);
-            n.SetScaleY(ph);
-            n.SetFontSize((float)(int)(9 * scale));
-            n.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            n.SetAlignment(Utl.TextAlignment.Center);
+            Utl.TextBuilder text = new Utl.TextBuilder();
+            text.SetScaleX(pw);
+            text.SetScaleY(ph);
+            text.SetFontSize((float)(int)(9 * scale));
+            text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            text.SetAlignment(Utl.TextAlignment.Center);
 
-            if (saved_state)
+            if (showSaved)
             {
                 System.TimeSpan span = state.GetLastSaveTime().AddSeconds(5) - now;
                 // Same fade as the notice: full alpha until the last second of the 5-second
                 // window, then milliseconds/1000.
-                n.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                n.SetTextColor(Utl.TextColor.Info);
+                text.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                text.SetTextColor(Utl.TextColor.Info);
                 // (viewWidth/2)*pw lands on the horizontal centre. Integer halving leaves odd
                 // widths half a pixel left.
-                n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
-                Utl.DrawText(AppContext.GetInstance().GetSession().PlayerName, n, state.Textures);
+                text.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                Utl.DrawText(AppContext.GetInstance().GetSession().PlayerName, text, state.Textures);
                 // Each line advances by 16*Offset, so the label, tag and title stack downward in
                 // that order.
                 lineY += 16 * AppContext.Map.Offset;
                 if (AppContext.GetInstance().GetSession().ShortName != string.Empty)
                 {
-                    n.SetTextColor(Utl.TextColor.Default);
-                    n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                    text.SetTextColor(Utl.TextColor.Default);
+                    text.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
                     // The tag is cut to its first 10 characters. The returned width positions the
                     // icon, so it must be the width of the truncated text.
                     float width = Utl.DrawText(AppContext.GetInstance().GetSession().ShortName.Length > 10 ? AppContext.GetInstance().GetSession().ShortName.Substring(0, 10)
-                        : AppContext.GetInstance().GetSession().ShortName, n, state.Textures);
+                        : AppContext.GetInstance().GetSession().ShortName, text, state.Textures);
                     // 8448 is GL_MODULATE, so the icon texture is multiplied by the colour below
                     // and takes the text's current alpha. Line 126 restores GL_REPLACE (7681) so
                     // later text draws unaffected.
                     OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 8448);
-                    OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, n.GetColor().W);
-                    RenderState.apy(TextureAtlas.TextureSlot.TagIcon);
+                    OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, text.GetColor().W);
+                    RenderState.BindTexture(TextureAtlas.TextureSlot.TagIcon);
                     OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(0f, 1f);
                     // The icon is a 16-unit square ending 2 units left of the centred tag text. It
                     // spans from -(18*Offset + width/2) to -(2*Offset + width/2) horizontally, and
                     // from 14*Offset below the baseline to 2*Offset above it.
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
-                        n.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(text.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
+                        text.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(1f, 1f);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
-                        n.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(text.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
+                        text.Position.Y - ((14 * AppContext.Map.Offset)) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(1f, 0f);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
-                        n.Position.Y + (2 * AppContext.Map.Offset) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(text.Position.X - (2 * AppContext.Map.Offset + width / 2) * pw,
+                        text.Position.Y + (2 * AppContext.Map.Offset) * ph);
                     OpenTK.Graphics.OpenGL.GL.TexCoord2(0, 0);
-                    OpenTK.Graphics.OpenGL.GL.Vertex2(n.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
-                        n.Position.Y + (2 * AppContext.Map.Offset) * ph);
+                    OpenTK.Graphics.OpenGL.GL.Vertex2(text.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
+                        text.Position.Y + (2 * AppContext.Map.Offset) * ph);
                     OpenTK.Graphics.OpenGL.GL.End();
                     OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 7681);
                     OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, 1f);
                     lineY += 16 * AppContext.Map.Offset;
                 }
             }
-            if (ok)
+            if (showTitle)
             {
                 System.TimeSpan span = state.GetLastUpdateTime().AddSeconds(5) - now;
                 // Same last-second fade for the title, based on the last update time rather than
                 // the save time.
-                n.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                n.SetTextColor(Utl.TextColor.Highlight);
-                n.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
-                Utl.DrawText(state.TitleText, n, state.Textures);
+                text.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                text.SetTextColor(Utl.TextColor.Highlight);
+                text.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
+                Utl.DrawText(state.TitleText, text, state.Textures);
             }
         }
         OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -179,7 +179,7 @@ public sealed class OverlayRenderer
             AppContext.WorldMap map = AppContext.Map;
             OpenTK.Graphics.OpenGL.GL.PushMatrix();
             OpenTK.Graphics.OpenGL.GL.LoadIdentity();
-            RenderState.apy(62001, false, true, false);
+            RenderState.BindTexture(62001, false, true, false);
 
             // pw is one texel of a 256-wide texture (256/65536 = 1/256). ph is 152/7296 = 1/48,
             // the clip-space size of one pixel in the 96-pixel minimap viewport.
@@ -213,136 +213,136 @@ public sealed class OverlayRenderer
             switch (state.Tool)
             {
                 case EditTool.Zone1:
-                    RenderState.apy(61002, false, true, false);
+                    RenderState.BindTexture(61002, false, true, false);
                     // GetCell() components 0 and 2 are shifted by a per-area origin and divided by
                     // 4, so one texel covers 4 cells. In Zone1, x = 680 gives (680 - 640)/4 = 10
                     // texels.
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 640) / 4f * pw, (map.GetCell()[2] - 35) / 4f * pw, 0);
                     break;
                 case EditTool.Zone2:
-                    RenderState.apy(61006, false, true, false);
+                    RenderState.BindTexture(61006, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1002) / 4f * pw, (map.GetCell()[2] - 270) / 4f * pw, 0);
                     break;
                 case EditTool.Zone3:
-                    RenderState.apy(61019, false, true, false);
+                    RenderState.BindTexture(61019, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 660) / 4f * pw, (map.GetCell()[2] - 150) / 4f * pw, 0);
                     break;
                 case EditTool.Zone6:
-                    RenderState.apy(61001, false, true, false);
+                    RenderState.BindTexture(61001, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 155) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone7:
-                    RenderState.apy(61003, false, true, false);
+                    RenderState.BindTexture(61003, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1180) / 4f * pw, (map.GetCell()[2] + 32) / 4f * pw, 0);
                     break;
                 case EditTool.Zone11:
-                    RenderState.apy(61004, false, true, false);
+                    RenderState.BindTexture(61004, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 598) / 4f * pw, (map.GetCell()[2] + 260) / 4f * pw, 0);
                     break;
                 case EditTool.Zone12:
-                    RenderState.apy(61005, false, true, false);
+                    RenderState.BindTexture(61005, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 988) / 4f * pw, (map.GetCell()[2] - 270) / 4f * pw, 0);
                     break;
                 case EditTool.Zone13:
-                    RenderState.apy(61008, false, true, false);
+                    RenderState.BindTexture(61008, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1168) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone14:
-                    RenderState.apy(61007, false, true, false);
+                    RenderState.BindTexture(61007, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 245) / 4f * pw, (map.GetCell()[2] - 350) / 4f * pw, 0);
                     break;
                 case EditTool.Zone16:
-                    RenderState.apy(61015, false, true, false);
+                    RenderState.BindTexture(61015, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 146) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone17:
-                    RenderState.apy(61014, false, true, false);
+                    RenderState.BindTexture(61014, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 1680) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone21:
-                    RenderState.apy(61020, false, true, false);
+                    RenderState.BindTexture(61020, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone22:
-                    RenderState.apy(61021, false, true, false);
+                    RenderState.BindTexture(61021, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 146) / 4f * pw, (map.GetCell()[2] - 155) / 4f * pw, 0);
                     break;
                 case EditTool.Zone24:
-                    RenderState.apy(61023, false, true, false);
+                    RenderState.BindTexture(61023, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 152) / 4f * pw, (map.GetCell()[2] - 12) / 4f * pw, 0);
                     break;
                 case EditTool.Zone23:
-                    RenderState.apy(61022, false, true, false);
+                    RenderState.BindTexture(61022, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 54) / 4f * pw, (map.GetCell()[2] - 12) / 4f * pw, 0);
                     break;
                 case EditTool.Zone31:
-                    RenderState.apy(61011, false, true, false);
+                    RenderState.BindTexture(61011, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 158) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone36:
-                    RenderState.apy(61009, false, true, false);
+                    RenderState.BindTexture(61009, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 160) / 4f * pw, 0);
                     break;
                 case EditTool.Zone37:
-                    RenderState.apy(61010, false, true, false);
+                    RenderState.BindTexture(61010, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 162) / 4f * pw, (map.GetCell()[2] - 152) / 4f * pw, 0);
                     break;
                 case EditTool.Zone38:
-                    RenderState.apy(61016, false, true, false);
+                    RenderState.BindTexture(61016, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 170) / 4f * pw, 0);
                     break;
                 case EditTool.Zone41:
-                    RenderState.apy(61017, false, true, false);
+                    RenderState.BindTexture(61017, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 // Zone46 and Zone47 share one map texture and origin.
                 case EditTool.Zone46:
                 case EditTool.Zone47:
-                    RenderState.apy(61012, false, true, false);
+                    RenderState.BindTexture(61012, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 170) / 4f * pw, (map.GetCell()[2] - 170) / 4f * pw, 0);
                     break;
                 case EditTool.Zone48:
-                    RenderState.apy(61028, false, true, false);
+                    RenderState.BindTexture(61028, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone51:
                 // Zone51 and Zone52 share one map texture and origin.
                 case EditTool.Zone52:
-                    RenderState.apy(61013, false, true, false);
+                    RenderState.BindTexture(61013, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone53:
-                    RenderState.apy(61027, false, true, false);
+                    RenderState.BindTexture(61027, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 150) / 4f * pw, 0);
                     break;
                 case EditTool.Zone56:
-                    RenderState.apy(61018, false, true, false);
+                    RenderState.BindTexture(61018, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 150) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone61:
                 // Zone61 and Zone62 share one map texture and origin.
                 case EditTool.Zone62:
-                    RenderState.apy(61026, false, true, false);
+                    RenderState.BindTexture(61026, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone63:
-                    RenderState.apy(61029, false, true, false);
+                    RenderState.BindTexture(61029, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 146) / 4f * pw, 0);
                     break;
                 case EditTool.Zone64:
-                    RenderState.apy(61032, false, true, false);
+                    RenderState.BindTexture(61032, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 158) / 4f * pw, 0);
                     break;
                 case EditTool.Zone66:
-                    RenderState.apy(61024, false, true, false);
+                    RenderState.BindTexture(61024, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 162) / 4f * pw, 0);
                     break;
                 case EditTool.Zone67:
-                    RenderState.apy(61025, false, true, false);
+                    RenderState.BindTexture(61025, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 154) / 4f * pw, 0);
                     break;
                 case EditTool.Zone68:
-                    RenderState.apy(61033, false, true, false);
+                    RenderState.BindTexture(61033, false, true, false);
                     OpenTK.Graphics.OpenGL.GL.Translate((map.GetCell()[0] - 154) / 4f * pw, (map.GetCell()[2] - 154) / 4f * pw, 0);
                     break;
             }
@@ -378,7 +378,7 @@ public sealed class OverlayRenderer
             // The arrow turns with ZoomLevel, offset by 180 degrees.
             OpenTK.Graphics.OpenGL.GL.Rotate((state.ZoomLevel - 180), new OpenTK.Vector3d(0, 0, 1));    //Rotating it
             float len = 4.5f;  //Size of the Arrow
-            RenderState.apy(61499, false, true, false);
+            RenderState.BindTexture(61499, false, true, false);
             OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
             OpenTK.Graphics.OpenGL.GL.TexCoord2(0f, 14 * pw);
             OpenTK.Graphics.OpenGL.GL.Vertex2(-len * ph, -len * ph);
@@ -392,7 +392,7 @@ public sealed class OverlayRenderer
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
 
             // The localisation key is the tool's integer value in the decoded format.
-            string nName = AppContext.GetInstance().Localization.ToolNames[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText();
+            string areaName = AppContext.GetInstance().Localization.ToolNames[((int)state.Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText();
             OpenTK.Graphics.OpenGL.GL.Viewport(viewport[0], height - 136, 136, 136);
             // 0.014705882 is 2/136, one pixel in the 136-pixel label viewport set just above.
             ph = 0.014705882f;
@@ -407,7 +407,7 @@ public sealed class OverlayRenderer
             label.SetAlignment(Utl.TextAlignment.Center);
             label.SetScaleX(ph);
             label.SetScaleY(ph);
-            Utl.DrawText(nName, label, state.Textures);
+            Utl.DrawText(areaName, label, state.Textures);
             // This pops the modelview matrix pushed at the start of the minimap, keeping the stack
             // balanced.
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -421,112 +421,112 @@ public sealed class OverlayRenderer
             int x_width = bounds.Width;
             // pa scales layout to a 600-pixel reference height. ph is one pixel of the 128*pa-high
             // strip, so a 600-high window gives a 128-pixel strip and ph = 1/64.
-            float pa = bounds.Height / 600f, pw = 1f / x_width * 2, ph = 1f / (int)(128 * pa) * 2;
-            if (pa == 0) return;
+            float scale = bounds.Height / 600f, pw = 1f / x_width * 2, ph = 1f / (int)(128 * scale) * 2;
+            if (scale == 0) return;
 
             OpenTK.Graphics.OpenGL.GL.PushMatrix();
-            RenderState.apy(62000, false, true, false);
+            RenderState.BindTexture(62000, false, true, false);
             OpenTK.Graphics.OpenGL.GL.LoadIdentity();
             // The strip starts 2 pixels below the window bottom and is 128*pa pixels tall.
-            OpenTK.Graphics.OpenGL.GL.Viewport(bounds.X, -2, x_width, (int)(128.0f * pa));
-            RenderState.apy(62001, false, true, false);
+            OpenTK.Graphics.OpenGL.GL.Viewport(bounds.X, -2, x_width, (int)(128.0f * scale));
+            RenderState.BindTexture(62001, false, true, false);
 
             // Moves the origin so the right-hand 256*pa pixels of the strip hold the badge.
-            OpenTK.Graphics.OpenGL.GL.Translate((x_width - 256 * pa) * pw, 0, 0);
-            System.Drawing.PointF[] bottom_right = new System.Drawing.PointF[4];
-            MovementController instance = AppContext.GetInstance().GetSession();
-            bool oke = true;
+            OpenTK.Graphics.OpenGL.GL.Translate((x_width - 256 * scale) * pw, 0, 0);
+            System.Drawing.PointF[] badgeCoords = new System.Drawing.PointF[4];
+            MovementController session = AppContext.GetInstance().GetSession();
+            bool hasBadge = true;
             // The display mode picks a cell of the atlas. In mode 0 the flags are tested in order
             // Primary, Secondary, Tertiary, and the first match wins.
             switch (state.GetDisplayMode())
             {
                 case 0:
-                    if ((instance.GetFlags() & ActorFlags.Primary) == ActorFlags.Primary)
+                    if ((session.GetFlags() & ActorFlags.Primary) == ActorFlags.Primary)
                     {
-                        bottom_right[0].X = 0f;
-                        bottom_right[0].Y = 0.875f;
-                        bottom_right[1].X = 0.5f;
-                        bottom_right[1].Y = 0.875f;
-                        bottom_right[2].X = 0.5f;
-                        bottom_right[2].Y = 1f;
-                        bottom_right[3].X = 0f;
-                        bottom_right[3].Y = 1f;
+                        badgeCoords[0].X = 0f;
+                        badgeCoords[0].Y = 0.875f;
+                        badgeCoords[1].X = 0.5f;
+                        badgeCoords[1].Y = 0.875f;
+                        badgeCoords[2].X = 0.5f;
+                        badgeCoords[2].Y = 1f;
+                        badgeCoords[3].X = 0f;
+                        badgeCoords[3].Y = 1f;
                     }
-                    else if ((instance.GetFlags() & ActorFlags.Secondary) == ActorFlags.Secondary)
+                    else if ((session.GetFlags() & ActorFlags.Secondary) == ActorFlags.Secondary)
                     {
-                        bottom_right[0].X = 0.25f;
-                        bottom_right[0].Y = 0.75f;
-                        bottom_right[1].X = 0.75f;
-                        bottom_right[1].Y = 0.75f;
-                        bottom_right[2].X = 0.75f;
-                        bottom_right[2].Y = 0.875f;
-                        bottom_right[3].X = 0.25f;
-                        bottom_right[3].Y = 0.875f;
+                        badgeCoords[0].X = 0.25f;
+                        badgeCoords[0].Y = 0.75f;
+                        badgeCoords[1].X = 0.75f;
+                        badgeCoords[1].Y = 0.75f;
+                        badgeCoords[2].X = 0.75f;
+                        badgeCoords[2].Y = 0.875f;
+                        badgeCoords[3].X = 0.25f;
+                        badgeCoords[3].Y = 0.875f;
                     }
-                    else if ((instance.GetFlags() & ActorFlags.Tertiary) == ActorFlags.Tertiary)
+                    else if ((session.GetFlags() & ActorFlags.Tertiary) == ActorFlags.Tertiary)
                     {
-                        bottom_right[0].X = 0.5f;
-                        bottom_right[0].Y = 0.625f;
-                        bottom_right[1].X = 1f;
-                        bottom_right[1].Y = 0.625f;
-                        bottom_right[2].X = 1f;
-                        bottom_right[2].Y = 0.75f;
-                        bottom_right[3].X = 0.5f;
-                        bottom_right[3].Y = 0.75f;
+                        badgeCoords[0].X = 0.5f;
+                        badgeCoords[0].Y = 0.625f;
+                        badgeCoords[1].X = 1f;
+                        badgeCoords[1].Y = 0.625f;
+                        badgeCoords[2].X = 1f;
+                        badgeCoords[2].Y = 0.75f;
+                        badgeCoords[3].X = 0.5f;
+                        badgeCoords[3].Y = 0.75f;
                     }
                     break;
                 case 1:
-                    bottom_right[0].X = 0.25f;
-                    bottom_right[0].Y = 0.125f;
-                    bottom_right[1].X = 0.75f;
-                    bottom_right[1].Y = 0.125f;
-                    bottom_right[2].X = 0.75f;
-                    bottom_right[2].Y = 0.25f;
-                    bottom_right[3].X = 0.25f;
-                    bottom_right[3].Y = 0.25f;
+                    badgeCoords[0].X = 0.25f;
+                    badgeCoords[0].Y = 0.125f;
+                    badgeCoords[1].X = 0.75f;
+                    badgeCoords[1].Y = 0.125f;
+                    badgeCoords[2].X = 0.75f;
+                    badgeCoords[2].Y = 0.25f;
+                    badgeCoords[3].X = 0.25f;
+                    badgeCoords[3].Y = 0.25f;
                     break;
                 case 2:
-                    bottom_right[0].X = 0.5f;
-                    bottom_right[0].Y = 0.0f;
-                    bottom_right[1].X = 1f;
-                    bottom_right[1].Y = 0.0f;
-                    bottom_right[2].X = 1f;
-                    bottom_right[2].Y = 0.125f;
-                    bottom_right[3].X = 0.5f;
-                    bottom_right[3].Y = 0.125f;
+                    badgeCoords[0].X = 0.5f;
+                    badgeCoords[0].Y = 0.0f;
+                    badgeCoords[1].X = 1f;
+                    badgeCoords[1].Y = 0.0f;
+                    badgeCoords[2].X = 1f;
+                    badgeCoords[2].Y = 0.125f;
+                    badgeCoords[3].X = 0.5f;
+                    badgeCoords[3].Y = 0.125f;
                     break;
                 // Unknown display modes skip the badge quad but still draw the text below.
                 default:
-                    oke = false;
+                    hasBadge = false;
                     break;
             }
 
-            if (oke)
+            if (hasBadge)
             {
-                RenderState.apy(60200, false, true, false);
+                RenderState.BindTexture(60200, false, true, false);
                 OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
-                OpenTK.Graphics.OpenGL.GL.TexCoord2(bottom_right[0].X, bottom_right[0].Y);
-                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 123f * pw * pa, -1f + ((77f * pa) * ph));
-                OpenTK.Graphics.OpenGL.GL.TexCoord2(bottom_right[1].X, bottom_right[1].Y);
-                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 251f * pw * pa, -1f + ((77f * pa) * ph));
-                OpenTK.Graphics.OpenGL.GL.TexCoord2(bottom_right[2].X, bottom_right[2].Y);
-                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 251f * pw * pa, 1f - ((19f * pa) * ph));
-                OpenTK.Graphics.OpenGL.GL.TexCoord2(bottom_right[3].X, bottom_right[3].Y);
-                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 123f * pw * pa, 1f - ((19f * pa) * ph));
+                OpenTK.Graphics.OpenGL.GL.TexCoord2(badgeCoords[0].X, badgeCoords[0].Y);
+                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 123f * pw * scale, -1f + ((77f * scale) * ph));
+                OpenTK.Graphics.OpenGL.GL.TexCoord2(badgeCoords[1].X, badgeCoords[1].Y);
+                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 251f * pw * scale, -1f + ((77f * scale) * ph));
+                OpenTK.Graphics.OpenGL.GL.TexCoord2(badgeCoords[2].X, badgeCoords[2].Y);
+                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 251f * pw * scale, 1f - ((19f * scale) * ph));
+                OpenTK.Graphics.OpenGL.GL.TexCoord2(badgeCoords[3].X, badgeCoords[3].Y);
+                OpenTK.Graphics.OpenGL.GL.Vertex2(-1f + 123f * pw * scale, 1f - ((19f * scale) * ph));
                 OpenTK.Graphics.OpenGL.GL.End();
             }
 
             Utl.TextBuilder text = new Utl.TextBuilder();
             // In mode 0, the Special flag suppresses the slot row. Other modes draw it whenever
             // any of the four flags is set.
-            if (state.GetDisplayMode() != 0 || (instance.GetFlags() & ActorFlags.Special) != ActorFlags.Special)
+            if (state.GetDisplayMode() != 0 || (session.GetFlags() & ActorFlags.Special) != ActorFlags.Special)
             {
-                if ((instance.GetFlags() & (ActorFlags.Primary | ActorFlags.Secondary | ActorFlags.Tertiary | ActorFlags.Special)) != 0)
+                if ((session.GetFlags() & (ActorFlags.Primary | ActorFlags.Secondary | ActorFlags.Tertiary | ActorFlags.Special)) != 0)
                 {
                     text.SetFontName(StringDecoder.LookupString(-1118834807));
                     text.SetScaleY(ph);
                     text.SetScaleX(pw);
-                    text.SetFontSize((float)(int)(10 * pa));
+                    text.SetFontSize((float)(int)(10 * scale));
                     text.SetDrop(Utl.DropResult.Shadow);
                     int slotIndex = AppContext.GetInstance().GetSession().Phase;
                     // Each display mode owns four consecutive phases: mode 1 covers phases 4..7.
@@ -536,19 +536,19 @@ public sealed class OverlayRenderer
                         if (slotIndex < (state.GetDisplayMode() + 1) * 4)
                         {
                             int i = slotIndex % 4;
-                            text.Position = new OpenTK.Vector3(-1f + ((int)((123 + 32 * i) * pa)) * pw, 1f - ((int)(57 * pa)) * ph, 0);
+                            text.Position = new OpenTK.Vector3(-1f + ((int)((123 + 32 * i) * scale)) * pw, 1f - ((int)(57 * scale)) * ph, 0);
                             text.SetColor(new OpenTK.Vector4(1f, 0.2f, 0.2f, 1f));
                             text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
                             Utl.DrawText(StringDecoder.LookupString(-1118859086), text, state.Textures);
                         }
                     text.SetFontName(AppContext.GetInstance().Localization.SlotLabelFont.GetText());
-                    text.SetFontSize((float)(int)(9 * pa));
+                    text.SetFontSize((float)(int)(9 * scale));
                     text.SetColor(new OpenTK.Vector4(1f, 0.9f, 0.8f, 0.7f));
                     text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
                     // Four slot labels are always drawn, 22*pa pixels right of each marker column.
                     for (int i = 0; i < 4; i++)
                     {
-                        text.Position = new OpenTK.Vector3(-1f + ((int)((145 + 32 * i) * pa)) * pw, 1f - ((int)(51 * pa)) * ph, 0);
+                        text.Position = new OpenTK.Vector3(-1f + ((int)((145 + 32 * i) * scale)) * pw, 1f - ((int)(51 * scale)) * ph, 0);
                         Utl.DrawText(StringDecoder.LookupString(-1118859078), text, state.Textures);
                     }
                 }
@@ -559,8 +559,8 @@ public sealed class OverlayRenderer
             text = new Utl.TextBuilder();
             text.SetScaleY(ph);
             text.SetScaleX(pw);
-            text.SetFontSize((float)(int)(9 * pa));
-            text.Position = new OpenTK.Vector3(-1f + ((int)(35 * pa)) * pw, -1f + ((int)(18 * pa)) * ph, 0);
+            text.SetFontSize((float)(int)(9 * scale));
+            text.Position = new OpenTK.Vector3(-1f + ((int)(35 * scale)) * pw, -1f + ((int)(18 * scale)) * ph, 0);
             text.SetShadow(false);
             text.SetDrop(Utl.DropResult.None);
             Utl.DrawText(System.DateTime.Now.ToString(StringDecoder.LookupString(-1118859134)), text, state.Textures);
@@ -574,8 +574,8 @@ public sealed class OverlayRenderer
                 // The suffix is appended only during the second half of each second, which makes
                 // it blink. A backtick starts a new segment.
                 string[] strings = (state.StatusText + ((System.DateTime.Now.Millisecond >= 500) ? StringDecoder.LookupString(-1118832753) : string.Empty)).Split('`');
-                int lL = 0;
-                text.Position = new OpenTK.Vector3(-1f + ((int)(160 * pa)) * pw, -1f + ((int)(24 * pa)) * ph, 0);
+                int drawnWidth = 0;
+                text.Position = new OpenTK.Vector3(-1f + ((int)(160 * scale)) * pw, -1f + ((int)(24 * scale)) * ph, 0);
                 for (int i = 0; i < strings.Length; i++)
                     if (strings[i] != string.Empty)
                     {
@@ -583,7 +583,7 @@ public sealed class OverlayRenderer
                         // still drawn.
                         try
                         {
-                            text.Position.X = -1f + ((int)((160 * pa) + lL)) * pw;
+                            text.Position.X = -1f + ((int)((160 * scale) + drawnWidth)) * pw;
                             int j = 0;
                             // From the second segment on, a leading digit picks a colour index. 8
                             // and 9 fall back to 0, and the digit is removed before drawing.
@@ -600,19 +600,19 @@ public sealed class OverlayRenderer
                         }
                         // lL accumulates drawn widths so each segment continues where the last
                         // ended.
-                        lL += Utl.DrawDisplayListText(strings[i], text, state.displayLists, false);
+                        drawnWidth += Utl.DrawDisplayListText(strings[i], text, state.displayLists, false);
                     }
                 OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             }
             if (state.Overlays.Count > 0)
             {
                 text.SetShadow(true);
-                int x = (int)(160 * pa);
+                int x = (int)(160 * scale);
                 // At most five entries are shown, newest at the bottom, each older one 12*pa
                 // pixels higher.
                 for (int i = 0, index = state.Overlays.Count - 1; i < 5 && index >= 0; i++, index--)
                 {
-                    int y = (int)((52 + 12 * i) * pa);
+                    int y = (int)((52 + 12 * i) * scale);
                     text.Position = new OpenTK.Vector3(-1f + (x) * pw, -1f + (y) * ph, 0);
                     float width;
                     // A null sender is shown as the session's own label.
@@ -641,16 +641,16 @@ public sealed class OverlayRenderer
             // The origin is the window centre, so the cursor position is re-based by half the
             // size. The badge sits 32 pixels off the cursor.
             int x = state.CursorPosition.X - (int)(width / 2f), y = state.CursorPosition.Y - 32 - (int)(height / 2f);
-            int nI = state.Layer;
+            int layer = state.Layer;
             // tex is 1/256. Layers 0-7 take 32-texel cells along row 192, layer 8 takes cell 0 of
             // row 160, and every layer from 9 up shares the cell at (32, 160).
-            float u = nI < 8 ? 32 * nI * tex : 32 * (nI - 8) * tex, v = nI < 8 ? 192 * tex : 160 * tex;
-            if (nI >= 9)
+            float u = layer < 8 ? 32 * layer * tex : 32 * (layer - 8) * tex, v = layer < 8 ? 192 * tex : 160 * tex;
+            if (layer >= 9)
             {
                 u = 32 * tex;
                 v = 160 * tex;
             }
-            RenderState.apy(60002, false, true, false);
+            RenderState.BindTexture(60002, false, true, false);
             OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
             OpenTK.Graphics.OpenGL.GL.TexCoord2(u, v);
             OpenTK.Graphics.OpenGL.GL.Vertex2(x * pw, y * ph);
@@ -662,16 +662,16 @@ public sealed class OverlayRenderer
             OpenTK.Graphics.OpenGL.GL.Vertex2(x * pw, (y + 32) * ph);
             OpenTK.Graphics.OpenGL.GL.End();
             OpenTK.Graphics.OpenGL.GL.Disable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
-            Utl.TextBuilder d = new Utl.TextBuilder();
+            Utl.TextBuilder caption = new Utl.TextBuilder();
             // The caption is centred under the 32-pixel badge, 36 pixels from its origin.
-            d.Position = new OpenTK.Vector3((x + 16) * pw, (y + 36) * ph, 0);
-            d.SetAlignment(Utl.TextAlignment.Center);
-            d.SetTextColor(Utl.TextColor.Highlight);
-            d.SetScaleX(pw);
-            d.SetScaleY(ph);
-            d.SetColor(new OpenTK.Vector4(1f, 1f, 1f, 1f));
-            d.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
-            Utl.DrawDisplayListText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858399)].GetText(), d, state.displayLists, false);
+            caption.Position = new OpenTK.Vector3((x + 16) * pw, (y + 36) * ph, 0);
+            caption.SetAlignment(Utl.TextAlignment.Center);
+            caption.SetTextColor(Utl.TextColor.Highlight);
+            caption.SetScaleX(pw);
+            caption.SetScaleY(ph);
+            caption.SetColor(new OpenTK.Vector4(1f, 1f, 1f, 1f));
+            caption.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
+            Utl.DrawDisplayListText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858399)].GetText(), caption, state.displayLists, false);
             OpenTK.Graphics.OpenGL.GL.Enable(OpenTK.Graphics.OpenGL.EnableCap.Texture2D);
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
         }

@@ -31,11 +31,11 @@ public sealed partial class ParticleSystem {
 		/// Reset sets the start state, then a random number of Update steps, from 0 up to just
 		/// under the prewarm ratio, spreads out the particles so they do not all start in step.
 		/// </summary>
-		public ParticleEmitter(float[] partsColor, ParticleSystem.EmitterSettings emittorData, RandomSource random) {
-			settings = emittorData;
+		public ParticleEmitter(float[] partsColor, ParticleSystem.EmitterSettings emitterSettings, RandomSource random) {
+			settings = emitterSettings;
 			baseColor = partsColor;
-			minLife = emittorData.GetMinLife();
-			maxLife = emittorData.GetMaxLife();
+			minLife = emitterSettings.GetMinLife();
+			maxLife = emitterSettings.GetMaxLife();
 			Reset(random);
 			for (int i = 0, length = (int)(random.NextDouble() * settings.GetPrewarmRatio()); i < length; i++) {
 				Update(random);
@@ -64,11 +64,11 @@ public sealed partial class ParticleSystem {
 		/// listIndex is used as the emitter count; every emitter shares the same colour, settings
 		/// and random source.
 		/// </summary>
-		public EmitterGroup(int listIndex, float[] partsColor, ParticleSystem.EmitterSettings emittorData, RandomSource random) {
-			count = listIndex;
+		public EmitterGroup(int emitterCount, float[] partsColor, ParticleSystem.EmitterSettings emitterSettings, RandomSource random) {
+			count = emitterCount;
 			emitters = new ParticleSystem.ParticleEmitter[count];
 			for (int i = 0; i < count; i++) {
-				emitters[i] = new ParticleSystem.ParticleEmitter(partsColor, emittorData, random);
+				emitters[i] = new ParticleSystem.ParticleEmitter(partsColor, emitterSettings, random);
 			}
 		}
 	}

@@ -684,7 +684,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         GL.Viewport(ContentBounds);
 
-        RenderState.apy(TextureAtlas.TextureSlot.PlacementPanel);
+        RenderState.BindTexture(TextureAtlas.TextureSlot.PlacementPanel);
         GL.Begin(PrimitiveType.Quads);
         GL.TexCoord2(0.0009765625f, 0.5854492f);
         GL.Vertex2(-1, -1);
@@ -806,7 +806,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                     u = piece.Unit.Source.Behavior.Rows % 8 * 32 * 0.00390625f;
                     v = piece.Unit.Source.Behavior.Rows / 8 * 32 * 0.00390625f;
 
-                    RenderState.apy(piece.Unit.Source.Behavior.Columns, false, true, false);
+                    RenderState.BindTexture(piece.Unit.Source.Behavior.Columns, false, true, false);
 
                     ConfirmDialog dialog = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
 

@@ -18,7 +18,7 @@ internal static class RenderState
 	/// <summary>
 	/// Forgets which texture is bound (the GL context may be new) and loads the queued requests.
 	/// </summary>
-	public static void cmk()
+	public static void Reset()
 	{
 		AppContext.SelectedIndex = -1;
 		LoadPending();
@@ -28,7 +28,7 @@ internal static class RenderState
 	/// Runs a command. Preload loads its textures at once, so it must come from the GL thread;
 	/// agg only queues them, under the PageIndex sync root, to be loaded by the next bind.
 	/// </summary>
-	public static void apy(RenderCommand command)
+	public static void Submit(RenderCommand command)
 	{
 		if (command.Kind == RenderCommand.CommandKind.Preload)
 		{
@@ -45,7 +45,7 @@ internal static class RenderState
 	/// Loads the texture of a resource unless it is loaded already: linear filtering or nearest,
 	/// clamped to the edge or repeating.
 	/// </summary>
-	public static void apy(int id, bool linear, bool clamp)
+	public static void LoadTexture(int id, bool linear, bool clamp)
 	{
 		GetTexture(id, linear, clamp);
 	}
@@ -55,16 +55,16 @@ internal static class RenderState
 	/// and repeat. force binds even when the texture is the one bound last, as the first bind
 	/// recorded into a display list must be.
 	/// </summary>
-	public static void apy(int id, bool force)
+	public static void BindTexture(int id, bool force)
 	{
-		apy(id, force, true, false);
+		BindTexture(id, force, true, false);
 	}
 
 	/// <summary>
 	/// Binds the texture of a resource, loading it first with the given filtering and wrapping when
 	/// it is not loaded yet.
 	/// </summary>
-	public static void apy(int id, bool force, bool linear, bool clamp)
+	public static void BindTexture(int id, bool force, bool linear, bool clamp)
 	{
 		LoadPending();
 		Bind(GetTexture(id, linear, clamp), force);
@@ -73,30 +73,15 @@ internal static class RenderState
 	/// <summary>
 	/// Binds one of the atlas textures.
 	/// </summary>
-	public static void apy(TextureAtlas.TextureSlot slot)
-	{
-		Bind(Display.oh().TextureIds[slot], false);
-	}
-
-	public static void BindTexture(int id, bool force)
-	{
-		apy(id, force);
-	}
-
-	public static void BindTexture(int id, bool force, bool linear, bool clamp)
-	{
-		apy(id, force, linear, clamp);
-	}
-
 	public static void BindTexture(TextureAtlas.TextureSlot slot)
 	{
-		apy(slot);
+		Bind(Display.GetTextureAtlas().TextureIds[slot], false);
 	}
 
 	/// <summary>
 	/// Binds a GL texture made elsewhere (a glyph or text texture) by its GL name.
 	/// </summary>
-	public static void aqa(int texture)
+	public static void BindGlTexture(int texture)
 	{
 		Bind(texture, false);
 	}
@@ -174,7 +159,7 @@ internal static class RenderState
 	{
 		foreach (int id in command.Ids)
 		{
-			apy(id, command.Linear, command.Clamp);
+			LoadTexture(id, command.Linear, command.Clamp);
 		}
 	}
 
@@ -188,7 +173,7 @@ internal static class RenderState
 			/// <summary>Load now; only from the GL thread.</summary>
 			Preload,
 			/// <summary>Queue for the GL thread; from any thread.</summary>
-			agg
+			Queued
 		}
 
 		public readonly CommandKind Kind;

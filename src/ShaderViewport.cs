@@ -29,8 +29,8 @@ public ShaderViewport(OpenTK.Graphics.GraphicsMode gmode)
 {
 }
 
-public ShaderViewport(OpenTK.Graphics.GraphicsMode gmode, OpenTK.Graphics.GraphicsContextFlags gcf)
-: base(gmode, 2, 1, gcf)
+public ShaderViewport(OpenTK.Graphics.GraphicsMode gmode, OpenTK.Graphics.GraphicsContextFlags flags)
+: base(gmode, 2, 1, flags)
 {
 }
 public ShaderViewport()
@@ -42,22 +42,22 @@ public Bitmap CaptureFramebuffer(int width, int height, object D, ViewerState MD
 {
 // An offscreen framebuffer with a color texture and a 24-bit depth buffer is built at the
 // requested size, the scene is drawn into it, it is read back, then deleted before return.
-int adw = 0;
-int adx = 0;
-int ady = 0;
-GL.GenTextures(1, out adw);
-GL.BindTexture(TextureTarget.Texture2D, adw);
+int colorTexture = 0;
+int framebuffer = 0;
+int depthBuffer = 0;
+GL.GenTextures(1, out colorTexture);
+GL.BindTexture(TextureTarget.Texture2D, colorTexture);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9728);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9728);
 GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, width, height, 0, PixelFormat.Rgba, PixelType.UnsignedByte, IntPtr.Zero);
-GL.GenFramebuffers(1, out adx);
-GL.BindFramebuffer(FramebufferTarget.Framebuffer, adx);
-GL.FramebufferTexture2D(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2D, adw, 0);
-GL.GenRenderbuffers(1, out ady);
-GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, ady);
+GL.GenFramebuffers(1, out framebuffer);
+GL.BindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
+GL.FramebufferTexture2D(FramebufferTarget.Framebuffer, FramebufferAttachment.ColorAttachment0, TextureTarget.Texture2D, colorTexture, 0);
+GL.GenRenderbuffers(1, out depthBuffer);
+GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, depthBuffer);
 GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.DepthComponent24, width, height);
-GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, ady);
+GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, depthBuffer);
 RenderScene(MDL, true);
 Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 System.Drawing.Imaging.BitmapData bitmapData = (null);
@@ -73,14 +73,14 @@ bitmapData = null;
 // the window.
 GL.BindFramebuffer(FramebufferTarget.Framebuffer, 0);
 GL.BindRenderbuffer(RenderbufferTarget.Renderbuffer, 0);
-GL.DeleteTexture(adw);
-GL.DeleteFramebuffers(1, ref adx);
-GL.DeleteRenderbuffers(1, ref ady);
+GL.DeleteTexture(colorTexture);
+GL.DeleteFramebuffers(1, ref framebuffer);
+GL.DeleteRenderbuffers(1, ref depthBuffer);
 return bitmap;}
 
 public void RenderFrame(ViewerState D)
 {
-RenderState.cmk();
+RenderState.Reset();
 StageObject stage;
 if (ResourceCache.TryGetPage(471, out stage))
 {
@@ -88,60 +88,60 @@ stage.Owner.bbz[EnumMotionType.ATACK][0].bcn = SectionReader.LoadSection(301);
 }
 StageObject reloaded;
 ResourceCache.ReloadPage(470, out reloaded);
-Display.oh().ApplyRenderState(63002, true, false);
-Display.oh().ApplyRenderState(61500, true, false);
-Display.oh().ApplyRenderState(61501, true, false);
-Display.oh().ApplyRenderState(61502, true, false);
-Display.oh().ApplyRenderState(61503, true, false);
-Display.oh().ApplyRenderState(61504, true, false);
-Display.oh().ApplyRenderState(61505, true, false);
-Display.oh().ApplyRenderState(61506, true, false);
-Display.oh().ApplyRenderState(60002, false, false);
-Display.oh().ApplyRenderState(62002, true, true);
-Display.oh().ApplyRenderState(62004, true, true);
-Display.oh().ApplyRenderState(62006, true, true);
-Display.oh().ApplyRenderState(62007, true, true);
-Display.oh().ApplyRenderState(62008, true, true);
-Display.oh().ApplyRenderState(62200, true, false);
-Display.oh().ApplyRenderState(62400, true, false);
-Display.oh().ApplyRenderState(60200, true, true);
-Display.oh().ApplyRenderState(62000, true, true);
-Display.oh().ApplyRenderState(62001, true, true);
-Display.oh().ApplyRenderState(61499, true, true);
-Display.oh().ApplyRenderState(61001, true, false);
-Display.oh().ApplyRenderState(61002, true, false);
-Display.oh().ApplyRenderState(61003, true, false);
-Display.oh().ApplyRenderState(61004, true, false);
-Display.oh().ApplyRenderState(61005, true, false);
-Display.oh().ApplyRenderState(61006, true, false);
-Display.oh().ApplyRenderState(61007, true, false);
-Display.oh().ApplyRenderState(61008, true, false);
-Display.oh().ApplyRenderState(61009, true, false);
-Display.oh().ApplyRenderState(61010, true, false);
-Display.oh().ApplyRenderState(61011, true, false);
-Display.oh().ApplyRenderState(61012, true, false);
-Display.oh().ApplyRenderState(61013, true, false);
-Display.oh().ApplyRenderState(61014, true, false);
-Display.oh().ApplyRenderState(61015, true, false);
-Display.oh().ApplyRenderState(61016, true, false);
-Display.oh().ApplyRenderState(61017, true, false);
-Display.oh().ApplyRenderState(61018, true, false);
-Display.oh().ApplyRenderState(61019, true, false);
-Display.oh().ApplyRenderState(61020, true, false);
-Display.oh().ApplyRenderState(61021, true, false);
-Display.oh().ApplyRenderState(61022, true, false);
-Display.oh().ApplyRenderState(61023, true, false);
-Display.oh().ApplyRenderState(61024, true, false);
-Display.oh().ApplyRenderState(61025, true, false);
-Display.oh().ApplyRenderState(61026, true, false);
-Display.oh().ApplyRenderState(61027, true, false);
-Display.oh().ApplyRenderState(61028, true, false);
-Display.oh().ApplyRenderState(61029, true, false);
-Display.oh().ApplyRenderState(61032, true, false);
-Display.oh().ApplyRenderState(61033, true, false);
-Display.oh().ApplyRenderState(61035, true, false);
-Display.oh().AddCharMappingAlt((int)59998);
-Display.oh().LoadAtlasTextures();
+Display.GetTextureAtlas().ApplyRenderState(63002, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61500, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61501, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61502, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61503, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61504, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61505, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61506, true, false);
+Display.GetTextureAtlas().ApplyRenderState(60002, false, false);
+Display.GetTextureAtlas().ApplyRenderState(62002, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62004, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62006, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62007, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62008, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62200, true, false);
+Display.GetTextureAtlas().ApplyRenderState(62400, true, false);
+Display.GetTextureAtlas().ApplyRenderState(60200, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62000, true, true);
+Display.GetTextureAtlas().ApplyRenderState(62001, true, true);
+Display.GetTextureAtlas().ApplyRenderState(61499, true, true);
+Display.GetTextureAtlas().ApplyRenderState(61001, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61002, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61003, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61004, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61005, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61006, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61007, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61008, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61009, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61010, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61011, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61012, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61013, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61014, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61015, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61016, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61017, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61018, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61019, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61020, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61021, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61022, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61023, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61024, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61025, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61026, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61027, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61028, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61029, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61032, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61033, true, false);
+Display.GetTextureAtlas().ApplyRenderState(61035, true, false);
+Display.GetTextureAtlas().AddCharMappingAlt((int)59998);
+Display.GetTextureAtlas().LoadAtlasTextures();
 int width = base.Width;
 int height = base.Height;
 // The width is capped at a 16 by 9 ratio before panels are resized; a 1920 by 900 control gives a
@@ -150,25 +150,25 @@ if ((float)width / (float)height > 1.77778f)
 {
 width = (int)((float)height * 1.77778f);
 }
-foreach (KeyValuePair<PanelId, DialogScreen> adb in AppContext.Panels)
+foreach (KeyValuePair<PanelId, DialogScreen> kvp in AppContext.Panels)
 {
-adb.Value.OnResize(width, height);
+kvp.Value.OnResize(width, height);
 }
 }
 
-public void RenderScene(ViewerState D, bool adc)
+public void RenderScene(ViewerState D, bool drawModels)
 {
 // Utl.NextPowerOfTwo rounds the viewport width to a texture size that is then capped at 2048, so
 // texture coordinates below can exceed one only when the viewport is wider than the cap.
-int adk = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Width);
-if (adk > 2048)
+int textureWidth = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Width);
+if (textureWidth > 2048)
 {
-adk = 2048;
+textureWidth = 2048;
 }
-int adl = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Height);
-if (adl > 2048)
+int textureHeight = Utl.NextPowerOfTwo(AppContext.Map.Bounds.Height);
+if (textureHeight > 2048)
 {
-adl = 2048;
+textureHeight = 2048;
 }
 GL.Viewport(AppContext.Map.Bounds);
 GL.ClearColor(Color.Black);
@@ -176,7 +176,7 @@ GL.Clear(ClearBufferMask.ColorBufferBit);
 // When adc is true the depth buffer is cleared and models are drawn; otherwise only the cached
 // preview texture is redrawn as a full-screen quad, so the models are only rendered into that
 // texture on the adc pass.
-if (adc)
+if (drawModels)
 {
 GL.Clear(ClearBufferMask.DepthBufferBit);
 }
@@ -192,11 +192,11 @@ GL.TexCoord2(0, 0);
 GL.Vertex2(-1f, -1f);
 // Texture coordinates are scaled by viewport size over texture size so only the copied region
 // shows; for example, a width of 800 in a texture of 1024 gives 0.78125.
-GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)adk, 0f);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)textureWidth, 0f);
 GL.Vertex2(1f, -1f);
-GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)adk, (float)AppContext.Map.Bounds.Height / (float)adl);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)textureWidth, (float)AppContext.Map.Bounds.Height / (float)textureHeight);
 GL.Vertex2(1f, 1f);
-GL.TexCoord2(0f, (float)AppContext.Map.Bounds.Height / (float)adl);
+GL.TexCoord2(0f, (float)AppContext.Map.Bounds.Height / (float)textureHeight);
 GL.Vertex2(-1f, 1f);
 GL.End();
 if (D.GetInitialized())
@@ -233,11 +233,11 @@ GL.Fog(FogParameter.FogMode, 9729);
 GL.Hint(HintTarget.FogHint, HintMode.Nicest);
 GL.Fog(FogParameter.FogStart, 0f);
 GL.Fog(FogParameter.FogEnd, 650f);
-float adm = 0.25f;
+float ambient = 0.25f;
 GL.Enable(EnableCap.Light0);
 GL.Light(LightName.Light0, LightParameter.Position, new[] { 0f, 1f, 0f, 0f });
-GL.Light(LightName.Light0, LightParameter.Diffuse, new[] { 0.6f * adm + 0.1f, 0.6f * adm + 0.1f, 0.6f * adm + 0.5f, 1f });
-GL.Light(LightName.Light0, LightParameter.Ambient, new[] { adm, adm, adm, 1f });
+GL.Light(LightName.Light0, LightParameter.Diffuse, new[] { 0.6f * ambient + 0.1f, 0.6f * ambient + 0.1f, 0.6f * ambient + 0.5f, 1f });
+GL.Light(LightName.Light0, LightParameter.Ambient, new[] { ambient, ambient, ambient, 1f });
 GL.Enable(EnableCap.Light1);
 GL.Light(LightName.Light1, LightParameter.Position, new[] { 0f, 0f, 1f, 0f });
 GL.Light(LightName.Light1, LightParameter.Ambient, new[] { 0f, 0f, 0f, 1f });
@@ -261,100 +261,100 @@ if (D.GetInitialized())
 {
 GL.Enable(EnableCap.Texture2D);
 }
-var adn = D.Nodes;
+var nodes = D.Nodes;
 // Parts are grouped by weight so each secondary texture is bound once per group when drawing.
-var ado = new Dictionary<int, List<ModelPart>>();
-for (int n = 0; n < adn.Count; ++n)
+var partsByWeight = new Dictionary<int, List<ModelPart>>();
+for (int n = 0; n < nodes.Count; ++n)
 {
-if (adn[n] != null)
+if (nodes[n] != null)
 {
 if (D.GetInitialized())
 {
-foreach (Fendavio.ModelPart adp in adn[n].Parts)
+foreach (Fendavio.ModelPart part in nodes[n].Parts)
 {
 // A secondary map entry is created on first use of each weight and kept for later frames.
-if (!Display.oh().CharMapSecondary.ContainsKey(adp.GetWeight()))
+if (!Display.GetTextureAtlas().CharMapSecondary.ContainsKey(part.GetWeight()))
 {
-Display.oh().CharMapSecondary.Add(adp.GetWeight(), RenderState.GetTexture(adp.GetWeight(), true, false));
+Display.GetTextureAtlas().CharMapSecondary.Add(part.GetWeight(), RenderState.GetTexture(part.GetWeight(), true, false));
 }
-List<Fendavio.ModelPart> adq;
-if (!ado.TryGetValue(adp.GetWeight(), out adq))
+List<Fendavio.ModelPart> group;
+if (!partsByWeight.TryGetValue(part.GetWeight(), out group))
 {
-adq = new List<Fendavio.ModelPart>();
-ado.Add(adp.GetWeight(), adq);
+group = new List<Fendavio.ModelPart>();
+partsByWeight.Add(part.GetWeight(), group);
 }
-adp.SetTag(adn[n]);
-adq.Add(adp);
+part.SetTag(nodes[n]);
+group.Add(part);
 }
 }}}
 GL.Material(MaterialFace.Front, MaterialParameter.Ambient, new Vector4(0.2f, 0.2f, 0.2f, 1f));
 GL.Material(MaterialFace.Front, MaterialParameter.Diffuse, new Vector4(0.8f, 0.8f, 0.8f, 1f));
 GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0f, 0f, 0f, 0f));
-if (adc)
+if (drawModels)
 {
-foreach(var adf in ado){
+foreach(var weightGroup in partsByWeight){
 if (D.GetInitialized())
 {
-TextureAtlas.BindTextureHandle(Display.oh().CharMapSecondary[adf.Key], 0);
+TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().CharMapSecondary[weightGroup.Key], 0);
 }
-foreach (ModelPart adr in adf.Value)
+foreach (ModelPart part in weightGroup.Value)
 {
-ItemModel mdl = (ItemModel)adr.GetTag();
+ItemModel model = (ItemModel)part.GetTag();
 // A display list is compiled once per part label and kept in D.displayLists, so later frames only
 // replay it; a changed part with the same label keeps its old geometry.
-if (!D.displayLists.Contains(adr.GetLabel()))
+if (!D.displayLists.Contains(part.GetLabel()))
 {
-int ads = GL.GenLists(1);
-GL.NewList(ads, ListMode.Compile);
+int displayList = GL.GenLists(1);
+GL.NewList(displayList, ListMode.Compile);
 // The index grid has three columns, so Length divided by three is the triangle count.
-for (int i = 0; i < adr.GetIndexGrid().Length / 3; i++)
+for (int i = 0; i < part.GetIndexGrid().Length / 3; i++)
 {
-int v1 = adr.GetIndexGrid()[i, 0];
-int v2 = adr.GetIndexGrid()[i, 1];
-int v3 = adr.GetIndexGrid()[i, 2];
+int v1 = part.GetIndexGrid()[i, 0];
+int v2 = part.GetIndexGrid()[i, 1];
+int v3 = part.GetIndexGrid()[i, 2];
 GL.Begin(BeginMode.Triangles);
 // In wireframe mode the normal is the vertex position shifted up by one, not the skin position.
 if (D.GetWireframe())
 {
-GL.Normal3(mdl.GetVertices()[v1] + new Vector3(0f, 1f, 0f));
+GL.Normal3(model.GetVertices()[v1] + new Vector3(0f, 1f, 0f));
 }
 else
 {
-GL.Normal3(mdl.GetSkinPositions()[v1]);
+GL.Normal3(model.GetSkinPositions()[v1]);
 }
-GL.TexCoord2(mdl.GetUvs()[v1].X, mdl.GetUvs()[v1].Y);
-GL.Vertex3(mdl.GetVertices()[v1]);
+GL.TexCoord2(model.GetUvs()[v1].X, model.GetUvs()[v1].Y);
+GL.Vertex3(model.GetVertices()[v1]);
 if (D.GetWireframe())
 {
-GL.Normal3(mdl.GetVertices()[v2] + new Vector3(0f, 1f, 0f));
+GL.Normal3(model.GetVertices()[v2] + new Vector3(0f, 1f, 0f));
 }
 else
 {
-GL.Normal3(mdl.GetSkinPositions()[v2]);
+GL.Normal3(model.GetSkinPositions()[v2]);
 }
-GL.TexCoord2(mdl.GetUvs()[v2].X, mdl.GetUvs()[v2].Y);
-GL.Vertex3(mdl.GetVertices()[v2]);
+GL.TexCoord2(model.GetUvs()[v2].X, model.GetUvs()[v2].Y);
+GL.Vertex3(model.GetVertices()[v2]);
 if (D.GetWireframe())
 {
-GL.Normal3(mdl.GetVertices()[v3] + new Vector3(0f, 1f, 0f));
+GL.Normal3(model.GetVertices()[v3] + new Vector3(0f, 1f, 0f));
 }
 else
 {
-GL.Normal3(mdl.GetSkinPositions()[v3]);
+GL.Normal3(model.GetSkinPositions()[v3]);
 }
-GL.TexCoord2(mdl.GetUvs()[v3].X, mdl.GetUvs()[v3].Y);
-GL.Vertex3(mdl.GetVertices()[v3]);
+GL.TexCoord2(model.GetUvs()[v3].X, model.GetUvs()[v3].Y);
+GL.Vertex3(model.GetVertices()[v3]);
 GL.End();
 
 }
 // The label is recorded before GL.EndList, while the list is still being compiled.
-D.displayLists.Add(adr.GetLabel(), ads);
+D.displayLists.Add(part.GetLabel(), displayList);
 GL.EndList();
 }
 GL.PushMatrix();
-GL.Translate(mdl.GetPosition() + new Vector3(2f, 0f, 0f));
-GL.Scale(mdl.GetRotation());
-GL.CallList((int)D.displayLists[adr.GetLabel()]);
+GL.Translate(model.GetPosition() + new Vector3(2f, 0f, 0f));
+GL.Scale(model.GetRotation());
+GL.CallList((int)D.displayLists[part.GetLabel()]);
 GL.PopMatrix();
 }
 }
@@ -366,16 +366,16 @@ GL.DeleteTexture((int)D.GetTextureCache()["mdlPreview"]);
 D.GetTextureCache().Remove("mdlPreview");
 }
 {
-int adt;
-GL.GenTextures(1, out adt);
+int previewTexture;
+GL.GenTextures(1, out previewTexture);
 // The texture is a copy of the framebuffer region of the viewport, sized up to the clamped sizes
 // adk by adl, and RenderScene draws it as the backdrop on the next call with adc false.
-GL.BindTexture(TextureTarget.Texture2D, adt);
+GL.BindTexture(TextureTarget.Texture2D, previewTexture);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Map.Bounds.X, 0, adk, adl, 0);
-D.GetTextureCache().Add("mdlPreview", adt);
+GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Map.Bounds.X, 0, textureWidth, textureHeight, 0);
+D.GetTextureCache().Add("mdlPreview", previewTexture);
 }
 }
 if (D.GetInitialized())
@@ -390,82 +390,82 @@ GL.Enable(EnableCap.Texture2D);
 }
 GL.Enable(EnableCap.TextureGenS);
 GL.Enable(EnableCap.TextureGenT);
-RenderState.apy(59998, false, true, false);
-int adu = 20;
-int adv = 32;
-int adw = 28;
+RenderState.BindTexture(59998, false, true, false);
+int gridSize = 20;
+int rippleX = 32;
+int rippleY = 28;
 GL.Material(MaterialFace.Front, MaterialParameter.AmbientAndDiffuse, new Vector4(1f, 1f, 1f, 0.7f));
 GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0.4f, 0.4f, 0.4f, 1f));
 // The water grid has adu plus three points per side; for adu of 20 that is 23 by 23, spaced 3.2 in
 // X and 4 in Y.
-Vector3[] adx = new Vector3[(0 + (adu + 3)) * (0 + (adu + 3))];
-for (int i = 0; i < (int)adu + 3; i++)
+Vector3[] points = new Vector3[(0 + (gridSize + 3)) * (0 + (gridSize + 3))];
+for (int i = 0; i < (int)gridSize + 3; i++)
 {
-for (int j = 0; j < (int)adu + 3; j++)
+for (int j = 0; j < (int)gridSize + 3; j++)
 {
 // Height is a sine ripple of the distance from the point (adv, adw) with a wavelength of 14 units,
 // amplitude 6, and phase advanced by 0.12 per frame through D's frame count.
-float ady = (float)Math.Sin((float)Math.Sqrt(Math.Abs((adv - j * 3.2f) * (adv - j * 3.2f)) + Math.Abs((adw - i * 3.2f) * (adw - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.GetFrameCount() * 0.12f)) * 6f;
-adx[j + i * ((int)adu + 3)] = new Vector3((float)j * 3.2f, (float)i * 4f, ady);
+float height = (float)Math.Sin((float)Math.Sqrt(Math.Abs((rippleX - j * 3.2f) * (rippleX - j * 3.2f)) + Math.Abs((rippleY - i * 3.2f) * (rippleY - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.GetFrameCount() * 0.12f)) * 6f;
+points[j + i * ((int)gridSize + 3)] = new Vector3((float)j * 3.2f, (float)i * 4f, height);
 }
 }
 // Two face normals are stored per grid cell, one for each triangle of the cell.
-Vector3[] adz = new Vector3[(0 + (adu + 2)) * (0 + (adu + 2)) * 2];
-for (int i = 0; i < (int)adu + 2; i++)
+Vector3[] faceNormals = new Vector3[(0 + (gridSize + 2)) * (0 + (gridSize + 2)) * 2];
+for (int i = 0; i < (int)gridSize + 2; i++)
 {
-for (int j = 0; j < (int)adu + 2; j++)
+for (int j = 0; j < (int)gridSize + 2; j++)
 {
-adz[j * 2 + i * ((0 + (adu + 2)) * 2)] = new GeometryUtil.Plane(adx[j + 1 + i * ((int)adu + 3)], adx[j + i * ((int)adu + 3)], adx[j + (i + 1) * ((int)adu + 3)]).Normal;
-adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)] = new GeometryUtil.Plane(adx[j + (i + 1) * ((int)adu + 3)], adx[j + 1 + (i + 1) * ((int)adu + 3)], adx[j + 1 + i * ((int)adu + 3)]).Normal;
+faceNormals[j * 2 + i * ((0 + (gridSize + 2)) * 2)] = new GeometryUtil.Plane(points[j + 1 + i * ((int)gridSize + 3)], points[j + i * ((int)gridSize + 3)], points[j + (i + 1) * ((int)gridSize + 3)]).Normal;
+faceNormals[j * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)] = new GeometryUtil.Plane(points[j + (i + 1) * ((int)gridSize + 3)], points[j + 1 + (i + 1) * ((int)gridSize + 3)], points[j + 1 + i * ((int)gridSize + 3)]).Normal;
 }
 }
 // Heights are flattened by a third and raised by 15 only after face normals are taken, so the
 // normals keep the steeper unscaled ripple.
-for (int n = 0; n < (int)adu + 3; n++)
+for (int n = 0; n < (int)gridSize + 3; n++)
 {
-for (int i = 0; i < (int)adu + 3; i++)
+for (int i = 0; i < (int)gridSize + 3; i++)
 {
-adx[i + n * ((int)adu + 3)].Z = adx[i + n * ((int)adu + 3)].Z / 3f + 15f;
+points[i + n * ((int)gridSize + 3)].Z = points[i + n * ((int)gridSize + 3)].Z / 3f + 15f;
 }
 }
 // Each vertex normal sums the six face normals around it and is then normalized; the grid is one
 // cell smaller per side than the face grid so every neighbour exists.
-Vector3[] aeh = new Vector3[(0 + (adu + 1)) * (0 + (adu + 1))];
-for (int i = 0; i < (int)adu + 1; i++)
+Vector3[] vertexNormals = new Vector3[(0 + (gridSize + 1)) * (0 + (gridSize + 1))];
+for (int i = 0; i < (int)gridSize + 1; i++)
 {
-for (int j = 0; j < (int)adu + 1; j++)
+for (int j = 0; j < (int)gridSize + 1; j++)
 {
-aeh[j + i * ((int)adu + 1)] += adz[j * 2 + 1 + i * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + i * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + 1 + i * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)] += adz[j * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)] += adz[j * 2 + 1 + (i + 1) * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)] += adz[(j + 1) * 2 + (i + 1) * ((0 + (adu + 2)) * 2)];
-aeh[j + i * ((int)adu + 1)].Normalize();
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + i * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + 1 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
+vertexNormals[j + i * ((int)gridSize + 1)].Normalize();
 // The normal is turned by 15 degrees about the Z axis, with an identity scale.
-Matrix4 aer = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), MathHelper.DegreesToRadians(15f)) * Matrix4.CreateScale(1f, 1f, 1f);
-aeh[j + i * ((int)adu + 1)] = Vector3.TransformVector(aeh[j + i * ((int)adu + 1)], aer);
+Matrix4 turn = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), MathHelper.DegreesToRadians(15f)) * Matrix4.CreateScale(1f, 1f, 1f);
+vertexNormals[j + i * ((int)gridSize + 1)] = Vector3.TransformVector(vertexNormals[j + i * ((int)gridSize + 1)], turn);
 }
 }
 // Only adu by adu cells are drawn, each as two triangles, leaving the outer border rows used
 // solely for normals.
-for (int n = 0; n < (int)adu; n++)
+for (int n = 0; n < (int)gridSize; n++)
 {
 GL.Begin(BeginMode.Triangles);
-for (int i = 0; i < (int)adu; i++)
+for (int i = 0; i < (int)gridSize; i++)
 {
-GL.Normal3(aeh[i + 1 + (n + 1) * ((int)adu + 1)]);
-GL.Vertex3(adx[i + 1 + (n + 1) * ((int)adu + 3)]);
-GL.Normal3(aeh[i + 1 + n * ((int)adu + 1)]);
-GL.Vertex3(adx[i + 1 + n * ((int)adu + 3)]);
-GL.Normal3(aeh[i + n * ((int)adu + 1)]);
-GL.Vertex3(adx[i + n * ((int)adu + 3)]);
-GL.Normal3(aeh[i + n * ((int)adu + 1)]);
-GL.Vertex3(adx[i + n * ((int)adu + 3)]);
-GL.Normal3(aeh[i + (n + 1) * ((int)adu + 1)]);
-GL.Vertex3(adx[i + (n + 1) * ((int)adu + 3)]);
-GL.Normal3(aeh[i + 1 + (n + 1) * ((int)adu + 1)]);
-GL.Vertex3(adx[i + 1 + (n + 1) * ((int)adu + 3)]);
+GL.Normal3(vertexNormals[i + 1 + (n + 1) * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + 1 + (n + 1) * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + 1 + n * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + 1 + n * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + n * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + n * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + n * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + n * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + (n + 1) * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + (n + 1) * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + 1 + (n + 1) * ((int)gridSize + 1)]);
+GL.Vertex3(points[i + 1 + (n + 1) * ((int)gridSize + 3)]);
 }
 GL.End();
 }
@@ -480,10 +480,10 @@ GL.MatrixMode(MatrixMode.Projection);
 GL.LoadIdentity();
 GL.MatrixMode(MatrixMode.Modelview);
 GL.LoadIdentity();
-if (AppContext.GetInstance().GetState().DeviceType == "blacksmithUnit" && Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
+if (AppContext.GetInstance().GetState().DeviceType == "blacksmithUnit" && Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
 {
 int mesX = 0;
-TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
+TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
 GL.Vertex2((float)(-148 + mesX) * AppContext.Map.bpd, 1f - (float)512 * AppContext.Map.bpe);
@@ -498,7 +498,7 @@ GL.End();
 else
 {
 int mesX = -10;
-TextureAtlas.BindTextureHandle(Display.oh().TextureIds[TextureAtlas.TextureSlot.Default], 0);
+TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Default], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
 GL.Vertex2((double)((-202 + mesX) * AppContext.Map.bpd), 0.91 - (float)512 * AppContext.Map.bpe);
@@ -558,30 +558,30 @@ GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
 GL.ClearColor(Color.Black);
 // These are the size of one pixel in normalized device coordinates, where the viewport spans two
 // units.
-float adg = 1f / (float)AppContext.Map.Bounds.Width * 2f;
-float adh = 1f / (float)AppContext.Map.Bounds.Height * 2f;
-Utl.TextBuilder adi = new Utl.TextBuilder("ff");
-adi.SetFontSize(24f);
-adi.SetColor(new Vector4(0.9f, 0.8f, 0f, 1f));
-adi.SetStyle(0);
-adi.SetAlignment(Utl.TextAlignment.Center);
-adi.SetScaleX(adg);
-adi.SetScaleY(adh);
-adi.Position = new Vector3(0f, 50f * adh, 0f);
-adi.SetColor(new Vector4(1f, 1f, 1f, 1f));
+float pixelWidth = 1f / (float)AppContext.Map.Bounds.Width * 2f;
+float pixelHeight = 1f / (float)AppContext.Map.Bounds.Height * 2f;
+Utl.TextBuilder text = new Utl.TextBuilder("ff");
+text.SetFontSize(24f);
+text.SetColor(new Vector4(0.9f, 0.8f, 0f, 1f));
+text.SetStyle(0);
+text.SetAlignment(Utl.TextAlignment.Center);
+text.SetScaleX(pixelWidth);
+text.SetScaleY(pixelHeight);
+text.Position = new Vector3(0f, 50f * pixelHeight, 0f);
+text.SetColor(new Vector4(1f, 1f, 1f, 1f));
 GL.Enable(EnableCap.Texture2D);
-Utl.DrawText(AppContext.GetInstance().Localization.Entries["ff"].GetText(), adi, D.Textures);
-adi.SetFontSize(16f);
-adi.Position = new Vector3(0f, 0f, 0f);
-Utl.DrawText(new string[] { string.Empty, "Now Loading..." }, adi, D.Textures);
+Utl.DrawText(AppContext.GetInstance().Localization.Entries["ff"].GetText(), text, D.Textures);
+text.SetFontSize(16f);
+text.Position = new Vector3(0f, 0f, 0f);
+Utl.DrawText(new string[] { string.Empty, "Now Loading..." }, text, D.Textures);
 GL.Disable(EnableCap.Texture2D);
 GL.Flush();
 }
-private void LogMessage(string adj)
+private void LogMessage(string message)
 {
 if (LoggingEnabled)
 {
-Logger.GetInstance().Write(Logger.LogLevel.Info, "info", adj, "ok", "closeMsg", 700);
+Logger.GetInstance().Write(Logger.LogLevel.Info, "info", message, "ok", "closeMsg", 700);
 }
 }
 

@@ -9,10 +9,10 @@ public sealed class SpriteSheetInfo
     public readonly int Rows;
     public readonly Size CellSize;
 
-    public SpriteSheetInfo(int small, int large, Size dim)
+    public SpriteSheetInfo(int columns, int rows, Size cellSize)
     {
-        Columns = small;
-        Rows = large;
-        CellSize = dim;
+        Columns = columns;
+        Rows = rows;
+        CellSize = cellSize;
     }
 }

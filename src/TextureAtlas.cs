@@ -70,7 +70,7 @@ public sealed partial class TextureAtlas
 
 	public void ApplyRenderState(int id, bool primary, bool secondary)
 	{
-		RenderState.apy(id, primary, secondary);
+		RenderState.LoadTexture(id, primary, secondary);
 	}
 
 	public void AddCharMapping(int code)
@@ -120,13 +120,13 @@ public sealed partial class TextureAtlas
 		// Zero-filled buffers that give each texture defined, fully transparent storage before
 		// sub-images are written: 512x512x4 = 1048576, 16x16x4 = 1024, 512x1024x4 = 4194304,
 		// 256x256x4 = 262144 bytes.
-		byte[] pixels2 = new byte[1048576];
-		byte[] pixels3 = new byte[1024];
-		byte[] pixels4 = new byte[4194304];
-		byte[] pixels5 = new byte[262144];
-		int value = 0;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		byte[] blank512 = new byte[1048576];
+		byte[] blank16 = new byte[1024];
+		byte[] blank512x1024 = new byte[4194304];
+		byte[] blank256 = new byte[262144];
+		int texture = 0;
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		// Rows of RGBA bytes are always a multiple of 4 bytes, so an alignment of 4 never pads
 		// rows of these odd widths such as 113 or 143.
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
@@ -134,7 +134,7 @@ public sealed partial class TextureAtlas
 		// mipmaps, so a single level is enough for the texture to be complete.
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels2);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		// Every ExtractRegion here assumes a 256-pixel-wide source; the destination rectangle must
 		// match the width and height passed to ExtractRegion or the upload reads past the buffer.
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 113, 0, 143, 184, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 113, 72, 143, 184, (TextureAtlas.SpriteTransform)0, false));
@@ -144,7 +144,7 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 283, 29, 5, 80, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 72, 5, 80, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 287, 50, 109, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 109, 59, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 109, 147, 72, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 0, 147, 72, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)0, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)0, texture);
 		array = null;
 		// The second atlas is built only in one application state. When either of its resources is
 		// missing, slot 1 still gets an entry of 0, the GL default texture, so lookups of slot 1
@@ -155,18 +155,18 @@ public sealed partial class TextureAtlas
 			pixels = ModelLoader2.ExpandPixelData(64311);
 			if (array != null && pixels != null)
 			{
-				GL.GenTextures(1, out value);
-				GL.BindTexture(TextureTarget.Texture2D, value);
+				GL.GenTextures(1, out texture);
+				GL.BindTexture(TextureTarget.Texture2D, texture);
 				GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-				GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels2);
+				GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 				// Whole 256x256 images are uploaded directly, without ExtractRegion, so each such
 				// resource must be exactly 256*256*4 bytes.
 				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 20, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 148, 84, (TextureAtlas.SpriteTransform)0, false));
 				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 148, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 84, 148, 84, (TextureAtlas.SpriteTransform)0, false));
-				this.TextureIds.Add((TextureAtlas.TextureSlot)1, value);
+				this.TextureIds.Add((TextureAtlas.TextureSlot)1, texture);
 			}
 			else
 			{
@@ -178,46 +178,46 @@ public sealed partial class TextureAtlas
 		array = ModelLoader2.ExpandPixelData(62101);
 		// The ExpandPixelData result is not checked here; a null array is passed on as-is to
 		// TexImage2D.
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)2, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)2, texture);
 		array = null;
 		array = ModelLoader2.ExpandPixelData(64300);
 		pixels = ModelLoader2.ExpandPixelData(64301);
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels2);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 95, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 95, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 0, 161, 45, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 161, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 45, 161, 45, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 322, 256, 29, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 90, 29, 45, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)7, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)7, texture);
 		array = null;
 		pixels = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		// Blank 16x16 texture for slot 8; LoadIconBitmap later fills it from disk.
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 16, 16, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels3);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)8, value);
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 16, 16, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank16);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)8, texture);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
@@ -225,16 +225,16 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		// Blank 256x256 texture for slot 9; LoadIconBitmap later paints it as a 16x16 grid of
 		// swatches.
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels5);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)9, value);
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank256);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)9, texture);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels4);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ModelLoader2.ExpandPixelData(62005);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		pixels = ModelLoader2.ExpandPixelData(62006);
@@ -255,15 +255,15 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 0, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 128, 128, (TextureAtlas.SpriteTransform)0, false));
 		array = ModelLoader2.ExpandPixelData(59932);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 128, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 128, 128, 128, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)6, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)6, texture);
 		array = null;
 		pixels = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels4);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ModelLoader2.ExpandPixelData(62006);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 146, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
@@ -279,14 +279,14 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, (TextureAtlas.SpriteTransform)0, false));
 		array = ModelLoader2.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)3, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)3, texture);
 		array = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels4);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ModelLoader2.ExpandPixelData(62010);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ModelLoader2.ExpandPixelData(62011);
@@ -300,14 +300,14 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ModelLoader2.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)4, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)4, texture);
 		array = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels4);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ModelLoader2.ExpandPixelData(62500);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ModelLoader2.ExpandPixelData(62501);
@@ -317,14 +317,14 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 71, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 71, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 168, 109, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 71, 168, 109, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)5, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)5, texture);
 		array = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels4);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ModelLoader2.ExpandPixelData(62020);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 59, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 197, 44, 59, (TextureAtlas.SpriteTransform)0, false));
@@ -349,17 +349,17 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 213, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 290, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 367, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)11, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)11, texture);
 		array = null;
 		pixels = null;
-		GL.GenTextures(1, out value);
-		GL.BindTexture(TextureTarget.Texture2D, value);
+		GL.GenTextures(1, out texture);
+		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
-		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels2);
+		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		array = ModelLoader2.ExpandPixelData(62000);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ModelLoader2.ExpandPixelData(62001);
@@ -372,7 +372,7 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 458, 328, 18, 30, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 133, 18, 30, (TextureAtlas.SpriteTransform)0, false));
 		array = ModelLoader2.ExpandPixelData(61499);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 498, 498, 14, 14, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 14, 14, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)10, value);
+		this.TextureIds.Add((TextureAtlas.TextureSlot)10, texture);
 		array = null;
 		pixels = null;
 	}
@@ -396,7 +396,7 @@ public sealed partial class TextureAtlas
 		}
 		System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
 		System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-		GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[(TextureAtlas.TextureSlot)8]);
+		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[(TextureAtlas.TextureSlot)8]);
 		// Scan0 is uploaded as 16 rows of 64 bytes in BGRA order; locking as 32-bit ARGB converts
 		// any file format to that layout.
 		GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, 16, 16, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bitmapData.Scan0);
@@ -406,7 +406,7 @@ public sealed partial class TextureAtlas
 		System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, array, 0, 1024);
 		bitmap.UnlockBits(bitmapData);
 		bitmap.Dispose();
-		GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[(TextureAtlas.TextureSlot)9]);
+		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[(TextureAtlas.TextureSlot)9]);
 		for (int i = 0; i < 256; i++)
 		{
 			byte[] pixels = new byte[324];
@@ -430,7 +430,7 @@ public sealed partial class TextureAtlas
 	{
 		// Selects slot 10 ahead of the upload, which goes to whatever texture is then bound to
 		// Texture2D.
-		RenderState.apy((TextureAtlas.TextureSlot)10);
+		RenderState.BindTexture((TextureAtlas.TextureSlot)10);
 		int resourceId = 0;
 		switch (AppContext.GetInstance().GetHost().Tool)
 		{
@@ -554,7 +554,7 @@ public sealed partial class TextureAtlas
 	{
 		// Output is always tightly packed RGBA, width*height*4 bytes. For a transform value other
 		// than 0, 2 or 3 the buffer is returned all zero, and a transform of 3 ignores safeMode.
-		byte[] array2 = new byte[width * height * 4];
+		byte[] region = new byte[width * height * 4];
 		if ((int)texType == 0)
 		{
 			if (safeMode)
@@ -567,7 +567,7 @@ public sealed partial class TextureAtlas
 						// bytes 0 and 2 of each 4-byte pixel, so the red and blue channels trade
 						// places while green and alpha stay put. Example: destination byte 0 reads
 						// source byte 2, destination byte 2 reads source byte 0.
-						array2[j + i * width * 4] = array[x * 4 + j + TextureAtlas.SwapOffsets[j % 4] + (y + i) * widthInPixel * 4];
+						region[j + i * width * 4] = array[x * 4 + j + TextureAtlas.SwapOffsets[j % 4] + (y + i) * widthInPixel * 4];
 					}
 				}
 			}
@@ -577,7 +577,7 @@ public sealed partial class TextureAtlas
 				{
 					for (int l = 0; l < width * 4; l++)
 					{
-						array2[l + k * width * 4] = array[x * 4 + l + (y + k) * widthInPixel * 4];
+						region[l + k * width * 4] = array[x * 4 + l + (y + k) * widthInPixel * 4];
 					}
 				}
 			}
@@ -591,7 +591,7 @@ public sealed partial class TextureAtlas
 					// Horizontal mirror: destination pixel n/4 reads source pixel width-1-n/4 of
 					// the same row, keeping the channel order (n%4). Example with width 256:
 					// destination pixel 0 reads source pixel 255.
-					array2[n + m * width * 4] = array[x * 4 + ((width - n / 4 - 1) * 4 + n % 4) + (y + m) * widthInPixel * 4];
+					region[n + m * width * 4] = array[x * 4 + ((width - n / 4 - 1) * 4 + n % 4) + (y + m) * widthInPixel * 4];
 				}
 			}
 		}
@@ -606,7 +606,7 @@ public sealed partial class TextureAtlas
 						// Vertical flip with red/blue swap: destination row r reads source row
 						// height-1-r, so the first output row comes from the last row of the
 						// region.
-						array2[col + row * width * 4] = array[x * 4 + col + TextureAtlas.SwapOffsets[col % 4] + (y + (height - row - 1)) * widthInPixel * 4];
+						region[col + row * width * 4] = array[x * 4 + col + TextureAtlas.SwapOffsets[col % 4] + (y + (height - row - 1)) * widthInPixel * 4];
 					}
 				}
 			}
@@ -618,12 +618,12 @@ public sealed partial class TextureAtlas
 					{
 						// Vertical flip without channel swap; the source row index runs from
 						// y+height-1 down to y.
-						array2[colIndex + rowIndex * width * 4] = array[x * 4 + colIndex + (y + (height - rowIndex - 1)) * widthInPixel * 4];
+						region[colIndex + rowIndex * width * 4] = array[x * 4 + colIndex + (y + (height - rowIndex - 1)) * widthInPixel * 4];
 					}
 				}
 			}
 		}
-		return array2;
+		return region;
 	}
 
 	public struct GlyphMetrics
@@ -642,12 +642,12 @@ public sealed partial class TextureAtlas
 		/// Padding is always 0.125 for every glyph; only the other four fields come from the
 		/// caller.
 		/// </summary>
-		public GlyphMetrics(int spriteId, int yOffset, float valuePerPixel, float startSec)
+		public GlyphMetrics(int spriteId, int yOffset, float tint, float scale)
 		{
 			this.Code = spriteId;
 			this.Offset = yOffset;
-			this.Tint = valuePerPixel;
-			this.Scale = startSec;
+			this.Tint = tint;
+			this.Scale = scale;
 			this.Padding = 0.125f;
 		}
 	}

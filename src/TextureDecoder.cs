@@ -9,11 +9,11 @@ public sealed class TextureDecoder
     /// </summary>
     public static unsafe byte[] DecodeTextureAtlas()
     {
-        byte[] array = null;
+        byte[] fileData = null;
         try
         {
             ResourcePathResolver.ResolveSuffixedPath(StringDecoder.LookupString(-1118832803), ResourcePathResolver.PathKind.射撃武器用見えない関節状態SOT, out string path);
-            array = File.ReadAllBytes(path);
+            fileData = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
         {
@@ -22,27 +22,27 @@ public sealed class TextureDecoder
         }
         
         // Incorrect File Length
-        if (array.Length < 131090)
+        if (fileData.Length < 131090)
         {
             return null;
         }
-        int num = 256;
-        int num2 = 256;
-        byte[] array2 = new byte[num * 4 * num2];
-        fixed (byte* ptr = &array2[0])
+        int width = 256;
+        int height = 256;
+        byte[] pixels = new byte[width * 4 * height];
+        fixed (byte* ptr = &pixels[0])
         {
-            byte* ptr2 = ptr;
+            byte* next = ptr;
             // Each 2-byte pixel expands each nibble to the top of its own byte, so channel values
             // range from 0 to 240.
             for (int i = 18; i < 131090; i += 2)
             {
-                *(ptr2++) = (byte)((array[i + 1] & 15) << 4);
-                *(ptr2++) = (byte)(array[i] & 240);
-                *(ptr2++) = (byte)((array[i] & 15) << 4);
-                *(ptr2++) = (byte)(array[i + 1] & 240);
+                *(next++) = (byte)((fileData[i + 1] & 15) << 4);
+                *(next++) = (byte)(fileData[i] & 240);
+                *(next++) = (byte)((fileData[i] & 15) << 4);
+                *(next++) = (byte)(fileData[i + 1] & 240);
             }
         }
-        return array2;
+        return pixels;
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ public sealed class TextureDecoder
     /// EntryEditorForm.LoadSprite's Format32bppArgb bitmap (blue, green, red, alpha), or in GL's
     /// RGBA order when rgba is set.
     /// </summary>
-    public static unsafe byte[] DecodePixels(byte[] dilB, int result, bool rgba)
+    public static unsafe byte[] DecodePixels(byte[] data, int resourceId, bool rgba)
     {
         byte[] pixelBuffer = new byte[262144];
         fixed (byte* Ptr = &pixelBuffer[0])
@@ -62,31 +62,31 @@ public sealed class TextureDecoder
             for (int i = 0x12; i < 0x20012; i += 2)
             {
                 char r, g, b, a;
-                if (result >= 60000)
+                if (resourceId >= 60000)
                 {
                     b = g = r = a = (char)0;
-                    r = (char)(dilB[i + 1] & 0xF0);
+                    r = (char)(data[i + 1] & 0xF0);
                     // Each 4-bit nibble is scaled by 16, so 0xF becomes 0xF0.
-                    g = (char)((dilB[i + 1] & 0xF) * 0x10);
-                    b = (char)(dilB[i + 0] & 0xF0);
-                    a = (char)((dilB[i + 0] & 0xF) * 0x10);
+                    g = (char)((data[i + 1] & 0xF) * 0x10);
+                    b = (char)(data[i + 0] & 0xF0);
+                    a = (char)((data[i + 0] & 0xF) * 0x10);
                 }
                 else
                 {
-                    int i1 = (dilB[i + 0] & 0x80) >> 7;
-                    int j1 = (dilB[i + 0] & 0x40) >> 6;
-                    int k1 = (dilB[i + 0] & 0x20) >> 5;
-                    int l1 = dilB[i + 0] & 0x01;
-                    int i2 = (dilB[i + 1] & 0x80) >> 7;
-                    int k2 = (dilB[i + 1] & 0x02) >> 1;
-                    int l2 = dilB[i + 1] & 0x01;
+                    int i1 = (data[i + 0] & 0x80) >> 7;
+                    int j1 = (data[i + 0] & 0x40) >> 6;
+                    int k1 = (data[i + 0] & 0x20) >> 5;
+                    int l1 = data[i + 0] & 0x01;
+                    int i2 = (data[i + 1] & 0x80) >> 7;
+                    int k2 = (data[i + 1] & 0x02) >> 1;
+                    int l2 = data[i + 1] & 0x01;
                     b = (char)((k2 << 7) + (l2 << 6) + (i1 << 5) + (j1 << 4));
-                    a = (char)((dilB[i + 0] & 0x1E) << 3);
-                    g = (char)((dilB[i + 1] & (0x7C + (k1 << 1) + l1)) << 1);
+                    a = (char)((data[i + 0] & 0x1E) << 3);
+                    g = (char)((data[i + 1] & (0x7C + (k1 << 1) + l1)) << 1);
                     // Red stays at 0xFF unless the top bit of the second byte is clear.
                     r = (char)0xFF;
                     if (i2 == 0)
-                        r = (char)((dilB[i + 1] & (0x7C + k1 + (l1 << 1))) << 1);
+                        r = (char)((data[i + 1] & (0x7C + k1 + (l1 << 1))) << 1);
                 }
                 // In LoadSprite's bitmap a is the blue byte, b green, g red and r alpha; GL's RGBA
                 // order swaps the first and third byte.

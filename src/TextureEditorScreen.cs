@@ -80,10 +80,10 @@ public sealed class TextureEditorScreen : DialogScreen
             // 16×16 upload.
             byte[] iPalette16 = new byte[262144];
 
-            GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
+            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
             GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 16, 16, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
 
-            GL.BindTexture(TextureTarget.Texture2D, Display.oh().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
+            GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
             GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, OpenTK.Graphics.OpenGL.PixelInternalFormat.Rgba, 256, 256, 0, OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, iPalette16);
         }
 

@@ -15,16 +15,16 @@ public sealed class TextureRegion
     /// <summary>
     /// A sprite sheet is required; the other values are stored without checks.
     /// </summary>
-    public TextureRegion(int id, string filename, SpriteSheetInfo attrib, int light, int somber, int twas, int sunshineHour, int dayTime)
+    public TextureRegion(int id, string filename, SpriteSheetInfo sheet, int originX, int originY, int frames, int delay, int flags)
     {
-        if (attrib == null) throw new ArgumentNullException();
-        Size = attrib;
+        if (sheet == null) throw new ArgumentNullException();
+        Size = sheet;
         Id = id;
         Name = filename;
-        OriginX = light;
-        OriginY = somber;
-        Frames = twas;
-        Delay = sunshineHour;
-        Flags = dayTime;
+        OriginX = originX;
+        OriginY = originY;
+        Frames = frames;
+        Delay = delay;
+        Flags = flags;
     }
 }

@@ -52,17 +52,17 @@ public sealed partial class TileLoader
 		// Registered before the first request is queued so the viewer is told when the initial
 		// block finishes.
 		this.AddCompletedCallback(new TileLoader.TileCallback(this.viewer.OnLoadStep));
-		RenderState.apy(new RenderState.RenderCommand(RenderState.RenderCommand.CommandKind.Preload, new int[]
+		RenderState.Submit(new RenderState.RenderCommand(RenderState.RenderCommand.CommandKind.Preload, new int[]
 		{
 			60000,
-			Display.oh().Glyphs[1].Code,
-			Display.oh().Glyphs[2].Code,
-			Display.oh().Glyphs[3].Code,
-			Display.oh().Glyphs[4].Code,
-			Display.oh().Glyphs[5].Code,
-			Display.oh().Glyphs[6].Code,
-			Display.oh().Glyphs[7].Code,
-			Display.oh().Glyphs[8].Code
+			Display.GetTextureAtlas().Glyphs[1].Code,
+			Display.GetTextureAtlas().Glyphs[2].Code,
+			Display.GetTextureAtlas().Glyphs[3].Code,
+			Display.GetTextureAtlas().Glyphs[4].Code,
+			Display.GetTextureAtlas().Glyphs[5].Code,
+			Display.GetTextureAtlas().Glyphs[6].Code,
+			Display.GetTextureAtlas().Glyphs[7].Code,
+			Display.GetTextureAtlas().Glyphs[8].Code
 		}, true, false));
 		this.EnqueueRequest(request);
 	}

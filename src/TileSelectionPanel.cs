@@ -79,9 +79,9 @@ public sealed class TileSelectionPanel : DialogScreen
         }
 
         // Icon atlas
-        Display.oh().ApplyRenderState(60500, true, true);
-        Display.oh().ApplyRenderState(60501, true, true);
-        Display.oh().ApplyRenderState(60502, true, true);
+        Display.GetTextureAtlas().ApplyRenderState(60500, true, true);
+        Display.GetTextureAtlas().ApplyRenderState(60501, true, true);
+        Display.GetTextureAtlas().ApplyRenderState(60502, true, true);
     }
 
     /// <summary>

@@ -10,10 +10,10 @@ public sealed class ViewProjectionSet
 	private readonly ViewState primaryState;
 	private readonly ViewState secondaryState;
 
-	public ViewProjectionSet(ViewState user, ViewState mon)
+	public ViewProjectionSet(ViewState primary, ViewState secondary)
 	{
-		primaryState = user;
-		secondaryState = mon;
+		primaryState = primary;
+		secondaryState = secondary;
 	}
 
 	public Matrix4 GetTransform()
@@ -21,10 +21,10 @@ public sealed class ViewProjectionSet
 		return GetTransform(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
-	public Matrix4 GetTransform(ItemVariant ht)
+	public Matrix4 GetTransform(ItemVariant variant)
 	{
         // Any variant other than Primary returns the secondary state.
-        return ht == ItemVariant.Primary ? primaryState.Transform : secondaryState.Transform;
+        return variant == ItemVariant.Primary ? primaryState.Transform : secondaryState.Transform;
 	}
 
 	public int GetVertexCount()
@@ -32,9 +32,9 @@ public sealed class ViewProjectionSet
 		return GetVertexCount(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
-	public int GetVertexCount(ItemVariant ht)
+	public int GetVertexCount(ItemVariant variant)
 	{
-		return ht == ItemVariant.Primary ? primaryState.VertexCount : secondaryState.VertexCount;
+		return variant == ItemVariant.Primary ? primaryState.VertexCount : secondaryState.VertexCount;
 	}
 
 	public Vector3[] GetVertices()
@@ -42,9 +42,9 @@ public sealed class ViewProjectionSet
 		return GetVertices(AppContext.GetInstance().GetSession().GetVariant());
 	}
 
-	public Vector3[] GetVertices(ItemVariant ht)
+	public Vector3[] GetVertices(ItemVariant variant)
 	{
-		return ht == ItemVariant.Primary ? primaryState.Vertices : secondaryState.Vertices;
+		return variant == ItemVariant.Primary ? primaryState.Vertices : secondaryState.Vertices;
 	}
 
 	public sealed class ViewState
@@ -56,16 +56,16 @@ public sealed class ViewProjectionSet
         /// <summary>
         /// Vertices stays null with this constructor; callers of GetVertices must allow for that.
         /// </summary>
-        public ViewState(int vh, Vector3 trans, Vector3 rot)
+        public ViewState(int vertexCount, Vector3 trans, Vector3 rot)
 		{
-			VertexCount = vh;
+			VertexCount = vertexCount;
 			// Rotation is applied in Y, X, Z order before the translation is baked in.
 			GeometryUtil.BuildTransform(GeometryUtil.RotationOrder.YXZ, ref rot, ref trans, out Transform);
 		}
 
-		public ViewState(int vh, Vector3 trans, Vector3 rot, Vector3 a, Vector3 b)
+		public ViewState(int vertexCount, Vector3 trans, Vector3 rot, Vector3 a, Vector3 b)
 		{
-			VertexCount = vh;
+			VertexCount = vertexCount;
 			GeometryUtil.BuildTransform(GeometryUtil.RotationOrder.YXZ, ref rot, ref trans, out Transform);
             Vertices = new Vector3[] {a, b};
 		}

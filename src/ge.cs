@@ -289,7 +289,7 @@ internal static class ResourceCache
         object syncRoot = ((System.Collections.ICollection)PageIndex).SyncRoot;
         System.Threading.Monitor.Enter(syncRoot);
         try {
-            RenderState.apy(new RenderState.RenderCommand(RenderState.RenderCommand.CommandKind.agg, new int[]{id}, first, second));
+            RenderState.Submit(new RenderState.RenderCommand(RenderState.RenderCommand.CommandKind.Queued, new int[]{id}, first, second));
         } finally {
             System.Threading.Monitor.Exit(syncRoot);
         }
@@ -580,7 +580,7 @@ public sealed partial class ButtonControl : UiElement
     {
         if (!regions[(int)layer].ContainsKey(buttonState))
         {
-            RenderState.apy(textureId, true, false);
+            RenderState.LoadTexture(textureId, true, false);
             this.regions[(int)layer].Add(buttonState, new StateRegion(textureId, area, width, height));
         }
     }
@@ -694,15 +694,15 @@ public sealed partial class ButtonControl : UiElement
             ButtonControl.ButtonState key = regions[activeLayer].ContainsKey(this.state) ? this.state : ButtonControl.ButtonState.Default;
             switch (regions[activeLayer][key].Source) {
                 case StateRegion.RegionSource.Texture: {
-                    RenderState.apy(regions[activeLayer][key].TextureId, false);
+                    RenderState.BindTexture(regions[activeLayer][key].TextureId, false);
                     break;
                 }
                 case StateRegion.RegionSource.Slot: {
-                    RenderState.apy(regions[activeLayer][key].Animation);
+                    RenderState.BindTexture(regions[activeLayer][key].Animation);
                     break;
                 }
                 case StateRegion.RegionSource.Glyph: {
-                    RenderState.aqa(regions[activeLayer][key].TextureId);
+                    RenderState.BindGlTexture(regions[activeLayer][key].TextureId);
                     break;
                 }
             }

@@ -4,7 +4,7 @@ using OpenTK;
 /// One particle of an effect actor (an element of ActorBase.Segments): its age in ticks, the
 /// texture frame it shows, where it is and how it moves.
 /// </summary>
-public sealed class hp
+public sealed class EffectParticle
 {
     public int Age;
 

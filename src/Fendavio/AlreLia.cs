@@ -549,8 +549,8 @@ namespace Fendavio
 
 		public void ResetCaches()
 		{
-			Display.oh().Release();
-			Display.ckm().ok.ccn();
+			Display.GetTextureAtlas().Release();
+			Display.GetInstance().ObjectRegistry.ccn();
 			((ViewportScreen)AppContext.Panels[PanelId.Splash]).IsEnabled();
 		}
 
@@ -916,7 +916,7 @@ namespace Fendavio
 		{
 			AppContext.Map.bpq(GlView.Width, GlView.Height);
 
-			Display.Trig.cce();
+			Display.Trig.RefreshScale();
 			int width = GlView.Width;
 			int height = GlView.Height;
 
@@ -943,7 +943,7 @@ namespace Fendavio
 		{
 			AppContext.Map.bpq(width, height);
 
-			Display.Trig.cce();
+			Display.Trig.RefreshScale();
 
 			foreach (KeyValuePair<PanelId, DialogScreen> kvp in AppContext.Panels)
 			{
@@ -1923,7 +1923,7 @@ namespace Fendavio
 
 		private void RefreshCursor()
 		{
-			Display.oh().LoadCursorTexture();
+			Display.GetTextureAtlas().LoadCursorTexture();
 		}
 
 		private void GlView_DoubleClick(object sender, EventArgs e)

@@ -304,7 +304,7 @@ namespace Fendavio
 			float u = info.Width / info.TextureWidth, v = info.Height / info.TextureHeight;
 			bool textureWasOff;
 			int mode = BeginTextDraw(new Vector4(1f, 1f, 1f, builder.GetColor().W), out textureWasOff);
-			RenderState.aqa(info.TextureId);
+			RenderState.BindGlTexture(info.TextureId);
 			GL.Begin(PrimitiveType.Quads);
 			GL.TexCoord2(0f, 0f);
 			GL.Vertex2(left, top);

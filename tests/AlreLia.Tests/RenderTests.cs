@@ -138,7 +138,7 @@ namespace AlreLia.Tests
                 // A 900-high view is 1.5 base (600-high) pixels to the pixel; AlreLia.ResizeViewport
                 // has the map take the size, then refills the tables.
                 AppContext.Map.Scale = 1.5f;
-                Display.Trig.cce();
+                Display.Trig.RefreshScale();
                 Assert.Equal(72f, Display.Trig.Weights[48], 3);
                 Assert.Equal(72, Display.Trig.Buckets[48]);
                 Assert.Equal(1, Display.Trig.Buckets[1]);
@@ -146,7 +146,7 @@ namespace AlreLia.Tests
             finally
             {
                 AppContext.Map.Scale = savedScale;
-                Display.Trig.cce();
+                Display.Trig.RefreshScale();
             }
             Assert.Equal(-1f, Display.Trig.Sin(-90), 4);
             Assert.Equal(0.5f, Display.Trig.Cos(420), 4);
@@ -168,7 +168,7 @@ namespace AlreLia.Tests
             AssertVector(new Vector3(96f, 0f, 52f), volume.Corners[0]);
             AssertVector(new Vector3(104f, 8f, 48f), volume.Corners[6]);
 
-            volume.amg(0.5f);
+            volume.SetScale(0.5f);
             AssertVector(new Vector3(98f, 0f, 51f), volume.Corners[0]);
         }
 
