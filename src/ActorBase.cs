@@ -85,7 +85,7 @@ public partial class ActorBase {
         EndPosition = averageMinTargetPosition;
         StartOffset = averageMaxOriginPosition;
         EndOffset = averageTargetPosition;
-        SetStepCount(Spell.Seed);
+        SetStepCount(Spell.StepCount);
         this.Transform = OpenTK.Matrix4.Identity;
     }
 

@@ -10,7 +10,7 @@ internal sealed class AnimationLoader
     /// </summary>
     internal static Animation LoadAnimation(int id)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.モーションMTN, out string path))
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Animation, out string path))
         {
             Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118833398), string.Format(StringDecoder.LookupString(-1118833381), id.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118833196), 27);
             return null;
@@ -25,65 +25,65 @@ internal sealed class AnimationLoader
 
         Animation animation = new Animation(id);
         // Frame count
-        int num = (array[1] << 8) + array[0];
+        int frameCount = (array[1] << 8) + array[0];
         // Bone count
-        int num2 = (array[3] << 8) + array[2];
+        int boneCount = (array[3] << 8) + array[2];
         // Header: 4 bytes, then per bone 4 bytes of child counts and a 2-byte child list region,
         // then 4-byte rotation offsets; root positions follow at num3.
-        int i = num2 * 6 + 4;
-        int num3 = i + (num2 * 4);
-        int[] array2 = new int[num2];
-        int[] array3 = new int[num2 + 1];
-        animation.BoneRotations = new Quaternion[num2, num];
+        int rotationBase = boneCount * 6 + 4;
+        int rootOffset = rotationBase + (boneCount * 4);
+        int[] childCounts = new int[boneCount];
+        int[] rotationOffsets = new int[boneCount + 1];
+        animation.BoneRotations = new Quaternion[boneCount, frameCount];
 
         try
         {
             int j = 4;
-            for (int k = 0; k < num2; k++)
+            for (int k = 0; k < boneCount; k++)
             {
-                array2[k] = array[j] + (array[j + 1] << 8);
+                childCounts[k] = array[j] + (array[j + 1] << 8);
                 j += 4;
             }
 
             // Bone 0 is always the root; children are attached by index, so a parent must be added
             // before its children.
-            Animation.AnimationBone rootBone = new Animation.AnimationBone(0, num);
+            Animation.AnimationBone rootBone = new Animation.AnimationBone(0, frameCount);
             animation.Bones.Add(0, rootBone);
             j += 2;
-            if (num2 > 1)
+            if (boneCount > 1)
             {
-                for (int k = 0; k < array2.Length; k++)
+                for (int k = 0; k < childCounts.Length; k++)
                 {
-                    if (array2[k] != 0)
+                    if (childCounts[k] != 0)
                     {
-                        for (int l = 0; l < array2[k]; l++)
+                        for (int l = 0; l < childCounts[k]; l++)
                         {
                             // Bone being affected
-                            int num4 = array[j + (l * 2)] + (array[j + (l * 2) + 1] << 8);
-                            Animation.AnimationBone bone = new Animation.AnimationBone(num4, num);
+                            int childIndex = array[j + (l * 2)] + (array[j + (l * 2) + 1] << 8);
+                            Animation.AnimationBone bone = new Animation.AnimationBone(childIndex, frameCount);
                             bone.Parent = animation.Bones[k];
-                            animation.Bones.Add(num4, bone);
+                            animation.Bones.Add(childIndex, bone);
                         }
-                        j += array2[k] * 2;
+                        j += childCounts[k] * 2;
                     }
                 }
             }
 
             // Making sense of the frame positions for each bone
-            j = num2 * 6 + 4;
-            for (int i2 = 0; i2 < num2; i2++)
+            j = boneCount * 6 + 4;
+            for (int i2 = 0; i2 < boneCount; i2++)
             {
                 // Rotation-block offsets are 24-bit values relative to i; the extra entry marks
                 // the file end as the last block's limit.
-                array3[i2] = i + array[j++] + (array[j++] << 8) + (array[j++] << 16);
+                rotationOffsets[i2] = rotationBase + array[j++] + (array[j++] << 8) + (array[j++] << 16);
                 j++;
             }
-            array3[num2] = array.Length;
+            rotationOffsets[boneCount] = array.Length;
 
             // Loads every vertex reference for this animation
-            animation.RootPositions = new float[num, 3];
-            j = num3;
-            for (int i3 = 0; i3 < num; i3++)
+            animation.RootPositions = new float[frameCount, 3];
+            j = rootOffset;
+            for (int i3 = 0; i3 < frameCount; i3++)
             {
                 for (int m = 0; m < 3; m++)
                 {
@@ -92,9 +92,9 @@ internal sealed class AnimationLoader
                 
                 // The 13th byte of a root record is a repeat count that fills following frames
                 // with the same position; counts overrunning the frame count throw.
-                int num5 = array[j + 12];
+                int repeatCount = array[j + 12];
                 // If the frame has multiple frame uses of data, repeat the same vertex over and over in the array
-                while (num5-- > 1)
+                while (repeatCount-- > 1)
                 {
                     for (int m = 0; m < 3; m++)
                     {
@@ -106,29 +106,29 @@ internal sealed class AnimationLoader
             }
 
             // Bone movement throughout frames
-            for (int i4 = 0; i4 < num2; i4++)
+            for (int i4 = 0; i4 < boneCount; i4++)
             {
-                int num6 = 0;
-                while (j < array3[i4 + 1])
+                int frame = 0;
+                while (j < rotationOffsets[i4 + 1])
                 {
-                    float[] array4 = new float[4];
+                    float[] components = new float[4];
                     for (int num7 = 0; num7 < 4; num7++)
                     {
-                        array4[num7] = System.BitConverter.ToSingle(array, j + (num7 * 4));
+                        components[num7] = System.BitConverter.ToSingle(array, j + (num7 * 4));
                     }
                     // X, Y and Z are negated to flip handedness; W is kept.
-                    animation.BoneRotations[i4, num6] = new Quaternion(-array4[0], -array4[1], -array4[2], array4[3]);
-                    int num8 = 1;
-                    int num9 = num6;
+                    animation.BoneRotations[i4, frame] = new Quaternion(-components[0], -components[1], -components[2], components[3]);
+                    int repeat = 1;
+                    int sourceFrame = frame;
                     // The 17th byte repeats the rotation over that many frames, so records can be
                     // fewer than frames.
-                    while (num8 < array[j + 16])
+                    while (repeat < array[j + 16])
                     {
-                        animation.BoneRotations[i4, ++num6] = animation.BoneRotations[i4, num9];
-                        num8++;
+                        animation.BoneRotations[i4, ++frame] = animation.BoneRotations[i4, sourceFrame];
+                        repeat++;
                     }
                     j += 17;
-                    num6++;
+                    frame++;
                 }
             }
         }

@@ -39,7 +39,7 @@ public sealed partial class AppContext
             {
                 return true;
             }
-            return this.ChunkLoaded[FlagIndex(x, z)];
+            return this.CollisionFlags[FlagIndex(x, z)];
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ public sealed partial class AppContext
         public static int[] FindPath(int[] target, float heading, int range)
         {
             int direction = ((int)Math.Round(heading / 22.5f) % 16 + 16) % 16;
-            float[] step = ChunkManager.tables[direction];
+            float[] step = ChunkManager.directionSteps[direction];
             ChunkManager chunks = AppContext.Map.Chunks;
             for (int distance = range; distance > 0; distance--)
             {
@@ -99,7 +99,7 @@ public sealed partial class AppContext
         /// Step of one cell along compass direction index (16 directions of 22.5 degrees, 0 along
         /// +z, 4 along +x), as x and z.
         /// </summary>
-        private static void bnk(ref float[] table, int index)
+        private static void FillDirectionStep(ref float[] table, int index)
         {
             double angle = index * 22.5 * Math.PI / 180.0;
             table = new float[] { (float)Math.Sin(angle), (float)Math.Cos(angle) };
@@ -108,10 +108,10 @@ public sealed partial class AppContext
         /// <summary>
         /// A warp to another area: the collision flags of its zone are loaded.
         /// </summary>
-        private void bnk(int areaId)
+        private void LoadCollisionFlags(int areaId)
         {
             bool[] flags = CollisionFlagLoader.LoadCollisionFlags(areaId / 10000);
-            Array.Copy(flags, this.ChunkLoaded, this.ChunkLoaded.Length);
+            Array.Copy(flags, this.CollisionFlags, this.CollisionFlags.Length);
         }
     }
 }

@@ -12,16 +12,16 @@ public sealed partial class AppContext
         /// Two flags per chunk slot, 4,194,304 entries each; the index from the map callback must
         /// stay within that range.
         /// </summary>
-        public bool[]                                                   ChunkLoaded = new bool[4194304],
+        public bool[]                                                   CollisionFlags = new bool[4194304],
                                                                         ChunkDirty  = new bool[4194304];
         public AppContext.WorldMap                                      World;
-        private static float[][]                                        tables;
+        private static float[][]                                        directionSteps;
 
         public ChunkManager(AppContext.WorldMap map)
         {
             // Registers with the map before World is set, so the callback must not read World
             // while it is being registered.
-            map.bps(new WorldMap.IndexCallback(this.bnk));
+            map.AddWarpHandler(new WorldMap.IndexCallback(this.LoadCollisionFlags));
             this.World = map;
         }
 
@@ -31,11 +31,11 @@ public sealed partial class AppContext
         /// </summary>
         static ChunkManager()
         {
-            ChunkManager.tables = new float[16][];
+            ChunkManager.directionSteps = new float[16][];
 
             for (int i = 0; i < 16; i++)
             {
-                ChunkManager.bnk(ref ChunkManager.tables[ i ], i);
+                ChunkManager.FillDirectionStep(ref ChunkManager.directionSteps[ i ], i);
             }
         }
 

@@ -31,13 +31,13 @@ public sealed partial class AppContext
         /// <summary>
         /// Width over height of the view.
         /// </summary>
-        public float box = 1f;
+        public float AspectRatio = 1f;
 
         /// <summary>
         /// Size of one base (600-high) pixel in normalised device units across and up the view.
         /// </summary>
-        public float bpd,
-                     bpe;
+        public float BasePixelSizeX,
+                     BasePixelSizeY;
 
         /// <summary>
         /// Area id of a zone and sector: zone * 10000 + sector column * 100 + sector row, the id
@@ -64,7 +64,7 @@ public sealed partial class AppContext
         /// <summary>
         /// Column and row of the sector the position lies in, 0 to 15 each.
         /// </summary>
-        public int[] cpa()
+        public int[] GetSector()
         {
             return new int[] { (int)(this.Position.X / SectorSize), (int)(this.Position.Z / SectorSize) };
         }
@@ -81,7 +81,7 @@ public sealed partial class AppContext
         /// Moves the position to (x, z) in the current zone. Entering another sector raises the
         /// primary callback with the new area id.
         /// </summary>
-        public void bpq(float x, float z)
+        public void SetPosition(float x, float z)
         {
             this.Position.X = x;
             this.Position.Z = z;
@@ -103,7 +103,7 @@ public sealed partial class AppContext
         /// <summary>
         /// Warps to the centre of the sector with the given area id.
         /// </summary>
-        public void bpq(int areaId)
+        public void WarpToArea(int areaId)
         {
             this.WarpTo(areaId / 10000, (areaId % 10000 / 100) * SectorSize + SectorSize / 2, (areaId % 100) * SectorSize + SectorSize / 2, true);
         }
@@ -142,7 +142,7 @@ public sealed partial class AppContext
         /// a centred 16:9 strip when the window is wider, and the scales follow its size against a
         /// 600-pixel-high base.
         /// </summary>
-        public void bpq(int width, int height)
+        public void SetViewSize(int width, int height)
         {
             this.ClientSize = new Size(width, height);
             if ((float)width / (float)height > MaxAspect)
@@ -155,19 +155,19 @@ public sealed partial class AppContext
                 this.Bounds = new Rectangle(0, 0, width, height);
             }
 
-            this.box = (float)this.Bounds.Width / (float)this.Bounds.Height;
+            this.AspectRatio = (float)this.Bounds.Width / (float)this.Bounds.Height;
             this.Scale = (float)this.Bounds.Height / 600f;
             this.Offset = this.Scale;
-            this.Ratio = 2f / this.Bounds.Width;
-            this.Gain = 2f / this.Bounds.Height;
-            this.bpd = this.Ratio * this.Scale;
-            this.bpe = this.Gain * this.Scale;
+            this.PixelSizeX = 2f / this.Bounds.Width;
+            this.PixelSizeY = 2f / this.Bounds.Height;
+            this.BasePixelSizeX = this.PixelSizeX * this.Scale;
+            this.BasePixelSizeY = this.PixelSizeY * this.Scale;
         }
 
         /// <summary>
         /// Registers a handler for entering another sector (primary callback).
         /// </summary>
-        public void bpq(WorldMap.IndexCallback callback)
+        public void AddSectorEnteredHandler(WorldMap.IndexCallback callback)
         {
             this.primaryCallback = (WorldMap.IndexCallback)Delegate.Combine(this.primaryCallback, callback);
         }
@@ -175,7 +175,7 @@ public sealed partial class AppContext
         /// <summary>
         /// Registers a handler for a warp (secondary callback).
         /// </summary>
-        public void bps(WorldMap.IndexCallback callback)
+        public void AddWarpHandler(WorldMap.IndexCallback callback)
         {
             this.secondaryCallback = (WorldMap.IndexCallback)Delegate.Combine(this.secondaryCallback, callback);
         }
@@ -200,9 +200,9 @@ public sealed partial class AppContext
         /// </summary>
         public void Project(ref Vector3 point, out double[] screen)
         {
-            GL.GetDouble(GetPName.ModelviewMatrix, this.Angles);
-            GL.GetDouble(GetPName.ProjectionMatrix, this.Multipliers);
-            screen = WorldMap.Project(point, this.Angles, this.Multipliers, this.Bounds);
+            GL.GetDouble(GetPName.ModelviewMatrix, this.ModelviewMatrix);
+            GL.GetDouble(GetPName.ProjectionMatrix, this.ProjectionMatrix);
+            screen = WorldMap.Project(point, this.ModelviewMatrix, this.ProjectionMatrix, this.Bounds);
         }
 
         /// <summary>

@@ -44,9 +44,9 @@ public sealed partial class AppContext
         /// <summary>
         /// Angles and Multipliers each have 16 slots, the same count as ChunkManager's tables.
         /// </summary>
-        public                      double[]                         Angles            = new double[16];
+        public                      double[]                         ModelviewMatrix            = new double[16];
         public                      double[]                         Samples;
-        public                      double[]                         Multipliers       = new double[16];
+        public                      double[]                         ProjectionMatrix       = new double[16];
         public                      double[]                         Weights;
         public                      double[]                         History;
         /// <summary>
@@ -55,9 +55,9 @@ public sealed partial class AppContext
         public                      GeometryUtil.Plane[]             Planes           = new GeometryUtil.Plane[6];
         public                      float                            Scale,
                                                                      Offset,
-                                                                     Ratio;
+                                                                     PixelSizeX;
 	    private                     OpenTK.Vector3                   up = new OpenTK.Vector3(0.0f, 1f, 0.0f);
-        public                      float                            Gain,
+        public                      float                            PixelSizeY,
                                                                      Bias,
                                                                      Threshold,
                                                                      Weight,

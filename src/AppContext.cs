@@ -30,7 +30,7 @@ public sealed partial class AppContext
     #endregion
     #region Vars
 
-    public static      string Buffer = string.Empty;
+    public static      string DataDirectory = string.Empty;
     /// <summary>
     /// Key-binding table handed out by SelectKeySet; it starts empty and nothing in this file fills
     /// it.
@@ -52,7 +52,7 @@ public sealed partial class AppContext
     /// Minus one in SelectedIndex means nothing is selected.
     /// </summary>
     public static      int                                                   FrameCount    = 0,
-                                                                               SelectedIndex = -1;
+                                                                               BoundTextureId = -1;
 
     public static      ResourceLoader                   ActiveScene = null;
     #endregion
@@ -115,14 +115,14 @@ public sealed partial class AppContext
         GetInstance().GetHost().Viewer.Controls.Add(MainPanel.ContentPanel);
         Panels.Add(PanelId.Hud, MainPanel);
 
-        DialogScreen confirm = new DialogScreen(PanelId.Help, new Size(400, 350), MessageBoxButtons.OK, DockMode.Floating);
+        DialogScreen help = new DialogScreen(PanelId.Help, new Size(400, 350), MessageBoxButtons.OK, DockMode.Floating);
 
-        confirm.Title = StringDecoder.LookupString(-1118845849);
-        confirm.ScaleWithViewport = true;
+        help.Title = StringDecoder.LookupString(-1118845849);
+        help.ScaleWithViewport = true;
         // The array holds exactly 15 entries; the last one joins two strings around CursorSet.bha.
-        confirm.Footnotes = new String[15] { StringDecoder.LookupString(-1118845844), StringDecoder.LookupString(-1118845831), StringDecoder.LookupString(-1118845891), StringDecoder.LookupString(-1118845719), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845777), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845083), StringDecoder.LookupString(-1118845071), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845101), StringDecoder.LookupString(-1118845150), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845172), StringDecoder.LookupString(-1118844981) + (CursorSet.bha) + StringDecoder.LookupString(-1118845022) };
+        help.Footnotes = new String[15] { StringDecoder.LookupString(-1118845844), StringDecoder.LookupString(-1118845831), StringDecoder.LookupString(-1118845891), StringDecoder.LookupString(-1118845719), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845777), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845083), StringDecoder.LookupString(-1118845071), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845101), StringDecoder.LookupString(-1118845150), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845172), StringDecoder.LookupString(-1118844981) + (CursorSet.bha) + StringDecoder.LookupString(-1118845022) };
 
-        Panels.Add(PanelId.Help, confirm);
+        Panels.Add(PanelId.Help, help);
         DialogScreen debugInfo = new DialogScreen(PanelId.DebugInfo, new Size(200, 250), MessageBoxButtons.YesNo, DockMode.Floating);
 
         debugInfo.Title = GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845014)].GetText();
@@ -162,49 +162,49 @@ public sealed partial class AppContext
         equipment.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Left);
         Panels.Add(PanelId.Equipment, equipment);
 
-        ConfirmDialog iis = new ConfirmDialog(PanelId.Confirm, new Size(236, 150), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+        ConfirmDialog confirm = new ConfirmDialog(PanelId.Confirm, new Size(236, 150), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
-        iis.Caption = GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText();
-        iis.ScaleWithViewport = true;
-        iis.isInteractive = true;
-        Panels.Add(PanelId.Confirm, iis);
-        PlacementScreen lp = new PlacementScreen(PanelId.Placement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        confirm.Caption = GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText();
+        confirm.ScaleWithViewport = true;
+        confirm.isInteractive = true;
+        Panels.Add(PanelId.Confirm, confirm);
+        PlacementScreen placement = new PlacementScreen(PanelId.Placement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        lp.isDraggable = false;
-        lp.Offset = new Point(300, 0);
-        lp.Anchoring = AnchorMode.Relative;
-        lp.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        lp.ScaleWithViewport = true;
-        Panels.Add(PanelId.Placement, lp);
+        placement.isDraggable = false;
+        placement.Offset = new Point(300, 0);
+        placement.Anchoring = AnchorMode.Relative;
+        placement.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        placement.ScaleWithViewport = true;
+        Panels.Add(PanelId.Placement, placement);
         // Panels placed on the HUD get pointer input forwarded from MainPanel; chat, login and the
         // editors are not forwarded.
-        MainPanel.ForwardPointerInput(lp);
-        ItemPlacementScene rp = new ItemPlacementScene(PanelId.ItemPlacement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        MainPanel.ForwardPointerInput(placement);
+        ItemPlacementScene itemPlacement = new ItemPlacementScene(PanelId.ItemPlacement, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        rp.isDraggable = false;
-        rp.Offset = new Point(0, 0);
-        rp.Anchoring = AnchorMode.Relative;
-        rp.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-        rp.ScaleWithViewport = true;
-        Panels.Add(PanelId.ItemPlacement, rp);
-        MainPanel.ForwardPointerInput(rp);
-        SplashScreen lpc = new SplashScreen(PanelId.Splash, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        itemPlacement.isDraggable = false;
+        itemPlacement.Offset = new Point(0, 0);
+        itemPlacement.Anchoring = AnchorMode.Relative;
+        itemPlacement.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        itemPlacement.ScaleWithViewport = true;
+        Panels.Add(PanelId.ItemPlacement, itemPlacement);
+        MainPanel.ForwardPointerInput(itemPlacement);
+        SplashScreen splash = new SplashScreen(PanelId.Splash, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        lpc.isDraggable = false;
-        lpc.Offset = new Point(300, 0);
-        lpc.Anchoring = AnchorMode.Relative;
-        lpc.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        lpc.ScaleWithViewport = true;
-        Panels.Add(PanelId.Splash, lpc);
-        ItemListScreen rpc = new ItemListScreen(PanelId.ItemList, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        splash.isDraggable = false;
+        splash.Offset = new Point(300, 0);
+        splash.Anchoring = AnchorMode.Relative;
+        splash.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        splash.ScaleWithViewport = true;
+        Panels.Add(PanelId.Splash, splash);
+        ItemListScreen itemList = new ItemListScreen(PanelId.ItemList, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        rpc.isDraggable = false;
-        rpc.Offset = new Point(0, 0);
-        rpc.Anchoring = AnchorMode.Relative;
-        rpc.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-        rpc.ScaleWithViewport = true;
-        Panels.Add(PanelId.ItemList, rpc);
-        MainPanel.ForwardPointerInput(rpc);
+        itemList.isDraggable = false;
+        itemList.Offset = new Point(0, 0);
+        itemList.Anchoring = AnchorMode.Relative;
+        itemList.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        itemList.ScaleWithViewport = true;
+        Panels.Add(PanelId.ItemList, itemList);
+        MainPanel.ForwardPointerInput(itemList);
         SilentDialogScreen chat = new SilentDialogScreen(PanelId.Chat, new Size(1067, 110), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
         chat.isDraggable = false;
@@ -233,43 +233,43 @@ public sealed partial class AppContext
         DialogScreen chunkTargeting = new DialogScreen(PanelId.ChunkTargeting, new Size(280, 456), MessageBoxButtons.AbortRetryIgnore, DockMode.Detached);
 
         Panels.Add(PanelId.ChunkTargeting, chunkTargeting);
-        LoginDialog paint = new LoginDialog(PanelId.Login, new Size(251, 241), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        LoginDialog login = new LoginDialog(PanelId.Login, new Size(251, 241), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        paint.ScaleWithViewport = true;
-        paint.isDraggable = false;
+        login.ScaleWithViewport = true;
+        login.isDraggable = false;
         // Gives vertical centring as a fraction of the 600 base height; for a 241-pixel-high view
         // this is 120.5 / 600, about 0.2.
-        paint.AnchorPoint.Y = ((float)paint.ViewBounds.Height / 2f) / 600f;
-        paint.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-        GetInstance().GetHost().Viewer.Controls.Add(paint.ContentPanel);
-        Panels.Add(PanelId.Login, paint);
-        TileSelectionPanel create = new TileSelectionPanel(PanelId.TileSelection, new Size(351, 362), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+        login.AnchorPoint.Y = ((float)login.ViewBounds.Height / 2f) / 600f;
+        login.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        GetInstance().GetHost().Viewer.Controls.Add(login.ContentPanel);
+        Panels.Add(PanelId.Login, login);
+        TileSelectionPanel tileSelection = new TileSelectionPanel(PanelId.TileSelection, new Size(351, 362), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
-        create.ScaleWithViewport = true;
-        create.isDraggable = true;
-        create.isInteractive = true;
-        Panels.Add(PanelId.TileSelection, create);
-        TextureEditorScreen paps = new TextureEditorScreen(PanelId.TextureEditor, new Size(351, 301), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+        tileSelection.ScaleWithViewport = true;
+        tileSelection.isDraggable = true;
+        tileSelection.isInteractive = true;
+        Panels.Add(PanelId.TileSelection, tileSelection);
+        TextureEditorScreen textureEditor = new TextureEditorScreen(PanelId.TextureEditor, new Size(351, 301), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
-        paps.ScaleWithViewport = true;
-        paps.isDraggable = false;
-        GetInstance().GetHost().Viewer.Controls.Add(paps.ContentPanel);
-        Panels.Add(PanelId.TextureEditor, paps);
-        AttributePointsScene srp = new AttributePointsScene(PanelId.AttributePoints, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
+        textureEditor.ScaleWithViewport = true;
+        textureEditor.isDraggable = false;
+        GetInstance().GetHost().Viewer.Controls.Add(textureEditor.ContentPanel);
+        Panels.Add(PanelId.TextureEditor, textureEditor);
+        AttributePointsScene attributePoints = new AttributePointsScene(PanelId.AttributePoints, new Size(300, 600), MessageBoxButtons.AbortRetryIgnore, DockMode.Docked);
 
-        srp.ScaleWithViewport = true;
-        srp.isDraggable = false;
-        srp.Offset = new Point(0, 0);
-        srp.Anchoring = AnchorMode.Relative;
-        srp.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-        GetInstance().GetHost().Viewer.Controls.Add(srp.ContentPanel);
-        Panels.Add(PanelId.AttributePoints, srp);
-        CandidateListScreen cab = new CandidateListScreen(PanelId.CandidateList, new Size(150, 250), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+        attributePoints.ScaleWithViewport = true;
+        attributePoints.isDraggable = false;
+        attributePoints.Offset = new Point(0, 0);
+        attributePoints.Anchoring = AnchorMode.Relative;
+        attributePoints.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+        GetInstance().GetHost().Viewer.Controls.Add(attributePoints.ContentPanel);
+        Panels.Add(PanelId.AttributePoints, attributePoints);
+        CandidateListScreen candidateList = new CandidateListScreen(PanelId.CandidateList, new Size(150, 250), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
 
-        cab.ScaleWithViewport = true;
-        cab.isDraggable = false;
-        cab.isInteractive = true;
-        Panels.Add(PanelId.CandidateList, cab);
+        candidateList.ScaleWithViewport = true;
+        candidateList.isDraggable = false;
+        candidateList.isInteractive = true;
+        Panels.Add(PanelId.CandidateList, candidateList);
     }
 
     #endregion

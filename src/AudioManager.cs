@@ -107,7 +107,7 @@ public sealed partial class AudioManager {
             musicPlayer = null;
         }
 
-        string filename = AppContext.Buffer + id.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
+        string filename = AppContext.DataDirectory + id.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
         if (File.Exists(filename)) {
             musicPlayer = new SoundPlayer(filename);
             musicPlayer.Play();
@@ -123,7 +123,7 @@ public sealed partial class AudioManager {
         if (directSound == null) return;
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
-            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
+            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (var soundStreamm = new SoundStream(fileStream)) {
@@ -170,7 +170,7 @@ public sealed partial class AudioManager {
         if (directSound == null) return;
         SecondarySoundBuffer sound;
         if (ResourceCache.SoundBuffers.TryGetValue(id, out sound) == false) {
-            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情瞬き, out string filename);
+            var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 using (var soundStreamm = new SoundStream(fileStream)) {
@@ -357,7 +357,7 @@ public sealed partial class AudioManager {
     /// The player is disposed right after Play starts; the ViewerState argument is not read.
     /// </summary>
     public static void PlayEffect(int id, ViewerState o) {
-        string filename = AppContext.Buffer + id.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
+        string filename = AppContext.DataDirectory + id.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
         if (File.Exists(filename)) {
             SoundPlayer player = new SoundPlayer(filename);
             player.Play();

@@ -9,7 +9,7 @@ internal sealed class CollisionFlagLoader
     /// </summary>
     internal static bool[] LoadCollisionFlags(int id)
     {
-        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.モーションファイルだけ検証MTO, out string path))
+        if (!ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Collision, out string path))
         {
             Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118833879), string.Format(StringDecoder.LookupString(-1118833862), id.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118833675), 18);
             throw new FileNotFoundException();
@@ -18,7 +18,7 @@ internal sealed class CollisionFlagLoader
         byte[] array = File.ReadAllBytes(path);
         // 4194304 flags = 524288 bytes; a longer file overruns the array, and a length not a
         // multiple of 256 reads past the file end.
-        bool[] array2 = new bool[4194304];
+        bool[] flags = new bool[4194304];
 
         for (int i = 0; i < array.Length; i += 256)
         {
@@ -26,16 +26,16 @@ internal sealed class CollisionFlagLoader
             {
                 // Bits are stored in swapped pairs: bit 7 lands at offset 6, bit 6 at 7, down to
                 // bit 1 at 0 and bit 0 at 1.
-                array2[(i * 8) + (b * 8) + 6] = ((array[i + b] & 128) == 128);
-                array2[(i * 8) + (b * 8) + 7] = ((array[i + b] & 64) == 64);
-                array2[(i * 8) + (b * 8) + 4] = ((array[i + b] & 32) == 32);
-                array2[(i * 8) + (b * 8) + 5] = ((array[i + b] & 16) == 16);
-                array2[(i * 8) + (b * 8) + 2] = ((array[i + b] & 8) == 8);
-                array2[(i * 8) + (b * 8) + 3] = ((array[i + b] & 4) == 4);
-                array2[(i * 8) + (b * 8)] = ((array[i + b] & 2) == 2);
-                array2[(i * 8) + (b * 8) + 1] = ((array[i + b] & 1) == 1);
+                flags[(i * 8) + (b * 8) + 6] = ((array[i + b] & 128) == 128);
+                flags[(i * 8) + (b * 8) + 7] = ((array[i + b] & 64) == 64);
+                flags[(i * 8) + (b * 8) + 4] = ((array[i + b] & 32) == 32);
+                flags[(i * 8) + (b * 8) + 5] = ((array[i + b] & 16) == 16);
+                flags[(i * 8) + (b * 8) + 2] = ((array[i + b] & 8) == 8);
+                flags[(i * 8) + (b * 8) + 3] = ((array[i + b] & 4) == 4);
+                flags[(i * 8) + (b * 8)] = ((array[i + b] & 2) == 2);
+                flags[(i * 8) + (b * 8) + 1] = ((array[i + b] & 1) == 1);
             }
         }
-        return array2;
+        return flags;
     }
 }

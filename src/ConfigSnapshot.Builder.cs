@@ -15,7 +15,7 @@ public sealed partial class ConfigSnapshot
         /// <summary>
         /// The empty builder: no format bits and every value zero.
         /// </summary>
-        public static readonly ConfigBuilder dav = new ConfigBuilder();
+        public static readonly ConfigBuilder Empty = new ConfigBuilder();
 
         /// <summary>
         /// Marks the format bit as present and stores the value in the field of that bit, the

@@ -20,22 +20,22 @@ public sealed partial class ConfigSnapshot
     /// Copies every builder field once, so later changes to the builder do not reach the snapshot;
     /// Label is not copied and stays empty.
     /// </summary>
-    public ConfigSnapshot(ConfigBuilder ritual)
+    public ConfigSnapshot(ConfigBuilder builder)
     {
-        Format = ritual.Format;
-        Width = ritual.Width;
-        Height = ritual.Height;
-        Depth = ritual.Depth;
-        MipLevels = ritual.MipLevels;
-        Flags = ritual.Flags;
-        Usage = ritual.Usage;
-        Stride = ritual.Stride;
-        Offset = ritual.Offset;
-        Count = ritual.Count;
-        Capacity = ritual.Capacity;
-        Priority = ritual.Priority;
-        Timeout = ritual.Timeout;
-        Version = ritual.Version;
+        Format = builder.Format;
+        Width = builder.Width;
+        Height = builder.Height;
+        Depth = builder.Depth;
+        MipLevels = builder.MipLevels;
+        Flags = builder.Flags;
+        Usage = builder.Usage;
+        Stride = builder.Stride;
+        Offset = builder.Offset;
+        Count = builder.Count;
+        Capacity = builder.Capacity;
+        Priority = builder.Priority;
+        Timeout = builder.Timeout;
+        Version = builder.Version;
     }
 
     /// <summary>

@@ -96,7 +96,7 @@ public sealed class EntryEditorForm : Form
                 default: break;
             }
         }
-        foreach (KeyValuePair<int, NameLookup> entry in Levels.GetAll())
+        foreach (KeyValuePair<int, NameLookup> entry in Levels.GetAllSpecies())
         {
             string entryLabel = MapEntry.EncodeKey(entry.Key) + " " + entry.Value.GetName();
             entryNames.Add(entryLabel);
@@ -124,7 +124,7 @@ public sealed class EntryEditorForm : Form
         PlacedPiece piece;
         if (ResourceCache.Entries.TryGetValue(code, out piece))
         {
-            string dilT = AppContext.Buffer;
+            string dilT = AppContext.DataDirectory;
             byte[] dilB = File.ReadAllBytes(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
             int result;
             string fileName = Path.GetFileName(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
@@ -369,7 +369,7 @@ public sealed class EntryEditorForm : Form
         {
             // Actors that have a DIE motion play their down state instead of being removed at
             // once.
-            if (nearestActor.Scene.Owner.GetMotionCount(Fendavio.Data.EnumMotionType.DIE) > 0)
+            if (nearestActor.Scene.Motions.GetMotionCount(Fendavio.Data.EnumMotionType.DIE) > 0)
             {
                 nearestActor.SetState(WanderingActor.ActorState.DOWN);
             }
@@ -437,7 +437,7 @@ public sealed class EntryEditorForm : Form
         if (nearestActor != null && PlacedObjectStore.RemoveObject
             (nearestActor.GetDefinition().Name, nearestActor.GetDefinition().TemplateId, nearestActor.GetDefinition().Origin, nearestActor.GetDefinition().ModelName, nearestActor.GetDefinition().Height, nearestActor.GetDefinition().Visible, nearestActor.GetDefinition().AllowFollow, nearestActor.GetDefinition().Interactable))
         {
-            if (nearestActor.Scene.Owner.GetMotionCount(Fendavio.Data.EnumMotionType.DIE) > 0)
+            if (nearestActor.Scene.Motions.GetMotionCount(Fendavio.Data.EnumMotionType.DIE) > 0)
             {
                 nearestActor.SetState(WanderingActor.ActorState.DOWN);
             }

@@ -41,7 +41,7 @@ public sealed partial class EntryTable
     public sealed partial class EntryIndexes
     {
         // CONSTRUCTORS
-        public EntryIndexes() { ModelLoader2.LoadEntryTables(out this.tiles, out this.subEntries); }
+        public EntryIndexes() { ViewerFileLoader.LoadEntryTables(out this.tiles, out this.subEntries); }
 
         // VARIABLES
         private Dictionary<int, TileData.SubEntry> subEntries;

@@ -6,12 +6,12 @@ using static Fendavio.Utl;
 
 internal sealed class EntryTableLoader : XorKeyBase {
 	public static Dictionary<int, FrameSet> LoadEntries() {
-		string text;
-		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118842989), out text)) {
+		string path;
+		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118842989), out path)) {
 			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843294), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 19);
 			throw new FileNotFoundException();
 		}
-		byte[] array = File.ReadAllBytes(text);
+		byte[] array = File.ReadAllBytes(path);
 		Dictionary<int, FrameSet> dictionary = new Dictionary<int, FrameSet>();
 		for (int i = 0; i < array.Length; i++) {
 			// Each byte is XORed with the 8-byte key, cycling by position (i & 7), so byte 9 uses
@@ -24,28 +24,28 @@ internal sealed class EntryTableLoader : XorKeyBase {
 		};
 		StreamReader streamReader = new StreamReader(new MemoryStream(array), Encoding.GetEncoding(StringDecoder.LookupString(-1118843567)));
 		while (!streamReader.EndOfStream) {
-			string text2 = streamReader.ReadLine();
-			if (!string.IsNullOrEmpty(text2)) {
-				string[] array2 = text2.Split(separator, StringSplitOptions.RemoveEmptyEntries);
-				int num;
-				int num2;
+			string line = streamReader.ReadLine();
+			if (!string.IsNullOrEmpty(line)) {
+				string[] fields = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+				int entryId;
+				int sectionId;
 				try {
 					// Lines that do not split into exactly three fields are skipped silently; only
 					// the first two fields are parsed, the third is ignored.
-					if (array2.Length != 3) {
+					if (fields.Length != 3) {
 						continue;
 					}
-					num = int.Parse(array2[0]);
-					num2 = int.Parse(array2[1]);
+					entryId = int.Parse(fields[0]);
+					sectionId = int.Parse(fields[1]);
 				} catch (Exception value) {
 					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 61);
 					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), value.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 62);
 					throw;
 				}
-				FrameSet value2 = SectionReader.LoadSection(num2);
+				FrameSet frameSet = SectionReader.LoadSection(sectionId);
 				// Add throws on a duplicate entry ID, so each ID may appear only once in the file
 				// and must not clash with the built-in IDs added with Add afterwards.
-				dictionary.Add(num, value2);
+				dictionary.Add(entryId, frameSet);
 			}
 		}
 		// Built-in entries run last: indexer assignments here overwrite file entries with the same

@@ -7,21 +7,21 @@ using Fendavio.Data;
 /// </summary>
 public sealed class Holder
 {
-    public readonly Dictionary<EnumMotionType, List<Motion>> bbz = new Dictionary<EnumMotionType, List<Motion>>();
+    public readonly Dictionary<EnumMotionType, List<Motion>> Motions = new Dictionary<EnumMotionType, List<Motion>>();
 
     public int GetMotionCount(EnumMotionType type)
     {
         List<Motion> motions;
-        return this.bbz.TryGetValue(type, out motions) ? motions.Count : 0;
+        return this.Motions.TryGetValue(type, out motions) ? motions.Count : 0;
     }
 
     /// <summary>
     /// False with a null animation when the type has no motion with that number.
     /// </summary>
-    public bool bca(EnumMotionType type, int number, out Animation animation)
+    public bool TryGetAnimation(EnumMotionType type, int number, out Animation animation)
     {
         List<Motion> motions;
-        if (this.bbz.TryGetValue(type, out motions) && number >= 0 && number < motions.Count)
+        if (this.Motions.TryGetValue(type, out motions) && number >= 0 && number < motions.Count)
         {
             animation = motions[number].Animation;
             return true;
@@ -33,9 +33,9 @@ public sealed class Holder
     /// <summary>
     /// The first motion held; a null animation when there is none.
     /// </summary>
-    public void bca(out Animation animation, out EnumMotionType type, out int number)
+    public void GetFirstMotion(out Animation animation, out EnumMotionType type, out int number)
     {
-        foreach (KeyValuePair<EnumMotionType, List<Motion>> entry in this.bbz)
+        foreach (KeyValuePair<EnumMotionType, List<Motion>> entry in this.Motions)
         {
             if (entry.Value.Count > 0)
             {
@@ -53,10 +53,10 @@ public sealed class Holder
     /// <summary>
     /// One name per motion in the form type_number, the form ViewerOptionsForm parses back.
     /// </summary>
-    public string[] bca()
+    public string[] GetMotionNames()
     {
         List<string> names = new List<string>();
-        foreach (KeyValuePair<EnumMotionType, List<Motion>> entry in this.bbz)
+        foreach (KeyValuePair<EnumMotionType, List<Motion>> entry in this.Motions)
         {
             for (int i = 0; i < entry.Value.Count; i++)
             {
@@ -69,12 +69,12 @@ public sealed class Holder
     public sealed class Motion
     {
         public readonly Animation Animation;
-        public FrameSet bcn;
+        public FrameSet Effect;
 
         public Motion(Animation animation, FrameSet effect)
         {
             this.Animation = animation;
-            this.bcn = effect;
+            this.Effect = effect;
         }
     }
 
@@ -96,7 +96,7 @@ public sealed class Holder
         /// Which animation ids make up a stance's motions is not in the source (only the emotion
         /// ids, characterId + 1500 + n, are, in WeaponMotionSet), so no set can be built.
         /// </summary>
-        public Holder bgi()
+        public Holder Build()
         {
             throw new System.NotSupportedException(string.Format("motion ids of character {0}, stance {1}: layout not in the source", this.characterId, this.weaponType));
         }

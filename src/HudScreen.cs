@@ -134,7 +134,7 @@ public sealed class HudScreen : DialogScreen
     // 10 pixels. HandleMouseDown and ContainsPoint shift the mouse point by it before testing
     // compassArea, so the compass hit area follows the scaled border.
     borderOffset = (int)(20.0f - (20.0f / AppContext.Map.Offset));
-    ViewBounds.Width = (int)(600f * AppContext.Map.box);
+    ViewBounds.Width = (int)(600f * AppContext.Map.AspectRatio);
     ContentBounds = AppContext.Map.Bounds;
     ViewportBounds = AppContext.Map.Bounds;
     // These scales map pixels onto the -1..1 clip range, so 2 / width turns a pixel count into a
@@ -343,33 +343,33 @@ public sealed class HudScreen : DialogScreen
       return;
     }
     GL.PushMatrix();
-    GL.Translate(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[51]) * AppContext.Map.Gain, 0f);
+    GL.Translate(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[51]) * AppContext.Map.PixelSizeY, 0f);
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.6962890625, 0.6689453125);
-    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.Ratio, -Display.Trig.Buckets[42] * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.PixelSizeX, -Display.Trig.Buckets[42] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.8525390625, 0.6689453125);
-    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.Ratio, -Display.Trig.Buckets[42] * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.PixelSizeX, -Display.Trig.Buckets[42] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.8525390625, 0.5009765625);
-    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.Ratio, Display.Trig.Buckets[45] * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[40] * AppContext.Map.PixelSizeX, Display.Trig.Buckets[45] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.6962890625, 0.5009765625);
-    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.Ratio, Display.Trig.Buckets[45] * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.PixelSizeX, Display.Trig.Buckets[45] * AppContext.Map.PixelSizeY);
     GL.End();
     // Scaling by box, rotating, then scaling by 1 / box keeps the rotated needle from being
     // stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
-    GL.Scale(1f, AppContext.Map.box, 1f);
+    GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
     GL.Rotate((double)AppContext.GetInstance().GetHost().Camera.GetDegrees(), new Vector3d(0d, 0d, 1d));
-    GL.Scale(1f, 1f / AppContext.Map.box, 1f);
+    GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
     // The needle length follows Map.Offset; with Offset 2 it is 103 units before the Gain scale.
     float needleLength = 51.5f * AppContext.Map.Offset;
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.50097656f, 0.7001953f);
-    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.PixelSizeX, -needleLength * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.69433594f, 0.7001953f);
-    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.Ratio, -needleLength * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.PixelSizeX, -needleLength * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.69433594f, 0.50097656f);
-    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
+    GL.Vertex2(Display.Trig.Buckets[50] * AppContext.Map.PixelSizeX, needleLength * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.50097656f, 0.50097656f);
-    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.Ratio, needleLength * AppContext.Map.Gain);
+    GL.Vertex2(-Display.Trig.Buckets[50] * AppContext.Map.PixelSizeX, needleLength * AppContext.Map.PixelSizeY);
     GL.End();
     GL.PopMatrix();
   }
@@ -383,13 +383,13 @@ public sealed class HudScreen : DialogScreen
     }
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.8066406f, 0.4375f);
-    GL.Vertex2(-1f + 20f * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + 20f * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.9941406f, 0.4375f);
-    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[96]) * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.9941406f, 0.25f);
-    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.Ratio, 1f - 20f * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20 + Display.Trig.Buckets[96]) * AppContext.Map.PixelSizeX, 1f - 20f * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.8066406f, 0.25f);
-    GL.Vertex2(-1f + 20f * AppContext.Map.Ratio, 1f - 20f * AppContext.Map.Gain);
+    GL.Vertex2(-1f + 20f * AppContext.Map.PixelSizeX, 1f - 20f * AppContext.Map.PixelSizeY);
     GL.End();
     // The per-tool subtractions below shift the map position into the texture window. DrawHudText
     // keeps a similar table for the printed coordinates, and some of its values differ by one, so
@@ -502,31 +502,31 @@ public sealed class HudScreen : DialogScreen
     }
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(texLeft, texTop + 0.65625f);
-    GL.Vertex2(-1f + (20f + (8f + clip.X) * AppContext.Map.Offset) * AppContext.Map.Ratio, 1f - (20f + (8f + clip.Bottom) * AppContext.Map.Offset) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20f + (8f + clip.X) * AppContext.Map.Offset) * AppContext.Map.PixelSizeX, 1f - (20f + (8f + clip.Bottom) * AppContext.Map.Offset) * AppContext.Map.PixelSizeY);
     GL.TexCoord2(texRight, texTop + 0.65625f);
-    GL.Vertex2(-1f + (20f + (8f + clip.Right) * AppContext.Map.Offset) * AppContext.Map.Ratio, 1f - (20f + (8f + clip.Bottom) * AppContext.Map.Offset) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20f + (8f + clip.Right) * AppContext.Map.Offset) * AppContext.Map.PixelSizeX, 1f - (20f + (8f + clip.Bottom) * AppContext.Map.Offset) * AppContext.Map.PixelSizeY);
     GL.TexCoord2(texRight, texBottom + 0.5f);
-    GL.Vertex2(-1f + (20f + (8f + clip.Right) * AppContext.Map.Offset) * AppContext.Map.Ratio, 1f - (20f + (8f + clip.Y) * AppContext.Map.Offset) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20f + (8f + clip.Right) * AppContext.Map.Offset) * AppContext.Map.PixelSizeX, 1f - (20f + (8f + clip.Y) * AppContext.Map.Offset) * AppContext.Map.PixelSizeY);
     GL.TexCoord2(texLeft, texBottom + 0.5f);
-    GL.Vertex2(-1f + (20f + (8f + clip.X) * AppContext.Map.Offset) * AppContext.Map.Ratio, 1f - (20f + (8f + clip.Y) * AppContext.Map.Offset) * AppContext.Map.Gain);
+    GL.Vertex2(-1f + (20f + (8f + clip.X) * AppContext.Map.Offset) * AppContext.Map.PixelSizeX, 1f - (20f + (8f + clip.Y) * AppContext.Map.Offset) * AppContext.Map.PixelSizeY);
     GL.End();
     GL.PushMatrix();
     float markerSize = 4.5f * AppContext.Map.Offset;
-    GL.Translate(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Gain, 0f);
-    GL.Scale(1f, AppContext.Map.box, 1f);
+    GL.Translate(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeY, 0f);
+    GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
     // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same box scale pair as
     // the needle to avoid shear.
     GL.Rotate((double)(AppContext.GetInstance().GetHost().ZoomLevel - 180f), new Vector3d(0d, 0d, 1d));
-    GL.Scale(1f, 1f / AppContext.Map.box, 1f);
+    GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.9736328125, 0.9990234375);
-    GL.Vertex2(-markerSize * AppContext.Map.Ratio, -markerSize * AppContext.Map.Gain);
+    GL.Vertex2(-markerSize * AppContext.Map.PixelSizeX, -markerSize * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.9990234375, 0.9990234375);
-    GL.Vertex2(markerSize * AppContext.Map.Ratio, -markerSize * AppContext.Map.Gain);
+    GL.Vertex2(markerSize * AppContext.Map.PixelSizeX, -markerSize * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.9990234375, 0.9736328125);
-    GL.Vertex2(markerSize * AppContext.Map.Ratio, markerSize * AppContext.Map.Gain);
+    GL.Vertex2(markerSize * AppContext.Map.PixelSizeX, markerSize * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.9736328125, 0.9736328125);
-    GL.Vertex2(-markerSize * AppContext.Map.Ratio, markerSize * AppContext.Map.Gain);
+    GL.Vertex2(-markerSize * AppContext.Map.PixelSizeX, markerSize * AppContext.Map.PixelSizeY);
     GL.End();
     GL.PopMatrix();
   }
@@ -541,34 +541,34 @@ public sealed class HudScreen : DialogScreen
     GL.TexCoord2(0.0009765625, 0.2451171875);
     GL.Vertex2(-1, -1);
     GL.TexCoord2(0.4990234375, 0.2451171875);
-    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f);
     GL.TexCoord2(0.4990234375, 0.0009765625);
-    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[126] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Weights[126] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.0009765625, 0.0009765625);
-    GL.Vertex2(-1f, -1f + Display.Trig.Weights[126] * AppContext.Map.Gain);
+    GL.Vertex2(-1f, -1f + Display.Trig.Weights[126] * AppContext.Map.PixelSizeY);
     GL.End();
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.0009765625, 0.4541015625);
-    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f);
     GL.TexCoord2(0.4990234375, 0.4541015625);
-    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f);
+    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f);
     GL.TexCoord2(0.4990234375, 0.2470703125);
-    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[107] * AppContext.Map.Gain);
+    GL.Vertex2(1f - Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Weights[107] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.0009765625, 0.2470703125);
-    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.Ratio, -1f + Display.Trig.Weights[107] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Weights[256] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Weights[107] * AppContext.Map.PixelSizeY);
     GL.End();
     // This additive blend lights up the middle overlay. The standard alpha blend is restored right
     // after, and later HUD drawing expects it.
     GL.BlendFunc(BlendingFactorSrc.One, BlendingFactorDest.OneMinusSrcColor);
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.5927734375, 0.3642578125);
-    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[17] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Buckets[17] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.8037109375, 0.3642578125);
-    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[17] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Buckets[17] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.8037109375, 0.2568359375);
-    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[73] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[114] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Buckets[73] * AppContext.Map.PixelSizeY);
     GL.TexCoord2(0.5927734375, 0.2568359375);
-    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.Ratio, -1f + Display.Trig.Buckets[73] * AppContext.Map.Gain);
+    GL.Vertex2(-1f + Display.Trig.Buckets[5] * AppContext.Map.PixelSizeX, -1f + Display.Trig.Buckets[73] * AppContext.Map.PixelSizeY);
     GL.End();
     GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
     GL.Begin(PrimitiveType.Quads);
@@ -595,8 +595,8 @@ public sealed class HudScreen : DialogScreen
 
   public void DrawHudText()
   {
-    textBuilder.SetScaleX(AppContext.Map.Ratio);
-    textBuilder.SetScaleY(AppContext.Map.Gain);
+    textBuilder.SetScaleX(AppContext.Map.PixelSizeX);
+    textBuilder.SetScaleY(AppContext.Map.PixelSizeY);
     textBuilder.SetFontSize((float)Display.Trig.Buckets[9]);
     // Coordinates show only while no right panel is open and fog is on. Tools missing from the
     // switch keep a zero offset.
@@ -681,7 +681,7 @@ public sealed class HudScreen : DialogScreen
           offsetX = -1024;
           break;
       }
-      textBuilder.Position = new Vector3(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[63]) * AppContext.Map.Gain, 0f);
+      textBuilder.Position = new Vector3(1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[63]) * AppContext.Map.PixelSizeY, 0f);
       textBuilder.SetColor(new Vector4(1f, 0.9f, 0.8f, 0.65f));
       textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 0.35f));
       textBuilder.SetStyle(0);
@@ -689,7 +689,7 @@ public sealed class HudScreen : DialogScreen
     }
     if (ActiveLeftPanel == null && AppContext.GetInstance().GetHost().GetUseLighting())
     {
-      textBuilder.Position = new Vector3(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.Ratio, 1f - (20 + Display.Trig.Buckets[98]) * AppContext.Map.Gain, 0f);
+      textBuilder.Position = new Vector3(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[98]) * AppContext.Map.PixelSizeY, 0f);
       textBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
       textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
       textBuilder.SetStyle(1);

@@ -19,14 +19,14 @@ internal sealed class Levels
     /// <summary>
     /// Mesh-part configs keyed by piece or animation id.
     /// </summary>
-    public readonly Dictionary<int, ConfigSnapshot> aoq;
+    public readonly Dictionary<int, ConfigSnapshot> MeshParts;
 
     private Levels(Dictionary<int, ConfigSnapshot> meshParts)
     {
-        this.aoq = meshParts;
+        this.MeshParts = meshParts;
     }
 
-    public static void cmc()
+    public static void LoadTables()
     {
         items = ItemTableLoader.LoadItemTable();
         species = SpeciesTableLoader.LoadSpeciesTable();
@@ -34,12 +34,12 @@ internal sealed class Levels
         animations = OffsetMapLoader.LoadOffsetMap();
     }
 
-    public static void apd()
+    public static void LoadMeshParts()
     {
         instance = new Levels(MeshPartTableLoader.LoadMeshParts());
     }
 
-    public static Levels apc()
+    public static Levels GetInstance()
     {
         return instance;
     }
@@ -47,12 +47,12 @@ internal sealed class Levels
     /// <summary>
     /// Throws KeyNotFoundException for an id without a mesh-part record.
     /// </summary>
-    public static ConfigSnapshot apc(int id)
+    public static ConfigSnapshot GetMeshPart(int id)
     {
-        return instance.aoq[id];
+        return instance.MeshParts[id];
     }
 
-    public static bool apc(int id, out NameLookup lookup)
+    public static bool TryGetSpecies(int id, out NameLookup lookup)
     {
         return species.TryGetValue(id, out lookup);
     }
@@ -60,7 +60,7 @@ internal sealed class Levels
     /// <summary>
     /// The animation a model plays, from the offset map.
     /// </summary>
-    public static bool apc(int id, out int animationId)
+    public static bool TryGetAnimationId(int id, out int animationId)
     {
         return animations.TryGetValue(id, out animationId);
     }
@@ -70,12 +70,12 @@ internal sealed class Levels
         return zones.TryGetValue(id, out zone);
     }
 
-    public static Dictionary<int, NameLookup> GetAll()
+    public static Dictionary<int, NameLookup> GetAllSpecies()
     {
         return species;
     }
 
-    public static Dictionary<int, TextureRegion> cmg()
+    public static Dictionary<int, TextureRegion> GetItems()
     {
         return items;
     }
@@ -83,20 +83,20 @@ internal sealed class Levels
     /// <summary>
     /// The motions of a stage object whose animations start at row.
     /// </summary>
-    public static Holder apc(int id, int row)
+    public static Holder GetStageMotions(int id, int row)
     {
-        return BuildHolder(id, row);
+        return BuildStageMotions(id, row);
     }
 
-    public static Holder apd(int id, int row)
+    public static Holder ReloadStageMotions(int id, int row)
     {
-        return BuildHolder(id, row);
+        return BuildStageMotions(id, row);
     }
 
     /// <summary>
     /// Which animation ids make up a stage object's motions is not in the source.
     /// </summary>
-    private static Holder BuildHolder(int id, int row)
+    private static Holder BuildStageMotions(int id, int row)
     {
         throw new System.NotSupportedException(string.Format("motion ids of stage object {0} (row {1}): layout not in the source", id, row));
     }
@@ -104,7 +104,7 @@ internal sealed class Levels
     /// <summary>
     /// No table in the source holds the attachment views of the pieces of categories 40-80.
     /// </summary>
-    public static ViewProjectionSet cmh(int id)
+    public static ViewProjectionSet GetAttachmentViews(int id)
     {
         throw new System.NotSupportedException(string.Format("attachment views of piece {0}: table not in the source", id));
     }

@@ -17,12 +17,12 @@ public sealed class MapSector
     public List<PropSpawn> props = new List<PropSpawn>();
     public TextureTile[] tiles;
 
-    public MapSector(int gf)
+    public MapSector(int id)
     {
-        sectorId = gf;
+        sectorId = id;
         // Sector id digits give the grid cell, 640 units each: id 1203 gives X = 12 * 640 = 7680,
         // Z = 3 * 640 = 1920.
-        origin = new Vector3((gf % 10000 / 100) * 64 * 10, 0.0f, (gf % 100) * 64 * 10);
+        origin = new Vector3((id % 10000 / 100) * 64 * 10, 0.0f, (id % 100) * 64 * 10);
     }
 
     private static System.Random random = new Random();
@@ -32,9 +32,9 @@ public sealed class MapSector
         return objects;
     }
 
-    private void SetObjects(SectorObject[] eqs)
+    private void SetObjects(SectorObject[] value)
     {
-        objects = eqs;
+        objects = value;
     }
 
     /// <summary>
@@ -45,9 +45,9 @@ public sealed class MapSector
         SetObjects(new SectorObject[length]);
     }
 
-    public void SetObject(int at, SectorObject k)
+    public void SetObject(int index, SectorObject k)
     {
-        GetObjects()[at] = k;
+        GetObjects()[index] = k;
 
         // Model 48015 becomes a beacon only, never a collidable, even when flagged.
         if (k.Scene.Id == 48015)
@@ -63,15 +63,15 @@ public sealed class MapSector
         public readonly float falloff;
         public readonly float radius;
         public float phase;
-        public Beacon(int hu, SpatialState sou)
+        public Beacon(int id, SpatialState placement)
         {
             // Falloff shrinks and radius grows with X scale: scale 2 gives falloff 0.000025 and
             // radius 40000.
-            float dull = 0.00005f;
-            beaconId = hu;
-            falloff = dull / sou.Scale.X;
-            source = sou;
-            radius = sou.Scale.X * 20000.0f;
+            float baseFalloff = 0.00005f;
+            beaconId = id;
+            falloff = baseFalloff / placement.Scale.X;
+            source = placement;
+            radius = placement.Scale.X * 20000.0f;
         }
     }
 
@@ -83,39 +83,39 @@ public sealed class MapSector
         public bool isSpecial;
         public bool isCollidable;
 
-        public SectorObject(int ia, ModelHandle r, SpatialState ur) : base(r)
+        public SectorObject(int id, ModelHandle model, SpatialState placement) : base(model)
         {
-            sectorId = ia;
-            Placement = ur;
-            identity = GeometryUtil.Camera.Create(r.Texture, Placement);
+            sectorId = id;
+            Placement = placement;
+            identity = GeometryUtil.Camera.Create(model.Texture, Placement);
             // Special covers ids 48000 to 48033 inclusive.
-            isSpecial = r.Id >= 48000 && !(r.Id > 48033);
-            isCollidable = r.Id >= 33325 && r.Id <= 33330 || r.Id == 32937 || r.Id == 33011;
+            isSpecial = model.Id >= 48000 && !(model.Id > 48033);
+            isCollidable = model.Id >= 33325 && model.Id <= 33330 || model.Id == 32937 || model.Id == 33011;
 
-            if (r.IsAnimated)
-                frameOffset = MapSector.random.Next(r.Animation.GetFrameCount());
+            if (model.IsAnimated)
+                frameOffset = MapSector.random.Next(model.Animation.GetFrameCount());
         }
     }
 
     public sealed class TextureTile
     {
-        public readonly int column;
-        public readonly int index;
+        public readonly int tileId;
+        public readonly int textureIndex;
         public readonly Vector3 center;
         public readonly Vector2[] uvs = new Vector2[4];
         public readonly Vector3[] corners;
         public float radiusSquared;
 
-        public TextureTile(int fx, int fy, Vector3[] qz)
+        public TextureTile(int id, int index, Vector3[] vertices)
         {
-            column = fx;
-            index = fy;
-            corners = qz;
+            tileId = id;
+            textureIndex = index;
+            corners = vertices;
 
             // Tile index picks a cell in an 8 x 8 atlas, row 0 at the top: index 10 gives x = 2, y
             // = 6, with u from 0.25 to 0.375.
-            int x = fy % 8;
-            int y = 7 - fy / 8;
+            int x = index % 8;
+            int y = 7 - index / 8;
 
             uvs[0] = new Vector2(x * 0.125f, (y + 1) * 0.125f);
             uvs[2] = new Vector2(x * 0.125f, y * 0.125f);
@@ -137,17 +137,17 @@ public sealed class MapSector
 
         public static readonly float[] heightTable = new float[] { 0.0f, -5.0f, -16.0f, -9.0f, -60.0f, -30.0f, -50.0f, 12.0f, 6.0f };
 
-        public PropSpawn(int j, byte o, Vector3 a)
+        public PropSpawn(int spawnId, byte propKind, Vector3 corner)
         {
-            id = j;
-            kind = o;
+            id = spawnId;
+            kind = propKind;
 
             // Footprint is an 80 x 80 square from the given corner, with the anchor at its middle.
-            anchor = new Vector3(a.X + 40, a.Y, a.Z + 40);
-            corners[0] = a;
-            corners[1] = new Vector3(a.X, a.Y, a.Z + 80);
-            corners[2] = new Vector3(a.X + 80, a.Y, a.Z + 80);
-            corners[3] = new Vector3(a.X + 80, a.Y, a.Z);
+            anchor = new Vector3(corner.X + 40, corner.Y, corner.Z + 40);
+            corners[0] = corner;
+            corners[1] = new Vector3(corner.X, corner.Y, corner.Z + 80);
+            corners[2] = new Vector3(corner.X + 80, corner.Y, corner.Z + 80);
+            corners[3] = new Vector3(corner.X + 80, corner.Y, corner.Z);
         }
     }
 }

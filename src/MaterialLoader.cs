@@ -14,7 +14,7 @@ internal sealed class MaterialLoader
         byte[] array = null;
         try
         {
-            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.表情リップシンク表情瞬き用拡張, out string path);
+            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Material, out string path);
             array = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
@@ -48,17 +48,17 @@ internal sealed class MaterialLoader
             format = ColorFormat.Other;
         }
 
-        int num = ((format != ColorFormat.Secondary) ? 68 : 52);
-        float[] xys = new float[num / 4];
-        for (int i = 0; i < xys.Length; i++)
+        int offset = ((format != ColorFormat.Secondary) ? 68 : 52);
+        float[] values = new float[offset / 4];
+        for (int i = 0; i < values.Length; i++)
         {
-            xys[i] = System.BitConverter.ToSingle(array, i * 4);
+            values[i] = System.BitConverter.ToSingle(array, i * 4);
         }
         
         // Tint and blend are eight bytes right after the floats; num keeps advancing through each
         // later field.
-        Color4 tint = new Color4(array[num++], array[num++], array[num++], array[num++]);
-        Color4 blend = new Color4(array[num++], array[num++], array[num++], array[num++]);
+        Color4 tint = new Color4(array[offset++], array[offset++], array[offset++], array[offset++]);
+        Color4 blend = new Color4(array[offset++], array[offset++], array[offset++], array[offset++]);
 
         byte key = 0;
         AlphaMode alphaMode;
@@ -70,7 +70,7 @@ internal sealed class MaterialLoader
         {
             // Bit 0x20 of the flag byte turns on colour keying; the same byte is kept as the key,
             // and it is still read again by the int table.
-            if ((array[num] & 0x20) != 0)
+            if ((array[offset] & 0x20) != 0)
             {
                 alphaMode = AlphaMode.ColorKeyed;
             }
@@ -79,46 +79,46 @@ internal sealed class MaterialLoader
                 alphaMode = AlphaMode.Opaque;
             }
             // Transparent color key
-            key = array[num];
+            key = array[offset];
         }
-        int[] array2 = null;
+        int[] indices = null;
         if (format == ColorFormat.Secondary)
         {
-            array2 = [array[num++] + (array[num++] << 8), array[num++] + (array[num++] << 8)];
+            indices = [array[offset++] + (array[offset++] << 8), array[offset++] + (array[offset++] << 8)];
         }
         else
         {
-            array2 =
+            indices =
             [
-                array[num++] + (array[num++] << 8),
-                array[num++] + (array[num++] << 8),
-                array[num++] + (array[num++] << 8),
-                array[num++] + (array[num++] << 8),
-                array[num++] + (array[num++] << 8),
-                array[num++] + (array[num++] << 8)
+                array[offset++] + (array[offset++] << 8),
+                array[offset++] + (array[offset++] << 8),
+                array[offset++] + (array[offset++] << 8),
+                array[offset++] + (array[offset++] << 8),
+                array[offset++] + (array[offset++] << 8),
+                array[offset++] + (array[offset++] << 8)
             ];
         }
 
         // A 32-bit packed word: bits 0-2 and 3-5 give the first cell coordinates, and each of five
         // cells takes 6 bits.
-        int num3 = array[num++] + (array[num++] << 8) + (array[num++] << 16) + (array[num++] << 24);
-        int num4 = num3 & 7;
-        int num5 = (num3 & 56) >> 3;
+        int packedCells = array[offset++] + (array[offset++] << 8) + (array[offset++] << 16) + (array[offset++] << 24);
+        int cellX = packedCells & 7;
+        int cellY = (packedCells & 56) >> 3;
 
-        RectangleF[] array3 = new RectangleF[5];
-        int num6 = ((alphaMode == AlphaMode.Opaque || alphaMode == AlphaMode.Blended) ? 1 : 2);
-        int num7 = ((alphaMode != AlphaMode.Opaque) ? 2 : 1);
+        RectangleF[] uvRects = new RectangleF[5];
+        int cellWidth = ((alphaMode == AlphaMode.Opaque || alphaMode == AlphaMode.Blended) ? 1 : 2);
+        int cellHeight = ((alphaMode != AlphaMode.Opaque) ? 2 : 1);
         for (int j = 0; j < 5; j++)
         {
-            int num15 = (num3 & (7 << (j * 6))) >> (j * 6 + 0);
-            int num16 = (num3 & (7 << (j * 6 + 3))) >> (j * 6 + 3);
+            int column = (packedCells & (7 << (j * 6))) >> (j * 6 + 0);
+            int row = (packedCells & (7 << (j * 6 + 3))) >> (j * 6 + 3);
             // Cells are 1/8 of the atlas; the 0.5-texel offset and the 1/256 shrink keep sampling
             // inside a cell. Colour-keyed cells are two cells wide, non-opaque ones two tall.
-            array3[j] = new RectangleF((num15 / 8f * 255f + 0.5f) / 256f, (num16 / 8f * 255f + 0.5f) / 256f, num6 / 8f - 1f/256, num7 / 8f - 1f/256);
+            uvRects[j] = new RectangleF((column / 8f * 255f + 0.5f) / 256f, (row / 8f * 255f + 0.5f) / 256f, cellWidth / 8f - 1f/256, cellHeight / 8f - 1f/256);
         }
         
-        int astId = array[num++] + (array[num++] << 8);
+        int astId = array[offset++] + (array[offset++] << 8);
         
-        return new SpriteFrame(id, format, xys, array2, tint, blend, key, alphaMode, num4, num5, array3, astId);
+        return new SpriteFrame(id, format, values, indices, tint, blend, key, alphaMode, cellX, cellY, uvRects, astId);
     }
 }

@@ -19,7 +19,7 @@ internal static class ModelLoader
         {
             // The resolver's result is ignored; a missing file surfaces as FileNotFoundException
             // from ReadAllBytes, which is logged and rethrown.
-            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.基本BD, out string path);
+            ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Model, out string path);
             array = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)
@@ -31,21 +31,21 @@ internal static class ModelLoader
 
         MeshData mesh = new MeshData(id);
         // Number of vertices
-        int num = (array[5] << 8) + array[4];
+        int vertexCount = (array[5] << 8) + array[4];
         // Number of faces
-        int num2 = (array[13] << 8) + array[12];
-        mesh.Positions = new Vector3[num];
-        mesh.Normals = new Vector3[num];
-        mesh.TexCoords = new Vector2[num];
+        int submeshCount = (array[13] << 8) + array[12];
+        mesh.Positions = new Vector3[vertexCount];
+        mesh.Normals = new Vector3[vertexCount];
+        mesh.TexCoords = new Vector2[vertexCount];
         // Each vertex record is 40 bytes: position, a weight float, a hierarchy byte, a bone byte,
         // two pad bytes, normal and texture coordinates.
-        mesh.Indices = new int[num];
-        mesh.BoneIndices = new int[num];
-        mesh.BoneWeights = new float[num];
+        mesh.Indices = new int[vertexCount];
+        mesh.BoneIndices = new int[vertexCount];
+        mesh.BoneWeights = new float[vertexCount];
 
         int i = 16;
 
-        for (int j = 0; j < num; j++)
+        for (int j = 0; j < vertexCount; j++)
         {
             for (int k = 0; k < 3; k++)
             {
@@ -80,18 +80,18 @@ internal static class ModelLoader
             i += 4;
         }
 
-        mesh.Submeshes = new MeshGroup[num2];
-        for (int l = 0; l < num2; l++)
+        mesh.Submeshes = new MeshGroup[submeshCount];
+        for (int l = 0; l < submeshCount; l++)
         {
             MeshGroup group = new MeshGroup();
             group.SetFlags((MeshFlags)((array[i + 3] << 8) + array[i + 2]));
             group.SetTextureId((array[i + 5] << 8) + array[i + 4]);
             // Each submesh header is 14 bytes, with the face count at offsets 12-13, followed by
             // 6-byte triangles of 16-bit indices.
-            int num3 = (array[i + 13] << 8) + array[i + 12];
-            group.SetFaces(new int[num3][]);
+            int faceCount = (array[i + 13] << 8) + array[i + 12];
+            group.SetFaces(new int[faceCount][]);
             i += 14;
-            for (int m = 0; m < num3; m++)
+            for (int m = 0; m < faceCount; m++)
             {
                 group.GetFaces()[m] =
                 [
@@ -115,16 +115,16 @@ internal static class ModelLoader
                 i -= 16;
             }
             i -= 2;
-            int num4 = (array[i + 1] << 8) + array[i];
+            int boneCount = (array[i + 1] << 8) + array[i];
             // A zero bone count is rejected since every bone index would be invalid.
-            if (num4 == 0)
+            if (boneCount == 0)
             {
                 throw new InvalidDataException();
             }
             for (int n = 0; n < mesh.BoneIndices.Length; n++)
             {
                 // Vertices referencing a bone beyond the count are bound fully to bone 0.
-                if (mesh.BoneIndices[n] >= num4)
+                if (mesh.BoneIndices[n] >= boneCount)
                 {
                     mesh.BoneIndices[n] = 0;
                     mesh.BoneWeights[n] = 1f;
@@ -132,12 +132,12 @@ internal static class ModelLoader
             }
 
             i += 4;
-            mesh.Translations = new Vector3[num4];
-            mesh.Transforms = new Matrix4[num4];
-            mesh.SetBoneMatrices(new Matrix4[num4]);
+            mesh.Translations = new Vector3[boneCount];
+            mesh.Transforms = new Matrix4[boneCount];
+            mesh.SetBoneMatrices(new Matrix4[boneCount]);
             // Each bone is 16 bytes: three translation floats and 4 skipped bytes; the transform
             // is rebuilt after every read.
-            for (int num5 = 0; num5 < num4; num5++)
+            for (int num5 = 0; num5 < boneCount; num5++)
             {
                 for (int num6 = 0; num6 < 3; num6++)
                 {
@@ -162,7 +162,7 @@ internal static class ModelLoader
         if (preload)
         {
             // With preload, every submesh texture is queued as soon as the model is parsed.
-            for (int num8 = 0; num8 < num2; num8++)
+            for (int num8 = 0; num8 < submeshCount; num8++)
             {
                 ResourceCache.SubmitRequest(mesh.Submeshes[num8].GetTextureId(), true, false);
             }

@@ -5,7 +5,7 @@ using Fendavio;
 /// <summary>
 /// The loaders of textures by id and of the viewer's model files and tables.
 /// </summary>
-internal static class ModelLoader2
+internal static class ViewerFileLoader
 {
     /// <summary>
     /// Decodes texture resourceId, read from its id-named file as EntryEditorForm.LoadSprite reads
@@ -13,7 +13,7 @@ internal static class ModelLoader2
     /// </summary>
     public static byte[] ExpandPixelData(int resourceId)
     {
-        string path = AppContext.Buffer + resourceId.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat";
+        string path = AppContext.DataDirectory + resourceId.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat";
         if (!File.Exists(path))
         {
             return null;

@@ -251,7 +251,7 @@ public sealed class MouseSelectionHandler
                     if (((HitResolver.FlagFromCode(GetSelectedUnit().Unit.Source.Id) & HitResolver.PieceFlagMask.Labeled) != 0
                         || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != 0) && candidateCount == 1)
                     {
-                        labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
+                        labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
                         return;
                     }
                 }
@@ -261,7 +261,7 @@ public sealed class MouseSelectionHandler
                 candidateCount = hoveredTarget.FindPiecesAt(local, candidates);
                 if (candidateCount == 1)
                 {
-                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
+                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
                     return;
                 }
             }
@@ -282,7 +282,7 @@ public sealed class MouseSelectionHandler
                 candidateCount = hoveredTarget.FindPiecesAt(local, candidates);
                 if (candidateCount == 1)
                 {
-                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.Ratio, AppContext.Map.Gain);
+                    labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
                 }
             }
         }
@@ -313,8 +313,8 @@ public sealed class MouseSelectionHandler
     public void DrawSelection()
     {
         float scale = AppContext.Map.Scale;
-        float pixelX = AppContext.Map.Ratio;
-        float pixelY = AppContext.Map.Gain;
+        float pixelX = AppContext.Map.PixelSizeX;
+        float pixelY = AppContext.Map.PixelSizeY;
         GL.Viewport(AppContext.Map.Bounds);
         // The label is drawn before the dragged piece, so the piece draws on top of it.
         DrawLabel(scale, pixelX, pixelY);

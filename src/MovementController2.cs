@@ -7,7 +7,7 @@ using OpenTK;
 
 internal sealed class ParticleEmitter : ActorBase
 {
-	public ParticleEmitter(WorldObject hs, Vector3 retbiasxyz, Vector3 retdir, Vector3 boxflyv, Vector3 effscale) : base(hs, retbiasxyz, retdir, boxflyv, effscale)
+	public ParticleEmitter(WorldObject owner, Vector3 startPosition, Vector3 endPosition, Vector3 startOffset, Vector3 endOffset) : base(owner, startPosition, endPosition, startOffset, endOffset)
 	{
 		Initialize();
 	}
@@ -27,26 +27,26 @@ internal sealed class ParticleEmitter : ActorBase
 		{
 			if (this.Segments.Length > this.nextIndex)
 			{
-				int num = (int)Owner.Model.Values[7] + this.nextIndex;
+				int emitEnd = (int)Owner.Model.Values[7] + this.nextIndex;
 				if ((int)((Owner.Model.Values[7] - (int)Owner.Model.Values[7]) * 10f) > AppContext.GetInstance().GetHost().RandomSource.Next(11))
 				{
-					num++;
+					emitEnd++;
 				}
-				if (num - this.nextIndex != 0)
+				if (emitEnd - this.nextIndex != 0)
 				{
 					// Emission stops at the end of the Segments array.
-					if (num <= this.Segments.Length)
+					if (emitEnd <= this.Segments.Length)
 					{
-						for (int i = this.nextIndex; i < num; i++)
+						for (int i = this.nextIndex; i < emitEnd; i++)
 						{
-							this.skillAnalizeEffect(i);
+							this.SpawnParticle(i);
 						}
-						this.nextIndex = num;
+						this.nextIndex = emitEnd;
 						return;
 					}
 					for (int j = this.nextIndex; j < this.Segments.Length; j++)
 					{
-						this.skillAnalizeEffect(j);
+						this.SpawnParticle(j);
 					}
 					this.nextIndex = this.Segments.Length;
 					return;
@@ -61,116 +61,116 @@ internal sealed class ParticleEmitter : ActorBase
 		}
 	}
 
-	private void skillAnalizeEffect(int flgslot)
+	private void SpawnParticle(int index)
 	{
 		this.spawnedCount++;
-		this.Segments[flgslot].Age = 0;
-		this.Segments[flgslot].Frame = AppContext.GetInstance().GetHost().RandomSource.Next(3);
+		this.Segments[index].Age = 0;
+		this.Segments[index].Frame = AppContext.GetInstance().GetHost().RandomSource.Next(3);
 		Vector3 vector = Vector3.Zero;
 		if (Owner.Model.Speed != 0f)
 		{
 			// Random divisors range over -5..5 with 0 replaced by 1, so the division can never be
 			// by zero and 1 is twice as likely.
-			int num = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-			if (num == 0)
+			int divisorX = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+			if (divisorX == 0)
 			{
-				num = 1;
+				divisorX = 1;
 			}
-			int num2 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-			if (num2 == 0)
+			int divisorY = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+			if (divisorY == 0)
 			{
-				num2 = 1;
+				divisorY = 1;
 			}
-			int num3 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-			if (num3 == 0)
+			int divisorZ = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+			if (divisorZ == 0)
 			{
-				num3 = 1;
+				divisorZ = 1;
 			}
-			vector.X += Owner.Model.Speed / (float)num / 2f;
-			vector.Y += Owner.Model.Speed / (float)num2 / 2f;
-			vector.Z += Owner.Model.Speed / (float)num3 / 2f;
+			vector.X += Owner.Model.Speed / (float)divisorX / 2f;
+			vector.Y += Owner.Model.Speed / (float)divisorY / 2f;
+			vector.Z += Owner.Model.Speed / (float)divisorZ / 2f;
 		}
 		if (Owner.Shape == WorldObject.PartShape.DISPERSE)
 		{
-			this.Segments[flgslot].Location = this.StartWorld + vector + base.GetPlan().Velocity * (float)this.Progress;
-			this.Segments[flgslot].Velocity = base.GetPlan().Velocity / 100f;
+			this.Segments[index].Location = this.StartWorld + vector + base.GetPlan().Velocity * (float)this.Progress;
+			this.Segments[index].Velocity = base.GetPlan().Velocity / 100f;
 		}
 		else
 		{
 			switch (Owner.PrimaryKind)
 			{
 			case WorldObject.PartKind.START:
-				this.Segments[flgslot].Location = this.StartWorld + vector;
+				this.Segments[index].Location = this.StartWorld + vector;
 				if (Owner.Shape == WorldObject.PartShape.LINE)
 				{
-					this.Segments[flgslot].Location = this.StartWorld + vector;
+					this.Segments[index].Location = this.StartWorld + vector;
 				}
 				else
 				{
-					this.Segments[flgslot].Location = this.StartWorld + vector;
+					this.Segments[index].Location = this.StartWorld + vector;
 				}
 				break;
 			case WorldObject.PartKind.TARGET_POINT:
-				this.Segments[flgslot].Location = Owner.Position + vector;
+				this.Segments[index].Location = Owner.Position + vector;
 				break;
 			case WorldObject.PartKind.MIDDLE_POINT:
-				this.Segments[flgslot].Location = Owner.Position + vector;
+				this.Segments[index].Location = Owner.Position + vector;
 				break;
 			}
 			if (Owner.Model.Indices[4] == 2)
 			{
-				int num4 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-				if (num4 == 0)
+				int divisorX = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+				if (divisorX == 0)
 				{
-					num4 = 1;
+					divisorX = 1;
 				}
-				int num5 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-				if (num5 == 0)
+				int divisorZ = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+				if (divisorZ == 0)
 				{
-					num5 = 1;
+					divisorZ = 1;
 				}
 				// Spread angles below 180 are halved; those at 180 or more are reduced by 180
 				// before the sine.
-				int num6 = (Owner.Model.Offset.X < 180f) ? ((int)Owner.Model.Offset.X / 2) : ((int)Owner.Model.Offset.X - 180);
-				int num7 = (Owner.Model.Offset.Z < 180f) ? ((int)Owner.Model.Offset.Z / 2) : ((int)Owner.Model.Offset.Z - 180);
-				float num8 = Owner.Model.Offset.Y * Display.Trig.Sin(num6) / (float)num4;
-				float num9 = Owner.Model.Offset.Y * Display.Trig.Sin(num7) / (float)num5;
-				this.Segments[flgslot].Velocity = new Vector3(num8, Owner.Model.Offset.Y, num9) / 2f;
+				int spreadX = (Owner.Model.Offset.X < 180f) ? ((int)Owner.Model.Offset.X / 2) : ((int)Owner.Model.Offset.X - 180);
+				int spreadZ = (Owner.Model.Offset.Z < 180f) ? ((int)Owner.Model.Offset.Z / 2) : ((int)Owner.Model.Offset.Z - 180);
+				float velocityX = Owner.Model.Offset.Y * Display.Trig.Sin(spreadX) / (float)divisorX;
+				float velocityZ = Owner.Model.Offset.Y * Display.Trig.Sin(spreadZ) / (float)divisorZ;
+				this.Segments[index].Velocity = new Vector3(velocityX, Owner.Model.Offset.Y, velocityZ) / 2f;
 			}
 			else if (Owner.Model.Indices[4] == 3)
 			{
-				int num10 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-				if (num10 == 0)
+				int divisorX = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+				if (divisorX == 0)
 				{
-					num10 = 1;
+					divisorX = 1;
 				}
-				int num11 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-				if (num11 == 0)
+				int divisorY = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+				if (divisorY == 0)
 				{
-					num11 = 1;
+					divisorY = 1;
 				}
-				int num12 = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
-				if (num12 == 0)
+				int divisorZ = AppContext.GetInstance().GetHost().RandomSource.Next(11) - 5;
+				if (divisorZ == 0)
 				{
-					num12 = 1;
+					divisorZ = 1;
 				}
-				float num13 = Owner.Model.Offset.X / (float)num10;
-				float num14 = Owner.Model.Offset.Y / (float)num11;
-				float num15 = Owner.Model.Offset.Z / (float)num12;
-				this.Segments[flgslot].Velocity = new Vector3(num13, num14, num15);
+				float velocityX = Owner.Model.Offset.X / (float)divisorX;
+				float velocityY = Owner.Model.Offset.Y / (float)divisorY;
+				float velocityZ = Owner.Model.Offset.Z / (float)divisorZ;
+				this.Segments[index].Velocity = new Vector3(velocityX, velocityY, velocityZ);
 			}
 			else
 			{
-				this.Segments[flgslot].Velocity = Owner.Model.Offset;
+				this.Segments[index].Velocity = Owner.Model.Offset;
 			}
 			// START particles get velocity rotated by the start transform with translation
 			// cleared, except in mode 2.
 			if (Owner.PrimaryKind == WorldObject.PartKind.START && Owner.Model.Indices[4] != 2)
 			{
-				this.Segments[flgslot].Velocity = Vector3.Transform(this.Segments[flgslot].Velocity, base.GetStartState().GetTransform().ClearTranslation());
+				this.Segments[index].Velocity = Vector3.Transform(this.Segments[index].Velocity, base.GetStartState().GetTransform().ClearTranslation());
 			}
 		}
-		this.Segments[flgslot].RenderVelocity = this.Segments[flgslot].Velocity;
+		this.Segments[index].RenderVelocity = this.Segments[index].Velocity;
 	}
 
 	public override void Initialize()
@@ -191,36 +191,36 @@ internal sealed class ParticleEmitter : ActorBase
 		if (this.fadeTicks == Owner.Model.Phase)
 		{
 			base.SetDone(true);
-			this.inflationAndDepressionEffect2();
+			this.OnFinished();
 			return;
 		}
-		int? num = base.GetPlan()?.Steps;
-		int num2 = this.Progress;
+		int? endStep = base.GetPlan()?.Steps;
+		int progress = this.Progress;
 		// At the plan's end step, an owner with positive depth is marked active and this tick's
 		// motion update is skipped.
-		if (num.GetValueOrDefault() == num2 && num.HasValue && Owner.Depth > 0)
+		if (endStep.GetValueOrDefault() == progress && endStep.HasValue && Owner.Depth > 0)
 		{
 			this.IsActive = true;
 			return;
 		}
-		this.inflationAndDepressionEffect();
+		this.MoveParticles();
 	}
 
-	private void inflationAndDepressionEffect()
+	private void MoveParticles()
 	{
 		// Only particles spawned so far move, capped at the array length.
-		int num = (this.spawnedCount < this.Segments.Length) ? this.spawnedCount : this.Segments.Length;
-		Vector3 vector = new Vector3(AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread());
-		for (int i = 0; i < num; i++)
+		int activeCount = (this.spawnedCount < this.Segments.Length) ? this.spawnedCount : this.Segments.Length;
+		Vector3 spread = new Vector3(AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread(), AppContext.GetInstance().GetHost().RandomSpread());
+		for (int i = 0; i < activeCount; i++)
 		{
 			if (Owner.Model.IsReversed)
 			{
 				int age = this.Segments[i].Age;
-				this.Segments[i].Location += this.Segments[i].Velocity * vector;
+				this.Segments[i].Location += this.Segments[i].Velocity * spread;
 				// The summed (2*age+1) steps give gravity*age² in total, matching
 				// RenderVelocity.Y's 2*gravity*age slope.
 				this.Segments[i].Location.Y += AppContext.GetInstance().GetHost().Gravity() * (age + age + 1);
-				this.Segments[i].RenderVelocity.Y = 2f * AppContext.GetInstance().GetHost().Gravity() * age + this.Segments[i].Velocity.Y * vector.Y;
+				this.Segments[i].RenderVelocity.Y = 2f * AppContext.GetInstance().GetHost().Gravity() * age + this.Segments[i].Velocity.Y * spread.Y;
 			}
 			else
 			{
@@ -234,7 +234,7 @@ internal sealed class ParticleEmitter : ActorBase
 		}
 	}
 
-	private void inflationAndDepressionEffect2()
+	private void OnFinished()
 	{
 	}
 
@@ -405,27 +405,27 @@ internal sealed class SpeciesTableLoader : XorKeyBase
 			{
 				string[] fields = line.Split(separators, StringSplitOptions.RemoveEmptyEntries);
 				int key;
-				int value;
-				int extra = 0;
-				int tag = 0;
+				int row;
+				int column = 0;
+				int variant = 0;
 				try
 				{
 					if (fields.Length == 9)
 					{
 						key = int.Parse(fields[0]) * 10 + int.Parse(fields[1]);
-						value = int.Parse(fields[2]);
-						extra = int.Parse(fields[3]);
+						row = int.Parse(fields[2]);
+						column = int.Parse(fields[3]);
 						// Entries with extra 50454 are forced to value 16200.
-						if (extra == 50454 && value != 16200)
+						if (column == 50454 && row != 16200)
 						{
-							value = 16200;
+							row = 16200;
 						}
-						tag = int.Parse(fields[7]);
+						variant = int.Parse(fields[7]);
 					}
 					else if (fields.Length == 8)
 					{
 						key = int.Parse(fields[1]) * 10;
-						value = int.Parse(fields[2]);
+						row = int.Parse(fields[2]);
 					}
 					else
 					{
@@ -442,7 +442,7 @@ internal sealed class SpeciesTableLoader : XorKeyBase
 				// load.
 				try
 				{
-					NameLookup entry = new NameLookup(key, value, extra, new TagInfo(), tag);
+					NameLookup entry = new NameLookup(key, row, column, new TagInfo(), variant);
 					table.Add(key, entry);
 				}
 				catch (Exception exception2)

@@ -3,7 +3,7 @@ public sealed partial class ObjectRegistry
     /// <summary>
     /// Forgets every registered model.
     /// </summary>
-    public void ccn()
+    public void Clear()
     {
         this.items.Clear();
     }

@@ -10,12 +10,12 @@ internal sealed class OffsetMapLoader : XorKeyBase {
 	/// 1000, so a file value of 5 is stored as 1005.
 	/// </summary>
 	public static Dictionary<int, int> LoadOffsetMap() {
-		string text;
-		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118834631), out text)) {
+		string path;
+		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118834631), out path)) {
 			Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118834667), string.Format(StringDecoder.LookupString(-1118844202), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 18);
 			throw new FileNotFoundException();
 		}
-		byte[] array = File.ReadAllBytes(text);
+		byte[] array = File.ReadAllBytes(path);
 		Dictionary<int, int> dictionary = new Dictionary<int, int>();
 		for (int i = 0; i < array.Length; i++) {
 			array[i] = (byte)(array[i] ^ XorKeyBase.XorKey[i & 7]);
@@ -26,20 +26,20 @@ internal sealed class OffsetMapLoader : XorKeyBase {
 		};
 		StreamReader streamReader = new StreamReader(new MemoryStream(array), Encoding.GetEncoding(StringDecoder.LookupString(-1118843567)));
 		while (!streamReader.EndOfStream) {
-			string text2 = streamReader.ReadLine();
-			if (!string.IsNullOrEmpty(text2)) {
-				string[] array2 = text2.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+			string line = streamReader.ReadLine();
+			if (!string.IsNullOrEmpty(line)) {
+				string[] fields = line.Split(separator, StringSplitOptions.RemoveEmptyEntries);
 				int key;
 				int value;
 				try {
-					if (array2.Length != 2) {
+					if (fields.Length != 2) {
 						continue;
 					}
-					key = int.Parse(array2[0]);
-					value = int.Parse(array2[1]);
-				} catch (Exception value2) {
+					key = int.Parse(fields[0]);
+					value = int.Parse(fields[1]);
+				} catch (Exception exception) {
 					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118834631)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 60);
-					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), value2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 61);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118834458), 61);
 					throw;
 				}
 				if (!dictionary.ContainsKey(key)) {

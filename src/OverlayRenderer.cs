@@ -7,8 +7,8 @@ public sealed class OverlayRenderer
     public static void DrawRouteMarkers(AppContext.WorldMap map, ViewerState state)
     {
         Utl.TextBuilder text = new Utl.TextBuilder();
-        text.SetScaleX(map.Ratio);
-        text.SetScaleY(map.Gain);
+        text.SetScaleX(map.PixelSizeX);
+        text.SetScaleY(map.PixelSizeY);
         // Font size is 9 scaled by Offset and truncated to a whole number.
         text.SetFontSize((float)(int)(9f * map.Offset));
         text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 1f));
@@ -25,7 +25,7 @@ public sealed class OverlayRenderer
                 map.Project(ref actor.Placement.Position, out screen);
                 // Screen coordinates are truncated to whole pixels before scaling. The marker is
                 // lifted by (100 + the scene's Y) times Tint.X.
-                text.Position = new OpenTK.Vector3(-1f + (int)screen[0] * map.Ratio, -1f + ((int)(screen[1] + (100f + actor.Scene.Texture.Origin.Y) * state.Tint.X) * map.Gain), 0f);
+                text.Position = new OpenTK.Vector3(-1f + (int)screen[0] * map.PixelSizeX, -1f + ((int)(screen[1] + (100f + actor.Scene.Texture.Origin.Y) * state.Tint.X) * map.PixelSizeY), 0f);
                 Utl.DrawText(actor.Scene.GetName(), text, state.Textures);
             }
         }

@@ -20,7 +20,7 @@ internal static class RenderState
 	/// </summary>
 	public static void Reset()
 	{
-		AppContext.SelectedIndex = -1;
+		AppContext.BoundTextureId = -1;
 		LoadPending();
 	}
 
@@ -92,7 +92,7 @@ internal static class RenderState
 	/// </summary>
 	public static void RestoreTexture(int texture)
 	{
-		AppContext.SelectedIndex = texture;
+		AppContext.BoundTextureId = texture;
 	}
 
 	/// <summary>
@@ -106,10 +106,10 @@ internal static class RenderState
 		{
 			return texture;
 		}
-		byte[] pixels = ModelLoader2.ExpandPixelData(id);
+		byte[] pixels = ViewerFileLoader.ExpandPixelData(id);
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
-		AppContext.SelectedIndex = texture;
+		AppContext.BoundTextureId = texture;
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 		// 9729 is GL_LINEAR and 9728 GL_NEAREST; 33071 is GL_CLAMP_TO_EDGE and 10497 GL_REPEAT.
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, linear ? 9729 : 9728);
@@ -129,12 +129,12 @@ internal static class RenderState
 	{
 		int bound;
 		GL.GetInteger(GetPName.TextureBinding2D, out bound);
-		if (!force && texture == AppContext.SelectedIndex && texture == bound)
+		if (!force && texture == AppContext.BoundTextureId && texture == bound)
 		{
 			return;
 		}
 		GL.BindTexture(TextureTarget.Texture2D, texture);
-		AppContext.SelectedIndex = texture;
+		AppContext.BoundTextureId = texture;
 	}
 
 	private static void LoadPending()

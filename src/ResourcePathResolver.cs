@@ -11,28 +11,28 @@ internal sealed partial class ResourcePathResolver {
 	public static bool ResolveIndexedPath(int integerID, PathKind type, out string filePath) {
 		string fileName = string.Empty;
 		switch (type) {
-		case PathKind.週別MON:
+		case PathKind.Zone:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834310);
 			break;
-		case PathKind.基本BD:
+		case PathKind.Model:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834353);
 			break;
-		case PathKind.モーションMTN:
+		case PathKind.Animation:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118841631);
 			break;
 		case PathKind.モーションファイルだけ検証MTN:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842525)) + StringDecoder.LookupString(-1118834348);
 			break;
-		case PathKind.モーションファイルだけ検証MTO:
+		case PathKind.Collision:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118840505)) + StringDecoder.LookupString(-1118834343);
 			break;
-		case PathKind.表情リップシンク:
+		case PathKind.Section:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834386);
 			break;
-		case PathKind.表情瞬き:
+		case PathKind.Sound:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
 			break;
-		case PathKind.表情リップシンク表情瞬き用拡張:
+		case PathKind.Material:
 			fileName = integerID.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118841063);
 			break;
 		default:
@@ -46,7 +46,7 @@ internal sealed partial class ResourcePathResolver {
 	/// lookup.
 	/// </summary>
 	public static bool ResolveSuffixedPath(string fileName, PathKind type, out string filePath) {
-		if (type == PathKind.射撃武器用見えない関節状態SOT) {
+		if (type == PathKind.Texture) {
 			fileName += StringDecoder.LookupString(-1118834376);
 		} else {
 			throw new InvalidEnumArgumentException();
@@ -59,15 +59,15 @@ internal sealed partial class ResourcePathResolver {
 	/// the current mode matches and that mode's key set holds the name; otherwise the common key
 	/// set is tried. Returns false with a null path when nothing matches.
 	/// </summary>
-	public static bool TryResolvePath(string integerID, out string filePath) {
-		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(integerID)) {
-			filePath = StringDecoder.LookupString(-1118839440) + integerID;
-		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(integerID)) {
-			filePath = StringDecoder.LookupString(-1118839469) + integerID;
-		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(integerID)) {
-			filePath = StringDecoder.LookupString(-1118839498) + integerID;
-		} else if (AppContext.EnabledKeys.ContainsKey(integerID)) {
-			filePath = AppContext.Buffer + integerID;
+	public static bool TryResolvePath(string fileName, out string filePath) {
+		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(fileName)) {
+			filePath = StringDecoder.LookupString(-1118839440) + fileName;
+		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(fileName)) {
+			filePath = StringDecoder.LookupString(-1118839469) + fileName;
+		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(fileName)) {
+			filePath = StringDecoder.LookupString(-1118839498) + fileName;
+		} else if (AppContext.EnabledKeys.ContainsKey(fileName)) {
+			filePath = AppContext.DataDirectory + fileName;
 		} else {
 			filePath = null;
 		}

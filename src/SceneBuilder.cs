@@ -18,7 +18,7 @@ internal sealed class SceneBuilder
 			WorldObject entity = frameSet.Frames[index];
 			// Only top-level entries (Height 0) matching this frame spawn here; entries with
 			// Height above 0 are children attached through LinkChildren.
-			if (entity.Frames == frame && entity.Height == 0)
+			if (entity.SpawnFrame == frame && entity.Height == 0)
 			{
 				Vector3 spawnPoint;
 				if (entity.PrimaryKind == WorldObject.PartKind.Targeted)
@@ -31,26 +31,26 @@ internal sealed class SceneBuilder
 					spawnPoint = source;
 				}
 				// 0xffff marks an entry without a sound.
-				if (entity.Limit != 0xffff)
+				if (entity.SoundId != 0xffff)
 				{
-					AudioManager.PlaySound3D(entity.Limit, spawnPoint, Convert.ToInt32(channel), -870);
+					AudioManager.PlaySound3D(entity.SoundId, spawnPoint, Convert.ToInt32(channel), -870);
 				}
 				ActorBase actor;
 				// Line-format models become beam actors; every other format becomes a particle
 				// emitter.
 				if (entity.Model.Kind == ColorFormat.Secondary)
 				{
-					actor = new CountdownActor(entity, spawnPoint, direction, mesh.Translations[entity.Layer], mesh.Translations[entity.Count]);
+					actor = new CountdownActor(entity, spawnPoint, direction, mesh.Translations[entity.StartBone], mesh.Translations[entity.EndBone]);
 				}
 				else
 				{
-					actor = new ParticleEmitter(entity, spawnPoint, direction, mesh.Translations[entity.Layer], mesh.Translations[entity.Count]);
+					actor = new ParticleEmitter(entity, spawnPoint, direction, mesh.Translations[entity.StartBone], mesh.Translations[entity.EndBone]);
 				}
-				actor.SetStartTransform(transforms[actor.Owner.Layer], origin);
+				actor.SetStartTransform(transforms[actor.Owner.StartBone], origin);
 				switch (actor.Owner.SecondaryKind)
 				{
 					case WorldObject.PartKind.Linked:
-						actor.SetEndTransform(transforms[actor.Owner.Count], origin);
+						actor.SetEndTransform(transforms[actor.Owner.EndBone], origin);
 						break;
 					case WorldObject.PartKind.Targeted:
 						float distance = (target - spawnPoint).LengthFast;
@@ -74,9 +74,9 @@ internal sealed class SceneBuilder
 		for (int index = 0; index < plan.Targets.Count; index++)
 		{
 			WorldObject entity = plan.Targets[index];
-			if (entity.Limit != 0xffff)
+			if (entity.SoundId != 0xffff)
 			{
-				AudioManager.PlaySound3D(entity.Limit, plan.Target, Convert.ToInt32(channel), -870);
+				AudioManager.PlaySound3D(entity.SoundId, plan.Target, Convert.ToInt32(channel), -870);
 			}
 			ActorBase actor;
 			if (entity.Model.Kind == ColorFormat.Secondary)
@@ -97,11 +97,11 @@ internal sealed class SceneBuilder
 		for (int index = 0; index < frameSet.Frames.Length; index++)
 		{
 			WorldObject entity = frameSet.Frames[index];
-			if (frame == entity.Frames && entity.Height == 0)
+			if (frame == entity.SpawnFrame && entity.Height == 0)
 			{
-				if (entity.Limit != 0xffff)
+				if (entity.SoundId != 0xffff)
 				{
-					AudioManager.PlaySound3D(entity.Limit, position, Convert.ToInt32(channel), -870);
+					AudioManager.PlaySound3D(entity.SoundId, position, Convert.ToInt32(channel), -870);
 				}
 				ActorBase actor;
 				if (entity.Model.Kind == ColorFormat.Secondary)
@@ -170,10 +170,10 @@ internal sealed class SceneBuilder
 	{
 		if (actor.Owner.Shape == WorldObject.PartShape.Normal)
 		{
-			actor.ApplyStartTransform(transforms[actor.Owner.Layer], origin);
+			actor.ApplyStartTransform(transforms[actor.Owner.StartBone], origin);
 			if (actor.Owner.SecondaryKind == WorldObject.PartKind.Linked)
 			{
-				actor.ApplyEndTransform(transforms[actor.Owner.Count], origin);
+				actor.ApplyEndTransform(transforms[actor.Owner.EndBone], origin);
 			}
 		}
 	}

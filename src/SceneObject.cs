@@ -14,8 +14,8 @@ public class SceneObject
     public long Ticks;
 
 
-    public SceneObject(IdentifiedItem sd)
+    public SceneObject(IdentifiedItem scene)
     {
-        Scene = sd;
+        Scene = scene;
     }
 }

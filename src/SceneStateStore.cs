@@ -369,13 +369,13 @@ public sealed class SceneStateStore
 		xml.Save(FilePath());
 	}
 
-	public bool ReadBool(XmlNode node, string attr, bool value)
+	public bool ReadBool(XmlNode node, string attr, bool defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		if (!text.Equals(StringDecoder.LookupString(-1118856722)))
@@ -391,13 +391,13 @@ public sealed class SceneStateStore
 	/// 3", and each part parses because leading spaces are allowed. The parts are read with a
 	/// point as decimal mark, as SaveState writes them, whatever the current locale.
 	/// </summary>
-	public Vector3 ReadVector3(XmlNode node, string attr, Vector3 value)
+	public Vector3 ReadVector3(XmlNode node, string attr, Vector3 defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text.Length < 3)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		text = text.Substring(1, text.Length - 2);
@@ -411,7 +411,7 @@ public sealed class SceneStateStore
 			return result;
 		}
 
-		return value;
+		return defaultValue;
 	}
 
 	public void WriteBool(XmlElement node, string attr, bool value)
@@ -424,25 +424,25 @@ public sealed class SceneStateStore
 		node.SetAttribute(attr, value.ToString());
 	}
 
-	public string ReadString(XmlNode node, string attr, string value)
+	public string ReadString(XmlNode node, string attr, string defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		return text;
 	}
 
-	public int ReadHexInt(XmlNode node, string attr, int value)
+	public int ReadHexInt(XmlNode node, string attr, int defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		int result = 0;
@@ -455,13 +455,13 @@ public sealed class SceneStateStore
 	/// <summary>
 	/// Empty returns the default, but unparsable text yields 0.
 	/// </summary>
-	public int ReadInt(XmlNode node, string attr, int value)
+	public int ReadInt(XmlNode node, string attr, int defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		int result = 0;
@@ -471,13 +471,13 @@ public sealed class SceneStateStore
 		return result;
 	}
 
-	public uint ReadUInt(XmlNode node, string attr, uint value)
+	public uint ReadUInt(XmlNode node, string attr, uint defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
 		uint result = 0u;
@@ -487,16 +487,16 @@ public sealed class SceneStateStore
 		return result;
 	}
 
-	public float ReadFloat(XmlNode node, string attr, float value)
+	public float ReadFloat(XmlNode node, string attr, float defaultValue)
 	{
 		string text = ((XmlElement)node).GetAttribute(attr);
 
 		if (text == null || text == string.Empty)
 		{
-			return value;
+			return defaultValue;
 		}
 
-		float result = value;
+		float result = defaultValue;
 
 		try
 		{

@@ -84,7 +84,7 @@ RenderState.Reset();
 StageObject stage;
 if (ResourceCache.TryGetPage(471, out stage))
 {
-stage.Owner.bbz[EnumMotionType.ATACK][0].bcn = SectionReader.LoadSection(301);
+stage.Motions.Motions[EnumMotionType.ATACK][0].Effect = SectionReader.LoadSection(301);
 }
 StageObject reloaded;
 ResourceCache.ReloadPage(470, out reloaded);
@@ -208,7 +208,7 @@ GL.MatrixMode(MatrixMode.Projection);
 GL.LoadIdentity();
 // The gluPerspective and gluLookAt matrices are built with Matrix4: OpenTK.Compatibility's Glu
 // cannot load its entry points when OpenTK runs on SDL2, as it does on Linux with SDL2 installed.
-Matrix4 perspective = Matrix4.CreatePerspectiveFieldOfView(MathHelper.DegreesToRadians(45f), AppContext.Map.box, 20f, 2000f);
+Matrix4 perspective = Matrix4.CreatePerspectiveFieldOfView(MathHelper.DegreesToRadians(45f), AppContext.Map.AspectRatio, 20f, 2000f);
 GL.MultMatrix(ref perspective);
 GL.MatrixMode(MatrixMode.Modelview);
 GL.LoadIdentity();
@@ -486,13 +486,13 @@ int mesX = 0;
 TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Map.bpd, 1f - (float)512 * AppContext.Map.bpe);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f - (float)512 * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 1);
-GL.Vertex2((float)(364 + mesX) * AppContext.Map.bpd, 1f - (float)512 * AppContext.Map.bpe);
+GL.Vertex2((float)(364 + mesX) * AppContext.Map.BasePixelSizeX, 1f - (float)512 * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 0);
-GL.Vertex2((float)(364 + mesX) * AppContext.Map.bpd, 1f);
+GL.Vertex2((float)(364 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
 GL.TexCoord2(0, 0);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Map.bpd, 1f);
+GL.Vertex2((float)(-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
 GL.End();
 }
 else
@@ -501,13 +501,13 @@ int mesX = -10;
 TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Default], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((double)((-202 + mesX) * AppContext.Map.bpd), 0.91 - (float)512 * AppContext.Map.bpe);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - (float)512 * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 1);
-GL.Vertex2((double)((310 + mesX) * AppContext.Map.bpd), 0.91 - (float)512 * AppContext.Map.bpe);
+GL.Vertex2((double)((310 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - (float)512 * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 0);
-GL.Vertex2((double)((310 + mesX) * AppContext.Map.bpd), 0.91);
+GL.Vertex2((double)((310 + mesX) * AppContext.Map.BasePixelSizeX), 0.91);
 GL.TexCoord2(0, 0);
-GL.Vertex2((double)((-202 + mesX) * AppContext.Map.bpd), 0.91);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Map.BasePixelSizeX), 0.91);
 GL.End();
 }
 SavedViewport[0] = AppContext.Map.Bounds.X;

@@ -53,7 +53,7 @@ public sealed partial class TextureAtlas
 	{
 		// Skips the bind when the id equals AppContext.SelectedIndex; the handle argument is not
 		// used.
-		if (textureId == AppContext.SelectedIndex)
+		if (textureId == AppContext.BoundTextureId)
 		{
 			return;
 		}
@@ -109,7 +109,7 @@ public sealed partial class TextureAtlas
 	/// </summary>
 	public void LoadAtlasTextures()
 	{
-		byte[] array = ModelLoader2.ExpandPixelData(62100);
+		byte[] array = ViewerFileLoader.ExpandPixelData(62100);
 		// If the first resource cannot be expanded nothing is created, so none of the slots exist
 		// and later TextureIds lookups fail.
 		if (array == null)
@@ -151,8 +151,8 @@ public sealed partial class TextureAtlas
 		// succeed.
 		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518))
 		{
-			array = ModelLoader2.ExpandPixelData(64310);
-			pixels = ModelLoader2.ExpandPixelData(64311);
+			array = ViewerFileLoader.ExpandPixelData(64310);
+			pixels = ViewerFileLoader.ExpandPixelData(64311);
 			if (array != null && pixels != null)
 			{
 				GL.GenTextures(1, out texture);
@@ -175,7 +175,7 @@ public sealed partial class TextureAtlas
 			array = null;
 			pixels = null;
 		}
-		array = ModelLoader2.ExpandPixelData(62101);
+		array = ViewerFileLoader.ExpandPixelData(62101);
 		// The ExpandPixelData result is not checked here; a null array is passed on as-is to
 		// TexImage2D.
 		GL.GenTextures(1, out texture);
@@ -188,8 +188,8 @@ public sealed partial class TextureAtlas
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		this.TextureIds.Add((TextureAtlas.TextureSlot)2, texture);
 		array = null;
-		array = ModelLoader2.ExpandPixelData(64300);
-		pixels = ModelLoader2.ExpandPixelData(64301);
+		array = ViewerFileLoader.ExpandPixelData(64300);
+		pixels = ViewerFileLoader.ExpandPixelData(64301);
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
@@ -235,25 +235,25 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
-		array = ModelLoader2.ExpandPixelData(62005);
+		array = ViewerFileLoader.ExpandPixelData(62005);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		pixels = ModelLoader2.ExpandPixelData(62006);
+		pixels = ViewerFileLoader.ExpandPixelData(62006);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62007);
+		array = ViewerFileLoader.ExpandPixelData(62007);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 192, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 192, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 88, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62008);
+		array = ViewerFileLoader.ExpandPixelData(62008);
 		// Transform 3 mirrors this strip horizontally before the upload.
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, (TextureAtlas.SpriteTransform)3, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 190, 0, 44, 56, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 13, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 155, 65, 27, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 78, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 182, 65, 27, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62002);
+		array = ViewerFileLoader.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 40, 600, 34, 165, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 160, 0, 34, 165, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(59900);
+		array = ViewerFileLoader.ExpandPixelData(59900);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 0, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 128, 128, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(59932);
+		array = ViewerFileLoader.ExpandPixelData(59932);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 128, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 128, 128, 128, (TextureAtlas.SpriteTransform)0, false));
 		this.TextureIds.Add((TextureAtlas.TextureSlot)6, texture);
 		array = null;
@@ -264,20 +264,20 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
-		array = ModelLoader2.ExpandPixelData(62006);
+		array = ViewerFileLoader.ExpandPixelData(62006);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 146, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 56, 44, 56, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62004);
+		array = ViewerFileLoader.ExpandPixelData(62004);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62007);
+		array = ViewerFileLoader.ExpandPixelData(62007);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 256, 256, 64, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 192, 256, 64, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62008);
+		array = ViewerFileLoader.ExpandPixelData(62008);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 320, 256, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 120, 256, 128, (TextureAtlas.SpriteTransform)0, false));
 		// The same 256x120 region of 62008 is placed again here unmirrored; slot 6 received its
 		// mirrored copy.
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62002);
+		array = ViewerFileLoader.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		this.TextureIds.Add((TextureAtlas.TextureSlot)3, texture);
 		array = null;
@@ -287,18 +287,18 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
-		array = ModelLoader2.ExpandPixelData(62010);
+		array = ViewerFileLoader.ExpandPixelData(62010);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62011);
+		array = ViewerFileLoader.ExpandPixelData(62011);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62012);
+		array = ViewerFileLoader.ExpandPixelData(62012);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 76, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 436, 44, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 212, 76, 44, 76, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62013);
+		array = ViewerFileLoader.ExpandPixelData(62013);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62002);
+		array = ViewerFileLoader.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, (TextureAtlas.SpriteTransform)0, false));
 		this.TextureIds.Add((TextureAtlas.TextureSlot)4, texture);
 		array = null;
@@ -308,11 +308,11 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
-		array = ModelLoader2.ExpandPixelData(62500);
+		array = ViewerFileLoader.ExpandPixelData(62500);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62501);
+		array = ViewerFileLoader.ExpandPixelData(62501);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62502);
+		array = ViewerFileLoader.ExpandPixelData(62502);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 71, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 71, (TextureAtlas.SpriteTransform)0, false));
@@ -325,14 +325,14 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
-		array = ModelLoader2.ExpandPixelData(62020);
+		array = ViewerFileLoader.ExpandPixelData(62020);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 59, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 197, 44, 59, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 59, 20, 197, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 59, 20, 197, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 256, 20, 188, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 210, 59, 20, 188, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 444, 190, 137, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 59, 190, 137, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 190, 444, 110, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 216, 110, 40, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(62021);
+		array = ViewerFileLoader.ExpandPixelData(62021);
 		// One 256x77 strip is stamped five times at rows 59, 136, 213, 290 and 367 (77 apart), so
 		// the five copies fill rows 59 to 443 without overlap.
 		pixels = TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 77, (TextureAtlas.SpriteTransform)0, false);
@@ -360,17 +360,17 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
-		array = ModelLoader2.ExpandPixelData(62000);
+		array = ViewerFileLoader.ExpandPixelData(62000);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62001);
+		array = ViewerFileLoader.ExpandPixelData(62001);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62200);
+		array = ViewerFileLoader.ExpandPixelData(62200);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		array = ModelLoader2.ExpandPixelData(62002);
+		array = ViewerFileLoader.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 478, 328, 33, 33, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 33, 33, 33, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 356, 373, 156, 66, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 156, 66, (TextureAtlas.SpriteTransform)0, false));
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 458, 328, 18, 30, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 133, 18, 30, (TextureAtlas.SpriteTransform)0, false));
-		array = ModelLoader2.ExpandPixelData(61499);
+		array = ViewerFileLoader.ExpandPixelData(61499);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 498, 498, 14, 14, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 14, 14, (TextureAtlas.SpriteTransform)0, false));
 		this.TextureIds.Add((TextureAtlas.TextureSlot)10, texture);
 		array = null;
@@ -535,7 +535,7 @@ public sealed partial class TextureAtlas
 			resourceId = 61035;
 			break;
 		}
-		byte[] array = ModelLoader2.ExpandPixelData(resourceId);
+		byte[] array = ViewerFileLoader.ExpandPixelData(resourceId);
 		if (array == null)
 		{
 			return;

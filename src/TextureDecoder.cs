@@ -12,7 +12,7 @@ public sealed class TextureDecoder
         byte[] fileData = null;
         try
         {
-            ResourcePathResolver.ResolveSuffixedPath(StringDecoder.LookupString(-1118832803), ResourcePathResolver.PathKind.射撃武器用見えない関節状態SOT, out string path);
+            ResourcePathResolver.ResolveSuffixedPath(StringDecoder.LookupString(-1118832803), ResourcePathResolver.PathKind.Texture, out string path);
             fileData = File.ReadAllBytes(path);
         }
         catch (FileNotFoundException)

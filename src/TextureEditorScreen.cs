@@ -52,7 +52,7 @@ public sealed class TextureEditorScreen : DialogScreen
         ContentPanel = new System.Windows.Forms.Panel();
         ContentPanel.Controls.Add(iTextBoxTest.GetTextBox());
 
-        iPalette = ModelLoader2.LoadPaletteTable();
+        iPalette = ViewerFileLoader.LoadPaletteTable();
         // The initial selection is palette entry 0, since iIndexY starts at 0.
         iColor = System.Drawing.Color.FromArgb(iPalette[iIndexY]);
         iData = new byte[1024];

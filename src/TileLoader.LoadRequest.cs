@@ -2,17 +2,17 @@ public sealed partial class TileLoader
 {
 	public sealed partial class LoadRequest
 	{
-		private void bgf(int kind)
+		private void SetKind(int kind)
 		{
 			this.kind = kind;
 		}
 
-		private void bgf(int[] tileIds)
+		private void SetTileIds(int[] tileIds)
 		{
 			this.tileIds = tileIds;
 		}
 
-		private void bgf(bool notifyCompleted)
+		private void SetNotifyCompleted(bool notifyCompleted)
 		{
 			this.notifyCompleted = notifyCompleted;
 		}
@@ -21,12 +21,12 @@ public sealed partial class TileLoader
 		/// Kind of the request (0 start-up block, 1 area block, 2 ring around it); it is what the
 		/// loaded and completed callbacks receive.
 		/// </summary>
-		public int bgf()
+		public int GetKind()
 		{
 			return this.kind;
 		}
 
-		public int[] cnl()
+		public int[] GetTileIds()
 		{
 			return this.tileIds;
 		}
@@ -34,7 +34,7 @@ public sealed partial class TileLoader
 		/// <summary>
 		/// Whether the completed callback runs once every tile of the request is loaded.
 		/// </summary>
-		public bool cnm()
+		public bool ShouldNotifyCompleted()
 		{
 			return this.notifyCompleted;
 		}

@@ -17,9 +17,9 @@ public sealed partial class TileLoader
 
 		public LoadRequest(int kind, int[] tileIds, bool notifyCompleted)
 		{
-			bgf(kind);
-			bgf(tileIds);
-			bgf(notifyCompleted);
+			SetKind(kind);
+			SetTileIds(tileIds);
+			SetNotifyCompleted(notifyCompleted);
 		}
 	}
 
@@ -43,8 +43,8 @@ public sealed partial class TileLoader
 		this.requestQueue = new Queue<TileLoader.LoadRequest>();
 		this.viewer = viewer;
 		this.WorkerThread.Start();
-		AppContext.Map.bpq(new AppContext.WorldMap.IndexCallback(this.LoadAreaPartial));
-		AppContext.Map.bps(new AppContext.WorldMap.IndexCallback(this.LoadArea));
+		AppContext.Map.AddSectorEnteredHandler(new AppContext.WorldMap.IndexCallback(this.LoadAreaPartial));
+		AppContext.Map.AddWarpHandler(new AppContext.WorldMap.IndexCallback(this.LoadArea));
 		this.BuildScene();
 		AppContext.Map.WarpTo(AppContext.GetInstance().GetState().FrameRateLimit / 10000, AppContext.GetInstance().GetState().MouseSensitivity, AppContext.GetInstance().GetState().ZoomFactor, true);
 		int[] tileIds = TileLoader.TileIdsAround(AppContext.Map.GetMapId());
@@ -124,13 +124,13 @@ public sealed partial class TileLoader
 
 	public void BuildScene()
 	{
-		AppContext.Map.bpq(this.viewer.GlView.Width, this.viewer.GlView.Height);
+		AppContext.Map.SetViewSize(this.viewer.GlView.Width, this.viewer.GlView.Height);
 		this.viewer.GlView.RenderOverlay(this.viewer.ViewState);
 		this.viewer.GlView.SwapBuffers();
 		// The scene and overlay models are loaded first but added to the node list last, after the
 		// background and grid markers.
-		ItemModel sceneModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
-		ItemModel backgroundModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel sceneModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
+		ItemModel backgroundModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		backgroundModel.SetRotation(new Vector3(100f, 0f, 25f));
 		backgroundModel.SetPosition(new Vector3(0f, -10f, -1250f));
 		this.viewer.ViewState.Nodes.Add(backgroundModel);
@@ -141,7 +141,7 @@ public sealed partial class TileLoader
 		{
 			int column = i % 4;
 			int row = i / 4;
-			ItemModel leftGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel leftGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			leftGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			leftGridModel.SetPosition(new Vector3((float)(-185 - column * 40), 0f, (float)(4 - row * 40)));
 			this.viewer.ViewState.Nodes.Add(leftGridModel);
@@ -152,20 +152,20 @@ public sealed partial class TileLoader
 		{
 			int column2 = i % 2;
 			int row2 = i / 2;
-			ItemModel rightGridModel = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel rightGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			rightGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			rightGridModel.SetPosition(new Vector3((float)(250 + column2 * 40), 0f, (float)(-34 - row2 * 40)));
 			this.viewer.ViewState.Nodes.Add(rightGridModel);
 		}
-		ItemModel firstMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel firstMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		firstMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		firstMarker.SetPosition(new Vector3(-85f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(firstMarker);
-		ItemModel secondMarker = ModelLoader2.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel secondMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		secondMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		secondMarker.SetPosition(new Vector3(-45f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(secondMarker);
-		ItemModel overlayModel = ModelLoader2.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
+		ItemModel overlayModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
 		this.viewer.ViewState.Nodes.Add(sceneModel);
 		this.viewer.ViewState.Nodes.Add(overlayModel);
 		Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118856567), StringDecoder.LookupString(-1118856550), StringDecoder.LookupString(-1118855865), StringDecoder.LookupString(-1118855855), 132);
@@ -193,17 +193,17 @@ public sealed partial class TileLoader
 		var handler = this.loadedCallback;
 		if (handler != null)
 		{
-			handler(obj.bgf());
+			handler(obj.GetKind());
 		}
 		this.EnqueueRequest(obj);
 		block = this.TileIdsNearby(areaId);
 		// Kind 2 with no completion notice: the 5x5 ring is loaded quietly after the main block.
 		obj = new TileLoader.LoadRequest(2, block, false);
 		this.EnqueueRequest(obj);
-		int num = AppContext.Map.GetZone();
+		int zone = AppContext.Map.GetZone();
 		// In these map areas the option is checked, fog is turned off and verbose mode is on; all
 		// other areas reverse all four settings.
-		if (num == 2 || num == 3 || num == 4 || num == 5 || num == 6 || num == 8 || num == 10)
+		if (zone == 2 || zone == 3 || zone == 4 || zone == 5 || zone == 6 || zone == 8 || zone == 10)
 		{
 			this.viewer.OptionsPanel.showHelpersCheck.Checked = true;
 			AppContext.GetInstance().GetHost().SetShowHelpers(true);
@@ -229,7 +229,7 @@ public sealed partial class TileLoader
 			var handler = this.loadedCallback;
 			if (handler != null)
 			{
-				handler(obj.bgf());
+				handler(obj.GetKind());
 			}
 		}
 		else
@@ -341,19 +341,19 @@ public sealed partial class TileLoader
 						{
 							obj = this.requestQueue.Dequeue();
 						}
-						int[] array = obj.cnl();
+						int[] array = obj.GetTileIds();
 						for (int j = 0; j < array.Length; j++)
 						{
 							// Every tile of a request is loaded before its completion callback
 							// runs, so a callback sees the whole block loaded.
 							ResourceCache.LoadResource(array[j], true);
 						}
-						if (obj.cnm())
+						if (obj.ShouldNotifyCompleted())
 						{
 							TileLoader.TileCallback handler = this.completedCallback;
 							if (handler != null)
 							{
-								handler(obj.bgf());
+								handler(obj.GetKind());
 							}
 						}
 					}

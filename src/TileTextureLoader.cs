@@ -49,7 +49,7 @@ internal sealed class TileTextureLoader
 
         // The source is taken as 256 pixels wide; cells are flipped vertically, so the image rows
         // are stored bottom-up.
-        byte[] cursor_textures = ModelLoader2.ExpandPixelData(60002);
+        byte[] cursor_textures = ViewerFileLoader.ExpandPixelData(60002);
         // The temporary bitmap is disposed once the cursor is made; every cursor has its hotspot
         // at the top-left (0, 0).
         using (Bitmap bitmap = CreateBitmap(TextureAtlas.ExtractRegion(cursor_textures, 256, 0, 224, 32, 32, TextureAtlas.SpriteTransform.FlipVertical, true), 32, 32))

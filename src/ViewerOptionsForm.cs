@@ -86,7 +86,7 @@ public sealed class ViewerOptionsForm : Form
 
 		// Registers RaiseSelectionChanged with the map so that a change there reapplies the
 		// current model selection in this form.
-		AppContext.Map.bpq(new AppContext.WorldMap.IndexCallback(areaId => this.RaiseSelectionChanged()));
+		AppContext.Map.AddSectorEnteredHandler(new AppContext.WorldMap.IndexCallback(areaId => this.RaiseSelectionChanged()));
 
 		this.UpdateLabels();
 
@@ -94,7 +94,7 @@ public sealed class ViewerOptionsForm : Form
 
 		// Keeps only the first level id seen for each column, so a later level sharing a column
 		// never replaces it in the lookup.
-		foreach (KeyValuePair<int, NameLookup> entry in Levels.GetAll())
+		foreach (KeyValuePair<int, NameLookup> entry in Levels.GetAllSpecies())
 		{
 			if (this.levelIdsByColumn.ContainsKey(entry.Value.Column) == false)
 			{
@@ -200,7 +200,7 @@ public sealed class ViewerOptionsForm : Form
 				}
 				else if (this.levelIdsByColumn.TryGetValue(code, out id))
 				{
-					codes[index] += "\t(" + Levels.GetAll()[id].GetName() + ")";
+					codes[index] += "\t(" + Levels.GetAllSpecies()[id].GetName() + ")";
 
 					// Code 51001 becomes the initial selection. If it is absent, defaultCode stays
 					// empty and SelectedItem matches no item.
@@ -295,8 +295,8 @@ public sealed class ViewerOptionsForm : Form
 				EnumMotionType motionType;
 				int frame;
 
-				stageObject.Owner.bca(out animation, out motionType, out frame);
-				animationNames = stageObject.Owner.bca();
+				stageObject.Motions.GetFirstMotion(out animation, out motionType, out frame);
+				animationNames = stageObject.Motions.GetMotionNames();
 			}
 		}
 		else if ((code >= 52000 && code < 53000) || (code >= 54000 && code < 54500))
@@ -622,7 +622,7 @@ public sealed class ViewerOptionsForm : Form
 		// A unit text that does not parse is ignored.
 		if (int.TryParse((string)this.unitComboBox.SelectedItem, out unitId))
 		{
-			AppContext.Map.bpq(unitId);
+			AppContext.Map.WarpToArea(unitId);
 		}
 	}
 
@@ -718,7 +718,7 @@ public sealed class ViewerOptionsForm : Form
 			motionType = (EnumMotionType)Enum.Parse(typeof(EnumMotionType), parts[0]);
 			frame = int.Parse(parts[1]);
 
-			stageObject.Owner.bca(motionType, frame, out animation);
+			stageObject.Motions.TryGetAnimation(motionType, frame, out animation);
 		}
 		else if (parts.Length == 1)
 		{
@@ -768,7 +768,7 @@ public sealed class ViewerOptionsForm : Form
 				}
 				else if (this.levelIdsByColumn.TryGetValue(code, out id))
 				{
-					text += "\t(" + Levels.GetAll()[id].GetName() + ")";
+					text += "\t(" + Levels.GetAllSpecies()[id].GetName() + ")";
 					this.modelComboBox.Text = text;
 				}
 

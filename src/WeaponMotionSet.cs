@@ -24,13 +24,13 @@ public sealed class WeaponMotionSet
 	{
 		this.characterId = characterId;
 		this.motionSets = new Dictionary<EnumWeaponType, Holder>();
-		this.motionSets.Add(EnumWeaponType.PEACE, new Holder.MotionSetBuilder(characterId, EnumWeaponType.PEACE).bgi());
-		this.motionSets.Add(EnumWeaponType.FIST, new Holder.MotionSetBuilder(characterId, EnumWeaponType.FIST).bgi());
-		this.motionSets.Add(EnumWeaponType.SWORD, new Holder.MotionSetBuilder(characterId, EnumWeaponType.SWORD).bgi());
-		this.motionSets.Add(EnumWeaponType.AXE, new Holder.MotionSetBuilder(characterId, EnumWeaponType.AXE).bgi());
-		this.motionSets.Add(EnumWeaponType.SPEAR, new Holder.MotionSetBuilder(characterId, EnumWeaponType.SPEAR).bgi());
-		this.motionSets.Add(EnumWeaponType.GLOVE1, new Holder.MotionSetBuilder(characterId, EnumWeaponType.GLOVE1).bgi());
-		this.motionSets.Add(EnumWeaponType.GLOVE2, new Holder.MotionSetBuilder(characterId, EnumWeaponType.GLOVE2).bgi());
+		this.motionSets.Add(EnumWeaponType.PEACE, new Holder.MotionSetBuilder(characterId, EnumWeaponType.PEACE).Build());
+		this.motionSets.Add(EnumWeaponType.FIST, new Holder.MotionSetBuilder(characterId, EnumWeaponType.FIST).Build());
+		this.motionSets.Add(EnumWeaponType.SWORD, new Holder.MotionSetBuilder(characterId, EnumWeaponType.SWORD).Build());
+		this.motionSets.Add(EnumWeaponType.AXE, new Holder.MotionSetBuilder(characterId, EnumWeaponType.AXE).Build());
+		this.motionSets.Add(EnumWeaponType.SPEAR, new Holder.MotionSetBuilder(characterId, EnumWeaponType.SPEAR).Build());
+		this.motionSets.Add(EnumWeaponType.GLOVE1, new Holder.MotionSetBuilder(characterId, EnumWeaponType.GLOVE1).Build());
+		this.motionSets.Add(EnumWeaponType.GLOVE2, new Holder.MotionSetBuilder(characterId, EnumWeaponType.GLOVE2).Build());
 		this.emotions = new Dictionary<int, Animation>();
 		this.LoadEmotions();
 	}
@@ -66,39 +66,39 @@ public sealed class WeaponMotionSet
 	{
 		for (int i = 0; i < 27; i++)
 		{
-			int num = this.characterId + 1500 + i;
-			if (Levels.apc().aoq.ContainsKey(num))
+			int animationId = this.characterId + 1500 + i;
+			if (Levels.GetInstance().MeshParts.ContainsKey(animationId))
 			{
-				Animation value = null;
+				Animation animation = null;
 				try
 				{
-					value = AnimationLoader.LoadAnimation(num);
+					animation = AnimationLoader.LoadAnimation(animationId);
 				}
 				catch (Exception)
 				{
-					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840673), string.Format(StringDecoder.LookupString(-1118840352), num), StringDecoder.LookupString(-1118839968), StringDecoder.LookupString(-1118840385), 468);
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840673), string.Format(StringDecoder.LookupString(-1118840352), animationId), StringDecoder.LookupString(-1118839968), StringDecoder.LookupString(-1118840385), 468);
 					// A failed load is logged and the emotion skipped, leaving its key absent.
 					continue;
 				}
-				this.emotions.Add(WeaponMotionSet.emotionSlots[i], value);
+				this.emotions.Add(WeaponMotionSet.emotionSlots[i], animation);
 			}
 		}
 		// Offset 37 fills key 20, which the slot table never produces.
-		int num2 = this.characterId + 1500 + 37;
-		if (Levels.apc().aoq.ContainsKey(num2))
+		int extraAnimationId = this.characterId + 1500 + 37;
+		if (Levels.GetInstance().MeshParts.ContainsKey(extraAnimationId))
 		{
-			Animation value2 = null;
+			Animation extraAnimation = null;
 			try
 			{
-				value2 = AnimationLoader.LoadAnimation(num2);
+				extraAnimation = AnimationLoader.LoadAnimation(extraAnimationId);
 			}
 			catch (Exception)
 			{
-				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840673), string.Format(StringDecoder.LookupString(-1118840352), num2), StringDecoder.LookupString(-1118839968), StringDecoder.LookupString(-1118840385), 487);
+				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840673), string.Format(StringDecoder.LookupString(-1118840352), extraAnimationId), StringDecoder.LookupString(-1118839968), StringDecoder.LookupString(-1118840385), 487);
 				// As in the loop above, a failed load leaves key 20 absent.
 				return;
 			}
-			this.emotions.Add(20, value2);
+			this.emotions.Add(20, extraAnimation);
 		}
 	}
 
@@ -109,7 +109,7 @@ public sealed class WeaponMotionSet
 		// KeyNotFoundException.
 		if (motionType != EnumMotionType.EMOTION)
 		{
-			return this.motionSets[weaponType].bca(motionType, motionId, out animation);
+			return this.motionSets[weaponType].TryGetAnimation(motionType, motionId, out animation);
 		}
 		return this.emotions.TryGetValue(motionId, out animation);
 	}
@@ -122,7 +122,7 @@ public sealed class WeaponMotionSet
 		{
 			EnumMotionType motionType;
 			int motionId;
-			entry.Value.bca(out animation, out motionType, out motionId);
+			entry.Value.GetFirstMotion(out animation, out motionType, out motionId);
 			return true;
 		}
 		animation = null;
@@ -134,7 +134,7 @@ public sealed class WeaponMotionSet
 		List<string> list = new List<string>();
 		foreach (KeyValuePair<EnumWeaponType, Holder> current in this.motionSets)
 		{
-			string[] array = current.Value.bca();
+			string[] array = current.Value.GetMotionNames();
 			for (int i = 0; i < array.Length; i++)
 			{
 				string item = array[i];

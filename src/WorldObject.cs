@@ -5,8 +5,8 @@ public sealed partial class WorldObject : IdentifiedItem
     public readonly int Id3;
     public readonly int Variant;
     public readonly SpriteFrame Model;
-    public readonly int Layer;
-    public readonly int Count;
+    public readonly int StartBone;
+    public readonly int EndBone;
     public readonly WorldObject.PartKind PrimaryKind;
     public readonly WorldObject.PartKind SecondaryKind;
     public readonly WorldObject.PartShape Shape;
@@ -16,20 +16,20 @@ public sealed partial class WorldObject : IdentifiedItem
     public readonly int Height;
     public readonly int Depth;
     public readonly int Flags;
-    public readonly int Frames;
-    public readonly int Seed;
+    public readonly int SpawnFrame;
+    public readonly int StepCount;
     public readonly float Scale;
-    public readonly int Limit;
+    public readonly int SoundId;
 
-    public WorldObject(int id, SpriteFrame model, int variant, int layer, WorldObject.PartKind primaryKind, Vector3 position, WorldObject.PartShape shape, float radius, int count, WorldObject.PartKind secondaryKind, Vector3 direction, int frames, int height, int flags, int depth, int seed, float scale, int limit)
+    public WorldObject(int id, SpriteFrame model, int variant, int startBone, WorldObject.PartKind primaryKind, Vector3 position, WorldObject.PartShape shape, float radius, int endBone, WorldObject.PartKind secondaryKind, Vector3 direction, int spawnFrame, int height, int flags, int depth, int stepCount, float scale, int soundId)
         : base(id, null, null)
     {
         // Id3 holds the same id that is passed to the base constructor.
         Id3 = id;
         Model = model;
         Variant = variant;
-        Layer = layer;
-        Count = count;
+        StartBone = startBone;
+        EndBone = endBone;
         PrimaryKind = primaryKind;
         SecondaryKind = secondaryKind;
         Position = position;
@@ -40,10 +40,10 @@ public sealed partial class WorldObject : IdentifiedItem
         Radius = radius / 20f;
         Height = height;
         Depth = depth;
-        Frames = frames;
-        Seed = seed;
+        SpawnFrame = spawnFrame;
+        StepCount = stepCount;
         Scale = scale;
-        Limit = limit;
+        SoundId = soundId;
     }
 
     public static WorldObject CreateFromId(int id)

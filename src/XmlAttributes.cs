@@ -5,30 +5,30 @@ using System.Globalization;
 
 static class XmlAttributes
 {
-    public static bool GetBool(XmlNode xn, string attributeName, bool defaultValue)
+    public static bool GetBool(XmlNode node, string attributeName, bool defaultValue)
     {
         // The cast throws if the node is not an element.
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         // Only the exact lowercase "yes" reads as true; "Yes", "true" or "1" read as false.
         if (!s.Equals("yes")) { return false; }
 
         return true;
     }
-    public static Vector3 GetVector3(XmlNode xn, string attributeName, Vector3 defaultValue)
+    public static Vector3 GetVector3(XmlNode node, string attributeName, Vector3 defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s.Length < 3) { return defaultValue; }
         // Drops the first and last characters, so "(1,2,3)" becomes "1,2,3" before splitting on
         // commas.
         s = s.Substring(1, s.Length - 2);
-        string[] ss = s.Split(',');
+        string[] parts = s.Split(',');
 
         Vector3 v = new Vector3();
-        if (ss.Length >= 3 &&
-            float.TryParse(ss[0], out v.X) &&
-            float.TryParse(ss[1], out v.Y) &&
-            float.TryParse(ss[2], out v.Z))
+        if (parts.Length >= 3 &&
+            float.TryParse(parts[0], out v.X) &&
+            float.TryParse(parts[1], out v.Y) &&
+            float.TryParse(parts[2], out v.Z))
         {
             return v;
         }
@@ -36,26 +36,26 @@ static class XmlAttributes
         return defaultValue;
     }
 
-    public static void SetBool(XmlElement xn, string attributeName, bool value)
+    public static void SetBool(XmlElement element, string attributeName, bool value)
     {
-        xn.SetAttribute(attributeName, value ? "yes" : "no");
+        element.SetAttribute(attributeName, value ? "yes" : "no");
     }
 
-    public static void SetInt(XmlElement xn, string attributeName, int value)
+    public static void SetInt(XmlElement element, string attributeName, int value)
     {
-        xn.SetAttribute(attributeName, value.ToString());
+        element.SetAttribute(attributeName, value.ToString());
     }
 
-    public static string GetString(XmlNode xn, string attributeName, string defaultValue)
+    public static string GetString(XmlNode node, string attributeName, string defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         return s;
     }
 
-    public static int GetHexInt(XmlNode xn, string attributeName, int defaultValue)
+    public static int GetHexInt(XmlNode node, string attributeName, int defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         int i = 0;
         // Takes bare hex digits without a "0x" prefix, so "ff" gives 255; unparseable text gives 0
@@ -64,18 +64,18 @@ static class XmlAttributes
         return i;
     }
 
-    public static int GetInt(XmlNode xn, string attributeName, int defaultValue)
+    public static int GetInt(XmlNode node, string attributeName, int defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         int i = 0;
         int.TryParse(s, out i);
         return i;
     }
 
-    public static uint GetUInt(XmlNode xn, string attributeName, uint defaultValue)
+    public static uint GetUInt(XmlNode node, string attributeName, uint defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         uint i = 0;
         // Negative or malformed text gives 0 rather than the default.
@@ -83,9 +83,9 @@ static class XmlAttributes
         return i;
     }
 
-    public static float GetFloat(XmlNode xn, string attributeName, float defaultValue)
+    public static float GetFloat(XmlNode node, string attributeName, float defaultValue)
     {
-        string s = ((XmlElement)xn).GetAttribute(attributeName);
+        string s = ((XmlElement)node).GetAttribute(attributeName);
         if (s == null || s == String.Empty) { return defaultValue; }
         float i = defaultValue;
         // Text that does not parse as a number yields 0, not the default, because TryParse

@@ -64,7 +64,7 @@ internal static class ResourceCache
         NameLookup primaryLookup;
         // Both sprite lookups are required. If either is missing, it is logged and
         // KeyNotFoundException ends initialization, leaving the sprites unset.
-        if (Levels.apc(2540, out primaryLookup))
+        if (Levels.TryGetSpecies(2540, out primaryLookup))
         {
             PrimarySprite = new MenuItem(2540, StringDecoder.LookupString(-1118842550), null, primaryLookup.Kind, new WeaponMotionSet(primaryLookup.Row));
             Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842544), string.Format(StringDecoder.LookupString(-1118842591)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 67);
@@ -75,7 +75,7 @@ internal static class ResourceCache
             throw new System.Collections.Generic.KeyNotFoundException();
         }
         NameLookup secondaryLookup;
-        if (Levels.apc(2550, out secondaryLookup))
+        if (Levels.TryGetSpecies(2550, out secondaryLookup))
         {
             SecondarySprite = new MenuItem(2550, StringDecoder.LookupString(-1118842550), null, secondaryLookup.Kind, new WeaponMotionSet(secondaryLookup.Row));
             Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842814), string.Format(StringDecoder.LookupString(-1118842797)), StringDecoder.LookupString(-1118842596), StringDecoder.LookupString(-1118842389), 79);
@@ -95,7 +95,7 @@ internal static class ResourceCache
     private static Dictionary<int, PlacedPiece> BuildEntries()
     {
         Dictionary<int, PlacedPiece> dictionary = new Dictionary<int, PlacedPiece>();
-        foreach (KeyValuePair<int, TextureRegion> keyValuePair in Levels.cmg())
+        foreach (KeyValuePair<int, TextureRegion> keyValuePair in Levels.GetItems())
         {
             // The category is the key's high bits above the low byte. For example, key 0x1E05 >> 8
             // = 30.
@@ -103,7 +103,7 @@ internal static class ResourceCache
             TextureRegion value = keyValuePair.Value;
             // The config is read outside the try, so a failure here is not caught and stops the
             // whole build.
-            ConfigSnapshot config = Levels.apc(value.Id);
+            ConfigSnapshot config = Levels.GetMeshPart(value.Id);
             PlacedPiece piece = null;
             try
             {
@@ -155,7 +155,7 @@ internal static class ResourceCache
                     case (EntryCategory)70:
                     case (EntryCategory)80:
                     {
-                        ViewProjectionSet projections = Levels.cmh(value.Id);
+                        ViewProjectionSet projections = Levels.GetAttachmentViews(value.Id);
                         piece = new ExtendedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccl | EntryFlags.ccm, projections);
                         break;
                     }
@@ -189,7 +189,7 @@ internal static class ResourceCache
         MeshData defaultAltMesh = ModelLoader.LoadModel(53021, false);
         // The fallback piece uses the same mesh for both the primary and alternate slots on each
         // side.
-        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultWidth, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.dav), EntryFlags.ccl | EntryFlags.ccm, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
+        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultWidth, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.Empty), EntryFlags.ccl | EntryFlags.ccm, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
         dictionary.Add(MenuItem.DefaultWidth, defaultPiece);
         return dictionary;
     }
@@ -203,12 +203,12 @@ internal static class ResourceCache
         if (!pages.TryGetValue(id, out page))
         {
             NameLookup lookup;
-            if (Levels.apc(id, out lookup))
+            if (Levels.TryGetSpecies(id, out lookup))
             {
                 try
                 {
                     MeshData mesh = ModelLoader.LoadModel(lookup.Column, false);
-                    Holder holder = Levels.apc(id, lookup.Row);
+                    Holder holder = Levels.GetStageMotions(id, lookup.Row);
                     int baseVariant;
                     // The base variant is looked up by id / 10, so ids 120 to 129 share one base.
                     // The page variant is that base plus the lookup's own variant.
@@ -250,12 +250,12 @@ internal static class ResourceCache
     {
         page = null;
         NameLookup lookup;
-        if (Levels.apc(id, out lookup)) {
+        if (Levels.TryGetSpecies(id, out lookup)) {
             try {
                 MeshData mesh = ModelLoader.LoadModel(lookup.Column, false);
                 // This uses apd where TryGetPage uses apc, so the two paths can build the holder
                 // differently.
-                Holder holder = Levels.apd(id, lookup.Row);
+                Holder holder = Levels.ReloadStageMotions(id, lookup.Row);
                 int baseVariant;
                 Levels.GetZone(id / 10, out baseVariant);
                 page = new StageObject(id, StringDecoder.LookupString(-1118842550), mesh, lookup.Kind, holder, lookup.Variant, baseVariant + lookup.Variant);
@@ -316,7 +316,7 @@ internal static class ResourceCache
                 int animationId;
                 MeshData mesh = ModelLoader.LoadModel(id, flag);
                 // The animation is optional. When no animation id is found, the model holds null.
-                Animation animation = Levels.apc(id, out animationId) ? AnimationLoader.LoadAnimation(animationId) : null;
+                Animation animation = Levels.TryGetAnimationId(id, out animationId) ? AnimationLoader.LoadAnimation(animationId) : null;
                 model = new ModelHandle(id, null, mesh, animation);
                 Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842317), string.Format(StringDecoder.LookupString(-1118842364), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 369);
             }

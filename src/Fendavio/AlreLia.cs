@@ -81,7 +81,7 @@ namespace Fendavio
 				AppContext.GetInstance().GetState().SaveSettings();
 			}
 
-			AppContext.Buffer = AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118840166);
+			AppContext.DataDirectory = AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118840166);
 
 			if (Directory.Exists(StringDecoder.LookupString(-1118839442)))
 			{
@@ -109,7 +109,7 @@ namespace Fendavio
 				}
 			}
 
-			foreach (string f in Directory.GetFiles(AppContext.Buffer))
+			foreach (string f in Directory.GetFiles(AppContext.DataDirectory))
 			{
 				AppContext.EnabledKeys.Add(Path.GetFileName(f), true);
 			}
@@ -127,8 +127,8 @@ namespace Fendavio
 				}
 			}
 
-			Levels.cmc();
-			Levels.apd();
+			Levels.LoadTables();
+			Levels.LoadMeshParts();
 			ResourceCache.Initialize();
 			AppContext.Start();
 
@@ -212,7 +212,7 @@ namespace Fendavio
 				// files. Existing copies are never refreshed.
 				if (Directory.GetFiles(musicFolder, StringDecoder.LookupString(-1118838959)).Length == 0)
 				{
-					string[] sourceFiles = Directory.GetFiles(AppContext.Buffer, StringDecoder.LookupString(-1118839003));
+					string[] sourceFiles = Directory.GetFiles(AppContext.DataDirectory, StringDecoder.LookupString(-1118839003));
 					for (int i = 0; i < sourceFiles.Length; i++)
 					{
 						string sFile = Path.GetFileNameWithoutExtension(sourceFiles[i]) + StringDecoder.LookupString(-1118838999);
@@ -220,7 +220,7 @@ namespace Fendavio
 					}
 				}
 
-				string[] shortFiles = Directory.GetFiles(AppContext.Buffer, StringDecoder.LookupString(-1118838978));
+				string[] shortFiles = Directory.GetFiles(AppContext.DataDirectory, StringDecoder.LookupString(-1118838978));
 				for (int i = 0; i < shortFiles.Length; i++)
 				{
 					// Codes are the first 5 characters of each matching file name, or 6 in the
@@ -230,7 +230,7 @@ namespace Fendavio
 					ShortCodes.Add(shortFiles[i]);
 				}
 
-				string[] longFiles = Directory.GetFiles(AppContext.Buffer, StringDecoder.LookupString(-1118839038));
+				string[] longFiles = Directory.GetFiles(AppContext.DataDirectory, StringDecoder.LookupString(-1118839038));
 				for (int i = 0; i < longFiles.Length; i++)
 				{
 					longFiles[i] = Path.GetFileName(longFiles[i]).Substring(0, 6);
@@ -550,7 +550,7 @@ namespace Fendavio
 		public void ResetCaches()
 		{
 			Display.GetTextureAtlas().Release();
-			Display.GetInstance().ObjectRegistry.ccn();
+			Display.GetInstance().ObjectRegistry.Clear();
 			((ViewportScreen)AppContext.Panels[PanelId.Splash]).IsEnabled();
 		}
 
@@ -738,7 +738,7 @@ namespace Fendavio
 						int cameraDegrees = (int)ViewState.Camera.GetDegrees(); // camera angle in degrees
 						float x = AppContext.Map.Position.X + (float)deltaX * 1f * Display.Trig.Cos(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Sin(cameraDegrees);
 						float z = AppContext.Map.Position.Z + (float)deltaX * 1f * Display.Trig.Sin(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Cos(cameraDegrees);
-						AppContext.Map.bpq(x, z);
+						AppContext.Map.SetPosition(x, z);
 					}
 					else
 					{
@@ -914,7 +914,7 @@ namespace Fendavio
 
 		public void NotifyViewportResized()
 		{
-			AppContext.Map.bpq(GlView.Width, GlView.Height);
+			AppContext.Map.SetViewSize(GlView.Width, GlView.Height);
 
 			Display.Trig.RefreshScale();
 			int width = GlView.Width;
@@ -941,7 +941,7 @@ namespace Fendavio
 
 		private void ResizeViewport(int width, int height)
 		{
-			AppContext.Map.bpq(width, height);
+			AppContext.Map.SetViewSize(width, height);
 
 			Display.Trig.RefreshScale();
 
@@ -1210,25 +1210,25 @@ namespace Fendavio
 					// from degrees into radians before Math.Sin and Math.Cos.
 					float x = AppContext.Map.Position.X - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					float z = AppContext.Map.Position.Z - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					AppContext.Map.bpq(x, z);
+					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.D:
 					x = AppContext.Map.Position.X + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					AppContext.Map.bpq(x, z);
+					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.W:
 					x = AppContext.Map.Position.X + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					z = AppContext.Map.Position.Z - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					AppContext.Map.bpq(x, z);
+					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.S:
 					x = AppContext.Map.Position.X - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					AppContext.Map.bpq(x, z);
+					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.O:
@@ -1673,8 +1673,8 @@ namespace Fendavio
 			DetailLevel previousLevel = ViewState.GetDetailLevel();
 			EditTool previousTool = ViewState.Tool;
 			int mapId = AppContext.Map.GetZone();
-			int tileX = AppContext.Map.cpa()[0];
-			int tileY = AppContext.Map.cpa()[1];
+			int tileX = AppContext.Map.GetSector()[0];
+			int tileY = AppContext.Map.GetSector()[1];
 			int posX = AppContext.Map.GetCell()[0];
 			int posZ = AppContext.Map.GetCell()[2];
 

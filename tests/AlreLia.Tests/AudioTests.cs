@@ -77,7 +77,7 @@ namespace AlreLia.Tests
             typeof(AudioManager).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(audio, null);
             var listener = (SoundListener3D)typeof(AudioManager).GetField("listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(audio);
 
-            AppContext.Map.bpq(1234f, 4321f);
+            AppContext.Map.SetPosition(1234f, 4321f);
 
             Assert.Equal(1234f, listener.Position.X);
             Assert.Equal(AppContext.Map.Position.Y, listener.Position.Y);

@@ -46,7 +46,7 @@ namespace AlreLia.Tests
 
             Assert.Equal(11, walk.FrameCount);
             // The part plays as many steps as the set has frames.
-            Assert.Equal(walk.FrameCount, walk.Frames[0].Seed);
+            Assert.Equal(walk.FrameCount, walk.Frames[0].StepCount);
             SpriteFrame effect = walk.Frames[0].Model;
             Assert.Equal(ColorFormat.Secondary, effect.Kind);
             Assert.Equal(AlphaMode.Blended, effect.Mode);

@@ -194,19 +194,19 @@ namespace AlreLia.Tests
         {
             private readonly GameWindow window = new GameWindow(64, 64);
             private readonly Dictionary<int, int> savedPages = ResourceCache.PageIndex;
-            private readonly int savedSelected = AppContext.SelectedIndex;
+            private readonly int savedSelected = AppContext.BoundTextureId;
 
             public GlWindow()
             {
                 window.MakeCurrent();
                 ResourceCache.PageIndex = new Dictionary<int, int>();
-                AppContext.SelectedIndex = -1;
+                AppContext.BoundTextureId = -1;
             }
 
             public void Dispose()
             {
                 ResourceCache.PageIndex = savedPages;
-                AppContext.SelectedIndex = savedSelected;
+                AppContext.BoundTextureId = savedSelected;
                 window.Dispose();
             }
         }
@@ -271,7 +271,7 @@ namespace AlreLia.Tests
                     AppContext.Panels[PanelId.Hud] = new DialogScreen(PanelId.Hud, new Size(64, 64), MessageBoxButtons.OK, DockMode.Hidden);
                     AppContext.Panels[PanelId.Equipment] = new DialogScreen(PanelId.Equipment, new Size(64, 64), MessageBoxButtons.OK, DockMode.Hidden);
                     AppContext.Map = new AppContext.WorldMap();
-                    AppContext.Map.bpq(width, height);
+                    AppContext.Map.SetViewSize(width, height);
                     state.SetUseShadows(false);
                     return new ShaderViewport().CaptureFramebuffer(width, height, null, state);
                 }

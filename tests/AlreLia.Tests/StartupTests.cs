@@ -25,13 +25,13 @@ namespace AlreLia.Tests
         {
             var map = new AppContext.WorldMap();
 
-            map.bpq(1920, 900);
+            map.SetViewSize(1920, 900);
             Assert.Equal(new Rectangle(160, 0, 1600, 900), map.Bounds);
             Assert.Equal(new Size(1920, 900), map.ClientSize);
             Assert.Equal(1.5f, map.Scale, 4);
-            Assert.Equal(2f / 1600f, map.Ratio, 6);
+            Assert.Equal(2f / 1600f, map.PixelSizeX, 6);
 
-            map.bpq(800, 600);
+            map.SetViewSize(800, 600);
             Assert.Equal(new Rectangle(0, 0, 800, 600), map.Bounds);
             Assert.Equal(1f, map.Scale, 4);
         }
@@ -45,17 +45,17 @@ namespace AlreLia.Tests
             var map = new AppContext.WorldMap();
             var entered = new List<int>();
             int moves = 0;
-            map.bpq(new AppContext.WorldMap.IndexCallback(entered.Add));
+            map.AddSectorEnteredHandler(new AppContext.WorldMap.IndexCallback(entered.Add));
             map.AddCameraMovedHandler((x, y, z) => moves++);
 
             map.WarpTo(3, 700f, 1300f, false);
-            map.bpq(710f, 1310f);
-            map.bpq(1290f, 1310f);
+            map.SetPosition(710f, 1310f);
+            map.SetPosition(1290f, 1310f);
 
             Assert.Equal(new[] { 30102, 30202 }, entered);
             Assert.Equal(3, moves);
             Assert.Equal(30202, map.GetMapId());
-            Assert.Equal(new[] { 2, 2 }, map.cpa());
+            Assert.Equal(new[] { 2, 2 }, map.GetSector());
             Assert.Equal(new[] { 258, 0, 262 }, map.GetCell());
         }
 
@@ -77,7 +77,7 @@ namespace AlreLia.Tests
         [Fact]
         public void FindPathStopsShortOfTheTargetAndSkipsBlockedCells()
         {
-            bool[] blocked = AppContext.Map.Chunks.ChunkLoaded;
+            bool[] blocked = AppContext.Map.Chunks.CollisionFlags;
             int[] target = { 1900, 0, 1900 };
             int[] flagged = { AppContext.ChunkManager.FlagIndex(1895, 1900), AppContext.ChunkManager.FlagIndex(1896, 1900), AppContext.ChunkManager.FlagIndex(1900, 1899) };
 
