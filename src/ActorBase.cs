@@ -76,16 +76,16 @@ public partial class ActorBase {
     /// <summary>
     /// The owner's Seed is the step count until Prepare replaces it.
     /// </summary>
-    public ActorBase(WorldObject Spell, OpenTK.Vector3 averageOriginPosition,
-        OpenTK.Vector3 averageMinTargetPosition,
-        OpenTK.Vector3 averageMaxOriginPosition,
-        OpenTK.Vector3 averageTargetPosition) {
-        Owner = Spell;
-        StartPosition = averageOriginPosition;
-        EndPosition = averageMinTargetPosition;
-        StartOffset = averageMaxOriginPosition;
-        EndOffset = averageTargetPosition;
-        SetStepCount(Spell.StepCount);
+    public ActorBase(WorldObject owner, OpenTK.Vector3 startPosition,
+        OpenTK.Vector3 endPosition,
+        OpenTK.Vector3 startOffset,
+        OpenTK.Vector3 endOffset) {
+        Owner = owner;
+        StartPosition = startPosition;
+        EndPosition = endPosition;
+        StartOffset = startOffset;
+        EndOffset = endOffset;
+        SetStepCount(owner.StepCount);
         this.Transform = OpenTK.Matrix4.Identity;
     }
 
@@ -131,14 +131,14 @@ public partial class ActorBase {
 
     public void Reset() { }
 
-    public virtual void Prepare(OpenTK.Vector3 visual,
-        float positionZ, System.Collections.Generic.List<WorldObject> availableSpells,
+    public virtual void Prepare(OpenTK.Vector3 target,
+        float targetHeight, System.Collections.Generic.List<WorldObject> targets,
         bool release) {
         if (release) {
             // Steps are the distance to cover divided by the owner's Radius, so each step moves
             // about one Radius; a result of 0 is raised to 1.
-            var range = (visual - this.StartPosition).LengthFast;
-            var moveDivision = new OpenTK.Vector3(0, positionZ, range) - StartWorld;
+            var range = (target - this.StartPosition).LengthFast;
+            var moveDivision = new OpenTK.Vector3(0, targetHeight, range) - StartWorld;
             this.SetStepCount((int) (moveDivision.LengthFast / Owner.Radius));
 
             if (GetStepCount() == 0) {
@@ -151,12 +151,12 @@ public partial class ActorBase {
 
             this.SetPlan(new ActionPlan(moveDivision * Owner.Radius,
                 GetStepCount(),
-                visual + new OpenTK.Vector3(0, positionZ, 0),
-                availableSpells));
+                target + new OpenTK.Vector3(0, targetHeight, 0),
+                targets));
         } else {
             // Without release the plan stays in place and runs one step.
             this.SetPlan(new ActionPlan(OpenTK.Vector3.Zero, 1,
-                visual + new OpenTK.Vector3(0, positionZ, 0), availableSpells));
+                target + new OpenTK.Vector3(0, targetHeight, 0), targets));
         }
     }
 
@@ -250,13 +250,13 @@ public partial class ActorBase {
 
         public readonly System.Collections.Generic.List<WorldObject> Targets;
 
-        public ActionPlan(OpenTK.Vector3 add, int count,
-            OpenTK.Vector3 offset,
-            System.Collections.Generic.List<WorldObject> availableSpells) {
-            Velocity = add;
-            Steps = count;
-            Target = offset;
-            Targets = availableSpells;
+        public ActionPlan(OpenTK.Vector3 velocity, int steps,
+            OpenTK.Vector3 target,
+            System.Collections.Generic.List<WorldObject> targets) {
+            Velocity = velocity;
+            Steps = steps;
+            Target = target;
+            Targets = targets;
         }
     }
 }

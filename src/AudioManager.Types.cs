@@ -15,6 +15,6 @@ public sealed partial class AudioManager {
     /// </summary>
     public enum SoundId {
         MenuSelect = 61441,
-        aev = MenuSelect
+        Click = MenuSelect
     }
 }

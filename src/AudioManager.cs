@@ -88,9 +88,9 @@ public sealed partial class AudioManager {
     /// <summary>
     /// Does nothing until OpenMusic has succeeded; the position is appended as plain decimal text.
     /// </summary>
-    public void SeekTo(int t) {
+    public void SeekTo(int position) {
         if (isOpen == true) {
-            string command = $"{StringDecoder.LookupString(-1118861029)}{alias}{StringDecoder.LookupString(-1118860821)}{t.ToString()}";
+            string command = $"{StringDecoder.LookupString(-1118861029)}{alias}{StringDecoder.LookupString(-1118860821)}{position.ToString()}";
 
             MciSendString(command, null, 0, IntPtr.Zero);
         }
@@ -126,22 +126,22 @@ public sealed partial class AudioManager {
             var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
-                using (var soundStreamm = new SoundStream(fileStream)) {
+                using (var soundStream = new SoundStream(fileStream)) {
                     // The whole file is read into one static buffer sized to the stream length;
                     // the shared description is overwritten on every load.
-                    soundDescription.BufferBytes = (int)soundStreamm.Length;
-                    soundDescription.Format = soundStreamm.Format;
+                    soundDescription.BufferBytes = (int)soundStream.Length;
+                    soundDescription.Format = soundStream.Format;
 
                     sound = new SecondarySoundBuffer(directSound, soundDescription);
                     var buffer = new byte[soundDescription.BufferBytes];
-                    soundStreamm.Read(buffer, 0, buffer.Length);
+                    soundStream.Read(buffer, 0, buffer.Length);
                     sound.Write(buffer, 0, LockFlags.None);
                     
                     // Add throws on a duplicate id, which cannot happen here because the lookup
                     // just failed.
                     ResourceCache.SoundBuffers.Add(id, sound);
 
-                    soundStreamm.Close();
+                    soundStream.Close();
                     fileStream.Close();
                 }
             }
@@ -173,18 +173,18 @@ public sealed partial class AudioManager {
             var result = ResourcePathResolver.ResolveIndexedPath(id, ResourcePathResolver.PathKind.Sound, out string filename);
             if (result == true) {
                 using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
-                using (var soundStreamm = new SoundStream(fileStream)) {
-                    soundDescription3D.BufferBytes = (int)soundStreamm.Length;
-                    soundDescription3D.Format = soundStreamm.Format;
+                using (var soundStream = new SoundStream(fileStream)) {
+                    soundDescription3D.BufferBytes = (int)soundStream.Length;
+                    soundDescription3D.Format = soundStream.Format;
 
                     sound = new SecondarySoundBuffer(directSound, soundDescription3D);
                     var buffer = new byte[soundDescription3D.BufferBytes];
-                    soundStreamm.Read(buffer, 0, buffer.Length);
+                    soundStream.Read(buffer, 0, buffer.Length);
                     sound.Write(buffer, 0, LockFlags.None);
 
                     ResourceCache.SoundBuffers.Add(id, sound);
 
-                    soundStreamm.Close();
+                    soundStream.Close();
                     fileStream.Close();
                 }
             }
@@ -309,8 +309,8 @@ public sealed partial class AudioManager {
 
     // Commands in the string argument are case insensitive.
     // The only command recognized by the mciSendString function that is case sensitive is the status volume command.
-    public void OpenMusic(string s) {
-        fileName = s;
+    public void OpenMusic(string path) {
+        fileName = path;
         // isOpen is set only when the open command returns zero, so every other music command
         // stays a no-op after a failed open.
         var result = MciSendString($"{StringDecoder.LookupString(-1118861302)}{fileName}{StringDecoder.LookupString(-1118861283)}{alias}", null, 0, IntPtr.Zero);
@@ -356,7 +356,7 @@ public sealed partial class AudioManager {
     /// <summary>
     /// The player is disposed right after Play starts; the ViewerState argument is not read.
     /// </summary>
-    public static void PlayEffect(int id, ViewerState o) {
+    public static void PlayEffect(int id, ViewerState host) {
         string filename = AppContext.DataDirectory + id.ToString(StringDecoder.LookupString(-1118842173)) + StringDecoder.LookupString(-1118834381);
         if (File.Exists(filename)) {
             SoundPlayer player = new SoundPlayer(filename);

@@ -193,8 +193,8 @@ internal sealed partial class CombatRules
 
 	public static void SetState(ItemTooltip tooltip, DamageKind kind, int index)
 	{
-		tooltip.CategoryIndex = index;
-		tooltip.Category = kind;
+		tooltip.StackCount = index;
+		tooltip.Element = kind;
 		tooltip.BuildText();
 	}
 
@@ -218,24 +218,24 @@ internal sealed partial class CombatRules
 		}
 		// Stack limits only apply when the skill's element matches the current one; a different
 		// element is accepted and later resets the count.
-		if (CombatRules.ClassOf(flags) == tooltip.Category)
+		if (CombatRules.ClassOf(flags) == tooltip.Element)
 		{
 			// First-tier skills stop at 3 stacks, second-tier at 5, and every tier at 7.
-			if (tooltip.CategoryIndex >= 3 && (flags & FirstTierMask) != CombatRules.SkillFlags.None)
+			if (tooltip.StackCount >= 3 && (flags & FirstTierMask) != CombatRules.SkillFlags.None)
 			{
 				ChatMessage firstTierMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845337)].GetText(), System.DateTime.Now);
 				firstTierMessage.Sender = StringDecoder.LookupString(-1118846054);
 				AppContext.GetInstance().GetHost().Overlays.Add(firstTierMessage);
 				return CombatRules.ActionResult.Rejected;
 			}
-			if (tooltip.CategoryIndex >= 5 && (flags & SecondTierMask) != CombatRules.SkillFlags.None)
+			if (tooltip.StackCount >= 5 && (flags & SecondTierMask) != CombatRules.SkillFlags.None)
 			{
 				ChatMessage secondTierMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845332)].GetText(), System.DateTime.Now);
 				secondTierMessage.Sender = StringDecoder.LookupString(-1118846054);
 				AppContext.GetInstance().GetHost().Overlays.Add(secondTierMessage);
 				return CombatRules.ActionResult.Rejected;
 			}
-			if (tooltip.CategoryIndex >= 7)
+			if (tooltip.StackCount >= 7)
 			{
 				ChatMessage limitMessage = new ChatMessage(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118845327)].GetText(), System.DateTime.Now);
 				limitMessage.Sender = StringDecoder.LookupString(-1118846054);
@@ -250,48 +250,48 @@ internal sealed partial class CombatRules
 	{
 		// Switching elements starts the stack count over, so the chance tables are read from index
 		// 0.
-		if (CombatRules.ClassOf(flags) != tooltip.Category)
+		if (CombatRules.ClassOf(flags) != tooltip.Element)
 		{
-			tooltip.CategoryIndex = 0;
+			tooltip.StackCount = 0;
 		}
 		int chance = 0;
 		if ((flags & FirstTierMask) != CombatRules.SkillFlags.None)
 		{
-			chance = CombatRules.firstTierChances[tooltip.CategoryIndex];
+			chance = CombatRules.firstTierChances[tooltip.StackCount];
 		}
 		else if ((flags & SecondTierMask) != CombatRules.SkillFlags.None)
 		{
-			chance = CombatRules.secondTierChances[tooltip.CategoryIndex];
+			chance = CombatRules.secondTierChances[tooltip.StackCount];
 		}
 		else if ((flags & ThirdTierMask) != CombatRules.SkillFlags.None)
 		{
-			chance = CombatRules.thirdTierChances[tooltip.CategoryIndex];
+			chance = CombatRules.thirdTierChances[tooltip.StackCount];
 		}
 		// Success adds one stack and sets the element from the flag; failure resets the count to 0
 		// and keeps the element.
 		if (CombatRules.random.Next(100) < chance)
 		{
-			tooltip.CategoryIndex++;
+			tooltip.StackCount++;
 			if (((int)flags & 7) > 0)
 			{
-				tooltip.Category = DamageKind.Fire;
+				tooltip.Element = DamageKind.Fire;
 			}
 			else if (((int)flags & 112) > 0)
 			{
-				tooltip.Category = DamageKind.Water;
+				tooltip.Element = DamageKind.Water;
 			}
 			else if (((int)flags & 1792) > 0)
 			{
-				tooltip.Category = DamageKind.Wind;
+				tooltip.Element = DamageKind.Wind;
 			}
 			else if (((int)flags & 28672) > 0)
 			{
-				tooltip.Category = DamageKind.Earth;
+				tooltip.Element = DamageKind.Earth;
 			}
 			tooltip.BuildText();
 			return CombatRules.ActionResult.Succeeded;
 		}
-		tooltip.CategoryIndex = 0;
+		tooltip.StackCount = 0;
 		tooltip.BuildText();
 		return CombatRules.ActionResult.Failed;
 	}
@@ -300,23 +300,23 @@ internal sealed partial class CombatRules
 	{
 		// Bonus chance is 80% of the charge step, truncated, e.g. 4 stacks: 19 * 0.8 = 15.2, so
 		// 15%.
-		int chance = (int)((float)CombatRules.ChargeSteps[tooltip.CategoryIndex] * 0.8f);
+		int chance = (int)((float)CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
 		if (CombatRules.random.Next(100) < chance)
 		{
 			// An unmatched category still returns true, with effect 0.
-			switch (tooltip.Category)
+			switch (tooltip.Element)
 			{
 				case DamageKind.Fire:
-					effect = CombatRules.fireEffects[tooltip.CategoryIndex];
+					effect = CombatRules.fireEffects[tooltip.StackCount];
 					break;
 				case DamageKind.Water:
-					effect = CombatRules.waterEffects[tooltip.CategoryIndex];
+					effect = CombatRules.waterEffects[tooltip.StackCount];
 					break;
 				case DamageKind.Wind:
-					effect = CombatRules.windEffects[tooltip.CategoryIndex];
+					effect = CombatRules.windEffects[tooltip.StackCount];
 					break;
 				case DamageKind.Earth:
-					effect = CombatRules.earthEffects[tooltip.CategoryIndex];
+					effect = CombatRules.earthEffects[tooltip.StackCount];
 					break;
 				default:
 					effect = 0;

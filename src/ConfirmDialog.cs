@@ -153,11 +153,11 @@ public sealed class ConfirmDialog : DialogScreen
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText(), Sync, state.Textures, false);
         }
-        else if (SourceUnit.Unit.CategoryIndex == 0)
+        else if (SourceUnit.Unit.StackCount == 0)
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858617)].GetText(), Sync, state.Textures, false);
         }
-        else if (SourceUnit.Unit.Category == CombatRules.ClassOf(CombatRules.ToFlag(target.Unit.Source.Id)))
+        else if (SourceUnit.Unit.Element == CombatRules.ClassOf(CombatRules.ToFlag(target.Unit.Source.Id)))
         {
             Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858612)].GetText(), Sync, state.Textures, false);
         }

@@ -1,12 +1,12 @@
 using OpenTK;
 
 internal sealed class CountdownActor : ActorBase {
-    public CountdownActor(WorldObject Spell, Vector3 averageOriginPosition,
-        Vector3 averageMinTargetPosition,
-        Vector3 averageMaxOriginPosition,
-        Vector3 averageTargetPosition) : base(Spell, averageOriginPosition,
-        averageMinTargetPosition, averageMaxOriginPosition,
-        averageTargetPosition) {
+    public CountdownActor(WorldObject owner, Vector3 startPosition,
+        Vector3 endPosition,
+        Vector3 startOffset,
+        Vector3 endOffset) : base(owner, startPosition,
+        endPosition, startOffset,
+        endOffset) {
         Initialize();
     }
 

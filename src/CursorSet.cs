@@ -14,7 +14,7 @@ public sealed class CursorSet
     /// <summary>
     /// Version text of this build, as shown in the help panel and the start-up log.
     /// </summary>
-    public static string bha = typeof(CursorSet).Assembly.GetName().Version.ToString();
+    public static string VersionText = typeof(CursorSet).Assembly.GetName().Version.ToString();
 
     /// <summary>
     /// Cursors cut from the cursor texture by TileTextureLoader.LoadCursors; index 0 is the normal
@@ -25,12 +25,12 @@ public sealed class CursorSet
     /// <summary>
     /// Set once the shader program has been built.
     /// </summary>
-    public bool bhf;
+    public bool ShadersBuilt;
 
     /// <summary>
     /// The GL view the client draws into.
     /// </summary>
-    public GLControl bhg;
+    public GLControl GlView;
 
     /// <summary>
     /// Discards packets until the login confirm connects the game client.
@@ -49,16 +49,16 @@ public sealed class CursorSet
     /// <summary>
     /// Mouse position in the GL view's client coordinates.
     /// </summary>
-    public Point bhe
+    public Point MousePosition
     {
-        get { return bhg.PointToClient(Control.MousePosition); }
+        get { return GlView.PointToClient(Control.MousePosition); }
     }
 
     /// <summary>
     /// Sets the GL view the client draws into.
     /// </summary>
-    public void bhj(ShaderViewport view)
+    public void SetGlView(ShaderViewport view)
     {
-        bhg = view;
+        GlView = view;
     }
 }

@@ -10,7 +10,7 @@ public sealed partial class CursorState {
 
     public System.Drawing.Point position;
 
-    public bool isHovered;
+    public bool isEquipped;
 
     public bool isSelected;
 
@@ -22,19 +22,19 @@ public sealed partial class CursorState {
     ///     Thrown when <paramref name="mob" /> is null
     ///     .
     /// </exception>
-    public CursorState(ItemTooltip mob) {
-        if (mob == null) {
+    public CursorState(ItemTooltip item) {
+        if (item == null) {
             throw new System.ArgumentNullException();
         }
 
-        this.Unit = mob;
+        this.Unit = item;
 
         // Without a footprint the bounds stay empty; otherwise each footprint cell is 32 pixels,
         // so 2 by 3 cells gives 64 by 96.
-        if (mob.Source.Behavior != null) {
+        if (item.Source.Sprite != null) {
             this.bounds = new System.Drawing.Rectangle(0, 0,
-                mob.Source.Behavior.CellSize.Width * 32,
-                mob.Source.Behavior.CellSize.Height * 32);
+                item.Source.Sprite.CellSize.Width * 32,
+                item.Source.Sprite.CellSize.Height * 32);
         }
     }
 }

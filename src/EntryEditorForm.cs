@@ -125,9 +125,9 @@ public sealed class EntryEditorForm : Form
         if (ResourceCache.Entries.TryGetValue(code, out piece))
         {
             string dilT = AppContext.DataDirectory;
-            byte[] dilB = File.ReadAllBytes(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
+            byte[] dilB = File.ReadAllBytes(dilT + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
             int result;
-            string fileName = Path.GetFileName(dilT + piece.Behavior.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
+            string fileName = Path.GetFileName(dilT + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
             // The five-digit number taken from the file name picks the decoding in
             // TextureDecoder.DecodePixels: 60000 and above uses 4-bit channels, anything lower uses
             // the bit-packed layout.
@@ -263,12 +263,12 @@ public sealed class EntryEditorForm : Form
                 // The sheet is laid out as 8 cells of 32 px per row. The Y value is inverted
                 // because the bitmap is flipped. For example, Rows 10 with a height of 1 gives
                 // srcX 64 and srcY (7 - 1) * 32 = 192.
-                srcX = (piece.Behavior.Rows % 8) * 32; srcY = (7 - ((piece.Behavior.Rows / 8) + (piece.Behavior.CellSize.Height - 1))) * 32;
+                srcX = (piece.Sprite.Rows % 8) * 32; srcY = (7 - ((piece.Sprite.Rows / 8) + (piece.Sprite.CellSize.Height - 1))) * 32;
                 // Centres the cell block in the panel. The result is negative when the block is
                 // wider than the panel.
-                int panelPosW = (previewPanel.Width - (piece.Behavior.CellSize.Width * 32)) / 2;
-                int panelPosH = (previewPanel.Height - (piece.Behavior.CellSize.Height * 32)) / 2;
-                Rectangle srcRect = new Rectangle(srcX, srcY, piece.Behavior.CellSize.Width * 32, piece.Behavior.CellSize.Height * 32);
+                int panelPosW = (previewPanel.Width - (piece.Sprite.CellSize.Width * 32)) / 2;
+                int panelPosH = (previewPanel.Height - (piece.Sprite.CellSize.Height * 32)) / 2;
+                Rectangle srcRect = new Rectangle(srcX, srcY, piece.Sprite.CellSize.Width * 32, piece.Sprite.CellSize.Height * 32);
                 e.Graphics.DrawImage(spriteBitmap, new Rectangle(panelPosW, panelPosH, srcRect.Width, srcRect.Height), srcRect, GraphicsUnit.Pixel);
             }
         }
@@ -334,13 +334,13 @@ public sealed class EntryEditorForm : Form
             // Offsets the actor 25 units along the facing X and Z from the cursor.
             float offsetX = AppContext.GetInstance().GetSession().GetFacing().X * 25f; float offsetZ = AppContext.GetInstance().GetSession().GetFacing().Z * 25f;
             actor.Placement.Position = AppContext.Map.Position + new Vector3(offsetX, 0f, offsetZ);
-            actor.PathNodes = AppContext.ChunkManager.GetCell(actor.Placement.Position);
+            actor.Cell = AppContext.ChunkManager.GetCell(actor.Placement.Position);
             // The Y velocity is the zoom level plus 180.
             actor.Placement.Velocity = new Vector3(0f, host.ZoomLevel + 180f, 0f);
 
             if (visible == false) actor.Behavior |= WanderingActor.ActorBehavior.SHOP;
             if (wait == true) actor.Behavior |= WanderingActor.ActorBehavior.WAIT;
-            actor.LoadPath();
+            actor.UpdateCell();
             AppContext.Map.AddActor(actor);
         }
     }
@@ -354,8 +354,8 @@ public sealed class EntryEditorForm : Form
 
         for (int i = 0; i < AppContext.Map.Registry.Entries.Count; i++)
         {
-            int dx = AppContext.Map.Registry.Entries[i].PathNodes[0] - AppContext.Map.GetCell()[0];
-            int dz = AppContext.Map.Registry.Entries[i].PathNodes[2] - AppContext.Map.GetCell()[2];
+            int dx = AppContext.Map.Registry.Entries[i].Cell[0] - AppContext.Map.GetCell()[0];
+            int dz = AppContext.Map.Registry.Entries[i].Cell[2] - AppContext.Map.GetCell()[2];
             int distance = (dx * dx) + (dz * dz);
 
             if (nearest > distance)
@@ -421,8 +421,8 @@ public sealed class EntryEditorForm : Form
 
         for (int i = 0; i < AppContext.Map.Registry.Entries.Count; i++)
         {
-            int dx = AppContext.Map.Registry.Entries[i].PathNodes[0] - AppContext.Map.GetCell()[0];
-            int dz = AppContext.Map.Registry.Entries[i].PathNodes[2] - AppContext.Map.GetCell()[2];
+            int dx = AppContext.Map.Registry.Entries[i].Cell[0] - AppContext.Map.GetCell()[0];
+            int dz = AppContext.Map.Registry.Entries[i].Cell[2] - AppContext.Map.GetCell()[2];
             int distance = (dx * dx) + (dz * dz);
 
             if (nearest > distance)
@@ -435,7 +435,7 @@ public sealed class EntryEditorForm : Form
         // The actor is only downed or removed if the store reports a matching saved record. It is
         // matched on all of the definition fields.
         if (nearestActor != null && PlacedObjectStore.RemoveObject
-            (nearestActor.GetDefinition().Name, nearestActor.GetDefinition().TemplateId, nearestActor.GetDefinition().Origin, nearestActor.GetDefinition().ModelName, nearestActor.GetDefinition().Height, nearestActor.GetDefinition().Visible, nearestActor.GetDefinition().AllowFollow, nearestActor.GetDefinition().Interactable))
+            (nearestActor.GetDefinition().Name, nearestActor.GetDefinition().Zone, nearestActor.GetDefinition().Origin, nearestActor.GetDefinition().ModelName, nearestActor.GetDefinition().Height, nearestActor.GetDefinition().Visible, nearestActor.GetDefinition().AllowFollow, nearestActor.GetDefinition().Interactable))
         {
             if (nearestActor.Scene.Motions.GetMotionCount(Fendavio.Data.EnumMotionType.DIE) > 0)
             {

@@ -4,7 +4,7 @@
 [System.Flags]
 public enum EntryFlags
 {
-    ccl = 1,
-    ccm = 2,
-    Both = ccl | ccm
+    First = 1,
+    Second = 2,
+    Both = First | Second
 }

@@ -18,9 +18,9 @@ public struct Heading
 {
     public int Turns;
     float degrees;
-    public Heading(int shape, float heading)
+    public Heading(int turns, float heading)
     {
-        Turns = shape;
+        Turns = turns;
         degrees = 0;
         // Every field must be assigned before a struct constructor can call an instance method,
         // hence the zero first.
@@ -45,11 +45,11 @@ public struct Heading
     /// <summary>
     /// Wraps into 0–360 inclusive: 725 gives 5, -30 gives 330, and both 360 and -360 end as 360.
     /// </summary>
-    public void SetDegrees(float ch)
+    public void SetDegrees(float value)
     {
         // make sure heading stays between 0-360 always
-        if (ch > 360) { degrees = ch % 360; }
-        else if (ch < 0) { degrees = 360 + ch % 360; }
-        else { degrees = ch; }
+        if (value > 360) { degrees = value % 360; }
+        else if (value < 0) { degrees = 360 + value % 360; }
+        else { degrees = value; }
     }
 }

@@ -3,8 +3,8 @@ public sealed partial class HitResolver {
     private const ActorFlags ArmorKinds = ActorFlags.Armor | ActorFlags.Shield | ActorFlags.Accessory;
     public HitResolver() {
     }
-    public static int[] StepOffsetsA = new int[]{0, 2, 4, 6, 8, 10, 12, 15, 19, 24, 31, 41, 53};
-    public static int[] StepOffsetsB = new int[]{0, 1, 2, 3, 4, 5, 6, 8, 11, 15, 20, 27, 37};
+    public static int[] WeaponLevelBonuses = new int[]{0, 2, 4, 6, 8, 10, 12, 15, 19, 24, 31, 41, 53};
+    public static int[] ArmorLevelBonuses = new int[]{0, 1, 2, 3, 4, 5, 6, 8, 11, 15, 20, 27, 37};
     private static int[] midChances = new int[]{100, 100, 100, 100, 95, 90, 85, 80};
     private static int[] highChances = new int[]{100, 100, 100, 100, 95, 95, 90, 90, 85, 80, 80, 80};
     private static System.Random random = new System.Random();

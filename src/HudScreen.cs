@@ -94,7 +94,7 @@ public sealed class HudScreen : DialogScreen
       // While Binder.buk() holds and neither Attack nor Skill is set in the current
       // motion, the click goes to the session and the button's own toggle state stays as it is. In
       // any other case only the button flips.
-      if (AppContext.GetInstance().GetSession().Binder.buk() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
+      if (AppContext.GetInstance().GetSession().Binder.IsBound() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
       {
         AppContext.GetInstance().GetSession().ToggleActiveState();
         return;
@@ -160,7 +160,7 @@ public sealed class HudScreen : DialogScreen
     // The base handler and the selection handler run before the compass test, so a left click on
     // the compass still reaches area selection.
     base.HandleMouseDown(button, mouseCords);
-    Mouse.HandleMouseDown(button, CursorSet.GetInstance().bhe);
+    Mouse.HandleMouseDown(button, CursorSet.GetInstance().MousePosition);
     if (button == MouseButtons.Left)
     {
       // mouseCords is a struct copy, so this shift only changes the local value used for the
@@ -205,12 +205,12 @@ public sealed class HudScreen : DialogScreen
 
   public override void HandleMouseMove(MouseButtons button, Point mouseCords, Int32 x, Int32 y)
   {
-    Mouse.HandleMouseMove(CursorSet.GetInstance().bhe, x, y);
+    Mouse.HandleMouseMove(CursorSet.GetInstance().MousePosition, x, y);
   }
 
   public void ForwardMouseMove(Point mouseCords, Int32 z)
   {
-    Mouse.HandleHover(CursorSet.GetInstance().bhe, z);
+    Mouse.HandleHover(CursorSet.GetInstance().MousePosition, z);
   }
 
   /// <summary>

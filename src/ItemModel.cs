@@ -308,11 +308,11 @@ public sealed class ItemModel
             }
             return;
         }
-        foreach (ModelPart modelPart2 in this.Parts)
+        foreach (ModelPart modelPart in this.Parts)
         {
-            if (modelPart2.GetMirrored())
+            if (modelPart.GetMirrored())
             {
-                modelPart2.SetEnabled(true);
+                modelPart.SetEnabled(true);
             }
         }
     }
@@ -346,7 +346,7 @@ public sealed class ItemModel
     /// compacts the parent's per-vertex arrays. Child vertices are assumed to sit at the tail of
     /// the parent arrays, in Children order.
     /// </summary>
-    public void SwapEquipment(EnumItemType type)
+    public void RemoveEquipment(EnumItemType type)
     {
         // Key selects the PartIndexMap list for the removed item type: glove, shield, or any other
         // weapon, with separate keys for the default and other variants.
@@ -384,15 +384,15 @@ public sealed class ItemModel
         {
             childVertexCount += child.GetVertices().Length;
         }
-        foreach (ItemModel child2 in this.Children)
+        foreach (ItemModel child in this.Children)
         {
             // Only the first matching child is removed; with two non-shield children the second
             // one stays.
-            if ((removeWeapon && child2.GetItemType() != EnumItemType.SHIELD) || (!removeWeapon && child2.GetItemType() == EnumItemType.SHIELD))
+            if ((removeWeapon && child.GetItemType() != EnumItemType.SHIELD) || (!removeWeapon && child.GetItemType() == EnumItemType.SHIELD))
             {
-                removedCount = child2.GetVertices().Length;
+                removedCount = child.GetVertices().Length;
                 // Only the child's first part is dropped from this model's parts.
-                this.Parts.Remove(child2.Parts[0]);
+                this.Parts.Remove(child.Parts[0]);
                 found = true;
                 break;
             }

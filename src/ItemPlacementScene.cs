@@ -56,7 +56,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     {
         if (this.TryPlaceAt(item, location))
         {
-            if (AppContext.MainPanel.Mouse.lastState != this.Host)
+            if (AppContext.MainPanel.Mouse.sourcePanel != this.Host)
                 this.PlacedItems.Add(item);
             return true;
         }
@@ -82,7 +82,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         }
         // The previous state is read before CompleteMove runs, since that call may change
         // lastState.
-        PanelId previousState = AppContext.MainPanel.Mouse.lastState;
+        PanelId previousState = AppContext.MainPanel.Mouse.sourcePanel;
         selection.CompleteMove(origin, target, item);
         // The move returns true even when placing the item fails; in that case the item is simply
         // not added to the list.
@@ -183,9 +183,9 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
             {
                 // The sprite sheet is 8 tiles of 32 pixels across, 256 pixels wide. Example: Index
                 // 10 gives column 2 and row 1, so u = 0.25 and v = 0.125.
-                double leftHCoord = (item.Unit.Source.Behavior.Rows % 8) * 32 * (1f / 256);
-                double topVCoord = (item.Unit.Source.Behavior.Rows / 8) * 32 * (1f / 256);
-                RenderState.BindTexture(item.Unit.Source.Behavior.Columns, false, true, false);
+                double leftHCoord = (item.Unit.Source.Sprite.Rows % 8) * 32 * (1f / 256);
+                double topVCoord = (item.Unit.Source.Sprite.Rows / 8) * 32 * (1f / 256);
+                RenderState.BindTexture(item.Unit.Source.Sprite.Columns, false, true, false);
 
                 ConfirmDialog confirm = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
                 // While the confirm dialog is open, its source item is drawn faded by the time
@@ -200,11 +200,11 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
 
                 GL.TexCoord2(leftHCoord, topVCoord);
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256)), topVCoord);
+                GL.TexCoord2(leftHCoord + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), topVCoord);
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256)), topVCoord + (item.Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256)));
+                GL.TexCoord2(leftHCoord + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), topVCoord + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
-                GL.TexCoord2(leftHCoord, topVCoord + (item.Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256)));
+                GL.TexCoord2(leftHCoord, topVCoord + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
 
                 GL.End();
@@ -216,14 +216,14 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                 string damageLabel = string.Empty;
                 // The damage label stays empty unless CategoryIndex is above 0 and the type is one
                 // of the four listed kinds.
-                if (item.Unit.CategoryIndex > 0)
+                if (item.Unit.StackCount > 0)
                 {
-                    switch (item.Unit.Category)
+                    switch (item.Unit.Element)
                     {
-                        case DamageKind.Physical: damageLabel = string.Format(StringDecoder.LookupString(-1118858226), item.Unit.CategoryIndex); break;
-                        case DamageKind.Fire: damageLabel = string.Format(StringDecoder.LookupString(-1118858224), item.Unit.CategoryIndex); break;
-                        case DamageKind.Cold: damageLabel = string.Format(StringDecoder.LookupString(-1118858014), item.Unit.CategoryIndex); break;
-                        case DamageKind.Lightning: damageLabel = string.Format(StringDecoder.LookupString(-1118857996), item.Unit.CategoryIndex); break;
+                        case DamageKind.Physical: damageLabel = string.Format(StringDecoder.LookupString(-1118858226), item.Unit.StackCount); break;
+                        case DamageKind.Fire: damageLabel = string.Format(StringDecoder.LookupString(-1118858224), item.Unit.StackCount); break;
+                        case DamageKind.Cold: damageLabel = string.Format(StringDecoder.LookupString(-1118858014), item.Unit.StackCount); break;
+                        case DamageKind.Lightning: damageLabel = string.Format(StringDecoder.LookupString(-1118857996), item.Unit.StackCount); break;
                     }
                 }
                 // When there is a quantity, it is drawn together with the damage label; with no
@@ -236,7 +236,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                     this.Sync.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
                     Utl.DrawText(StringDecoder.LookupString(-1118858042) + item.Unit.Quantity.ToString() + StringDecoder.LookupString(-1118832287) + damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
                 }
-                else if (item.Unit.CategoryIndex > 0)
+                else if (item.Unit.StackCount > 0)
                 {
                     this.Sync.SetFontSize((int)(10f * this.Zoom));
                     this.Sync.SetScaleX(stepX);

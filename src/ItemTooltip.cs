@@ -17,8 +17,8 @@ public sealed class ItemTooltip
     /// <summary>
     /// Element of the skills stacked on the piece, and the number of stacks (0-7).
     /// </summary>
-    public DamageKind Category;
-    public int CategoryIndex;
+    public DamageKind Element;
+    public int StackCount;
 
     /// <summary>
     /// Number of uses left in a stack of usable pieces; 0 for a single piece.
@@ -43,13 +43,13 @@ public sealed class ItemTooltip
     /// </summary>
     public void BuildText()
     {
-        int[] steps = (Source.Flags & ActorFlags.ElementMask) != 0 ? HitResolver.StepOffsetsA : HitResolver.StepOffsetsB;
+        int[] steps = (Source.Flags & ActorFlags.ElementMask) != 0 ? HitResolver.WeaponLevelBonuses : HitResolver.ArmorLevelBonuses;
         Description = LevelOffset > 0 ? "+" + steps[LevelOffset] : string.Empty;
-        if (CategoryIndex <= 0)
+        if (StackCount <= 0)
         {
             return;
         }
-        int stacks = Math.Min(CategoryIndex, CombatRules.ChargeSteps.Length - 1);
+        int stacks = Math.Min(StackCount, CombatRules.ChargeSteps.Length - 1);
         Description = string.Format("{0} {1}% {2}% {3}", Description, CombatRules.ChargeSteps[stacks], CombatRules.ScaleLimits[stacks], CombatRules.RangeSteps[stacks]).TrimStart();
     }
 

@@ -49,7 +49,7 @@ public abstract class MotionController
         /// <summary>
         /// True once a motion has been bound.
         /// </summary>
-        public bool buk() { return bound; }
+        public bool IsBound() { return bound; }
     }
 
     public ItemState ActiveState = ItemState.Idle;

@@ -17,7 +17,7 @@ public sealed class MouseSelectionHandler
     public bool IsPlacementValid;
     bool selecting;
     CursorState selectedUnit;
-    public PanelId lastState;
+    public PanelId sourcePanel;
     LabelLayout labelLayout;
     RectangleF dragBounds;
     Rectangle placementRect;
@@ -101,7 +101,7 @@ public sealed class MouseSelectionHandler
             UpdatePlacement(point);
             // Records the panel the piece was picked up from, so later moves and the confirm step
             // can remove it from there.
-            lastState = screen.Host;
+            sourcePanel = screen.Host;
         }
     }
 
@@ -115,11 +115,11 @@ public sealed class MouseSelectionHandler
             ViewportScreen screen = actionTarget as ViewportScreen;
             // When a piece crosses into another panel, the copy left behind in the previous panel
             // is removed before lastState is updated.
-            if (lastState != screen.Host)
+            if (sourcePanel != screen.Host)
             {
-                (AppContext.Panels[lastState] as ActionTarget).RemovePiece(previous);
+                (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(previous);
             }
-            lastState = screen.Host;
+            sourcePanel = screen.Host;
         }
     }
 
@@ -128,9 +128,9 @@ public sealed class MouseSelectionHandler
         if (actionTarget != null)
         {
             ViewportScreen screen = actionTarget as ViewportScreen;
-            if (lastState != screen.Host)
+            if (sourcePanel != screen.Host)
             {
-                (AppContext.Panels[lastState] as ActionTarget).RemovePiece(GetSelectedUnit());
+                (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(GetSelectedUnit());
             }
         }
         SetSelectedUnit(null);
@@ -139,7 +139,7 @@ public sealed class MouseSelectionHandler
 
     public void ConfirmSelection()
     {
-        (AppContext.Panels[lastState] as ActionTarget).RemovePiece(GetSelectedUnit());
+        (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(GetSelectedUnit());
         SetSelectedUnit(null);
         ClearCandidates();
     }
@@ -148,8 +148,8 @@ public sealed class MouseSelectionHandler
     {
         // Sprite sizes are counted in 32-pixel cells, so shifting left by 5 converts them to
         // pixels, for example 2x3 cells gives a 64x96 rectangle.
-        placementRect.Width = GetSelectedUnit().Unit.Source.Behavior.CellSize.Width << 5;
-        placementRect.Height = GetSelectedUnit().Unit.Source.Behavior.CellSize.Height << 5;
+        placementRect.Width = GetSelectedUnit().Unit.Source.Sprite.CellSize.Width << 5;
+        placementRect.Height = GetSelectedUnit().Unit.Source.Sprite.CellSize.Height << 5;
         SnapPlacement(point);
     }
 
@@ -329,13 +329,13 @@ public sealed class MouseSelectionHandler
 
             // Sprite sheets are 8 cells of 32 pixels per row in a 256-pixel texture, for example
             // frame 10 gives column 2 and row 1, so u = 0.25 and v = 0.125.
-            float u = GetSelectedUnit().Unit.Source.Behavior.Rows % 8 * 32 * (1f / 256f);
-            float v = GetSelectedUnit().Unit.Source.Behavior.Rows / 8 * 32 * (1f / 256f);
-            float width = GetSelectedUnit().Unit.Source.Behavior.CellSize.Width * 32 * (1f / 256f);
-            float height = GetSelectedUnit().Unit.Source.Behavior.CellSize.Height * 32 * (1f / 256f);
+            float u = GetSelectedUnit().Unit.Source.Sprite.Rows % 8 * 32 * (1f / 256f);
+            float v = GetSelectedUnit().Unit.Source.Sprite.Rows / 8 * 32 * (1f / 256f);
+            float width = GetSelectedUnit().Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256f);
+            float height = GetSelectedUnit().Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256f);
 
             GL.Enable(EnableCap.Texture2D);
-            RenderState.BindTexture(GetSelectedUnit().Unit.Source.Behavior.Columns, false, true, false);
+            RenderState.BindTexture(GetSelectedUnit().Unit.Source.Sprite.Columns, false, true, false);
 
             GL.Begin(PrimitiveType.Quads);
 
@@ -419,21 +419,21 @@ public sealed class MouseSelectionHandler
                 if (piece.Unit.Description != string.Empty)
                 {
                     string damage = string.Empty;
-                    if (piece.Unit.CategoryIndex > 0)
+                    if (piece.Unit.StackCount > 0)
                     {
-                        switch (piece.Unit.Category)
+                        switch (piece.Unit.Element)
                         {
                             case DamageKind.Physical:
-                                damage = string.Format(StringDecoder.LookupString(-1118858746), piece.Unit.CategoryIndex);
+                                damage = string.Format(StringDecoder.LookupString(-1118858746), piece.Unit.StackCount);
                                 break;
                             case DamageKind.Fire:
-                                damage = string.Format(StringDecoder.LookupString(-1118858731), piece.Unit.CategoryIndex);
+                                damage = string.Format(StringDecoder.LookupString(-1118858731), piece.Unit.StackCount);
                                 break;
                             case DamageKind.Ice:
-                                damage = string.Format(StringDecoder.LookupString(-1118858524), piece.Unit.CategoryIndex);
+                                damage = string.Format(StringDecoder.LookupString(-1118858524), piece.Unit.StackCount);
                                 break;
                             case DamageKind.Lightning:
-                                damage = string.Format(StringDecoder.LookupString(-1118858509), piece.Unit.CategoryIndex);
+                                damage = string.Format(StringDecoder.LookupString(-1118858509), piece.Unit.StackCount);
                                 break;
                         }
                     }

@@ -9,24 +9,24 @@ using Fendavio;
 /// </summary>
 internal sealed class MouseTimingTracker
 {
-	private AlreLia Program;
+	private AlreLia window;
 	
 	public DateTime LastMouseDown;
 	public DateTime LastMouseUp;
 	
-	public MouseTimingTracker(AlreLia proc)
+	public MouseTimingTracker(AlreLia window)
 	{
-		this.Program = proc;
+		this.window = window;
 		
-		this.Program.MouseDown += new MouseEventHandler(this.Program_MouseDown);
-		this.Program.MouseUp += new MouseEventHandler(this.Program_MouseUp);
+		this.window.MouseDown += new MouseEventHandler(this.Window_MouseDown);
+		this.window.MouseUp += new MouseEventHandler(this.Window_MouseUp);
 	}
 	
-	private void Program_MouseUp(object sender, MouseEventArgs e)
+	private void Window_MouseUp(object sender, MouseEventArgs e)
 	{
 	}
 	
-	private void Program_MouseDown(object sender, MouseEventArgs e)
+	private void Window_MouseDown(object sender, MouseEventArgs e)
 	{
 	}
 }

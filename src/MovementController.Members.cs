@@ -87,25 +87,25 @@ public sealed partial class MovementController
         public int GetRange()
         {
             CursorState mainHand = slots.GetMainHand();
-            int range = SearchRadius;
+            int range = UnarmedRange;
             if (mainHand != null)
             {
                 ActorFlags kind = mainHand.Unit.Source.Flags;
                 if (kind == ActorFlags.Blade)
                 {
-                    range = SearchWidth;
+                    range = BladeRange;
                 }
                 else if (kind == ActorFlags.Blunt)
                 {
-                    range = SearchHeight;
+                    range = BluntRange;
                 }
                 else if (kind == ActorFlags.Polearm)
                 {
-                    range = SearchDepth;
+                    range = PolearmRange;
                 }
                 else if (kind == ActorFlags.Ranged)
                 {
-                    range = SearchPadding;
+                    range = RangedRange;
                 }
             }
             return range * Multiplier;

@@ -12,8 +12,8 @@ public sealed partial class MovementController : MotionController
     public int Phase = -1;
     public SlotMap Slots = new SlotMap();
 
-    public MovementController(MenuItem picBot1, MenuItem picBot2)
-        : base(picBot1, picBot2)
+    public MovementController(MenuItem primarySprite, MenuItem secondarySprite)
+        : base(primarySprite, secondarySprite)
     {
         MoveConfig = new MoveSettings(Slots);
     }
@@ -131,7 +131,7 @@ public sealed partial class MovementController : MotionController
                 {
                     // In range: advance the phase only while the item state is active, without
                     // toggling it as the non-push branch does.
-                    if (map.Chunks.Locate(actor.PathNodes, map.GetCell(), MoveConfig.GetRange()))
+                    if (map.Chunks.Locate(actor.Cell, map.GetCell(), MoveConfig.GetRange()))
                     {
                         if (ActiveState != ItemState.Active)
                         {
@@ -141,7 +141,7 @@ public sealed partial class MovementController : MotionController
                         return;
                     }
                     Vector3 groupTarget;
-                    int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
+                    int[] groupPath = AppContext.ChunkManager.FindPath(actor.Cell, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
                     map.Chunks.Locate(groupPath, map.Position, out Position, out groupTarget);
                     AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref groupTarget);
                     SetCurrentPosition(groupTarget);
@@ -155,7 +155,7 @@ public sealed partial class MovementController : MotionController
             }
 
             // Non-group actors use a fixed range of 5 here, not MoveConfig.GetRange().
-            if (map.Chunks.Locate(actor.PathNodes, map.GetCell(), 5))
+            if (map.Chunks.Locate(actor.Cell, map.GetCell(), 5))
             {
                 // Skips SetMotion when the motion is already Neutral, so an ongoing neutral motion
                 // is not restarted.
@@ -167,7 +167,7 @@ public sealed partial class MovementController : MotionController
                 return;
             }
             Vector3 target;
-            int[] path = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, 5);
+            int[] path = AppContext.ChunkManager.FindPath(actor.Cell, AppContext.GetInstance().GetHost().ZoomLevel, 5);
             map.Chunks.Locate(path, map.Position, out Position, out target);
             AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref target);
             SetCurrentPosition(target);
@@ -180,7 +180,7 @@ public sealed partial class MovementController : MotionController
         // walking toward the actor.
         if (actor.GetDefinition().Interactable)
         {
-            if (map.Chunks.Locate(actor.PathNodes, map.GetCell(), MoveConfig.GetRange()))
+            if (map.Chunks.Locate(actor.Cell, map.GetCell(), MoveConfig.GetRange()))
             {
                 if (ActiveState != ItemState.Active)
                 {
@@ -205,7 +205,7 @@ public sealed partial class MovementController : MotionController
                 ToggleActiveState();
             }
             Vector3 groupTarget;
-            int[] groupPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
+            int[] groupPath = AppContext.ChunkManager.FindPath(actor.Cell, AppContext.GetInstance().GetHost().ZoomLevel, MoveConfig.GetRange());
             map.Chunks.Locate(groupPath, map.Position, out Position, out groupTarget);
             AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref groupTarget);
             SetCurrentPosition(groupTarget);
@@ -214,7 +214,7 @@ public sealed partial class MovementController : MotionController
             return;
         }
 
-        if (map.Chunks.Locate(actor.PathNodes, map.GetCell(), 5))
+        if (map.Chunks.Locate(actor.Cell, map.GetCell(), 5))
         {
             if (GetCurrentMotion() == MotionKind.Neutral)
             {
@@ -224,7 +224,7 @@ public sealed partial class MovementController : MotionController
             return;
         }
         Vector3 newPos;
-        int[] newPath = AppContext.ChunkManager.FindPath(actor.PathNodes, AppContext.GetInstance().GetHost().ZoomLevel, 5);
+        int[] newPath = AppContext.ChunkManager.FindPath(actor.Cell, AppContext.GetInstance().GetHost().ZoomLevel, 5);
         map.Chunks.Locate(newPath, map.Position, out Position, out newPos);
         AppContext.GetInstance().GetHost().ZoomLevel = GeometryUtil.GetAngleAroundY(ref newPos);
         SetCurrentPosition(newPos);
@@ -389,7 +389,7 @@ public sealed partial class MovementController : MotionController
             return false;
         }
 
-        if (cursor.isHovered)
+        if (cursor.isEquipped)
         {
             // A ring that is already equipped and dropped on a slot other than its own swaps the
             // two rings instead of equipping.
@@ -469,7 +469,7 @@ public sealed partial class MovementController : MotionController
             }
         }
 
-        cursor.isHovered = true;
+        cursor.isEquipped = true;
         cursor.kind = CursorState.PlacementMode.None;
         AppContext.GetInstance().GetSession().Slots.Set(slot, cursor);
         // Equipped flags are OR-ed in here; TryUnequip clears them only when no other equipped
@@ -484,13 +484,13 @@ public sealed partial class MovementController : MotionController
         Rectangle area = PlacementScreen.Layout.GetSlotRect(slot);
         // Cells are 32 pixels, so the item is centred in the slot rectangle by its cell size times
         // 32.
-        cursor.bounds.X = area.X + (area.Width - cursor.Unit.Source.Behavior.CellSize.Width * 32) / 2;
-        cursor.bounds.Y = area.Y + (area.Height - cursor.Unit.Source.Behavior.CellSize.Height * 32) / 2;
+        cursor.bounds.X = area.X + (area.Width - cursor.Unit.Source.Sprite.CellSize.Width * 32) / 2;
+        cursor.bounds.Y = area.Y + (area.Height - cursor.Unit.Source.Sprite.CellSize.Height * 32) / 2;
     }
 
     public bool TryUnequip(CursorState cursor)
     {
-        if (!cursor.isHovered)
+        if (!cursor.isEquipped)
         {
             return false;
         }
@@ -499,7 +499,7 @@ public sealed partial class MovementController : MotionController
         {
             if (cursor == pair.Value)
             {
-                cursor.isHovered = false;
+                cursor.isEquipped = false;
                 AppContext.GetInstance().GetSession().Slots.Set(pair.Key, null);
                 ActorFlags worn = ActorFlags.None;
                 foreach (KeyValuePair<PlacementScreen.SlotFlag, CursorState> other in AppContext.GetInstance().GetSession().Slots)
@@ -534,11 +534,11 @@ public sealed partial class MovementController : MotionController
         public int Offset;
         public int Count;
         public int Multiplier = 1;
-        public int SearchRadius = 5;
-        public int SearchWidth = 5;
-        public int SearchHeight = 5;
-        public int SearchDepth = 5;
-        public int SearchPadding = 5;
+        public int UnarmedRange = 5;
+        public int BladeRange = 5;
+        public int BluntRange = 5;
+        public int PolearmRange = 5;
+        public int RangedRange = 5;
 
         public MoveSettings(SlotMap slots)
         {

@@ -120,7 +120,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         // An equipped (hovered) piece is labelled under its equipment slot rectangle rather than
         // under its own bounds.
-        if (piece.isHovered)
+        if (piece.isEquipped)
         {
             int bottom = 0;
 
@@ -232,7 +232,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         {
             // Equipped pieces are hit-tested on every page, while grid pieces are hit-tested only
             // on the current page.
-            if (list[i].bounds.Contains(point) && (list[i].isHovered || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentSide))
+            if (list[i].bounds.Contains(point) && (list[i].isEquipped || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentSide))
             {
                 list[i].isSelected = true;
                 selection[0] = list[i];
@@ -249,7 +249,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
     bool ActionTarget.ReleasePiece(CursorState piece)
     {
-        if (piece.isHovered)
+        if (piece.isEquipped)
         {
             AppContext.GetInstance().GetSession().TryUnequip(piece);
         }
@@ -263,7 +263,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         if (TryAutoPlace(piece, point))
         {
-            if (AppContext.MainPanel.Mouse.lastState != Host)
+            if (AppContext.MainPanel.Mouse.sourcePanel != Host)
             {
                 Attach(piece);
             }
@@ -293,7 +293,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         }
         // Read before CompleteMove runs, so the attach check below uses the state from the moment
         // of the drop.
-        PanelId lastState = AppContext.MainPanel.Mouse.lastState;
+        PanelId lastState = AppContext.MainPanel.Mouse.sourcePanel;
 
         handler.CompleteMove(cursor, source, target);
 
@@ -362,7 +362,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         if (piece != null)
         {
-            if (piece.isHovered)
+            if (piece.isEquipped)
             {
                 Point spot;
                 CursorState.PlacementMode mode;
@@ -473,7 +473,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         Detach(piece);
 
-        if (piece.isHovered)
+        if (piece.isEquipped)
             AppContext.GetInstance().GetSession().TryUnequip(piece);
     }
 
@@ -504,7 +504,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
             if (!overOtherPanel)
             {
-                if (piece.isHovered)
+                if (piece.isEquipped)
                     AppContext.GetInstance().GetSession().TryUnequip(piece);
                 return true;
             }
@@ -796,17 +796,17 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         foreach (CursorState piece in pieces)
             if (AppContext.MainPanel.Mouse.GetSelectedUnit() != piece && piece.isVisible)
-                if (piece.isHovered || piece.kind == currentSide)
+                if (piece.isEquipped || piece.kind == currentSide)
                 {
                     double u = 0, v = 0;
 
                     // 0.00390625 is 1/256, so a 32 px icon cell spans 0.125 of the atlas and a row
                     // holds 8 icons. Example: Rows 10 gives u = 2*0.125 = 0.25 and v = 1*0.125 =
                     // 0.125.
-                    u = piece.Unit.Source.Behavior.Rows % 8 * 32 * 0.00390625f;
-                    v = piece.Unit.Source.Behavior.Rows / 8 * 32 * 0.00390625f;
+                    u = piece.Unit.Source.Sprite.Rows % 8 * 32 * 0.00390625f;
+                    v = piece.Unit.Source.Sprite.Rows / 8 * 32 * 0.00390625f;
 
-                    RenderState.BindTexture(piece.Unit.Source.Behavior.Columns, false, true, false);
+                    RenderState.BindTexture(piece.Unit.Source.Sprite.Columns, false, true, false);
 
                     ConfirmDialog dialog = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
 
@@ -822,13 +822,13 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                     GL.TexCoord2(u, v);
                     GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.Source.Behavior.CellSize.Width * 32 * 0.00390625f, v);
+                    GL.TexCoord2(u + (float)piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v);
                     GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.Source.Behavior.CellSize.Width * 32 * 0.00390625f, v + (float)piece.Unit.Source.Behavior.CellSize.Height * 32 * 0.00390625f);
+                    GL.TexCoord2(u + (float)piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v + (float)piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
                     GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
 
-                    GL.TexCoord2(u, v + (float)piece.Unit.Source.Behavior.CellSize.Height * 32 * 0.00390625f);
+                    GL.TexCoord2(u, v + (float)piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
                     GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
 
                     GL.End();

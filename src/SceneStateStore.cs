@@ -310,10 +310,10 @@ public sealed class SceneStateStore
 		{
 			XmlElement item = xml.CreateElement(StringDecoder.LookupString(-1118857140));
 			item.SetAttribute(StringDecoder.LookupString(-1118857135), cursor.Unit.Source.GetCode());
-			item.SetAttribute(StringDecoder.LookupString(-1118857128), cursor.isHovered ? StringDecoder.LookupString(-1118856722) : StringDecoder.LookupString(-1118856934));
+			item.SetAttribute(StringDecoder.LookupString(-1118857128), cursor.isEquipped ? StringDecoder.LookupString(-1118856722) : StringDecoder.LookupString(-1118856934));
 			item.SetAttribute(StringDecoder.LookupString(-1118856979), cursor.Unit.LevelOffset.ToString());
-			item.SetAttribute(StringDecoder.LookupString(-1118856967), cursor.Unit.CategoryIndex.ToString());
-			item.SetAttribute(StringDecoder.LookupString(-1118857004), ((int)cursor.Unit.Category).ToString());
+			item.SetAttribute(StringDecoder.LookupString(-1118856967), cursor.Unit.StackCount.ToString());
+			item.SetAttribute(StringDecoder.LookupString(-1118857004), ((int)cursor.Unit.Element).ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857194), ((int)cursor.kind).ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857176), cursor.position.X.ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857209), cursor.position.Y.ToString());
@@ -322,7 +322,7 @@ public sealed class SceneStateStore
 			// matching the ring branch in LoadState.
 			if (cursor.Unit.Source.Flags == ActorFlags.Ring)
 			{
-				if (!cursor.isHovered)
+				if (!cursor.isEquipped)
 				{
 					item.SetAttribute(StringDecoder.LookupString(-1118857192), StringDecoder.LookupString(-1118840026));
 				}
@@ -354,8 +354,8 @@ public sealed class SceneStateStore
 			XmlElement item = xml.CreateElement(StringDecoder.LookupString(-1118857140));
 			item.SetAttribute(StringDecoder.LookupString(-1118857135), cursor.Unit.Source.GetCode());
 			item.SetAttribute(StringDecoder.LookupString(-1118856979), cursor.Unit.LevelOffset.ToString());
-			item.SetAttribute(StringDecoder.LookupString(-1118856967), cursor.Unit.CategoryIndex.ToString());
-			item.SetAttribute(StringDecoder.LookupString(-1118857004), ((int)cursor.Unit.Category).ToString());
+			item.SetAttribute(StringDecoder.LookupString(-1118856967), cursor.Unit.StackCount.ToString());
+			item.SetAttribute(StringDecoder.LookupString(-1118857004), ((int)cursor.Unit.Element).ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857176), cursor.position.X.ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857209), cursor.position.Y.ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118856379), StringDecoder.LookupString(-1118840026));

@@ -7,15 +7,15 @@ using OpenTK;
 /// </summary>
 public class PlacedPiece :IdentifiedItem {
 	public readonly ConfigSnapshot Shape;
-	public readonly SpriteSheetInfo Behavior;
+	public readonly SpriteSheetInfo Sprite;
 	public readonly EntryFlags Owner;
 	public readonly ActorFlags Flags;
 
-	public PlacedPiece(int id, string code, MeshData mesh, SpriteSheetInfo behavior
+	public PlacedPiece(int id, string code, MeshData mesh, SpriteSheetInfo sprite
 		, ConfigSnapshot shape, EntryFlags owner)
 		:base(id, code, mesh) {
 		this.Shape = shape;
-		this.Behavior = behavior;
+		this.Sprite = sprite;
 		this.Owner = owner;
 		// Flags are derived once from the id's category. An id whose category has no case gets
 		// ActorFlags.None.
@@ -107,51 +107,51 @@ public class PlacedPiece :IdentifiedItem {
 			throw new ArgumentException();
 		}
 		int strLen = s.Length;
-		int dir;
+		int index;
 		// The index is always taken from the final two characters, whatever lies between the
 		// prefix and them.
-		int.TryParse(s.Substring(strLen - 2, 2), out dir);
+		int.TryParse(s.Substring(strLen - 2, 2), out index);
 		// Stored indexes are 0-based, so a text suffix of 01 becomes low byte 0. FormatCode adds
 		// the 1 back.
-		return ((int)type << 8) + (dir - 1);
+		return ((int)type << 8) + (index - 1);
 	}
 
 	/// <summary>
 	/// The inverse of ParseCode. The category selects the prefix and the low byte plus 1 gives the
 	/// suffix, so id 0x0102 ends in index 3.
 	/// </summary>
-	public static string FormatCode(int type) {
-		string ret = null;
-		EntryCategory typeImg = (EntryCategory)(type >> 8);
-		int dirInt = type & 255;
+	public static string FormatCode(int id) {
+		string prefix = null;
+		EntryCategory category = (EntryCategory)(id >> 8);
+		int index = id & 255;
 
-		switch (typeImg) {
-		case EntryCategory.Stand: ret = StringDecoder.LookupString(-1118841219); break;
-		case EntryCategory.Walk: ret = StringDecoder.LookupString(-1118841276); break;
-		case EntryCategory.Sleep: ret = StringDecoder.LookupString(-1118841269); break;
+		switch (category) {
+		case EntryCategory.Stand: prefix = StringDecoder.LookupString(-1118841219); break;
+		case EntryCategory.Walk: prefix = StringDecoder.LookupString(-1118841276); break;
+		case EntryCategory.Sleep: prefix = StringDecoder.LookupString(-1118841269); break;
 		case EntryCategory.Attack:
 			// An Attack id whose low byte is 255 has its own fixed text and never gets a numeric
 			// suffix.
-			if (dirInt == 255) { return StringDecoder.LookupString(-1118840480); }
-			ret = StringDecoder.LookupString(-1118840874); break;
-		case EntryCategory.Attack2: ret = StringDecoder.LookupString(-1118840866); break;
-		case EntryCategory.Attack3: ret = StringDecoder.LookupString(-1118840923); break;
-		case EntryCategory.Capture: ret = StringDecoder.LookupString(-1118840916); break;
-		case EntryCategory.Move2: ret = StringDecoder.LookupString(-1118841233); break;
-		case EntryCategory.Move3: ret = StringDecoder.LookupString(-1118841226); break;
-		case EntryCategory.Move: ret = StringDecoder.LookupString(-1118840936); break;
-		case EntryCategory.Die: ret = StringDecoder.LookupString(-1118840908); break;
-		case EntryCategory.Bomb: ret = StringDecoder.LookupString(-1118840901); break;
-		case EntryCategory.StartEnd: ret = StringDecoder.LookupString(-1118840958); break;
-		case EntryCategory.Current: ret = StringDecoder.LookupString(-1118840951); break;
-		case EntryCategory.StartEnd2: ret = StringDecoder.LookupString(-1118840943); break;
-		case EntryCategory.Special: ret = StringDecoder.LookupString(-1118841262); break;
-		case EntryCategory.Special2: ret = StringDecoder.LookupString(-1118841255); break;
+			if (index == 255) { return StringDecoder.LookupString(-1118840480); }
+			prefix = StringDecoder.LookupString(-1118840874); break;
+		case EntryCategory.Attack2: prefix = StringDecoder.LookupString(-1118840866); break;
+		case EntryCategory.Attack3: prefix = StringDecoder.LookupString(-1118840923); break;
+		case EntryCategory.Capture: prefix = StringDecoder.LookupString(-1118840916); break;
+		case EntryCategory.Move2: prefix = StringDecoder.LookupString(-1118841233); break;
+		case EntryCategory.Move3: prefix = StringDecoder.LookupString(-1118841226); break;
+		case EntryCategory.Move: prefix = StringDecoder.LookupString(-1118840936); break;
+		case EntryCategory.Die: prefix = StringDecoder.LookupString(-1118840908); break;
+		case EntryCategory.Bomb: prefix = StringDecoder.LookupString(-1118840901); break;
+		case EntryCategory.StartEnd: prefix = StringDecoder.LookupString(-1118840958); break;
+		case EntryCategory.Current: prefix = StringDecoder.LookupString(-1118840951); break;
+		case EntryCategory.StartEnd2: prefix = StringDecoder.LookupString(-1118840943); break;
+		case EntryCategory.Special: prefix = StringDecoder.LookupString(-1118841262); break;
+		case EntryCategory.Special2: prefix = StringDecoder.LookupString(-1118841255); break;
 		default:
 			// An unmapped category is logged and then rejected with an ArgumentException, matching
 			// ParseCode.
 			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118840458)
-				, string.Format(string.Format(StringDecoder.LookupString(-1118841295), (object)type))
+				, string.Format(string.Format(StringDecoder.LookupString(-1118841295), (object)id))
 				, StringDecoder.LookupString(-1118841100), StringDecoder.LookupString(-1118841138), 333);
 			throw new ArgumentException();
 
@@ -159,8 +159,8 @@ public class PlacedPiece :IdentifiedItem {
 
 		// Adds 1 to turn the stored 0-based index back into the 1-based suffix that ParseCode
 		// expects.
-		string str = (dirInt + 1).ToString(StringDecoder.LookupString(-1118840505));
-		return ret + str;
+		string suffix = (index + 1).ToString(StringDecoder.LookupString(-1118840505));
+		return prefix + suffix;
 
 	}
 }
@@ -171,9 +171,9 @@ public class PlacedPiece :IdentifiedItem {
 public sealed class ExtendedPiece :PlacedPiece {
 	public readonly ViewProjectionSet Extra;
 
-	public ExtendedPiece(int id, string code, MeshData mesh, SpriteSheetInfo behavior
+	public ExtendedPiece(int id, string code, MeshData mesh, SpriteSheetInfo sprite
 		, ConfigSnapshot shape, EntryFlags owner, ViewProjectionSet extra)
-		:base(id, code, mesh, behavior, shape, owner) {
+		:base(id, code, mesh, sprite, shape, owner) {
 		this.Extra = extra;
 	}
 }
@@ -187,11 +187,11 @@ public sealed class VariantPiece :PlacedPiece {
 	private readonly MeshData defaultPrimary;
 	private readonly MeshData defaultSecondary;
 
-	public VariantPiece(int id, string code, MeshData mesh, SpriteSheetInfo behavior
+	public VariantPiece(int id, string code, MeshData mesh, SpriteSheetInfo sprite
 		, ConfigSnapshot shape, EntryFlags owner
 		, MeshData _alternatePrimary, MeshData _alternateSecondary
 		, MeshData _defaultPrimary, MeshData _defaultSecondary)
-		:base(id, code, mesh, behavior, shape, owner) {
+		:base(id, code, mesh, sprite, shape, owner) {
 		this.alternatePrimary = _alternatePrimary;
 		this.alternateSecondary = _alternateSecondary;
 		this.defaultPrimary = _defaultPrimary;
@@ -221,8 +221,8 @@ public sealed class VariantPiece :PlacedPiece {
 }
 
 public sealed class BasicPiece :PlacedPiece {
-	public BasicPiece(int id, string code, MeshData mesh, SpriteSheetInfo behavior
+	public BasicPiece(int id, string code, MeshData mesh, SpriteSheetInfo sprite
 		, ConfigSnapshot shape, EntryFlags owner)
-		:base(id, code, mesh, behavior, shape, owner) {
+		:base(id, code, mesh, sprite, shape, owner) {
 	}
 }

@@ -13,11 +13,11 @@ public sealed class VariantEntry : PlacedPiece
     /// <summary>
     /// キャラクター複合を生成します。
     /// </summary>
-    public VariantEntry(int __one, string __two, MeshData __three, SpriteSheetInfo __four, ConfigSnapshot __five, EntryFlags __six, MeshData __seven, MeshData __eight)
-        : base(__one, __two, __three, __four, __five, __six)
+    public VariantEntry(int id, string code, MeshData mesh, SpriteSheetInfo sprite, ConfigSnapshot shape, EntryFlags owner, MeshData primaryMesh, MeshData secondaryMesh)
+        : base(id, code, mesh, sprite, shape, owner)
     {
-        this.primaryMesh = __seven;
-        this.secondaryMesh = __eight;
+        this.primaryMesh = primaryMesh;
+        this.secondaryMesh = secondaryMesh;
     }
 
     /// <summary>

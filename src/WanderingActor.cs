@@ -29,7 +29,7 @@ public sealed class WanderingActor
     public sealed class ActorDefinition
     {
         public readonly string Name;
-        public readonly int TemplateId;
+        public readonly int Zone;
         public readonly Vector3 Origin;
         public readonly string ModelName;
         public readonly float Height;
@@ -37,10 +37,10 @@ public sealed class WanderingActor
         public readonly bool AllowFollow;
         public readonly bool Interactable;
 
-        public ActorDefinition(string name, int templateId, Vector3 origin, string modelName, float height, bool visible, bool allowFollow, bool interactable)
+        public ActorDefinition(string name, int zone, Vector3 origin, string modelName, float height, bool visible, bool allowFollow, bool interactable)
         {
             Name = name;
-            TemplateId = templateId;
+            Zone = zone;
             Origin = origin;
             ModelName = modelName;
             Height = height;
@@ -54,7 +54,7 @@ public sealed class WanderingActor
     private readonly ActorDefinition definition;
     private ActorState state;
     public SpatialState Placement;
-    public int[] PathNodes;
+    public int[] Cell;
     public ActorBehavior Behavior;
 
     /// <summary>
@@ -72,8 +72,8 @@ public sealed class WanderingActor
         this.definition = definition;
         Placement = new SpatialState();
         Placement.Position = definition.Origin;
-        Placement.Layer = definition.TemplateId;
-        LoadPath();
+        Placement.Layer = definition.Zone;
+        UpdateCell();
     }
 
     public ActorDefinition GetDefinition() { return definition; }
@@ -81,9 +81,9 @@ public sealed class WanderingActor
     /// <summary>
     /// Finds the map cell under the current position again, after the placement has moved.
     /// </summary>
-    public void LoadPath()
+    public void UpdateCell()
     {
-        PathNodes = AppContext.ChunkManager.GetCell(Placement.Position);
+        Cell = AppContext.ChunkManager.GetCell(Placement.Position);
     }
 
     public void SetState(ActorState value)

@@ -345,7 +345,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         }
 
         ItemTooltip selected = EntityTallies[StartButtonIndex];
-        SpriteSheetInfo sheet = selected.Source.Behavior;
+        SpriteSheetInfo sheet = selected.Source.Sprite;
         // Sprite origin on a 256-wide sheet of 32 px cells, 8 per row: index 10 gives u = 2 * 32 /
         // 256 = 0.25 and v = 1 * 32 / 256 = 0.125.
         double u = sheet.Rows % 8 * 32 * 0.00390625f;
@@ -472,7 +472,7 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
         {
             if (slot.item != null)
             {
-                SpriteSheetInfo sheet = slot.item.Unit.Source.Behavior;
+                SpriteSheetInfo sheet = slot.item.Unit.Source.Sprite;
                 double x = sheet.Rows % 8 * 32 * 0.00390625f,
                     y = sheet.Rows / 8 * 32 * 0.00390625f;
                 double texWidth = sheet.CellSize.Width * 32 * 0.00390625f;

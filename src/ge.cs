@@ -114,19 +114,19 @@ internal static class ResourceCache
                     {
                         MeshData firstMesh = ModelLoader.LoadModel(value.OriginY, false);
                         MeshData secondMesh = ModelLoader.LoadModel(value.Delay, false);
-                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccl | EntryFlags.ccm, firstMesh, secondMesh);
+                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second, firstMesh, secondMesh);
                         break;
                     }
                     case (EntryCategory)31:
                     {
                         MeshData firstMesh = ModelLoader.LoadModel(value.OriginY, false);
-                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccl, firstMesh, null);
+                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First, firstMesh, null);
                         break;
                     }
                     case (EntryCategory)32:
                     {
                         MeshData secondMesh = ModelLoader.LoadModel(value.Delay, false);
-                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccm, null, secondMesh);
+                        piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.Second, null, secondMesh);
                         break;
                     }
                     case (EntryCategory)33:
@@ -141,10 +141,10 @@ internal static class ResourceCache
                         // leaves its bit clear.
                         EntryFlags flags = 0;
                         if (firstMesh != null) {
-                            flags |= EntryFlags.ccl;
+                            flags |= EntryFlags.First;
                         }
                         if (secondMesh != null) {
-                            flags |= EntryFlags.ccm;
+                            flags |= EntryFlags.Second;
                         }
                         piece = new VariantPiece(value.Id, value.Name, mesh, value.Size, config, flags, firstMesh, firstAltMesh, secondMesh, secondAltMesh);
                         break;
@@ -156,7 +156,7 @@ internal static class ResourceCache
                     case (EntryCategory)80:
                     {
                         ViewProjectionSet projections = Levels.GetAttachmentViews(value.Id);
-                        piece = new ExtendedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccl | EntryFlags.ccm, projections);
+                        piece = new ExtendedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second, projections);
                         break;
                     }
                     case (EntryCategory)0:
@@ -168,7 +168,7 @@ internal static class ResourceCache
                     case (EntryCategory)100:
                     case (EntryCategory)101:
                     {
-                        piece = new PlacedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.ccl | EntryFlags.ccm);
+                        piece = new PlacedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second);
                         break;
                     }
                     default:
@@ -189,7 +189,7 @@ internal static class ResourceCache
         MeshData defaultAltMesh = ModelLoader.LoadModel(53021, false);
         // The fallback piece uses the same mesh for both the primary and alternate slots on each
         // side.
-        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultWidth, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.Empty), EntryFlags.ccl | EntryFlags.ccm, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
+        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultWidth, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.Empty), EntryFlags.First | EntryFlags.Second, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
         dictionary.Add(MenuItem.DefaultWidth, defaultPiece);
         return dictionary;
     }
@@ -481,7 +481,7 @@ public sealed partial class ButtonControl : UiElement
         this.TextPlacement = ButtonControl.TextPlacement2.Offset;
         this.TextMesh = new Fendavio.Utl.TextBuilder();
         this.Alignment = Fendavio.Utl.TextAlignment.Center;
-        this.ClickSound = AudioManager.SoundId.aev;
+        this.ClickSound = AudioManager.SoundId.Click;
         this.state = ButtonControl.ButtonState.Normal;
         this.activeLayer = 0;
         this.IsToggle = false;

@@ -147,14 +147,14 @@ namespace Fendavio
 				RecreateGlView();
 			}
 
-			CursorSet.GetInstance().bhj(GlView);
+			CursorSet.GetInstance().SetGlView(GlView);
 			GlView.MouseWheel += GlView_MouseWheel;
 			inputBox.AddCompositionStartedHandler(new Utl.ImeTextBox.CompositionEventHandler(OnImeCompositionStart));
 			inputBox.AddCompositionChangedHandler(new Utl.ImeTextBox.CompositionEventHandler(OnImeCompositionUpdate));
 
 			try
 			{
-				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839397), string.Format(StringDecoder.LookupString(-1118839700), CursorSet.bha), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 201);
+				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839397), string.Format(StringDecoder.LookupString(-1118839700), CursorSet.VersionText), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 201);
 
 				ManagementClass mc = new ManagementClass(StringDecoder.LookupString(-1118839729));
 				ManagementObjectCollection moc = mc.GetInstances();
@@ -450,7 +450,7 @@ namespace Fendavio
 				GlView.PassIndex = Utl.CreateShaderProgram(Encoding.UTF8.GetString(LocalizedResources.GetVertexShaderBytes()), Encoding.UTF8.GetString(LocalizedResources.GetFragmentShaderBytes()));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846818), StringDecoder.LookupString(-1118846097), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 449);
 				ViewState.IsActive = true;
-				CursorSet.GetInstance().bhf = true;
+				CursorSet.GetInstance().ShadersBuilt = true;
 			}
 			catch (Exception ex)
 			{
@@ -930,7 +930,7 @@ namespace Fendavio
 			if (AnimationTimer.Enabled)
 			{
 				GlView.RenderScene(ViewState, true);
-				CursorSet.GetInstance().bhg.SwapBuffers();
+				CursorSet.GetInstance().GlView.SwapBuffers();
 			}
 
 			if (viewChanged != null)
@@ -953,7 +953,7 @@ namespace Fendavio
 			if (AnimationTimer.Enabled)
 			{
 				GlView.RenderScene(ViewState, true);
-				CursorSet.GetInstance().bhg.SwapBuffers();
+				CursorSet.GetInstance().GlView.SwapBuffers();
 				FramePacer.Wait(15);
 			}
 
@@ -1145,7 +1145,7 @@ namespace Fendavio
 				case Keys.Tab:
 					if (!ViewState.IsMirrored)
 					{
-						if (session.Binder.buk() && (session.GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
+						if (session.Binder.IsBound() && (session.GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
 						{
 							session.ToggleActiveState();
 							AppContext.MainPanel.ToggleButton.SetActive(session.ActiveState != ItemState.Idle);

@@ -34,16 +34,16 @@ namespace AlreLia.Tests
             Assert.Equal(CombatRules.ActionResult.Accepted, CombatRules.ResolveHit(sword, fireGem));
             // A first-tier skill on an empty item always succeeds (100%).
             Assert.Equal(CombatRules.ActionResult.Succeeded, CombatRules.RollEffect(sword, CombatRules.ToFlag(fireGem.Source.Id)));
-            Assert.Equal(DamageKind.Fire, sword.Category);
-            Assert.Equal(1, sword.CategoryIndex);
+            Assert.Equal(DamageKind.Fire, sword.Element);
+            Assert.Equal(1, sword.StackCount);
 
             // Another element is accepted whatever the stack count, and rolling it starts the count
             // over from 0 (where the first-tier chance is again 100%).
             CombatRules.SetState(sword, DamageKind.Water, 6);
             Assert.Equal(CombatRules.ActionResult.Accepted, CombatRules.ResolveHit(sword, fireGem));
             Assert.Equal(CombatRules.ActionResult.Succeeded, CombatRules.RollEffect(sword, CombatRules.SkillFlags.Fire1));
-            Assert.Equal(DamageKind.Fire, sword.Category);
-            Assert.Equal(1, sword.CategoryIndex);
+            Assert.Equal(DamageKind.Fire, sword.Element);
+            Assert.Equal(1, sword.StackCount);
         }
 
         [Fact]
@@ -132,7 +132,7 @@ namespace AlreLia.Tests
 
             Assert.True(session.TryUnequip(sword));
             Assert.Null(session.Slots.GetMainHand());
-            Assert.False(sword.isHovered);
+            Assert.False(sword.isEquipped);
             Assert.Equal(ActorFlags.Shield, session.GetFlags());
             Assert.False(session.TryUnequip(sword));
 
@@ -164,11 +164,11 @@ namespace AlreLia.Tests
             // Phase 0 needs an active state, a target and a main-hand item: none here.
             session.Phase = 0;
             session.ProcessPhase();
-            Assert.False(session.Binder.buk());
+            Assert.False(session.Binder.IsBound());
 
             session.Phase = 4;
             session.ProcessPhase();
-            Assert.True(session.Binder.buk());
+            Assert.True(session.Binder.IsBound());
             Assert.Equal(MotionController.MotionKind.Skill, session.GetCurrentMotion());
             Assert.Equal(6, session.Binder.MotionId);
         }

@@ -149,7 +149,7 @@ namespace AlreLia.Tests
             Assert.True(((ActionTarget)screen).ReleasePiece(held));
             handler.BeginSelection(Centre(5, 0, 2, 2), held);
             Assert.True(handler.IsSelecting());
-            Assert.Equal(PanelId.Placement, handler.lastState);
+            Assert.Equal(PanelId.Placement, handler.sourcePanel);
 
             // Over both small pieces: two overlaps cannot be swapped.
             handler.HandleMouseMove(Centre(0, 0, 2, 2), 0, 0);
@@ -185,7 +185,7 @@ namespace AlreLia.Tests
             CursorState under = Put(1, 1, 3, 2);
             CursorState held = Piece(1, 1);
             handler.SetSelectedUnit(held);
-            handler.lastState = PanelId.ItemPlacement;
+            handler.sourcePanel = PanelId.ItemPlacement;
 
             Assert.True(((ActionTarget)screen).TrySwap(Centre(3, 2, 1, 1), Centre(3, 2, 1, 1), held, under));
 
@@ -199,7 +199,7 @@ namespace AlreLia.Tests
         {
             CursorState held = Put(1, 1, 0, 0);
             handler.SetSelectedUnit(held);
-            handler.lastState = PanelId.Placement;
+            handler.sourcePanel = PanelId.Placement;
 
             handler.ConfirmSelection();
 
@@ -217,7 +217,7 @@ namespace AlreLia.Tests
             ItemPlacementScene storage = Make<ItemPlacementScene>();
             storage.PlacedItems = new List<CursorState>();
             storage.Host = PanelId.ItemPlacement;
-            handler.lastState = PanelId.Placement;
+            handler.sourcePanel = PanelId.Placement;
             CursorState first = Piece(2, 1);
             CursorState second = Piece(1, 1);
 
@@ -240,7 +240,7 @@ namespace AlreLia.Tests
             CursorState stone = new CursorState(new ItemTooltip(new PlacedPiece(25616, "stone", null, new SpriteSheetInfo(0, 0, new Size(1, 1)), null, EntryFlags.Both)));
             screen.Attach(stone);
             handler.SetSelectedUnit(stone);
-            handler.lastState = PanelId.Placement;
+            handler.sourcePanel = PanelId.Placement;
             ConfirmDialog dialog = Make<ConfirmDialog>();
             ViewerState savedHost = AppContext.GetInstance().GetHost();
             AppContext.GetInstance().SetHost(new ViewerState());
