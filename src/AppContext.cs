@@ -130,7 +130,7 @@ public sealed partial class AppContext
         // Each key is an integer formatted with one shared format string; the chosen keys are 1,
         // 2, 3, 6, 17, 16, 13 and 14, in that display order.
         debugInfo.Options = new String[8] { GetInstance().Localization.ToolNames[1.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[2.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[3.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[6.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[17.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[16.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[13.ToString(StringDecoder.LookupString(-1118840505))].GetText(), GetInstance().Localization.ToolNames[14.ToString(StringDecoder.LookupString(-1118840505))].GetText() };
-        debugInfo.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Right);
+        debugInfo.TextBuilder.SetAlignment(Fendavio.Utl.TextAlignment.Right);
         debugInfo.BaseOffset = 2;
         debugInfo.ExtraOffset = 2;
         debugInfo.ScaleWithViewport = true;
@@ -158,8 +158,8 @@ public sealed partial class AppContext
         equipment.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         // A new builder replaces the default Sync before alignment is set, while debugInfo above
         // changes its existing Sync in place.
-        equipment.Sync = new Fendavio.Utl.TextBuilder();
-        equipment.Sync.SetAlignment(Fendavio.Utl.TextAlignment.Left);
+        equipment.TextBuilder = new Fendavio.Utl.TextBuilder();
+        equipment.TextBuilder.SetAlignment(Fendavio.Utl.TextAlignment.Left);
         Panels.Add(PanelId.Equipment, equipment);
 
         ConfirmDialog confirm = new ConfirmDialog(PanelId.Confirm, new Size(236, 150), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);

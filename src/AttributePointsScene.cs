@@ -61,9 +61,9 @@ public sealed class AttributePointsScene : DialogScreen {
         this.Items.Add(this.BackButton);
         // One text builder is reused for every label drawn in OnRender; each draw sets its own
         // position and scale before calling DrawText.
-        this.Sync = new Utl.TextBuilder();
-        this.Sync.SetAlignment(Utl.TextAlignment.Right);
-        this.Sync.SetDrop(Utl.DropResult.Centered);
+        this.TextBuilder = new Utl.TextBuilder();
+        this.TextBuilder.SetAlignment(Utl.TextAlignment.Right);
+        this.TextBuilder.SetDrop(Utl.DropResult.Centered);
         this.Items.Add(this.ASpinner);
         this.Items.Add(this.BSpinner);
         this.Items.Add(this.CSpinner);
@@ -233,36 +233,36 @@ public sealed class AttributePointsScene : DialogScreen {
         this.DIncrease.Draw(this.ViewScaleX, this.ViewScaleY, 1f);
         this.EIncrease.Draw(this.ViewScaleX, this.ViewScaleY, 1f);
 
-        this.Sync.SetScaleX(this.ContentNormalizeX);
-        this.Sync.SetScaleY(this.ContentNormalizeY);
-        this.Sync.SetFontSize((int)(9f * AppContext.Map.Scale));
+        this.TextBuilder.SetScaleX(this.ContentNormalizeX);
+        this.TextBuilder.SetScaleY(this.ContentNormalizeY);
+        this.TextBuilder.SetFontSize((int)(9f * AppContext.Map.Scale));
 
         var session = AppContext.GetInstance().GetSession();
         var font = AppContext.GetInstance().GetHost().Textures;
         // Text positions are read from Display.Trig.Weights by index and then scaled into content
         // space.
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[209] * this.ContentNormalizeX, 1f - Display.Trig.Weights[110] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.PlayerName, this.Sync, font, false);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[209] * this.ContentNormalizeX, 1f - Display.Trig.Weights[110] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.PlayerName, this.TextBuilder, font, false);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[228] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.Level.ToString(), this.Sync, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[228] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.Level.ToString(), this.TextBuilder, font);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[250] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.PointsToNextLevel.ToString(), this.Sync, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[81] * this.ContentNormalizeX, 1f - Display.Trig.Weights[250] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.PointsToNextLevel.ToString(), this.TextBuilder, font);
 
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[298] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetAttack().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetAttack().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[321] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetDefense().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetDefense().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[344] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.Armor.ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[368] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetMinDamage().ToString() + StringDecoder.LookupString(-1118858184) + session.Stats.GetMaxDamage().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[392] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetHealth().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[416] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetMana().ToString(), this.Sync, font);
-        this.Sync.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[440] * this.ContentNormalizeY, 0f);
-        Utl.DrawText(session.Stats.GetSpeed().ToString(), this.Sync, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[298] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetAttack().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetAttack().ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[321] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetDefense().ToString() + StringDecoder.LookupString(-1118858190) + session.Stats.GetDefense().ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[344] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.Armor.ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[368] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetMinDamage().ToString() + StringDecoder.LookupString(-1118858184) + session.Stats.GetMaxDamage().ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[392] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetHealth().ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[416] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetMana().ToString(), this.TextBuilder, font);
+        this.TextBuilder.Position = new Vector3(-1f + Display.Trig.Weights[246] * this.ContentNormalizeX, 1f - Display.Trig.Weights[440] * this.ContentNormalizeY, 0f);
+        Utl.DrawText(session.Stats.GetSpeed().ToString(), this.TextBuilder, font);
     }
 }

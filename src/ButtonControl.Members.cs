@@ -39,7 +39,7 @@ public sealed partial class ButtonControl
     /// down while pressed; Tinted puts it at the top and colours it by state. Center is the
     /// placement of dialog option rows, drawn the Tinted way.
     /// </summary>
-    public enum TextPlacement2
+    public enum TextPlacementMode
     {
         Offset,
         Tinted,

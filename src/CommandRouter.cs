@@ -588,7 +588,7 @@ public sealed partial class CommandRouter
 		ChatMessage notFound;
 		// Codes equal to the menu's default height or width are reserved and refused with a
 		// message before the cache is looked up.
-		if (code == MenuItem.DefaultHeight || code == MenuItem.DefaultWidth)
+		if (code == MenuItem.DefaultPrimaryModelId || code == MenuItem.DefaultSecondaryModelId)
 		{
 			ChatMessage reserved = new ChatMessage(StringDecoder.LookupString(-1118844350) + code + StringDecoder.LookupString(-1118844383), DateTime.Now);
 			reserved.Sender = StringDecoder.LookupString(-1118846054);

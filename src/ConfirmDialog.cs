@@ -53,10 +53,10 @@ public sealed class ConfirmDialog : DialogScreen
         Items.Add(confirm);
         Items.Add(cancel);
 
-        Sync = new Utl.TextBuilder();
-        Sync.SetColor(new Vector4(1f, 1f, 1f, 1f));
-        Sync.SetAlignment(Utl.TextAlignment.Center);
-        Sync.SetStyle(2);
+        TextBuilder = new Utl.TextBuilder();
+        TextBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
+        TextBuilder.SetAlignment(Utl.TextAlignment.Center);
+        TextBuilder.SetStyle(2);
     }
 
     public override void OnInitialize()
@@ -142,28 +142,28 @@ public sealed class ConfirmDialog : DialogScreen
         GL.LoadIdentity();
         DrawBackdrop(state, delta);
 
-        Sync.SetFontSize((int)(9f * Zoom));
-        Sync.SetScaleX(ContentNormalizeX);
-        Sync.SetScaleY(ContentNormalizeY);
+        TextBuilder.SetFontSize((int)(9f * Zoom));
+        TextBuilder.SetScaleX(ContentNormalizeX);
+        TextBuilder.SetScaleY(ContentNormalizeY);
         // Centres the prompt horizontally, 25 scaled pixels below the top edge.
-        Sync.Position = new Vector3(-1f + ContentBounds.Width / 2 * Sync.GetScaleX(),
-            1f - (int)(25f * Zoom) * Sync.GetScaleY(), 0f);
+        TextBuilder.Position = new Vector3(-1f + ContentBounds.Width / 2 * TextBuilder.GetScaleX(),
+            1f - (int)(25f * Zoom) * TextBuilder.GetScaleY(), 0f);
 
         if (type == Operation.Hit)
         {
-            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText(), Sync, state.Textures, false);
+            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118844993)].GetText(), TextBuilder, state.Textures, false);
         }
         else if (SourceUnit.Unit.StackCount == 0)
         {
-            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858617)].GetText(), Sync, state.Textures, false);
+            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858617)].GetText(), TextBuilder, state.Textures, false);
         }
         else if (SourceUnit.Unit.Element == CombatRules.ClassOf(CombatRules.ToFlag(target.Unit.Source.Id)))
         {
-            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858612)].GetText(), Sync, state.Textures, false);
+            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858612)].GetText(), TextBuilder, state.Textures, false);
         }
         else
         {
-            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858607)].GetText(), Sync, state.Textures, false);
+            Utl.DrawText(AppContext.GetInstance().Localization.Entries[StringDecoder.LookupString(-1118858607)].GetText(), TextBuilder, state.Textures, false);
         }
 
         confirm.Draw(ViewScaleX, ViewScaleY, 1f);

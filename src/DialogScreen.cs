@@ -22,21 +22,21 @@ public class DialogScreen : ViewportScreen
     public bool isDragging;
     public bool IsPinned;
     public MessageBoxButtons ButtonSet;
-    private ButtonControl[] DialogButtonWindow;
-    private ButtonControl[] dialogButtonWindows;
+    private ButtonControl[] dialogButtons;
+    private ButtonControl[] optionButtons;
     public string Title = string.Empty;
     public string Subtitle = string.Empty;
     public string Caption = string.Empty;
     public bool isDraggable = true;
     public int SelectedPageIndex = -1;
 
-    public DialogScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
-      : base(world, strRes, sect)
+    public DialogScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+      : base(id, size, dock)
     {
-        this.ButtonSet = button;
+        this.ButtonSet = buttons;
         // The drag strip is the top 16 pixels across the full width, in the same coordinates as
         // the positions passed to HandleMouseDown.
-        this.HitBounds = new Rectangle(0, 0, strRes.Width, 16);
+        this.HitBounds = new Rectangle(0, 0, size.Width, 16);
     }
 
     public override bool IsEnabled()
@@ -49,45 +49,45 @@ public class DialogScreen : ViewportScreen
         base.SetEnabled(value);
         // Option buttons are only switched off when hiding. Enabling leaves their state as it is,
         // and a dialog without options has no array to walk.
-        if (value || this.dialogButtonWindows == null)
+        if (value || this.optionButtons == null)
             return;
-        foreach (ButtonControl dialogButtonWindow in this.dialogButtonWindows)
-            dialogButtonWindow.SetActive(false);
+        foreach (ButtonControl optionButton in this.optionButtons)
+            optionButton.SetActive(false);
     }
 
-    private void DialogButtonWindow_Selected(ButtonControl win)
+    private void OnButtonClick(ButtonControl button)
     {
         int result = 0;
-        bool flag = false;
+        bool hasPage = false;
         // A caption with the looked-up prefix carries a two-digit page number at characters 4 and
         // 5. The Substring call throws if such a caption is shorter than six characters.
-        if (win.caption.StartsWith(StringDecoder.LookupString(-1118859260)) && int.TryParse(win.caption.Substring(4, 2), out result))
+        if (button.caption.StartsWith(StringDecoder.LookupString(-1118859260)) && int.TryParse(button.caption.Substring(4, 2), out result))
         {
             this.SelectedPageIndex = result;
-            flag = true;
+            hasPage = true;
         }
         // The DebugInfo host turns on snapping for the first button and closes for the second. The
         // Equipment option menu only jumps when a page number was parsed and otherwise stays open.
         // Every other host closes on any click.
-        switch (this.Host)
+        switch (this.Id)
         {
             case PanelId.DebugInfo:
                 // DialogButtonWindow is null unless ButtonSet is OK or YesNo, so this comparison
                 // needs one of those sets on a DebugInfo dialog. The OK set has no second button.
-                if (win == this.DialogButtonWindow[0])
+                if (button == this.dialogButtons[0])
                 {
                     AppContext.GetInstance().GetHost().IsSnapEnabled = true;
                     this.SetEnabled(false);
                     break;
                 }
-                if (this.DialogButtonWindow.Length > 1 && win == this.DialogButtonWindow[1])
+                if (this.dialogButtons.Length > 1 && button == this.dialogButtons[1])
                 {
                     this.SetEnabled(false);
                     break;
                 }
                 break;
             case PanelId.Equipment:
-                if (flag)
+                if (hasPage)
                 {
                     AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, result, false, -1);
                     break;
@@ -106,52 +106,52 @@ public class DialogScreen : ViewportScreen
         switch (this.ButtonSet)
         {
             case MessageBoxButtons.OK:
-                this.DialogButtonWindow = new ButtonControl[1];
+                this.dialogButtons = new ButtonControl[1];
                 // Centred 64x32 button placed 20 pixels above the bottom edge. For a width of 200,
                 // x = (200 - 64) / 2 = 68.
-                this.DialogButtonWindow[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 64) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), null);
-                this.DialogButtonWindow[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
-                this.DialogButtonWindow[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.DialogButtonWindow[0]);
+                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 64) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
+                this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
+                this.Items.Add((UiElement)this.dialogButtons[0]);
                 break;
             case MessageBoxButtons.YesNo:
-                this.DialogButtonWindow = new ButtonControl[2];
+                this.dialogButtons = new ButtonControl[2];
                 // The Yes/No pair is centred as a 150-wide group with the second button 100 pixels
                 // to the right. For a width of 250, the buttons sit at x = 50 and x = 150.
-                this.DialogButtonWindow[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), null);
-                this.DialogButtonWindow[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
-                this.DialogButtonWindow[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.DialogButtonWindow[0]);
-                this.DialogButtonWindow[1] = new ButtonControl(StringDecoder.LookupString(-1118859182), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2 + 100), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), null);
-                this.DialogButtonWindow[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 32f, 64f, 32f), 256, 256);
-                this.DialogButtonWindow[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 32f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.DialogButtonWindow[1]);
+                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
+                this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
+                this.Items.Add((UiElement)this.dialogButtons[0]);
+                this.dialogButtons[1] = new ButtonControl(StringDecoder.LookupString(-1118859182), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2 + 100), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 32f, 64f, 32f), 256, 256);
+                this.dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 32f, 64f, 32f), 256, 256);
+                this.Items.Add((UiElement)this.dialogButtons[1]);
                 break;
         }
         // Options must be set before initialization. Assigning them later adds no buttons, and
         // OnRender would then hit a null array.
         if (this.Options == null)
             return;
-        float num1 = this.ScaleWithViewport ? this.Zoom : 1f;
-        this.dialogButtonWindows = new ButtonControl[this.Options.Length];
+        float zoom = this.ScaleWithViewport ? this.Zoom : 1f;
+        this.optionButtons = new ButtonControl[this.Options.Length];
         int index = 0;
         int x = 5;
         int width = this.ViewBounds.Width - 10;
         // The list starts lower when a title is present. Only this start is scaled by zoom, while
         // the row height num2 is not.
-        int y = (int)((this.Title == string.Empty ? 15 : 45) * num1);
-        int num2 = 12 + this.BaseOffset + this.ExtraOffset;
-        for (int index1 = 0; index1 < this.dialogButtonWindows.Length; ++index1)
+        int y = (int)((this.Title == string.Empty ? 15 : 45) * zoom);
+        int rowHeight = 12 + this.BaseOffset + this.ExtraOffset;
+        for (int index1 = 0; index1 < this.optionButtons.Length; ++index1)
         {
             // The DebugInfo host passes the array itself as the button group, so those option buttons
             // share one group. The row index is formatted into the button's name.
-            this.dialogButtonWindows[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), (object)index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), (object)this.Options[index1]), new RectangleF((float)x, (float)(y + index), (float)width, (float)num2), this, new ButtonControl.ClickHandler(this.DialogButtonWindow_Selected), this.Host == PanelId.DebugInfo ? this.dialogButtonWindows : null);
-            this.dialogButtonWindows[index1].ClickSound = AudioManager.SoundId.MenuSelect;
-            this.dialogButtonWindows[index1].TextPlacement = ButtonControl.TextPlacement2.Center;
-            this.dialogButtonWindows[index1].SetAlignment(this.Sync.GetAlignment());
-            this.dialogButtonWindows[index1].TextMesh.Padding = this.BaseOffset;
-            this.Items.Add((UiElement)this.dialogButtonWindows[index1]);
-            y += num2;
+            this.optionButtons[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), (object)index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), (object)this.Options[index1]), new RectangleF((float)x, (float)(y + index), (float)width, (float)rowHeight), this, new ButtonControl.ClickHandler(this.OnButtonClick), this.Id == PanelId.DebugInfo ? this.optionButtons : null);
+            this.optionButtons[index1].ClickSound = AudioManager.SoundId.MenuSelect;
+            this.optionButtons[index1].TextPlacement = ButtonControl.TextPlacementMode.Center;
+            this.optionButtons[index1].SetAlignment(this.TextBuilder.GetAlignment());
+            this.optionButtons[index1].TextMesh.Padding = this.BaseOffset;
+            this.Items.Add((UiElement)this.optionButtons[index1]);
+            y += rowHeight;
         }
     }
 
@@ -206,7 +206,7 @@ public class DialogScreen : ViewportScreen
 
     public override void OnRender(ViewerState view, float alpha)
     {
-        if (this.Context == DockMode.Hidden)
+        if (this.Dock == DockMode.Hidden)
             return;
         // Drawing is confined to the dialog's rectangle, so all vertex coordinates below span
         // -1..1 across the dialog.
@@ -217,55 +217,55 @@ public class DialogScreen : ViewportScreen
         switch (this.ButtonSet)
         {
             case MessageBoxButtons.OK:
-                this.DialogButtonWindow[0].Draw(this.NormalizeX, this.NormalizeY, 1f);
+                this.dialogButtons[0].Draw(this.NormalizeX, this.NormalizeY, 1f);
                 break;
             case MessageBoxButtons.YesNo:
-                this.DialogButtonWindow[0].Draw(this.NormalizeX, this.NormalizeY, 1f);
-                this.DialogButtonWindow[1].Draw(this.NormalizeX, this.NormalizeY, 1f);
+                this.dialogButtons[0].Draw(this.NormalizeX, this.NormalizeY, 1f);
+                this.dialogButtons[1].Draw(this.NormalizeX, this.NormalizeY, 1f);
                 break;
         }
-        Utl.TextBuilder effective = new Utl.TextBuilder();
+        Utl.TextBuilder textBuilder = new Utl.TextBuilder();
         // The size is truncated to whole points. At zoom 1.5 the result is (int)13.5 = 13.
-        effective.SetFontSize((float)(int)(this.ScaleWithViewport ? 9f * this.Zoom : 10f));
-        effective.SetStyle(0);
-        effective.SetMargin(this.Margin);
-        effective.SetScaleX(this.ContentNormalizeX);
-        effective.SetScaleY(this.ContentNormalizeY);
+        textBuilder.SetFontSize((float)(int)(this.ScaleWithViewport ? 9f * this.Zoom : 10f));
+        textBuilder.SetStyle(0);
+        textBuilder.SetMargin(this.Margin);
+        textBuilder.SetScaleX(this.ContentNormalizeX);
+        textBuilder.SetScaleY(this.ContentNormalizeY);
         if (this.Title != string.Empty)
         {
-            effective.SetColor(new Vector4(0.9f, 0.8f, 0.0f, alpha));
-            effective.SetAlignment(Utl.TextAlignment.Center);
+            textBuilder.SetColor(new Vector4(0.9f, 0.8f, 0.0f, alpha));
+            textBuilder.SetAlignment(Utl.TextAlignment.Center);
             // The title is centred horizontally, 30 zoomed pixels below the top. ContentNormalize
             // converts pixels into the -1..1 range, with one pixel equal to 2 / size.
-            effective.Position = new Vector3(-1f + (float)(this.ContentBounds.Width / 2) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
-            Utl.DrawText(this.Title, effective, view.Textures);
+            textBuilder.Position = new Vector3(-1f + (float)(this.ContentBounds.Width / 2) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+            Utl.DrawText(this.Title, textBuilder, view.Textures);
         }
         if (this.Options != null)
         {
-            for (int index = 0; index < this.dialogButtonWindows.Length; ++index)
-                this.dialogButtonWindows[index].Draw(this.ContentNormalizeX, this.ContentNormalizeY, alpha);
+            for (int index = 0; index < this.optionButtons.Length; ++index)
+                this.optionButtons[index].Draw(this.ContentNormalizeX, this.ContentNormalizeY, alpha);
         }
         // Caption and footnotes use the same start position. If both are set, their text overlaps.
         if (this.Caption != string.Empty)
         {
-            effective.SetAlignment(Utl.TextAlignment.Left);
-            effective.SetColor(new Vector4(1f, 1f, 1f, alpha));
-            effective.SetMargin(2);
+            textBuilder.SetAlignment(Utl.TextAlignment.Left);
+            textBuilder.SetColor(new Vector4(1f, 1f, 1f, alpha));
+            textBuilder.SetMargin(2);
             if (this.Title == string.Empty)
-                effective.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+                textBuilder.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
             else
-                effective.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(60f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
-            Utl.DrawText(this.Caption, effective, view.Textures, false);
+                textBuilder.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(60f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+            Utl.DrawText(this.Caption, textBuilder, view.Textures, false);
         }
         if (this.Footnotes != null)
         {
-            effective.SetAlignment(Utl.TextAlignment.Left);
-            effective.SetColor(new Vector4(1f, 1f, 1f, alpha));
+            textBuilder.SetAlignment(Utl.TextAlignment.Left);
+            textBuilder.SetColor(new Vector4(1f, 1f, 1f, alpha));
             if (this.Title == string.Empty)
-                effective.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+                textBuilder.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
             else
-                effective.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(60f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
-            Utl.DrawText(this.Footnotes, effective, view.Textures);
+                textBuilder.Position = new Vector3(-1f + (int)(20f * this.EffectiveZoom) * this.ContentNormalizeX, 1f - (int)(60f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+            Utl.DrawText(this.Footnotes, textBuilder, view.Textures);
         }
     }
 

@@ -11,8 +11,8 @@ using Fendavio;
 /// </summary>
 public sealed class SilentDialogScreen : DialogScreen
 {
-    public SilentDialogScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
-      : base(world, strRes, button, sect)
+    public SilentDialogScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+      : base(id, size, buttons, dock)
     {
     }
 
@@ -31,18 +31,18 @@ public sealed class SilentDialogScreen : DialogScreen
 /// </summary>
 public sealed class CandidateListScreen : DialogScreen
 {
-    private int _SelIndex;
-    private int _ListMax;
-    private string str = string.Empty;
+    private int _selectedIndex;
+    private int _candidateCount;
+    private string candidateText = string.Empty;
 
-    public CandidateListScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
-      : base(world, strRes, button, sect)
+    public CandidateListScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+      : base(id, size, buttons, dock)
     {
         // Sync is replaced by a plain builder with zero line spacing. The per-row height computed
         // in OnRender depends on this even spacing.
-        this.Sync = new Utl.TextBuilder();
-        this.Sync.LineSize = 0;
-        this.Sync.SetAlignment(Utl.TextAlignment.Left);
+        this.TextBuilder = new Utl.TextBuilder();
+        this.TextBuilder.LineSize = 0;
+        this.TextBuilder.SetAlignment(Utl.TextAlignment.Left);
     }
 
     public void OnCandidatesChanged(object sender, Utl.ImeTextBox.ImeCandidateEventArgs e)
@@ -51,17 +51,17 @@ public sealed class CandidateListScreen : DialogScreen
             return;
         // Throws if the sender is not a TextEditor.
         TextEditor editor = (TextEditor)sender;
-        this._SelIndex = e.SeletedIndex;
+        this._selectedIndex = e.SeletedIndex;
         // _ListMax is used as a divisor in OnRender, so an empty candidate list hides the dialog
         // instead of enabling it.
-        this._ListMax = e.candidates.Length;
-        this.str = string.Empty;
+        this._candidateCount = e.candidates.Length;
+        this.candidateText = string.Empty;
         for (int index = 0; index < e.candidates.Length; ++index)
-            this.str = this.str + (index + 1).ToString() + StringDecoder.LookupString(-1118858426) + e.candidates[index] + (index != e.candidates.Length - 1 ? StringDecoder.LookupString(-1118832287) : string.Empty);
-        this.Sync.SetFontSize(9f);
+            this.candidateText = this.candidateText + (index + 1).ToString() + StringDecoder.LookupString(-1118858426) + e.candidates[index] + (index != e.candidates.Length - 1 ? StringDecoder.LookupString(-1118832287) : string.Empty);
+        this.TextBuilder.SetFontSize(9f);
         // The text is measured at size 9, unscaled, to size the box. The box has 10 pixels of
         // margin on each side and 30 extra in height.
-        Size size = Utl.MeasureText(this.str, this.Sync);
+        Size size = Utl.MeasureText(this.candidateText, this.TextBuilder);
         this.ViewBounds.Width = 20 + size.Width;
         this.ViewBounds.Height = 30 + size.Height;
         // Positioning needs the new ViewBounds, so it must come after sizing.
@@ -69,22 +69,22 @@ public sealed class CandidateListScreen : DialogScreen
         this.SetEnabled(e.candidates.Length > 0);
     }
 
-    public void PositionCandidateWindow(TextEditor mi)
+    public void PositionCandidateWindow(TextEditor editor)
     {
-        int num1 = 0;
+        int caretOffset = 0;
         // Sums the widths of the characters before the caret to get its horizontal offset.
-        for (int index = 0; index < mi.GetTextBox().SelectionStart; ++index)
-            num1 += mi.CharWidths[index];
-        int num2 = mi.Theme.ContentBounds.X + (int)((mi.bounds.X + mi.LeftPadding + mi.LeftInset - 10f - 18f) * AppContext.Map.Scale) + num1;
+        for (int index = 0; index < editor.GetTextBox().SelectionStart; ++index)
+            caretOffset += editor.CharWidths[index];
+        int x = editor.Owner.ContentBounds.X + (int)((editor.bounds.X + editor.LeftPadding + editor.LeftInset - 10f - 18f) * AppContext.Map.Scale) + caretOffset;
         // Y counts from the bottom. The list goes below the edit box, and if that would fall below
         // the client area it is moved up by the box height plus the list height.
-        int num3 = mi.Theme.ContentBounds.Y + mi.Theme.ContentBounds.Height - (int)((mi.bounds.Bottom + this.ViewBounds.Height) * AppContext.Map.Scale);
-        if (num3 < 0)
-            num3 += (int)((mi.bounds.Height + this.ViewBounds.Height) * AppContext.Map.Scale);
+        int y = editor.Owner.ContentBounds.Y + editor.Owner.ContentBounds.Height - (int)((editor.bounds.Bottom + this.ViewBounds.Height) * AppContext.Map.Scale);
+        if (y < 0)
+            y += (int)((editor.bounds.Height + this.ViewBounds.Height) * AppContext.Map.Scale);
         // The anchor is the list's centre as a fraction of the client size, followed by a
         // relayout.
-        this.AnchorPoint.X = (num2 + this.ViewBounds.Width * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Width;
-        this.AnchorPoint.Y = (num3 + this.ViewBounds.Height * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Height;
+        this.AnchorPoint.X = (x + this.ViewBounds.Width * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Width;
+        this.AnchorPoint.Y = (y + this.ViewBounds.Height * AppContext.Map.Scale / 2f) / AppContext.Map.ClientSize.Height;
         base.OnResize(AppContext.Map.ClientSize.Width, AppContext.Map.ClientSize.Height);
     }
 
@@ -96,31 +96,31 @@ public sealed class CandidateListScreen : DialogScreen
     public override void OnRender(ViewerState view, float alpha)
     {
         base.OnRender(view, alpha);
-        this.Sync.Position = new Vector3(-1f + (int)(10f * AppContext.Map.Scale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.Scale) * this.ContentNormalizeY, 0.0f);
-        this.Sync.SetScaleX(this.ContentNormalizeX);
-        this.Sync.SetScaleY(this.ContentNormalizeY);
-        this.Sync.SetFontSize((float)(int)(9f * AppContext.Map.Scale));
-        this.Sync.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
-        Size winsize = Utl.MeasureText(this.str, this.Sync);
+        this.TextBuilder.Position = new Vector3(-1f + (int)(10f * AppContext.Map.Scale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.Scale) * this.ContentNormalizeY, 0.0f);
+        this.TextBuilder.SetScaleX(this.ContentNormalizeX);
+        this.TextBuilder.SetScaleY(this.ContentNormalizeY);
+        this.TextBuilder.SetFontSize((float)(int)(9f * AppContext.Map.Scale));
+        this.TextBuilder.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
+        Size textSize = Utl.MeasureText(this.candidateText, this.TextBuilder);
         // Each row's height is the measured text height divided by the number of candidates. The
         // highlight quad spans from row _SelIndex to the next row, shaded from the top colour to
         // the bottom colour.
-        int num1 = winsize.Height / this._ListMax;
-        int num2 = 20 + this.Sync.Padding;
+        int rowHeight = textSize.Height / this._candidateCount;
+        int topMargin = 20 + this.TextBuilder.Padding;
         GL.Disable(EnableCap.Texture2D);
         GL.Begin(PrimitiveType.Quads);
         GL.Color4(0.19921875, 0.1328125, 0.06640625, 0.6);
-        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
-        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + (this._SelIndex + 1) * num1) * this.ContentNormalizeY);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(topMargin * AppContext.Map.Scale + (this._selectedIndex + 1) * rowHeight) * this.ContentNormalizeY);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(topMargin * AppContext.Map.Scale + (this._selectedIndex + 1) * rowHeight) * this.ContentNormalizeY);
         GL.Color4(0.46484375, 0.19921875, 0.0, 0.6);
-        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + this._SelIndex * num1) * this.ContentNormalizeY);
-        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(num2 * AppContext.Map.Scale + this._SelIndex * num1) * this.ContentNormalizeY);
+        GL.Vertex2(1f - 4f * this.ContentNormalizeX, 1f - (int)(topMargin * AppContext.Map.Scale + this._selectedIndex * rowHeight) * this.ContentNormalizeY);
+        GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - (int)(topMargin * AppContext.Map.Scale + this._selectedIndex * rowHeight) * this.ContentNormalizeY);
         GL.End();
         GL.Color4(1f, 1f, 1f, 1f);
         GL.Enable(EnableCap.Texture2D);
         // The text is drawn after the highlight so the highlight does not cover it. The earlier
         // DrawText call without textures only measures.
-        Utl.DrawText(this.str, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+        Utl.DrawText(this.candidateText, this.TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
     }
 }
 
@@ -129,21 +129,21 @@ public sealed class CandidateListScreen : DialogScreen
 /// </summary>
 public sealed class SplashScreen : DialogScreen
 {
-    private ButtonControl skipWindow;
+    private ButtonControl skipButton;
 
-    public SplashScreen(PanelId world, Size strRes, MessageBoxButtons button, DockMode sect)
-      : base(world, strRes, button, sect)
+    public SplashScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+      : base(id, size, buttons, dock)
     {
-        this.skipWindow = new ButtonControl(StringDecoder.LookupString(-1118859193), string.Empty, new RectangleF(252.8428f, 449.74957f, 39.130436f, 39.06511f), this, new ButtonControl.ClickHandler(this.skipWindow_Selected), null);
-        this.skipWindow.AddAnimatedRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, TextureAtlas.TextureSlot.NewWinBMes02, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
-        this.Items.Add((UiElement)this.skipWindow);
+        this.skipButton = new ButtonControl(StringDecoder.LookupString(-1118859193), string.Empty, new RectangleF(252.8428f, 449.74957f, 39.130436f, 39.06511f), this, new ButtonControl.ClickHandler(this.SkipButton_Clicked), null);
+        this.skipButton.AddAnimatedRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, TextureAtlas.TextureSlot.NewWinBMes02, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
+        this.Items.Add((UiElement)this.skipButton);
     }
 
-    private void skipWindow_Selected(ButtonControl win)
+    private void SkipButton_Clicked(ButtonControl button)
     {
-        string winId = win.caption;
+        string caption = button.caption;
         // Only the button created with the skip caption triggers this.
-        if (!(winId == StringDecoder.LookupString(-1118859193)))
+        if (!(caption == StringDecoder.LookupString(-1118859193)))
             return;
         AppContext.MainPanel.ShowPanel(PanelId.Splash);
     }
@@ -164,6 +164,6 @@ public sealed class SplashScreen : DialogScreen
         GL.TexCoord2(1f / 1024f, 1f / 2048f);
         GL.Vertex2(-1, 1);
         GL.End();
-        this.skipWindow.Draw(this.NormalizeX, this.NormalizeY, 1f);
+        this.skipButton.Draw(this.NormalizeX, this.NormalizeY, 1f);
     }
 }

@@ -69,7 +69,7 @@ public sealed class EntryEditorForm : Form
         foreach (int key in ResourceCache.Entries.Keys)
         {
             // These two keys are skipped, so they never show up in any weapon list.
-            if (key == MenuItem.DefaultHeight || key == MenuItem.DefaultWidth) continue;
+            if (key == MenuItem.DefaultPrimaryModelId || key == MenuItem.DefaultSecondaryModelId) continue;
             PlacedPiece piece = ResourceCache.Entries[key];
             // Each label starts with the code padded to 4 characters. LoadSprite and the paint
             // handler read it back with Substring(0, 4), so both the padding and the order must

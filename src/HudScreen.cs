@@ -78,16 +78,16 @@ public sealed class HudScreen : DialogScreen
     ContentPanel = new Panel();
     TitleLabel = new TextEditor(StringDecoder.LookupString(-1118858637), string.Empty, new Rectangle(154, 566, 432, 16), 0, false, this);
 
-    foreach (ButtonControl but in Buttons)
+    foreach (ButtonControl button in Buttons)
     {
-      Items.Add(but);
+      Items.Add(button);
     }
 
   }
 
-  public void HandleButtonClick(ButtonControl initControl)
+  public void HandleButtonClick(ButtonControl button)
   {
-    string caption = initControl.caption;
+    string caption = button.caption;
 
     if (caption == StringDecoder.LookupString(-1118858287))
     {
@@ -111,8 +111,8 @@ public sealed class HudScreen : DialogScreen
     {
       // The cast assumes the item list panel is a ViewportScreen. Any other type throws
       // InvalidCastException.
-      DialogScreen viewport = AppContext.Panels[PanelId.ItemList];
-      viewport.SetEnabled(!((ViewportScreen)viewport).IsEnabled());
+      DialogScreen itemList = AppContext.Panels[PanelId.ItemList];
+      itemList.SetEnabled(!((ViewportScreen)itemList).IsEnabled());
     }
     else if (caption == StringDecoder.LookupString(-1118858361))
     {
@@ -128,7 +128,7 @@ public sealed class HudScreen : DialogScreen
     }
   }
 
-  public override void OnResize(Int32 width, Int32 heigth)
+  public override void OnResize(Int32 width, Int32 height)
   {
     // borderOffset shrinks toward zero as Map.Offset falls toward 1; with Offset 2 it is 20 - 10 =
     // 10 pixels. HandleMouseDown and ContainsPoint shift the mouse point by it before testing
@@ -142,12 +142,12 @@ public sealed class HudScreen : DialogScreen
     // with a nonzero view size.
     ViewScaleX = 2.0f / ViewBounds.Width;
     ViewScaleY = 2.0f / ViewBounds.Height;
-    foreach (ButtonControl but in Buttons)
+    foreach (ButtonControl button in Buttons)
     {
       // Order runs up to 255 and spreads the toolbar buttons over the rightmost 256 pixels. For a
       // width of 800 and Order 127, X = 800 - 256 + 127 * 256 / 255, which is about 671.5. Buttons
       // that share an Order also share a column.
-      but.bounds.X = ViewBounds.Width - 256 + (but.Order * 256f / 255f);
+      button.bounds.X = ViewBounds.Width - 256 + (button.Order * 256f / 255f);
     }
     // This keeps the compass hit area at a fixed 181 pixels into that 256-pixel strip, so it moves
     // with the right edge the way the buttons do.
@@ -155,19 +155,19 @@ public sealed class HudScreen : DialogScreen
     TitleLabel.bounds.Width = (float)(ViewBounds.Width - 348);
   }
 
-  public override void HandleMouseDown(MouseButtons button, Point mouseCords)
+  public override void HandleMouseDown(MouseButtons button, Point location)
   {
     // The base handler and the selection handler run before the compass test, so a left click on
     // the compass still reaches area selection.
-    base.HandleMouseDown(button, mouseCords);
+    base.HandleMouseDown(button, location);
     Mouse.HandleMouseDown(button, CursorSet.GetInstance().MousePosition);
     if (button == MouseButtons.Left)
     {
       // mouseCords is a struct copy, so this shift only changes the local value used for the
       // compass test.
-      mouseCords.X -= borderOffset;
-      mouseCords.Y += borderOffset;
-      if (compassArea.Contains(mouseCords))
+      location.X -= borderOffset;
+      location.Y += borderOffset;
+      if (compassArea.Contains(location))
       {
         // A click on the compass resets the camera heading through SetDegrees(0), which the
         // needle rotation in DrawMinimap reads, and clears the camera's tilt (Turns).
@@ -177,22 +177,22 @@ public sealed class HudScreen : DialogScreen
     }
   }
 
-  public override bool ContainsPoint(Point initPos)
+  public override bool ContainsPoint(Point pos)
   {
     // The incoming Y counts from the top. The buttons are tested in a bottom-up space, so Y is
     // flipped against the map height before the hit test.
-    initPos.Y = AppContext.Map.Bounds.Height - initPos.Y;
-    initPos = TransformToAbsoluteMousePos(initPos);
+    pos.Y = AppContext.Map.Bounds.Height - pos.Y;
+    pos = TransformToAbsoluteMousePos(pos);
     foreach (UiElement control in Items)
     {
-      if (control.bounds.Contains(initPos))
+      if (control.bounds.Contains(pos))
         return true;
     }
     // This is the same border shift HandleMouseDown applies, so hovering and clicking agree on
     // where the compass is.
-    initPos.X -= borderOffset;
-    initPos.Y += borderOffset;
-    if (compassArea.Contains(initPos))
+    pos.X -= borderOffset;
+    pos.Y += borderOffset;
+    if (compassArea.Contains(pos))
       return true;
 
     return false;
@@ -203,12 +203,12 @@ public sealed class HudScreen : DialogScreen
     Mouse.RegisterTarget(target);
   }
 
-  public override void HandleMouseMove(MouseButtons button, Point mouseCords, Int32 x, Int32 y)
+  public override void HandleMouseMove(MouseButtons button, Point location, Int32 x, Int32 y)
   {
     Mouse.HandleMouseMove(CursorSet.GetInstance().MousePosition, x, y);
   }
 
-  public void ForwardMouseMove(Point mouseCords, Int32 z)
+  public void ForwardMouseMove(Point location, Int32 z)
   {
     Mouse.HandleHover(CursorSet.GetInstance().MousePosition, z);
   }

@@ -21,9 +21,9 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         this.BackButton.AddAnimatedRegion(ButtonControl.RegionLayer.Background, ButtonControl.ButtonState.Hover, TextureAtlas.TextureSlot.PlacementScreen, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
         this.Items.Add(this.BackButton);
 
-        this.Sync.SetColor(new Vector4(1f, 1f, 1f, 1f));
-        this.Sync.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
-        this.Sync.SetDrop(Utl.DropResult.None);
+        this.TextBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
+        this.TextBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
+        this.TextBuilder.SetDrop(Utl.DropResult.None);
     }
     /// <summary>
     /// MapWindowBounds is the whole window; drops outside it are rejected straight away, and drops
@@ -56,7 +56,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     {
         if (this.TryPlaceAt(item, location))
         {
-            if (AppContext.MainPanel.Mouse.sourcePanel != this.Host)
+            if (AppContext.MainPanel.Mouse.sourcePanel != this.Id)
                 this.PlacedItems.Add(item);
             return true;
         }
@@ -86,7 +86,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         selection.CompleteMove(origin, target, item);
         // The move returns true even when placing the item fails; in that case the item is simply
         // not added to the list.
-        if (TryPlaceAt(item, dropPoint) && previousState != this.Host)
+        if (TryPlaceAt(item, dropPoint) && previousState != this.Id)
             this.PlacedItems.Add(item);
         return true;
     }
@@ -183,8 +183,8 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
             {
                 // The sprite sheet is 8 tiles of 32 pixels across, 256 pixels wide. Example: Index
                 // 10 gives column 2 and row 1, so u = 0.25 and v = 0.125.
-                double leftHCoord = (item.Unit.Source.Sprite.Rows % 8) * 32 * (1f / 256);
-                double topVCoord = (item.Unit.Source.Sprite.Rows / 8) * 32 * (1f / 256);
+                double u = (item.Unit.Source.Sprite.Rows % 8) * 32 * (1f / 256);
+                double v = (item.Unit.Source.Sprite.Rows / 8) * 32 * (1f / 256);
                 RenderState.BindTexture(item.Unit.Source.Sprite.Columns, false, true, false);
 
                 ConfirmDialog confirm = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
@@ -198,13 +198,13 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
 
                 GL.Begin(PrimitiveType.Quads);
 
-                GL.TexCoord2(leftHCoord, topVCoord);
+                GL.TexCoord2(u, v);
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), topVCoord);
+                GL.TexCoord2(u + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), v);
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Bottom * this.NormalizeY);
-                GL.TexCoord2(leftHCoord + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), topVCoord + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
+                GL.TexCoord2(u + (item.Unit.Source.Sprite.CellSize.Width * 32 * (1f / 256)), v + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.Right * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
-                GL.TexCoord2(leftHCoord, topVCoord + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
+                GL.TexCoord2(u, v + (item.Unit.Source.Sprite.CellSize.Height * 32 * (1f / 256)));
                 GL.Vertex2(-1 + item.bounds.X * this.NormalizeX, 1 - item.bounds.Y * this.NormalizeY);
 
                 GL.End();
@@ -230,28 +230,28 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                 // quantity, only the damage label is drawn, and only if there is damage.
                 if (item.Unit.Quantity > 0)
                 {
-                    this.Sync.SetFontSize((int)(10f * this.Zoom));
-                    this.Sync.SetScaleX(stepX);
-                    this.Sync.SetScaleY(stepY);
-                    this.Sync.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
-                    Utl.DrawText(StringDecoder.LookupString(-1118858042) + item.Unit.Quantity.ToString() + StringDecoder.LookupString(-1118832287) + damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+                    this.TextBuilder.SetFontSize((int)(10f * this.Zoom));
+                    this.TextBuilder.SetScaleX(stepX);
+                    this.TextBuilder.SetScaleY(stepY);
+                    this.TextBuilder.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
+                    Utl.DrawText(StringDecoder.LookupString(-1118858042) + item.Unit.Quantity.ToString() + StringDecoder.LookupString(-1118832287) + damageLabel, this.TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
                 }
                 else if (item.Unit.StackCount > 0)
                 {
-                    this.Sync.SetFontSize((int)(10f * this.Zoom));
-                    this.Sync.SetScaleX(stepX);
-                    this.Sync.SetScaleY(stepY);
-                    this.Sync.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
-                    Utl.DrawText(damageLabel, this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+                    this.TextBuilder.SetFontSize((int)(10f * this.Zoom));
+                    this.TextBuilder.SetScaleX(stepX);
+                    this.TextBuilder.SetScaleY(stepY);
+                    this.TextBuilder.Position = new Vector3(-1 + ((int)(item.bounds.X * this.Zoom)) * stepX, 1 - ((int)(item.bounds.Y * this.Zoom)) * stepY, 0f);
+                    Utl.DrawText(damageLabel, this.TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
                 }
             }
         }
 
-        this.Sync.SetFontSize((int)(10f * this.Zoom));
-        this.Sync.SetScaleX(stepX);
-        this.Sync.SetScaleY(stepY);
-        this.Sync.Position = new Vector3(-1 + ((int)(108f * this.Zoom)) * stepX, 1 - ((int)(408f * this.Zoom)) * stepY, 0f);
-        Utl.DrawText(StringDecoder.LookupString(-1118840026), this.Sync, AppContext.GetInstance().GetHost().Textures, false);
+        this.TextBuilder.SetFontSize((int)(10f * this.Zoom));
+        this.TextBuilder.SetScaleX(stepX);
+        this.TextBuilder.SetScaleY(stepY);
+        this.TextBuilder.Position = new Vector3(-1 + ((int)(108f * this.Zoom)) * stepX, 1 - ((int)(408f * this.Zoom)) * stepY, 0f);
+        Utl.DrawText(StringDecoder.LookupString(-1118840026), this.TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
     }
     internal void OpenPanels(string name)
     {

@@ -87,7 +87,7 @@ public sealed class MapSector
         {
             sectorId = id;
             Placement = placement;
-            identity = GeometryUtil.Camera.Create(model.Texture, Placement);
+            identity = GeometryUtil.Camera.Create(model.Mesh, Placement);
             // Special covers ids 48000 to 48033 inclusive.
             isSpecial = model.Id >= 48000 && !(model.Id > 48033);
             isCollidable = model.Id >= 33325 && model.Id <= 33330 || model.Id == 32937 || model.Id == 33011;

@@ -177,7 +177,7 @@ internal static class MeshRenderer {
 	/// joint matrix, with no per-vertex blending.
 	/// </summary>
 	public static void DrawCachedSkinnedLists(ExtendedPiece modelParts, Animation animation, Matrix4[] finalMatrix, int currentMotionFrame, int modelLight) {
-		MeshData mesh = modelParts.Texture;
+		MeshData mesh = modelParts.Mesh;
 		for (int i = 0; i < mesh.Submeshes.Length; i++) {
 			long num = MakeCacheKey(mesh.GetSize(), i, animation.Id, currentMotionFrame);
 			if (modelLight != 0) {

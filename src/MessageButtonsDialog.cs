@@ -15,8 +15,8 @@ public sealed class MessageButtonsDialog : DialogScreen
     private ButtonControl[] optionButtons;
 
 
-    public MessageButtonsDialog(PanelId o, Size size, MessageBoxButtons buttons, DockMode a)
-        : base(o, size, buttons, a)
+    public MessageButtonsDialog(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
+        : base(id, size, buttons, dock)
     { }
 
 
@@ -56,47 +56,47 @@ public sealed class MessageButtonsDialog : DialogScreen
         {
             optionButtons = new ButtonControl[Options.Length];
 
-            Fendavio.Utl.TextBuilder mes = new Fendavio.Utl.TextBuilder();
-            mes.SetFontSize((int)(ScaleWithViewport ? 9f * Zoom : 10f));
-            mes.SetColor(new OpenTK.Vector4(1.0f, 1.0f, 1.0f, 0.8f));
-            mes.SetStyle(0);
-            mes.SetMargin(Margin);
-            mes.SetAlignment(Sync != null ? Sync.GetAlignment() : Fendavio.Utl.TextAlignment.Center);
-            mes.SetScaleX(ContentNormalizeX);
-            mes.SetScaleY(ContentNormalizeY);
-            mes.SetWordWrap(true);
-            mes.SetShadow(true);
+            Fendavio.Utl.TextBuilder textBuilder = new Fendavio.Utl.TextBuilder();
+            textBuilder.SetFontSize((int)(ScaleWithViewport ? 9f * Zoom : 10f));
+            textBuilder.SetColor(new OpenTK.Vector4(1.0f, 1.0f, 1.0f, 0.8f));
+            textBuilder.SetStyle(0);
+            textBuilder.SetMargin(Margin);
+            textBuilder.SetAlignment(TextBuilder != null ? TextBuilder.GetAlignment() : Fendavio.Utl.TextAlignment.Center);
+            textBuilder.SetScaleX(ContentNormalizeX);
+            textBuilder.SetScaleY(ContentNormalizeY);
+            textBuilder.SetWordWrap(true);
+            textBuilder.SetShadow(true);
 
             // Half the text width, used to centre each row: addx = Width / 2 - Width(k) / 2.
-            float master = 0.5f;
+            float half = 0.5f;
 
-            int addy = 0;
+            int offsetY = 0;
 
             // Each row sits below the previous one by that row's texture height, so the rows stack
             // without overlap; an empty option adds no height.
             for (int i = 0; i < optionButtons.Length; i++)
             {
-                string fstr = string.Format(StringDecoder.LookupString(-1118859227), mes.GetFontSize(), mes.GetStyle());
+                string fontKey = string.Format(StringDecoder.LookupString(-1118859227), textBuilder.GetFontSize(), textBuilder.GetStyle());
                 // The previous row's texture is looked up by font-size/style key plus its text, so
                 // BuildTextTexture must have stored it under the same key.
                 if (i != 0 && Options[i - 1] != string.Empty)
-                    addy += (int)(AppContext.GetInstance().GetHost().Textures[fstr + Options[i - 1]].Height + 0.5f);
+                    offsetY += (int)(AppContext.GetInstance().GetHost().Textures[fontKey + Options[i - 1]].Height + 0.5f);
 
-                Fendavio.Utl.TextureInfo k = Fendavio.Utl.BuildTextTexture(Options[i], mes, AppContext.GetInstance().GetHost().Textures);
+                Fendavio.Utl.TextureInfo texture = Fendavio.Utl.BuildTextTexture(Options[i], textBuilder, AppContext.GetInstance().GetHost().Textures);
 
-                int addx = mes.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(k.Width * master) : 0;
+                int offsetX = textBuilder.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(texture.Width * half) : 0;
 
                 // For DebugInfo the whole option array is passed in as a group, so the buttons
                 // can act together; other hosts pass null.
                 optionButtons[i] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), i.ToString(StringDecoder.LookupString(-1118840505))), string.Empty,
-                    new RectangleF(addx, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + addy), k.Width, k.Height), this, OnButtonClick, Host == PanelId.DebugInfo ? optionButtons : null);
+                    new RectangleF(offsetX, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + offsetY), texture.Width, texture.Height), this, OnButtonClick, Id == PanelId.DebugInfo ? optionButtons : null);
 
                 // The text texture holds three stacked copies of the row: Normal at 0, Hover at
                 // one height, Pressed at two heights; Selected reuses the Pressed strip.
-                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, k, new RectangleF(0, 0, k.Width, k.Height));
-                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Hover, k, new RectangleF(0, k.Height, k.Width, k.Height));
-                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, k, new RectangleF(0, k.Height * 2, k.Width, k.Height));
-                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Selected, ButtonControl.ButtonState.Normal, k, new RectangleF(0, k.Height * 2, k.Width, k.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, texture, new RectangleF(0, 0, texture.Width, texture.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Hover, texture, new RectangleF(0, texture.Height, texture.Width, texture.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, texture, new RectangleF(0, texture.Height * 2, texture.Width, texture.Height));
+                optionButtons[i].AddGlyphRegion(ButtonControl.RegionLayer.Selected, ButtonControl.ButtonState.Normal, texture, new RectangleF(0, texture.Height * 2, texture.Width, texture.Height));
 
                 optionButtons[i].ClickSound = AudioManager.SoundId.MenuSelect;
 
@@ -110,35 +110,35 @@ public sealed class MessageButtonsDialog : DialogScreen
     /// Option captions carry a two-digit index from character 4 on; a caption that parses sets the
     /// selected page before the host-specific handling runs.
     /// </summary>
-    private void OnButtonClick(ButtonControl o)
+    private void OnButtonClick(ButtonControl button)
     {
-        int magic = 0;
-        bool drum = false;
+        int page = 0;
+        bool hasPage = false;
 
-        if (o.caption.StartsWith(StringDecoder.LookupString(-1118859260)) && int.TryParse(o.caption.Substring(4, 2), out magic))
+        if (button.caption.StartsWith(StringDecoder.LookupString(-1118859260)) && int.TryParse(button.caption.Substring(4, 2), out page))
         {
-            SelectedPageIndex = magic;
-            drum = true;
+            SelectedPageIndex = page;
+            hasPage = true;
         }
 
-        switch(Host)
+        switch(Id)
         {
             case PanelId.DebugInfo:
                 // dialogButtons is read here, so a DebugInfo dialog needs the Yes/No set; with
                 // OK only, index 1 is out of range.
-                if (o == dialogButtons[0])
+                if (button == dialogButtons[0])
                 {
                     AppContext.GetInstance().GetHost().IsSnapEnabled = true;
                     SetEnabled(false);
                 }
-                else if (o == dialogButtons[1])
+                else if (button == dialogButtons[1])
                 {
                     SetEnabled(false);
                 }
                 break;
             case PanelId.Equipment:
-                if (drum)
-                    AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, magic, false, -1);
+                if (hasPage)
+                    AppContext.GetInstance().GetSession().SetMotion(MotionController.MotionKind.Select, page, false, -1);
                 break;
             // Any other host closes on any click.
             default:
@@ -169,9 +169,9 @@ public class UiElement
     }
 
 
-    public virtual void OnMouseUp(MouseButtons mb) { }
-    public virtual void OnMouseDown(MouseButtons mb, Point md) { }
-    public virtual void OnMouseMove(MouseButtons mb, Point md) { }
+    public virtual void OnMouseUp(MouseButtons button) { }
+    public virtual void OnMouseDown(MouseButtons button, Point location) { }
+    public virtual void OnMouseMove(MouseButtons button, Point location) { }
     public virtual void OnMouseEnter() { }
     public virtual void OnMouseLeave() { }
     public virtual void OnEnter() { hovered = true; }

@@ -101,7 +101,7 @@ public sealed class MouseSelectionHandler
             UpdatePlacement(point);
             // Records the panel the piece was picked up from, so later moves and the confirm step
             // can remove it from there.
-            sourcePanel = screen.Host;
+            sourcePanel = screen.Id;
         }
     }
 
@@ -115,11 +115,11 @@ public sealed class MouseSelectionHandler
             ViewportScreen screen = actionTarget as ViewportScreen;
             // When a piece crosses into another panel, the copy left behind in the previous panel
             // is removed before lastState is updated.
-            if (sourcePanel != screen.Host)
+            if (sourcePanel != screen.Id)
             {
                 (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(previous);
             }
-            sourcePanel = screen.Host;
+            sourcePanel = screen.Id;
         }
     }
 
@@ -128,7 +128,7 @@ public sealed class MouseSelectionHandler
         if (actionTarget != null)
         {
             ViewportScreen screen = actionTarget as ViewportScreen;
-            if (sourcePanel != screen.Host)
+            if (sourcePanel != screen.Id)
             {
                 (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(GetSelectedUnit());
             }

@@ -283,7 +283,7 @@ public sealed partial class MovementController : MotionController
             ExtendedPiece rightPiece = rightHand != null ? rightHand.Unit.Source as ExtendedPiece : null;
             if (rightPiece != null)
             {
-                int rightId = rightPiece.Texture.GetSize();
+                int rightId = rightPiece.Mesh.GetSize();
                 // The cast to long comes before the shift so that shifting by 28 does not overflow
                 // int.
                 code += (long)(rightId - 55000) << 17;
@@ -292,7 +292,7 @@ public sealed partial class MovementController : MotionController
             ExtendedPiece leftPiece = leftHand != null ? leftHand.Unit.Source as ExtendedPiece : null;
             if (leftPiece != null)
             {
-                int leftId = leftPiece.Texture.GetSize();
+                int leftId = leftPiece.Mesh.GetSize();
                 code += (long)(leftId - 55000) << 28;
             }
         }
@@ -518,8 +518,8 @@ public sealed partial class MovementController : MotionController
 
     public sealed class ModelPair
     {
-        public CursorState SecondaryModel = new CursorState(new ItemTooltip(ResourceCache.Entries[MenuItem.DefaultWidth]));
-        public CursorState PrimaryModel = new CursorState(new ItemTooltip(ResourceCache.Entries[MenuItem.DefaultHeight]));
+        public CursorState SecondaryModel = new CursorState(new ItemTooltip(ResourceCache.Entries[MenuItem.DefaultSecondaryModelId]));
+        public CursorState PrimaryModel = new CursorState(new ItemTooltip(ResourceCache.Entries[MenuItem.DefaultPrimaryModelId]));
 
         public ModelPair()
         {

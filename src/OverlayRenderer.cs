@@ -25,7 +25,7 @@ public sealed class OverlayRenderer
                 map.Project(ref actor.Placement.Position, out screen);
                 // Screen coordinates are truncated to whole pixels before scaling. The marker is
                 // lifted by (100 + the scene's Y) times Tint.X.
-                text.Position = new OpenTK.Vector3(-1f + (int)screen[0] * map.PixelSizeX, -1f + ((int)(screen[1] + (100f + actor.Scene.Texture.Origin.Y) * state.Tint.X) * map.PixelSizeY), 0f);
+                text.Position = new OpenTK.Vector3(-1f + (int)screen[0] * map.PixelSizeX, -1f + ((int)(screen[1] + (100f + actor.Scene.Mesh.Origin.Y) * state.Tint.X) * map.PixelSizeY), 0f);
                 Utl.DrawText(actor.Scene.GetName(), text, state.Textures);
             }
         }

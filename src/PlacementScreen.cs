@@ -29,7 +29,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// Selects which of the three grid pages is shown and edited. Grid collision and hit tests only
     /// consider pieces whose kind equals this value.
     /// </summary>
-    public CursorState.PlacementMode currentSide = CursorState.PlacementMode.Layer1;
+    public CursorState.PlacementMode currentLayer = CursorState.PlacementMode.Layer1;
 
     public List<CursorState> pieces = new List<CursorState>();
 
@@ -112,9 +112,9 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     /// Places a piece's label in normalized device space. x runs from -1 at the left, so the
     /// horizontal centre of the piece is scaled by Zoom and aspect and shifted by -1.
     /// </summary>
-    MouseSelectionHandler.LabelLayout IPieceHighlighter.GetLabelLayout(CursorState piece, float aspect, float scale)
+    MouseSelectionHandler.LabelLayout IPieceHighlighter.GetLabelLayout(CursorState piece, float scaleX, float scaleY)
     {
-        float x = -1f + (ViewBounds.X + (piece.bounds.Right + piece.bounds.X) / 2) * Zoom * aspect;
+        float x = -1f + (ViewBounds.X + (piece.bounds.Right + piece.bounds.X) / 2) * Zoom * scaleX;
         float y;
         DropResult anchor;
 
@@ -129,12 +129,12 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             // The cast truncates to whole pixels before scaling, which keeps label rows
             // pixel-aligned. The 4 px and 8 px offsets push the label below the slot or the piece
             // top.
-            y = 1f - (int)((bottom + 4) * Zoom) * scale;
+            y = 1f - (int)((bottom + 4) * Zoom) * scaleY;
             anchor = DropResult.Slot;
         }
         else
         {
-            y = 1f - (int)((piece.bounds.Y + 8) * Zoom) * scale;
+            y = 1f - (int)((piece.bounds.Y + 8) * Zoom) * scaleY;
             anchor = DropResult.Grid;
         }
 
@@ -172,7 +172,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
                 for (int i = 0; i < list.Count; i++)
                     if (list[i] != dragged
-                        && list[i].kind == ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide
+                        && list[i].kind == ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer
                         && list[i].bounds.IntersectsWith(area))
                     {
                         targets[count] = list[i];
@@ -232,7 +232,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         {
             // Equipped pieces are hit-tested on every page, while grid pieces are hit-tested only
             // on the current page.
-            if (list[i].bounds.Contains(point) && (list[i].isEquipped || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentSide))
+            if (list[i].bounds.Contains(point) && (list[i].isEquipped || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentLayer))
             {
                 list[i].isSelected = true;
                 selection[0] = list[i];
@@ -263,7 +263,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         if (TryAutoPlace(piece, point))
         {
-            if (AppContext.MainPanel.Mouse.sourcePanel != Host)
+            if (AppContext.MainPanel.Mouse.sourcePanel != Id)
             {
                 Attach(piece);
             }
@@ -297,7 +297,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         handler.CompleteMove(cursor, source, target);
 
-        if (TryAutoPlace(target, point) && lastState != Host)
+        if (TryAutoPlace(target, point) && lastState != Id)
         {
             Attach(target);
         }
@@ -330,15 +330,15 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
             if (firstTabBounds.Contains(point))
             {
-                currentSide = CursorState.PlacementMode.Layer1; return;
+                currentLayer = CursorState.PlacementMode.Layer1; return;
             }
             else if (secondTabBounds.Contains(point))
             {
-                currentSide = CursorState.PlacementMode.Layer2; return;
+                currentLayer = CursorState.PlacementMode.Layer2; return;
             }
             else if (thirdTabBounds.Contains(point))
             {
-                currentSide = CursorState.PlacementMode.Layer3; return;
+                currentLayer = CursorState.PlacementMode.Layer3; return;
             }
         }
     }
@@ -462,9 +462,9 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         // With apply set, the panel switches to the page the piece landed on, so the piece stays
         // visible.
-        if (apply && mode != currentSide)
+        if (apply && mode != currentLayer)
         {
-            ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide = mode;
+            ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer = mode;
         }
         return true;
     }
@@ -519,7 +519,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             // (100-32+16-9)/32 = 2.
             Point cell = new Point((point.X - piece.bounds.Width / 2 + 16 - BoardLayout.BoardArea.X) / 32, (point.Y - piece.bounds.Height / 2 + 16 - BoardLayout.BoardArea.Y) / 32);
 
-            return PlaceAt(piece, cell.X, cell.Y, ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide, false, null);
+            return PlaceAt(piece, cell.X, cell.Y, ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer, false, null);
         }
         else if (BoardLayout.MiddleSlot.Contains(point) && piece.Unit.Source.Flags == ActorFlags.Middle)
         {
@@ -566,7 +566,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
         foreach (CursorState other in pieces)
             if (other != piece && other != ignored
-                && other.kind == currentSide
+                && other.kind == currentLayer
                 && other.bounds.IntersectsWith(target))
                 return false;
 
@@ -587,7 +587,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         foundMode = CursorState.PlacementMode.Layer1;
 
         CursorState.PlacementMode[] searchOrder;
-        switch (currentSide)
+        switch (currentLayer)
         {
             case CursorState.PlacementMode.Layer1:
                 searchOrder = new CursorState.PlacementMode[] { CursorState.PlacementMode.Layer1, CursorState.PlacementMode.Layer2, CursorState.PlacementMode.Layer3 }; break;
@@ -658,9 +658,9 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             piece.kind = foundMode;
 
             // Switches to the page the piece landed on so the moved piece is shown.
-            if (foundMode != currentSide)
+            if (foundMode != currentLayer)
             {
-                ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentSide = foundMode;
+                ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer = foundMode;
             }
 
             if (attach)
@@ -670,7 +670,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         return false;
     }
 
-    public void DiscardIfNotNull(CursorState piece)
+    public void AttachIfNotNull(CursorState piece)
     {
         if (piece != null)
             Attach(piece);
@@ -697,7 +697,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         GL.End();
 
         // Overlays the highlighted tab sprite for the active page over the panel background.
-        switch (currentSide)
+        switch (currentLayer)
         {
             case CursorState.PlacementMode.Layer1:
                 GL.Begin(PrimitiveType.Quads);
@@ -796,7 +796,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         foreach (CursorState piece in pieces)
             if (AppContext.MainPanel.Mouse.GetSelectedUnit() != piece && piece.isVisible)
-                if (piece.isEquipped || piece.kind == currentSide)
+                if (piece.isEquipped || piece.kind == currentLayer)
                 {
                     double u = 0, v = 0;
 

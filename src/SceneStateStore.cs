@@ -160,7 +160,7 @@ public sealed class SceneStateStore
 							// its saved side, and other items use the slot implied by their flags.
 							if (hovered)
 							{
-								placement.DiscardIfNotNull(cursor);
+								placement.AttachIfNotNull(cursor);
 
 								if (cursor.Unit.Source.Flags == ActorFlags.Ring)
 								{
@@ -184,7 +184,7 @@ public sealed class SceneStateStore
 					}
 
 					// Reset the active side once all pieces are restored.
-					placement.currentSide = CursorState.PlacementMode.None;
+					placement.currentLayer = CursorState.PlacementMode.None;
 				}
 				else if (node.Name.Equals(StringDecoder.LookupString(-1118857056)))
 				{

@@ -14,7 +14,7 @@ public sealed class SpinnerControl : UiElement
     public delegate void ValueChangedHandler(SpinnerControl sender);
 
     public MouseWheelNumericUpDown valueBox;
-    public DialogScreen Theme;
+    public DialogScreen Owner;
     /// <summary>
     /// Drawn right after the value, e.g. a unit.
     /// </summary>
@@ -25,7 +25,7 @@ public sealed class SpinnerControl : UiElement
     public SpinnerControl(string name, string text, Rectangle area, int value, bool readOnly, DialogScreen dialog, ValueChangedHandler onChanged)
         : base(name, area)
     {
-        Theme = dialog;
+        Owner = dialog;
         Text = text;
         valueChanged = onChanged;
         valueBox = new MouseWheelNumericUpDown();
@@ -58,7 +58,7 @@ public sealed class SpinnerControl : UiElement
     {
         if (!visible)
             return;
-        float zoom = Theme.ScaleWithViewport ? Theme.Zoom : 1f;
+        float zoom = Owner.ScaleWithViewport ? Owner.Zoom : 1f;
         textBuilder.SetFontSize((int)(9f * zoom));
         textBuilder.SetScaleX(scaleX);
         textBuilder.SetScaleY(scaleY);

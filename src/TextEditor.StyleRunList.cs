@@ -6,7 +6,7 @@ public sealed partial class TextEditor
         /// Adds a run, keeping the list sorted by Start; a run with the same Start as earlier ones
         /// goes after them, so it is the one that takes effect.
         /// </summary>
-        public void ade(StyleRun run)
+        public void AddRun(StyleRun run)
         {
             int index = Count;
             while (index > 0 && this[index - 1].Start > run.Start) index--;
@@ -17,17 +17,17 @@ public sealed partial class TextEditor
         /// Shifts the runs for count characters inserted at position at: a run starting at or after
         /// at moves right, so inserted text takes the style in effect before it.
         /// </summary>
-        public void ade(int at, int count)
+        public void ShiftForInsert(int position, int count)
         {
             foreach (StyleRun run in this)
-                if (run.Start >= at) run.Start += count;
+                if (run.Start >= position) run.Start += count;
         }
 
         /// <summary>
         /// Shifts the runs for count characters removed from position start: a run after the
         /// removed text moves left, and a run that started inside it now starts at start.
         /// </summary>
-        public void adf(int start, int count)
+        public void ShiftForRemove(int start, int count)
         {
             foreach (StyleRun run in this)
             {

@@ -20,7 +20,7 @@ public sealed partial class TextEditor : UiElement
 
     public int[] CharWidths = new int[256];
 
-    public DialogScreen Theme;
+    public DialogScreen Owner;
     private StyleRunList styleRuns = new StyleRunList(96);
 
     int selectionStart, selectionLength;
@@ -30,7 +30,7 @@ public sealed partial class TextEditor : UiElement
     public TextEditor(string name, string text, Rectangle area, int padding, bool flag, DialogScreen dialog)
         : base(name, area)
     {
-        Theme = dialog;
+        Owner = dialog;
         textBox = new Utl.ImeTextBox(this);
         Content = text;
         LeftPadding = padding;
@@ -76,8 +76,8 @@ public sealed partial class TextEditor : UiElement
     {
         base.OnUpdate();
         textBuilder.SetFontSize((float)(int)(9 * AppContext.Map.Scale));
-        textBuilder.SetScaleX(Theme.ContentNormalizeX);
-        textBuilder.SetScaleY(Theme.ContentNormalizeY);
+        textBuilder.SetScaleX(Owner.ContentNormalizeX);
+        textBuilder.SetScaleY(Owner.ContentNormalizeY);
         MeasureCharacters();
     }
 
@@ -111,7 +111,7 @@ public sealed partial class TextEditor : UiElement
             else if (Content.Length > plain.Length) { removeStart = textBox.SelectionStart - tags.Count * 3; removeCount = 1; }
             // Runs are shifted for removed characters before inserted ones, because the inserted
             // count is measured against the text length left after removal.
-            if (removeCount > 0) styleRuns.adf(removeStart, removeCount);
+            if (removeCount > 0) styleRuns.ShiftForRemove(removeStart, removeCount);
 
             // Number of characters typed or pasted, for example 1 when the old text was 5 long,
             // nothing was removed and the new text is 6 long. It is zero or negative for a pure
@@ -120,9 +120,9 @@ public sealed partial class TextEditor : UiElement
             int insertAt = textBox.SelectionStart - tags.Count * 3 - inserted;
             if (insertAt < 0) insertAt = 0;
             plain.Substring(insertAt, inserted);
-            if (inserted > 0) styleRuns.ade(insertAt, inserted);
+            if (inserted > 0) styleRuns.ShiftForInsert(insertAt, inserted);
 
-            foreach (StyleRun run in newRuns) styleRuns.ade(run);
+            foreach (StyleRun run in newRuns) styleRuns.AddRun(run);
 
             Content = plain;
             MeasureCharacters();

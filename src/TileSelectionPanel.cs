@@ -41,8 +41,8 @@ public sealed class TileSelectionPanel : DialogScreen
 
         // The text builder is created once here and reconfigured for scale, size and alignment on
         // every render.
-        Sync = new Utl.TextBuilder();
-        Sync.SetStyle(2);
+        TextBuilder = new Utl.TextBuilder();
+        TextBuilder.SetStyle(2);
     }
 
     public void SetCurrentUnit(WanderingActor actor)
@@ -87,14 +87,14 @@ public sealed class TileSelectionPanel : DialogScreen
     /// <summary>
     /// An accessor of zero is ignored and leaves the previously loaded tile in place.
     /// </summary>
-    public void LoadTile(int accessor)
+    public void LoadTile(int tileId)
     {
-        if (accessor == 0)
+        if (tileId == 0)
             return;
 
         // Replaces the shown tile before the buttons are rebuilt; the choice count must not exceed
         // the four buttons.
-        CurrentTile = Display.GetWorld().Index.GetTile(accessor);
+        CurrentTile = Display.GetWorld().Index.GetTile(tileId);
 
         //Display the list of choices.
         for (int i = 0; i < CurrentTile.Children.Count; i++)
@@ -173,23 +173,23 @@ public sealed class TileSelectionPanel : DialogScreen
 
             GL.End();
 
-            Sync.SetScaleX(ContentNormalizeX);
-            Sync.SetScaleY(ContentNormalizeY);
-            Sync.SetFontSize((int)(9 * AppContext.Map.Scale));
+            TextBuilder.SetScaleX(ContentNormalizeX);
+            TextBuilder.SetScaleY(ContentNormalizeY);
+            TextBuilder.SetFontSize((int)(9 * AppContext.Map.Scale));
 
             if (CurrentUnit != null)
             {
-                Sync.SetAlignment(Utl.TextAlignment.Center);
+                TextBuilder.SetAlignment(Utl.TextAlignment.Center);
                 // The unit name is centred under the icon, whose centre column is at 47.
-                Sync.Position = new Vector3(-1f + (int)(47 * AppContext.Map.Scale) * ContentNormalizeX,
+                TextBuilder.Position = new Vector3(-1f + (int)(47 * AppContext.Map.Scale) * ContentNormalizeX,
                     1f - (int)(108 * AppContext.Map.Scale) * ContentNormalizeY, 0f);
-                Utl.DrawText(CurrentUnit.Scene.GetName(), Sync, AppContext.GetInstance().GetHost().Textures, false);
+                Utl.DrawText(CurrentUnit.Scene.GetName(), TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
             }
 
-            Sync.SetAlignment(Utl.TextAlignment.Left);
-            Sync.Position = new Vector3(-1f + (int)(89 * AppContext.Map.Scale) * ContentNormalizeX,
+            TextBuilder.SetAlignment(Utl.TextAlignment.Left);
+            TextBuilder.Position = new Vector3(-1f + (int)(89 * AppContext.Map.Scale) * ContentNormalizeX,
                 1f - (int)(30 * AppContext.Map.Scale) * ContentNormalizeY, 0f);
-            Utl.DrawText(CurrentTile.Label, Sync, AppContext.GetInstance().GetHost().Textures, false);
+            Utl.DrawText(CurrentTile.Label, TextBuilder, AppContext.GetInstance().GetHost().Textures, false);
 
             //draw each control
             BackButton.Draw(ViewScaleX, ViewScaleY, 1f);

@@ -107,10 +107,10 @@ public sealed class ViewerOptionsForm : Form
 		// Dictionary.Add would throw on them.
 		foreach (KeyValuePair<int, PlacedPiece> item in ResourceCache.Entries)
 		{
-			if (item.Value?.Texture != null && this.modelsByCode.ContainsKey(item.Value.Texture.GetSize()) == false)
+			if (item.Value?.Mesh != null && this.modelsByCode.ContainsKey(item.Value.Mesh.GetSize()) == false)
 			{
-				this.modelsByCode.Add(item.Value.Texture.GetSize(), item.Value.Texture);
-				this.pieceIdsByModel.Add(item.Value.Texture.GetSize(), item.Value.Id);
+				this.modelsByCode.Add(item.Value.Mesh.GetSize(), item.Value.Mesh);
+				this.pieceIdsByModel.Add(item.Value.Mesh.GetSize(), item.Value.Id);
 			}
 
 			// A VariantEntry adds its primary and secondary variants, and a VariantPiece adds all
@@ -290,7 +290,7 @@ public sealed class ViewerOptionsForm : Form
 
 			if (this.levelIdsByColumn.TryGetValue(code, out levelId) && ResourceCache.TryGetPage(levelId, out stageObject) == true)
 			{
-				model = stageObject.Texture;
+				model = stageObject.Mesh;
 
 				EnumMotionType motionType;
 				int frame;
@@ -303,16 +303,16 @@ public sealed class ViewerOptionsForm : Form
 		{
 			if (this.modelsByCode.TryGetValue(code, out model) == true)
 			{
-				ResourceCache.PrimarySprite.Definition2.TryGetAnyMotion(out animation);
-				animationNames = ResourceCache.PrimarySprite.Definition2.BuildDebugNames();
+				ResourceCache.PrimarySprite.MotionSet.TryGetAnyMotion(out animation);
+				animationNames = ResourceCache.PrimarySprite.MotionSet.BuildDebugNames();
 			}
 		}
 		else if ((code >= 53000 && code < 54000) || (code >= 54500 && code < 55000))
 		{
 			if (this.modelsByCode.TryGetValue(code, out model) == true)
 			{
-				ResourceCache.SecondarySprite.Definition2.TryGetAnyMotion(out animation);
-				animationNames = ResourceCache.SecondarySprite.Definition2.BuildDebugNames();
+				ResourceCache.SecondarySprite.MotionSet.TryGetAnyMotion(out animation);
+				animationNames = ResourceCache.SecondarySprite.MotionSet.BuildDebugNames();
 			}
 		}
 		else if (code >= 55000 && code < 57000)
@@ -324,9 +324,9 @@ public sealed class ViewerOptionsForm : Form
 			// 동작 문자열이 아닌 유닛객체번호
 			ModelHandle handle;
 
-			if (ResourceCache.TryGetTexture(code, out handle, false) == true)
+			if (ResourceCache.TryGetModel(code, out handle, false) == true)
 			{
-				model = handle.Texture;
+				model = handle.Mesh;
 				animation = handle.Animation;
 				animationNames = new string[] { "peace_stand_1" };
 			}
@@ -698,11 +698,11 @@ public sealed class ViewerOptionsForm : Form
 			// secondary ranges, uses the secondary sprite.
 			if ((code >= 52000 && code < 53000) || (code >= 54000 && code < 54500))
 			{
-				ResourceCache.PrimarySprite.Definition2.TryGetMotion(weaponType, motionType, frame, out animation);
+				ResourceCache.PrimarySprite.MotionSet.TryGetMotion(weaponType, motionType, frame, out animation);
 			}
 			else
 			{
-				ResourceCache.SecondarySprite.Definition2.TryGetMotion(weaponType, motionType, frame, out animation);
+				ResourceCache.SecondarySprite.MotionSet.TryGetMotion(weaponType, motionType, frame, out animation);
 			}
 		}
 		else if (parts.Length == 2)

@@ -12,8 +12,8 @@ public class ViewportScreen
 {
     private bool enabled;
     public System.Windows.Forms.Panel ContentPanel;
-    public PanelId Host;
-    public DockMode Context;
+    public PanelId Id;
+    public DockMode Dock;
     public Rectangle ViewBounds;
     public Rectangle ContentBounds;
     public Rectangle ViewportBounds;
@@ -35,18 +35,18 @@ public class ViewportScreen
     public PointF AnchorPoint = new PointF(0.5f, 0.5f);
     public bool IsVisible = true;
     public System.Windows.Forms.AnchorStyles Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left;
-    public TextBuilder Sync = new TextBuilder();
+    public TextBuilder TextBuilder = new TextBuilder();
     public int Margin = 5;
 
-    public ViewportScreen(PanelId host, System.Drawing.Size dimensions, DockMode context)
+    public ViewportScreen(PanelId id, System.Drawing.Size size, DockMode dock)
     {
-        Host = host;
-        ViewBounds.Size = dimensions;
-        Context = context;
+        Id = id;
+        ViewBounds.Size = size;
+        Dock = dock;
         // Pixel-to-clip scale: one pixel spans 2/Width of the -1..1 range, e.g. Width 400 gives
         // 0.005. A zero width or height yields infinity.
-        NormalizeX = 1.0f / dimensions.Width * 2;
-        NormalizeY = 1.0f / dimensions.Height * 2;
+        NormalizeX = 1.0f / size.Width * 2;
+        NormalizeY = 1.0f / size.Height * 2;
     }
 
     public virtual bool IsEnabled()
@@ -54,34 +54,34 @@ public class ViewportScreen
         return enabled;
     }
 
-    public virtual void SetEnabled(bool iArg)
+    public virtual void SetEnabled(bool value)
     {
-        enabled = iArg;
+        enabled = value;
     }
 
     /// <summary>
     /// Item-relative coordinates are passed, so an item at X 50 clicked at X 60 receives X 10.
     /// Items outside the press get OnLeave only if they report themselves hovered.
     /// </summary>
-    public virtual void HandleMouseDown(MouseButtons iButtons, Point iPos)
+    public virtual void HandleMouseDown(MouseButtons buttons, Point pos)
     {
         if (IsEnabled())
         {
-            foreach (UiElement iDraw in this.Items)
+            foreach (UiElement item in this.Items)
             {
-                if (iDraw.visible)
+                if (item.visible)
                 {
-                    if (iDraw.bounds.Contains(iPos))
+                    if (item.bounds.Contains(pos))
                     {
-                        iDraw.OnMouseDown(iButtons, new Point(iPos.X - (int)iDraw.bounds.X, iPos.Y - (int)iDraw.bounds.Y));
+                        item.OnMouseDown(buttons, new Point(pos.X - (int)item.bounds.X, pos.Y - (int)item.bounds.Y));
 
-                        if (!iDraw.IsHovered())
-                            iDraw.OnEnter();
+                        if (!item.IsHovered())
+                            item.OnEnter();
                     }
                     else
                     {
-                        if (iDraw.IsHovered())
-                            iDraw.OnLeave();
+                        if (item.IsHovered())
+                            item.OnLeave();
                     }
                 }
             }
@@ -91,31 +91,31 @@ public class ViewportScreen
     /// Every visible item receives the move, not only the one under the cursor. Buttons
     /// additionally get enter and leave calls based on containment and their enabled state.
     /// </summary>
-    public virtual void HandleMouseMove(MouseButtons iButtons, Point iPos, int iDeltaX, int iDeltaY)
+    public virtual void HandleMouseMove(MouseButtons buttons, Point pos, int dx, int dy)
     {
         if (IsEnabled())
         {
-            foreach (UiElement iDraw in this.Items)
+            foreach (UiElement item in this.Items)
             {
-                if (iDraw.visible)
+                if (item.visible)
                 {
-                    ButtonControl iRef = iDraw as ButtonControl;
-                    if (iRef != null)
+                    ButtonControl button = item as ButtonControl;
+                    if (button != null)
                     {
-                        if (iRef.bounds.Contains(iPos))
+                        if (button.bounds.Contains(pos))
                         {
-                            if (iRef.IsEnabledState())
+                            if (button.IsEnabledState())
                             {
-                                iRef.OnMouseEnter();
+                                button.OnMouseEnter();
                             }
                         }
                         else
                         {
-                            if (!iRef.IsEnabledState())
-                                iRef.OnMouseLeave();
+                            if (!button.IsEnabledState())
+                                button.OnMouseLeave();
                         }
                     }
-                    iDraw.OnMouseMove(iButtons, new Point(iPos.X - (int)iDraw.bounds.X, iPos.Y - (int)iDraw.bounds.Y));
+                    item.OnMouseMove(buttons, new Point(pos.X - (int)item.bounds.X, pos.Y - (int)item.bounds.Y));
                 }
             }
         }
@@ -124,22 +124,22 @@ public class ViewportScreen
     /// The release carries no position and goes to every visible item, so an item pressed and then
     /// left by the cursor still sees the button come up.
     /// </summary>
-    public virtual void HandleMouseUp(MouseButtons iButtons)
+    public virtual void HandleMouseUp(MouseButtons buttons)
     {
         if (IsEnabled())
         {
-            foreach (UiElement iDraw in this.Items)
+            foreach (UiElement item in this.Items)
             {
-                if (iDraw.visible)
+                if (item.visible)
                 {
-                    iDraw.OnMouseUp(iButtons);
+                    item.OnMouseUp(buttons);
                 }
             }
         }
     }
-    public virtual bool ContainsPoint(Point iPos)
+    public virtual bool ContainsPoint(Point pos)
     {
-        return this.ContentBounds.Contains(iPos);
+        return this.ContentBounds.Contains(pos);
     }
     public virtual void OnLeave()
     {
@@ -169,26 +169,26 @@ public class ViewportScreen
     /// Clip scales come from the base size, not the window, so they stay fixed while the window
     /// changes. Zoom is relative to a 600-pixel-high window.
     /// </summary>
-    public virtual void OnResize(int iWidth, int iHeight)
+    public virtual void OnResize(int width, int height)
     {
         NormalizeX = 1.0f / ViewBounds.Width * 2;
         NormalizeY = 1.0f / ViewBounds.Height * 2;
-        Zoom = (float)iHeight / 600;
+        Zoom = (float)height / 600;
         EffectiveZoom = ScaleWithViewport ? Zoom : 1f;
 
         int left = 0;
 
         // Windows wider than 16:9 get a centred 16:9 viewport. For example, 1920×900 gives
         // viewport width 1600 and left 160.
-        float ratio = (float)iWidth / iHeight;
+        float ratio = (float)width / height;
         if (ratio > 1.77778f)
         {
-            left = (int)((iWidth - (int)(iHeight * 1.77778f)) / 2.0f);
-            ViewportBounds = new Rectangle(left, 0, (int)(iHeight * 1.77778f), iHeight);
+            left = (int)((width - (int)(height * 1.77778f)) / 2.0f);
+            ViewportBounds = new Rectangle(left, 0, (int)(height * 1.77778f), height);
         }
         else
         {
-            ViewportBounds = new Rectangle(0, 0, iWidth, iHeight);
+            ViewportBounds = new Rectangle(0, 0, width, height);
         }
 
         ViewportNormalizeX = 1.0f / ViewportBounds.Width * 2;
@@ -207,7 +207,7 @@ public class ViewportScreen
             }
             else if ((Anchor & System.Windows.Forms.AnchorStyles.Right) == System.Windows.Forms.AnchorStyles.Right)
             {
-                anchorX = (int)(iWidth - left - Offset.X * Zoom);
+                anchorX = (int)(width - left - Offset.X * Zoom);
                 ViewBounds.X = (int)(ViewportBounds.Width / Zoom - Offset.X);
             }
 
@@ -218,8 +218,8 @@ public class ViewportScreen
             }
             else if ((Anchor & System.Windows.Forms.AnchorStyles.Top) == System.Windows.Forms.AnchorStyles.Top)
             {
-                anchorY = (int)(iHeight - Offset.Y * Zoom);
-                ViewBounds.Y = (int)(iHeight / 1.2 - Offset.Y);
+                anchorY = (int)(height - Offset.Y * Zoom);
+                ViewBounds.Y = (int)(height / 1.2 - Offset.Y);
             }
 
             ContentBounds = new Rectangle(anchorX, anchorY, (int)(ViewBounds.Width * (ScaleWithViewport ? Zoom : 1.0f)), (int)(ViewBounds.Height * (ScaleWithViewport ? Zoom : 1.0f)));
@@ -238,7 +238,7 @@ public class ViewportScreen
         {
             // Without scaling, the content keeps its base size and is centred in the whole window,
             // not the 16:9 viewport.
-            ContentBounds = new Rectangle((int)((iWidth - ViewBounds.Width) / 2.0f), (int)((iHeight - ViewBounds.Height) / 2.0f), ViewBounds.Width, ViewBounds.Height);
+            ContentBounds = new Rectangle((int)((width - ViewBounds.Width) / 2.0f), (int)((height - ViewBounds.Height) / 2.0f), ViewBounds.Width, ViewBounds.Height);
         }
 
         ContentNormalizeX = 1.0f / ContentBounds.Width * 2;
@@ -247,13 +247,13 @@ public class ViewportScreen
         ViewScaleY = 2.0f / ViewBounds.Height;
 
         // Items resize last so they can read the ContentBounds and scales computed above.
-        foreach (UiElement iDraw in this.Items)
+        foreach (UiElement item in this.Items)
         {
-            iDraw.OnUpdate();
+            item.OnUpdate();
         }
 
     }
-    public virtual void OnRender(ViewerState iState, float iScaleChange)
+    public virtual void OnRender(ViewerState state, float iScaleChange)
     {
 
     }

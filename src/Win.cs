@@ -12,23 +12,23 @@ using Fendavio;
 /// </summary>
 public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
 {
-    private string _selectedEntity = string.Empty;
+    private string _selectedKey = string.Empty;
     private ViewMode _viewMode;
 
     #region tally table data
     private List<ItemTooltip> _entityTallies;
     private ItemTooltip _selectedTally = null;
-    private int _startIndex = 0;
+    private int _scrollOffset = 0;
     /// <summary>
     /// Absolute index into EntityTallies of the chosen entry; -1 means none, and the next List pass
     /// then picks the first visible row.
     /// </summary>
-    private int _startButtonIndex = -1;
+    private int _chosenIndex = -1;
     /// <summary>
     /// Hovered row relative to the visible window (0 to _numRows - 1), or -1 when the pointer is
     /// outside the table.
     /// </summary>
-    private int _stopButtonIndex = 0;
+    private int _hoveredRow = 0;
     #endregion
 
     private int _numRows = 11;
@@ -45,7 +45,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
     public ItemListScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock) : base(id, size, buttons, dock)
     {
         SetSelectedKey(string.Empty);
-        StartButtonIndex = -1;
+        ChosenIndex = -1;
 
         ConfirmButton = new ButtonControl(StringDecoder.LookupString(-1118857882), string.Empty, new RectangleF(204.68228f, 306.51086f, 76.25418f, 30.050083f), this, new ButtonControl.ClickHandler(Panel_Clicked), null);
         ConfirmButton.AddAnimatedRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.ThreeStates, TextureAtlas.TextureSlot.Interface, new RectangleF(177.5f, 662.5f, 76, 30), 512, 1024);
@@ -70,32 +70,32 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
 
     public string GetSelectedKey()
     {
-        return _selectedEntity;
+        return _selectedKey;
     }
     public void SetSelectedKey(string key)
     {
-        _selectedEntity = key;
+        _selectedKey = key;
     }
-    public int GetSelectedIndex()
+    public int GetScrollOffset()
     {
-        return _startIndex;
+        return _scrollOffset;
     }
     /// <summary>
     /// Scroll offset is accepted only in the range 0 to Count - _numRows, so the last page stays
     /// full; other values are silently ignored. With 15 entries and 11 rows the offset runs 0..4,
     /// and with 11 or fewer entries only 0 is accepted.
     /// </summary>
-    public void SetSelectedIndex(int value)
+    public void SetScrollOffset(int value)
     {
         if (value == 0 || (value > 0 && value <= EntityTallies.Count - _numRows))
         {
-            _startIndex = value;
+            _scrollOffset = value;
         }
     }
     private ItemTooltip SelectedTally { get => _selectedTally; set => _selectedTally = value; }
     private List<ItemTooltip> EntityTallies { get => _entityTallies; set => _entityTallies = value; }
-    private int StartButtonIndex { get => _startButtonIndex; set => _startButtonIndex = value; }
-    private int StopButtonIndex { get => _stopButtonIndex; set => _stopButtonIndex = value; }
+    private int ChosenIndex { get => _chosenIndex; set => _chosenIndex = value; }
+    private int HoveredRow { get => _hoveredRow; set => _hoveredRow = value; }
 
     /// <summary>
     /// Buttons are told apart by their decoded caption, so two buttons sharing a caption would
@@ -117,11 +117,11 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         }
         else if (caption == StringDecoder.LookupString(-1118857876))
         {
-            SetSelectedIndex(GetSelectedIndex() - 1);
+            SetScrollOffset(GetScrollOffset() - 1);
         }
         else if (caption == StringDecoder.LookupString(-1118857859))
         {
-            SetSelectedIndex(GetSelectedIndex() + 1);
+            SetScrollOffset(GetScrollOffset() + 1);
         }
     }
 
@@ -133,16 +133,16 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
     {
         AppContext.MainPanel.ShowPanel(PanelId.ItemList);
         SetSelectedKey(key);
-        StartButtonIndex = -1;
-        SetSelectedIndex(0);
+        ChosenIndex = -1;
+        SetScrollOffset(0);
         AppContext.MainPanel.ShowPanel(PanelId.Placement);
         // Throws KeyNotFoundException if key is not a known option.
         EntityTallies = AppContext.GetInstance().GetOptions()[key].CollectItems(AppContext.GetInstance().GetSession().GetVariant());
     }
     public override void OnEnter()
     {
-        StartButtonIndex = -1;
-        SetSelectedIndex(0);
+        ChosenIndex = -1;
+        SetScrollOffset(0);
         // Throws if the stored key is not a known option, including the empty key set by the
         // constructor.
         EntityTallies = AppContext.GetInstance().GetOptions()[GetSelectedKey()].CollectItems(AppContext.GetInstance().GetSession().GetVariant());
@@ -159,14 +159,14 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
             {
                 // Row index inside the visible window, e.g. Y = 160 gives (160 - 88) / 34 = 2.
                 int i = (location.Y - _table.Top) / 34;
-                if (i != StopButtonIndex)
+                if (i != HoveredRow)
                 {
-                    StopButtonIndex = i;
+                    HoveredRow = i;
                 }
             }
-            else if (-1 != StopButtonIndex)
+            else if (-1 != HoveredRow)
             {
-                StopButtonIndex = -1;
+                HoveredRow = -1;
             }
         }
     }
@@ -178,10 +178,10 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         {
             int i = (location.Y - _table.Top) / 34;
             // Clicks on empty rows below the last entry are ignored.
-            if (i + GetSelectedIndex() < EntityTallies.Count)
+            if (i + GetScrollOffset() < EntityTallies.Count)
             {
-                StartButtonIndex = i + GetSelectedIndex();
-                SelectedTally = EntityTallies[StartButtonIndex];
+                ChosenIndex = i + GetScrollOffset();
+                SelectedTally = EntityTallies[ChosenIndex];
             }
         }
     }
@@ -252,13 +252,13 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         ScrollUpButton.Draw(NormalizeX, NormalizeY, 1f);
         ScrollDownButton.Draw(NormalizeX, NormalizeY, 1f);
 
-        List(state);
+        DrawList(state);
     }
     /// <summary>
     /// Returns early without drawing when the selected key is not a known option, so EntityTallies
     /// is read only for a valid key.
     /// </summary>
-    private void List(ViewerState state)
+    private void DrawList(ViewerState state)
     {
         if (!AppContext.GetInstance().GetOptions().ContainsKey(GetSelectedKey()))
         {
@@ -270,25 +270,25 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
             dx = 8,
             dy = 88;
 
-        Utl.TextBuilder lc = new Utl.TextBuilder();
-        lc.SetColor(new Vector4(1f, 1f, 1f, 1f));
-        lc.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
-        lc.SetFontSize((int)(9f * Zoom));
+        Utl.TextBuilder textBuilder = new Utl.TextBuilder();
+        textBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
+        textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
+        textBuilder.SetFontSize((int)(9f * Zoom));
         float width = ContentBounds.Width / 2f, height = ContentBounds.Height / 2f;
-        lc.SetScaleX(1f / width);
-        lc.SetScaleY(1f / height);
+        textBuilder.SetScaleX(1f / width);
+        textBuilder.SetScaleY(1f / height);
 
         ItemTooltip tally;
-        for (; row < _numRows && EntityTallies.Count > GetSelectedIndex() + i; row++)
+        for (; row < _numRows && EntityTallies.Count > GetScrollOffset() + i; row++)
         {
-            tally = EntityTallies[GetSelectedIndex() + i];
+            tally = EntityTallies[GetScrollOffset() + i];
             i++;
             // When nothing is chosen yet, the first drawn row, at the current scroll offset,
             // becomes the selection.
-            if (StartButtonIndex == -1)
+            if (ChosenIndex == -1)
             {
                 SelectedTally = tally;
-                StartButtonIndex = EntityTallies.IndexOf(tally);
+                ChosenIndex = EntityTallies.IndexOf(tally);
             }
 
             float rowTop = 1f - (dy + 34 * row) * NormalizeY;
@@ -312,7 +312,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
                 GL.End();
                 GL.Enable(EnableCap.Texture2D);
             }
-            else if (row == StopButtonIndex)
+            else if (row == HoveredRow)
             {
                 GL.Disable(EnableCap.Texture2D);
                 GL.Begin(PrimitiveType.Quads);
@@ -326,25 +326,25 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
                 GL.Enable(EnableCap.Texture2D);
             }
 
-            lc.SetAlignment(Utl.TextAlignment.Left);
+            textBuilder.SetAlignment(Utl.TextAlignment.Left);
             // Positions are truncated to whole pixels after zooming, then turned into clip space
             // by dividing by half the viewport size.
-            lc.Position = new Vector3(-1f + (int)(10f * Zoom) / width, 1f - (int)((90 + 34 * row) * Zoom) / height, 0f);
-            Utl.DrawText(tally.Source.GetName(), lc, state.Textures);
-            lc.Position = new Vector3(-1f + (int)(74f * Zoom) / width, 1f - (int)((105 + 34 * row) * Zoom) / height, 0f);
-            Utl.DrawText(AppContext.GetInstance().Localization.Texts[StringDecoder.LookupString(-1118857908)].GetText(), lc, state.Textures);
-            lc.Position = new Vector3(-1f + (int)(164f * Zoom) / width, 1f - (int)((105 + 34 * row) * Zoom) / height, 0f);
-            lc.SetAlignment(Utl.TextAlignment.Right);
-            Utl.DrawText(tally.Quantity.ToString(), lc, state.Textures);
+            textBuilder.Position = new Vector3(-1f + (int)(10f * Zoom) / width, 1f - (int)((90 + 34 * row) * Zoom) / height, 0f);
+            Utl.DrawText(tally.Source.GetName(), textBuilder, state.Textures);
+            textBuilder.Position = new Vector3(-1f + (int)(74f * Zoom) / width, 1f - (int)((105 + 34 * row) * Zoom) / height, 0f);
+            Utl.DrawText(AppContext.GetInstance().Localization.Texts[StringDecoder.LookupString(-1118857908)].GetText(), textBuilder, state.Textures);
+            textBuilder.Position = new Vector3(-1f + (int)(164f * Zoom) / width, 1f - (int)((105 + 34 * row) * Zoom) / height, 0f);
+            textBuilder.SetAlignment(Utl.TextAlignment.Right);
+            Utl.DrawText(tally.Quantity.ToString(), textBuilder, state.Textures);
         }
 
         // Reached with -1 only when no rows were drawn, i.e. the list is empty.
-        if (StartButtonIndex == -1)
+        if (ChosenIndex == -1)
         {
             return;
         }
 
-        ItemTooltip selected = EntityTallies[StartButtonIndex];
+        ItemTooltip selected = EntityTallies[ChosenIndex];
         SpriteSheetInfo sheet = selected.Source.Sprite;
         // Sprite origin on a 256-wide sheet of 32 px cells, 8 per row: index 10 gives u = 2 * 32 /
         // 256 = 0.25 and v = 1 * 32 / 256 = 0.125.
@@ -369,10 +369,10 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         GL.Vertex2(-1f + 212f * NormalizeX, 1f - 101f * NormalizeY);
         GL.End();
 
-        lc.Position = new Vector3(-1f + 290f * Zoom / width, 1f - 280f * Zoom / height, 0f);
-        lc.SetFontSize((int)(9f * Zoom));
-        lc.SetAlignment(Utl.TextAlignment.Right);
-        Utl.DrawText(selected.Quantity.ToString(), lc, state.Textures);
+        textBuilder.Position = new Vector3(-1f + 290f * Zoom / width, 1f - 280f * Zoom / height, 0f);
+        textBuilder.SetFontSize((int)(9f * Zoom));
+        textBuilder.SetAlignment(Utl.TextAlignment.Right);
+        Utl.DrawText(selected.Quantity.ToString(), textBuilder, state.Textures);
     }
     public MouseSelectionHandler.LabelLayout GetLabelLayout(CursorState cursor, float scaleX, float scaleY)
     {
@@ -387,10 +387,10 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         if (_table.Contains(point))
         {
             int r = (point.Y - _table.Top) / 34;
-            if (GetSelectedIndex() + r < EntityTallies.Count)
+            if (GetScrollOffset() + r < EntityTallies.Count)
             {
-                ItemTooltip a = EntityTallies[GetSelectedIndex() + r];
-                results[0] = new CursorState(a);
+                ItemTooltip tally = EntityTallies[GetScrollOffset() + r];
+                results[0] = new CursorState(tally);
                 // Bounds are placed one row lower than the hit row ((r + 1) * 34); GetLabelLayout
                 // uses bounds.Y for the label height.
                 results[0].bounds = new Rectangle(_table.X, _table.Y + (r + 1) * 34, 158, 34);
@@ -509,7 +509,7 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
                 {
                     Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118857983), StringDecoder.LookupString(-1118857966), StringDecoder.LookupString(-1118857775), StringDecoder.LookupString(-1118857809), 129);
                 }
-                Rectangle rr = default(Rectangle);
+                Rectangle slotBounds = default(Rectangle);
 
                 // A null cursor passes this test on purpose, letting a left click with nothing
                 // selected empty the slot.
@@ -518,29 +518,29 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
                     if (firstSlot.IsArea(location))
                     {
                         firstSlot.item = cursor;
-                        rr = firstSlot.bounds;
+                        slotBounds = firstSlot.bounds;
                     }
                     else if (secondSlot.IsArea(location))
                     {
                         secondSlot.item = cursor;
-                        rr = secondSlot.bounds;
+                        slotBounds = secondSlot.bounds;
                     }
                     else if (thirdSlot.IsArea(location))
                     {
                         thirdSlot.item = cursor;
-                        rr = thirdSlot.bounds;
+                        slotBounds = thirdSlot.bounds;
                     }
                     else if (fourthSlot.IsArea(location))
                     {
                         fourthSlot.item = cursor;
-                        rr = fourthSlot.bounds;
+                        slotBounds = fourthSlot.bounds;
                     }
                 }
 
                 if (cursor != null)
                 {
                     // When no slot was hit, rr stays the default empty rectangle.
-                    cursor.bounds = rr;
+                    cursor.bounds = slotBounds;
                     return;
                 }
             }
@@ -574,9 +574,9 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
     {
         // Horizontal centre of the slot, offset by the panel's view position, e.g. bounds 37..69
         // gives 53.
-        float _x = -1f + (ViewBounds.X + (cursor.bounds.Right + cursor.bounds.X) / 2) * Zoom * scaleX;
-        float _y = -1f + (int)((ViewBounds.Y + 32) * Zoom) * scaleY;
-        return new MouseSelectionHandler.LabelLayout(_x, _y, Utl.DropResult.Valid);
+        float x = -1f + (ViewBounds.X + (cursor.bounds.Right + cursor.bounds.X) / 2) * Zoom * scaleX;
+        float y = -1f + (int)((ViewBounds.Y + 32) * Zoom) * scaleY;
+        return new MouseSelectionHandler.LabelLayout(x, y, Utl.DropResult.Valid);
     }
     int IPieceHighlighter.FindPiecesAt(Point point, CursorState[] results)
     {
@@ -613,10 +613,10 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
         public string key;
         public Rectangle bounds;
         public CursorState item;
-        public Slot(string s, Rectangle r)
+        public Slot(string slotKey, Rectangle area)
         {
-            key = s;
-            bounds = r;
+            key = slotKey;
+            bounds = area;
         }
     }
 }

@@ -51,7 +51,7 @@ internal sealed class ZoneLoader
         // each object in its cell.
         for (int slot = 0; slot < 256; slot++)
         {
-            if (ResourceCache.TryGetTexture((array[i + 1] << 8) + array[i], out ModelHandle handle, preload))
+            if (ResourceCache.TryGetModel((array[i + 1] << 8) + array[i], out ModelHandle handle, preload))
             {
                 SpatialState item = new SpatialState
                 {
@@ -74,7 +74,7 @@ internal sealed class ZoneLoader
         {
             int modelId = (array[i + 1] << 8) + array[i];
 
-            if (ResourceCache.TryGetTexture(modelId, out ModelHandle handle, preload) && handle != null)
+            if (ResourceCache.TryGetModel(modelId, out ModelHandle handle, preload) && handle != null)
             {
                 SpatialState item = new SpatialState();
                 for (int k = 0; k < 3; k++)

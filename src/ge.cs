@@ -189,8 +189,8 @@ internal static class ResourceCache
         MeshData defaultAltMesh = ModelLoader.LoadModel(53021, false);
         // The fallback piece uses the same mesh for both the primary and alternate slots on each
         // side.
-        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultWidth, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.Empty), EntryFlags.First | EntryFlags.Second, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
-        dictionary.Add(MenuItem.DefaultWidth, defaultPiece);
+        VariantPiece defaultPiece = new VariantPiece(MenuItem.DefaultSecondaryModelId, null, null, null, new ConfigSnapshot(ConfigSnapshot.ConfigBuilder.Empty), EntryFlags.First | EntryFlags.Second, defaultMesh, defaultMesh, defaultAltMesh, defaultAltMesh);
+        dictionary.Add(MenuItem.DefaultSecondaryModelId, defaultPiece);
         return dictionary;
     }
 
@@ -307,14 +307,14 @@ internal static class ResourceCache
     /// A model is built once per id and cached whether or not the build succeeded. The flag only
     /// matters on the first call for an id.
     /// </summary>
-    public static bool TryGetTexture(int id, out ModelHandle model, bool flag)
+    public static bool TryGetModel(int id, out ModelHandle model, bool preload)
     {
         if (!models.TryGetValue(id, out model))
         {
             try
             {
                 int animationId;
-                MeshData mesh = ModelLoader.LoadModel(id, flag);
+                MeshData mesh = ModelLoader.LoadModel(id, preload);
                 // The animation is optional. When no animation id is found, the model holds null.
                 Animation animation = Levels.TryGetAnimationId(id, out animationId) ? AnimationLoader.LoadAnimation(animationId) : null;
                 model = new ModelHandle(id, null, mesh, animation);
@@ -343,14 +343,14 @@ internal static class ResourceCache
     /// Loads a sector once. A loader that returns false is only logged, and the sector (possibly
     /// null) is still cached.
     /// </summary>
-    public static void LoadResource(int id, bool flag)
+    public static void LoadResource(int id, bool preload)
     {
         if (!sectors.ContainsKey(id))
         {
             MapSector sector = null;
             try
             {
-                if (ZoneLoader.LoadZone(id, out sector, flag))
+                if (ZoneLoader.LoadZone(id, out sector, preload))
                 {
                     Logger.GetInstance().Write(Logger.LogLevel.Debug, StringDecoder.LookupString(-1118841559), global::System.String.Format(StringDecoder.LookupString(-1118841542), (object)id), StringDecoder.LookupString(-1118841349), StringDecoder.LookupString(-1118842389), 399);
                 }
@@ -403,12 +403,12 @@ public class IdentifiedItem
 {
     public readonly int Id;
     private string name;
-    public readonly MeshData Texture;
-    public IdentifiedItem(int id, string name, MeshData texture)
+    public readonly MeshData Mesh;
+    public IdentifiedItem(int id, string name, MeshData mesh)
     {
         this.Id = id;
         this.SetName(name);
-        this.Texture = texture;
+        this.Mesh = mesh;
     }
 
     /// <summary>
@@ -441,11 +441,11 @@ public sealed partial class ButtonControl : UiElement
 
     public int Index;
 
-    public DialogScreen Layout;
+    public DialogScreen Owner;
 
     public string Text;
 
-    public ButtonControl.TextPlacement2 TextPlacement;
+    public ButtonControl.TextPlacementMode TextPlacement;
 
     public Fendavio.Utl.TextBuilder TextMesh;
 
@@ -471,14 +471,14 @@ public sealed partial class ButtonControl : UiElement
 
     public int Order;
 
-    public ButtonControl(string name, string text, System.Drawing.RectangleF area, DialogScreen layout, ButtonControl.ClickHandler onClick = null, ButtonControl[] groupMembers = null) : base(name, area)
+    public ButtonControl(string name, string text, System.Drawing.RectangleF area, DialogScreen owner, ButtonControl.ClickHandler onClick = null, ButtonControl[] groupMembers = null) : base(name, area)
     {
         // These resets repeat the field defaults. Layout and Text are then overwritten from the
         // arguments below.
         this.clickHandlers = null;
-        this.Layout = null;
+        this.Owner = null;
         this.Text = string.Empty;
-        this.TextPlacement = ButtonControl.TextPlacement2.Offset;
+        this.TextPlacement = ButtonControl.TextPlacementMode.Offset;
         this.TextMesh = new Fendavio.Utl.TextBuilder();
         this.Alignment = Fendavio.Utl.TextAlignment.Center;
         this.ClickSound = AudioManager.SoundId.Click;
@@ -488,7 +488,7 @@ public sealed partial class ButtonControl : UiElement
         this.regions = new System.Collections.Generic.Dictionary<ButtonControl.ButtonState, StateRegion>[2];
         this.isGroup = false;
         this.group = null;
-        this.Layout = layout;
+        this.Owner = owner;
         this.Text = text;
         this.clickHandlers = onClick;
         this.TextMesh.SetAlignment(Fendavio.Utl.TextAlignment.Center);
@@ -698,7 +698,7 @@ public sealed partial class ButtonControl : UiElement
                     break;
                 }
                 case StateRegion.RegionSource.Slot: {
-                    RenderState.BindTexture(regions[activeLayer][key].Animation);
+                    RenderState.BindTexture(regions[activeLayer][key].Slot);
                     break;
                 }
                 case StateRegion.RegionSource.Glyph: {
@@ -722,22 +722,22 @@ public sealed partial class ButtonControl : UiElement
         }
         if (!(this.Text == string.Empty))
         {
-            bool flag = false;
-            int num = (int)this.bounds.X;
-            int num2 = (int)this.bounds.Y;
+            bool colorChanged = false;
+            int textX = (int)this.bounds.X;
+            int textY = (int)this.bounds.Y;
             switch (GetAlignment())
             {
                 case Fendavio.Utl.TextAlignment.Center:
                     // Centered text uses the bounds midpoint, scaled by the display factor when
                     // the layout follows the viewport.
-                    num = (this.Layout.ScaleWithViewport ? ((int)(((this.bounds.X + this.bounds.Right) / 2f) * AppContext.Map.Scale)) : ((int)(this.bounds.X + this.bounds.Right) / 2));
+                    textX = (this.Owner.ScaleWithViewport ? ((int)(((this.bounds.X + this.bounds.Right) / 2f) * AppContext.Map.Scale)) : ((int)(this.bounds.X + this.bounds.Right) / 2));
                     break;
             }
             switch (this.TextPlacement)
             {
-                case ButtonControl.TextPlacement2.Tinted:
-                    num2 = (this.Layout.ScaleWithViewport ? ((int)(this.bounds.Y * AppContext.Map.Scale)) : ((int)this.bounds.Y));
-                    this.TextMesh.Position = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
+                case ButtonControl.TextPlacementMode.Tinted:
+                    textY = (this.Owner.ScaleWithViewport ? ((int)(this.bounds.Y * AppContext.Map.Scale)) : ((int)this.bounds.Y));
+                    this.TextMesh.Position = new OpenTK.Vector3(-1f + textX * this.Owner.ContentNormalizeX, 1f - textY * this.Owner.ContentNormalizeY, 0f);
                     if (this.IsActive())
                     {
                         // The active look subtracts the primary color from the texture RGB.
@@ -746,7 +746,7 @@ public sealed partial class ButtonControl : UiElement
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.CombineRgb, (int)All.Subtract);
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source0Rgb, (int)All.Texture);
                         GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Src1Rgb, (int)All.PrimaryColor);
-                        flag = true;
+                        colorChanged = true;
                     }
                     else
                     {
@@ -760,7 +760,7 @@ public sealed partial class ButtonControl : UiElement
                             {
                                 GL.Color4(1f, 1f, 1f, 0.7f * alpha);
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (int)TextureEnvMode.Modulate);
-                                flag = true;
+                                colorChanged = true;
                                 break;
                             }
                             case ButtonControl.ButtonState.Pressed:
@@ -770,7 +770,7 @@ public sealed partial class ButtonControl : UiElement
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.CombineRgb, (int)All.Subtract);
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Source0Rgb, (int)All.Texture);
                                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.Src1Rgb, (int)All.PrimaryColor);
-                                flag = true;
+                                colorChanged = true;
                                 break;
                             }
                             case ButtonControl.ButtonState.Hover:
@@ -782,29 +782,29 @@ public sealed partial class ButtonControl : UiElement
                                 {
                                     GL.Color4(1f, 1f, 1f, alpha);
                                     GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (int)TextureEnvMode.Modulate);
-                                    flag = true;
+                                    colorChanged = true;
                                 }
                                 break;
                             }
                         }
                     }
                     break;
-                case ButtonControl.TextPlacement2.Offset:
+                case ButtonControl.TextPlacementMode.Offset:
                     // Text drops 4 px while pressed against 3 px otherwise, giving a 1 px
                     // push-down effect.
-                    num2 = (this.Layout.ScaleWithViewport ? ((int)((this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)) * AppContext.Map.Scale)) : ((int)this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)));
-                    this.TextMesh.Position = new OpenTK.Vector3(-1f + num * this.Layout.ContentNormalizeX, 1f - num2 * this.Layout.ContentNormalizeY, 0f);
+                    textY = (this.Owner.ScaleWithViewport ? ((int)((this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)) * AppContext.Map.Scale)) : ((int)this.bounds.Y + (this.state == ButtonControl.ButtonState.Pressed ? 4 : 3)));
+                    this.TextMesh.Position = new OpenTK.Vector3(-1f + textX * this.Owner.ContentNormalizeX, 1f - textY * this.Owner.ContentNormalizeY, 0f);
                     break;
             }
-            this.TextMesh.SetScaleX(this.Layout.ContentNormalizeX);
-            this.TextMesh.SetScaleY(this.Layout.ContentNormalizeY);
+            this.TextMesh.SetScaleX(this.Owner.ContentNormalizeX);
+            this.TextMesh.SetScaleY(this.Owner.ContentNormalizeY);
             // Text size is 9 scaled by the display factor when following the viewport, and a fixed
             // 10 otherwise.
-            this.TextMesh.SetFontSize((float)(this.Layout.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10));
+            this.TextMesh.SetFontSize((float)(this.Owner.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10));
             Fendavio.Utl.DrawDisplayListText(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().displayLists, false);
             // Restores white colour and Replace mode so that later draws are not tinted by the
             // settings above.
-            if (flag)
+            if (colorChanged)
             {
                 GL.Color4(1f, 1f, 1f, 1f);
                 GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (int)TextureEnvMode.Replace);
@@ -817,7 +817,7 @@ public sealed partial class ButtonControl : UiElement
         public int TextureId;
         public System.Drawing.RectangleF UvRect;
         public StateRegion.RegionSource Source;
-        public TextureAtlas.TextureSlot Animation;
+        public TextureAtlas.TextureSlot Slot;
         /// <summary>
         /// Converts a pixel rectangle to normalized UVs. For example, (64,32,32,16) on a 256×128
         /// sheet gives (0.25,0.25,0.125,0.125). Width and height must be nonzero.
@@ -832,7 +832,7 @@ public sealed partial class ButtonControl : UiElement
         public StateRegion(TextureAtlas.TextureSlot slot, System.Drawing.RectangleF area, int width, int height)
         {
             this.Source = StateRegion.RegionSource.Slot;
-            this.Animation = slot;
+            this.Slot = slot;
             this.UvRect = new System.Drawing.RectangleF(area.X / width, area.Y / height, area.Width / width, area.Height / height);
         }
 

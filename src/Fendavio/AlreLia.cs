@@ -796,12 +796,12 @@ namespace Fendavio
 				if (wheelDelta < 0)
 				{
 					ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-					itemList.SetSelectedIndex(itemList.GetSelectedIndex() + 1);
+					itemList.SetScrollOffset(itemList.GetScrollOffset() + 1);
 				}
 				else if (wheelDelta > 0)
 				{
 					ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-					itemList.SetSelectedIndex(itemList.GetSelectedIndex() - 1);
+					itemList.SetScrollOffset(itemList.GetScrollOffset() - 1);
 				}
 
 				eaten = true;
@@ -1177,7 +1177,7 @@ namespace Fendavio
 					{
 						eaten = true;
 						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-						itemList.SetSelectedIndex(itemList.GetSelectedIndex() - 1);
+						itemList.SetScrollOffset(itemList.GetScrollOffset() - 1);
 					}
 
 					if (eaten)
@@ -1194,7 +1194,7 @@ namespace Fendavio
 					{
 						eaten = true;
 						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
-						itemList.SetSelectedIndex(itemList.GetSelectedIndex() + 1);
+						itemList.SetScrollOffset(itemList.GetScrollOffset() + 1);
 					}
 
 					if (eaten)

@@ -109,8 +109,8 @@ namespace AlreLia.Tests
         private static MovementController NewSession()
         {
             ResourceCache.Entries = new Dictionary<int, PlacedPiece>();
-            ResourceCache.Entries[MenuItem.DefaultWidth] = Piece(EntryCategory.Capture, 0xFF);
-            ResourceCache.Entries[MenuItem.DefaultHeight] = Piece(EntryCategory.Attack, 0xFF);
+            ResourceCache.Entries[MenuItem.DefaultSecondaryModelId] = Piece(EntryCategory.Capture, 0xFF);
+            ResourceCache.Entries[MenuItem.DefaultPrimaryModelId] = Piece(EntryCategory.Attack, 0xFF);
             MovementController session = new MovementController(null, null);
             AppContext.GetInstance().SetSession(session);
             AppContext.Panels[PanelId.Placement] = null;

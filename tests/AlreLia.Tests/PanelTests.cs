@@ -33,8 +33,8 @@ namespace AlreLia.Tests
             Place(hud);
             AppContext.MainPanel = hud;
             screen.pieces = new List<CursorState>();
-            screen.currentSide = CursorState.PlacementMode.Layer1;
-            screen.Host = PanelId.Placement;
+            screen.currentLayer = CursorState.PlacementMode.Layer1;
+            screen.Id = PanelId.Placement;
             Place(screen);
             screen.SetEnabled(true);
             AppContext.Panels[PanelId.Placement] = screen;
@@ -124,7 +124,7 @@ namespace AlreLia.Tests
             Assert.Equal(CursorState.PlacementMode.Layer2, overflow.kind);
             Assert.Equal(Cell(0, 0, 1, 1), overflow.bounds);
             // The panel turns to the page the piece went to.
-            Assert.Equal(CursorState.PlacementMode.Layer2, screen.currentSide);
+            Assert.Equal(CursorState.PlacementMode.Layer2, screen.currentLayer);
         }
 
         [Fact]
@@ -164,11 +164,11 @@ namespace AlreLia.Tests
             handler.HandleMouseMove(new Point(290, 371), 0, 0);
             Assert.False(handler.IsPlacementValid);
             // Pieces on another page are no obstacle.
-            screen.currentSide = CursorState.PlacementMode.Layer2;
+            screen.currentLayer = CursorState.PlacementMode.Layer2;
             handler.HandleMouseMove(Centre(0, 0, 2, 2), 0, 0);
             Assert.Equal(0, handler.candidateCount);
             Assert.True(handler.IsPlacementValid);
-            screen.currentSide = CursorState.PlacementMode.Layer1;
+            screen.currentLayer = CursorState.PlacementMode.Layer1;
 
             handler.HandleMouseMove(Centre(0, 3, 2, 2), 0, 0);
             Assert.True(handler.IsPlacementValid);
@@ -216,7 +216,7 @@ namespace AlreLia.Tests
         {
             ItemPlacementScene storage = Make<ItemPlacementScene>();
             storage.PlacedItems = new List<CursorState>();
-            storage.Host = PanelId.ItemPlacement;
+            storage.Id = PanelId.ItemPlacement;
             handler.sourcePanel = PanelId.Placement;
             CursorState first = Piece(2, 1);
             CursorState second = Piece(1, 1);

@@ -196,7 +196,7 @@ namespace AlreLia.Tests
             // A failed measure would keep the marker in Content and drop the run.
             Assert.Equal(299, editor.Content.Length);
             Assert.Single(Runs());
-            editor.Theme = new DialogScreen(PanelId.Help, new Size(200, 20), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
+            editor.Owner = new DialogScreen(PanelId.Help, new Size(200, 20), MessageBoxButtons.AbortRetryIgnore, DockMode.Floating);
             editor.OnUpdate();
 
             editor.GetTextBox().SelectionStart = 299;
