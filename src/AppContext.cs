@@ -283,7 +283,7 @@ public sealed partial class AppContext
     public static Dictionary<string, bool> SelectKeySet()
     {
         // Throws NullReferenceException if SetState has not been called.
-        string deviceType = GetInstance().GetState().DeviceType;
+        string deviceType = GetInstance().GetState().Language;
 
         if (deviceType == StringDecoder.LookupString(-1118842518)
             || deviceType == StringDecoder.LookupString(-1118845052)

@@ -433,7 +433,7 @@ public sealed partial class CommandRouter
 	public static bool TryWarpToZone(int x, int y)
 	{
 		int zone = AppContext.Map.GetZone();
-		string edition = AppContext.GetInstance().GetState().Culture;
+		string edition = AppContext.GetInstance().GetState().Edition;
 		foreach (WarpRegion region in WarpRegions)
 		{
 			// Restricted regions take part only in one view mode; in any other mode they are

@@ -124,21 +124,21 @@ public sealed class EntryEditorForm : Form
         PlacedPiece piece;
         if (ResourceCache.Entries.TryGetValue(code, out piece))
         {
-            string dilT = AppContext.DataDirectory;
-            byte[] dilB = File.ReadAllBytes(dilT + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
-            int result;
-            string fileName = Path.GetFileName(dilT + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
+            string dataFolder = AppContext.DataDirectory;
+            byte[] fileBytes = File.ReadAllBytes(dataFolder + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat");
+            int fileNumber;
+            string fileName = Path.GetFileName(dataFolder + piece.Sprite.Columns.ToString(StringDecoder.LookupString(-1118842173)) + "_01.dat").Substring(0, 5);
             // The five-digit number taken from the file name picks the decoding in
             // TextureDecoder.DecodePixels: 60000 and above uses 4-bit channels, anything lower uses
             // the bit-packed layout.
-            if (!int.TryParse(fileName, out result))
+            if (!int.TryParse(fileName, out fileNumber))
                 return;
             bool flip = true;
             int width = 256;
             int height = 256;
             int stride = width * 4;
-            pixelBuffer = TextureDecoder.DecodePixels(dilB, result, false);
-            fixed (byte* Ptr = &pixelBuffer[0])
+            pixelBuffer = TextureDecoder.DecodePixels(fileBytes, fileNumber, false);
+            fixed (byte* pixelPtr = &pixelBuffer[0])
             {
                 if (spriteBitmap != null)
                     spriteBitmap.Dispose();
@@ -146,7 +146,7 @@ public sealed class EntryEditorForm : Form
                 // A negative stride with a pointer to the last row flips the image vertically. The
                 // bitmap wraps pixelBuffer directly rather than copying it.
                 spriteBitmap = new Bitmap(width, height, flip ? -stride : stride, PixelFormat.Format32bppArgb,
-                    new IntPtr(flip ? Ptr + (height - 1) * stride : Ptr));
+                    new IntPtr(flip ? pixelPtr + (height - 1) * stride : pixelPtr));
                 Invalidate();
             }
         }

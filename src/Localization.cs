@@ -29,7 +29,7 @@ public sealed class Localization
         public string GetText()
         {
             string text;
-            if (this.texts.TryGetValue(AppContext.GetInstance().GetState().DeviceType, out text))
+            if (this.texts.TryGetValue(AppContext.GetInstance().GetState().Language, out text))
             {
                 return text;
             }

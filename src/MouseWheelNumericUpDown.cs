@@ -13,20 +13,20 @@ public sealed class MouseWheelNumericUpDown : NumericUpDown
         : base()
     {}
 
-    protected override void WndProc(ref Message messag)
+    protected override void WndProc(ref Message m)
     {
         // 522 is WM_MOUSEWHEEL; with scroll lines at 0 or less the message passes through
         // unchanged.
-        if (messag.Msg == 522 && SystemInformation.MouseWheelScrollLines > 0)
+        if (m.Msg == 522 && SystemInformation.MouseWheelScrollLines > 0)
         {
             // Partial deltas add up; only whole 120-unit notches are passed on, each divided by
             // scroll lines so the base class's multiply gives one step per notch.
-            wheelDelta += (int)(long)messag.WParam >> 16;
+            wheelDelta += (int)(long)m.WParam >> 16;
             int num = ((wheelDelta / 120) * 120) / SystemInformation.MouseWheelScrollLines;
             wheelDelta %= 120;
-            messag.WParam = (IntPtr)((num << 16) | (((int)(long)messag.WParam) & 65535));
+            m.WParam = (IntPtr)((num << 16) | (((int)(long)m.WParam) & 65535));
         }
-        base.WndProc(ref messag);
+        base.WndProc(ref m);
     }
 
     public override string Text

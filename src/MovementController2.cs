@@ -268,7 +268,7 @@ internal sealed class ItemTableLoader : XorKeyBase
 		byte[] data = File.ReadAllBytes(tablePath);
 
 		string encodingName = StringDecoder.LookupString(-1118843722);
-		string language = AppContext.GetInstance().GetState().DeviceType;
+		string language = AppContext.GetInstance().GetState().Language;
 		if (language == StringDecoder.LookupString(-1118845052))
 		{
 			encodingName = StringDecoder.LookupString(-1118843722);

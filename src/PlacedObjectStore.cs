@@ -43,7 +43,7 @@ public sealed class PlacedObjectStore
 					{
 						string tag = XmlAttributes.GetString(node, StringDecoder.LookupString(-1118856400), StringDecoder.LookupString(-1118856442));
 
-						if (tag == StringDecoder.LookupString(-1118856442) || tag == AppContext.GetInstance().GetState().Culture)
+						if (tag == StringDecoder.LookupString(-1118856442) || tag == AppContext.GetInstance().GetState().Edition)
 						{
 							StageObject stageObject;
 

@@ -60,11 +60,11 @@ internal sealed partial class ResourcePathResolver {
 	/// set is tried. Returns false with a null path when nothing matches.
 	/// </summary>
 	public static bool TryResolvePath(string fileName, out string filePath) {
-		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(fileName)) {
+		if (AppContext.GetInstance().GetState().Language == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(fileName)) {
 			filePath = StringDecoder.LookupString(-1118839440) + fileName;
-		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(fileName)) {
+		} else if (AppContext.GetInstance().GetState().Language == StringDecoder.LookupString(-1118845052) && AppContext.ExpandedKeys.ContainsKey(fileName)) {
 			filePath = StringDecoder.LookupString(-1118839469) + fileName;
-		} else if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(fileName)) {
+		} else if (AppContext.GetInstance().GetState().Language == StringDecoder.LookupString(-1118845045) && AppContext.VisibleKeys.ContainsKey(fileName)) {
 			filePath = StringDecoder.LookupString(-1118839498) + fileName;
 		} else if (AppContext.EnabledKeys.ContainsKey(fileName)) {
 			filePath = AppContext.DataDirectory + fileName;

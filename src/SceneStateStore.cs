@@ -79,13 +79,13 @@ public sealed class SceneStateStore
 				}
 				else if (node.Name.Equals(StringDecoder.LookupString(-1118856790)))
 				{
-					AppContext.GetInstance().GetState().FrameRateLimit = this.ReadInt(node, StringDecoder.LookupString(-1118856773), 313);
+					AppContext.GetInstance().GetState().MapId = this.ReadInt(node, StringDecoder.LookupString(-1118856773), 313);
 
 					// Only X and Z of the stored vector are used.
 					Vector3 position = this.ReadVector3(node, StringDecoder.LookupString(-1118856790), Vector3.Zero);
 
-					AppContext.GetInstance().GetState().MouseSensitivity = position.X;
-					AppContext.GetInstance().GetState().ZoomFactor = position.Z;
+					AppContext.GetInstance().GetState().PositionX = position.X;
+					AppContext.GetInstance().GetState().PositionZ = position.Z;
 
 					// The camera's degrees and turns are restored only when ShowShadows is set.
 					if (AppContext.GetInstance().GetState().ShowShadows)

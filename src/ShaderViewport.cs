@@ -480,7 +480,7 @@ GL.MatrixMode(MatrixMode.Projection);
 GL.LoadIdentity();
 GL.MatrixMode(MatrixMode.Modelview);
 GL.LoadIdentity();
-if (AppContext.GetInstance().GetState().DeviceType == "blacksmithUnit" && Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
+if (AppContext.GetInstance().GetState().Language == "blacksmithUnit" && Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith] != 0)
 {
 int mesX = 0;
 TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);

@@ -149,7 +149,7 @@ public sealed partial class TextureAtlas
 		// The second atlas is built only in one application state. When either of its resources is
 		// missing, slot 1 still gets an entry of 0, the GL default texture, so lookups of slot 1
 		// succeed.
-		if (AppContext.GetInstance().GetState().DeviceType == StringDecoder.LookupString(-1118842518))
+		if (AppContext.GetInstance().GetState().Language == StringDecoder.LookupString(-1118842518))
 		{
 			array = ViewerFileLoader.ExpandPixelData(64310);
 			pixels = ViewerFileLoader.ExpandPixelData(64311);

@@ -46,7 +46,7 @@ public sealed partial class TileLoader
 		AppContext.Map.AddSectorEnteredHandler(new AppContext.WorldMap.IndexCallback(this.LoadAreaPartial));
 		AppContext.Map.AddWarpHandler(new AppContext.WorldMap.IndexCallback(this.LoadArea));
 		this.BuildScene();
-		AppContext.Map.WarpTo(AppContext.GetInstance().GetState().FrameRateLimit / 10000, AppContext.GetInstance().GetState().MouseSensitivity, AppContext.GetInstance().GetState().ZoomFactor, true);
+		AppContext.Map.WarpTo(AppContext.GetInstance().GetState().MapId / 10000, AppContext.GetInstance().GetState().PositionX, AppContext.GetInstance().GetState().PositionZ, true);
 		int[] tileIds = TileLoader.TileIdsAround(AppContext.Map.GetMapId());
 		TileLoader.LoadRequest request = new TileLoader.LoadRequest(0, tileIds, true);
 		// Registered before the first request is queued so the viewer is told when the initial
@@ -129,8 +129,8 @@ public sealed partial class TileLoader
 		this.viewer.GlView.SwapBuffers();
 		// The scene and overlay models are loaded first but added to the node list last, after the
 		// background and grid markers.
-		ItemModel sceneModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
-		ItemModel backgroundModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel sceneModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856504), false, this.viewer.ViewState);
+		ItemModel backgroundModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		backgroundModel.SetRotation(new Vector3(100f, 0f, 25f));
 		backgroundModel.SetPosition(new Vector3(0f, -10f, -1250f));
 		this.viewer.ViewState.Nodes.Add(backgroundModel);
@@ -141,7 +141,7 @@ public sealed partial class TileLoader
 		{
 			int column = i % 4;
 			int row = i / 4;
-			ItemModel leftGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel leftGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			leftGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			leftGridModel.SetPosition(new Vector3((float)(-185 - column * 40), 0f, (float)(4 - row * 40)));
 			this.viewer.ViewState.Nodes.Add(leftGridModel);
@@ -152,20 +152,20 @@ public sealed partial class TileLoader
 		{
 			int column2 = i % 2;
 			int row2 = i / 2;
-			ItemModel rightGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+			ItemModel rightGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			rightGridModel.SetRotation(new Vector3(1f, 1f, 1f));
 			rightGridModel.SetPosition(new Vector3((float)(250 + column2 * 40), 0f, (float)(-34 - row2 * 40)));
 			this.viewer.ViewState.Nodes.Add(rightGridModel);
 		}
-		ItemModel firstMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel firstMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		firstMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		firstMarker.SetPosition(new Vector3(-85f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(firstMarker);
-		ItemModel secondMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
+		ItemModel secondMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 		secondMarker.SetRotation(new Vector3(1f, 1f, 1f));
 		secondMarker.SetPosition(new Vector3(-45f, 0f, -16f));
 		this.viewer.ViewState.Nodes.Add(secondMarker);
-		ItemModel overlayModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
+		ItemModel overlayModel = ViewerFileLoader.LoadModel(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856514), false, this.viewer.ViewState);
 		this.viewer.ViewState.Nodes.Add(sceneModel);
 		this.viewer.ViewState.Nodes.Add(overlayModel);
 		Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118856567), StringDecoder.LookupString(-1118856550), StringDecoder.LookupString(-1118855865), StringDecoder.LookupString(-1118855855), 132);
@@ -250,8 +250,8 @@ public sealed partial class TileLoader
 	public static int[] TileIdsAround(int centerId)
 	{
 		ViewerState state = AppContext.GetInstance().GetHost();
-		int columns = state.GetSampleCount();
-		int rows = state.GetQuality();
+		int columns = state.GetTileColumns();
+		int rows = state.GetTileRows();
 		columns = ((columns % 2 != 0) ? columns : (columns - 1));
 		rows = ((rows % 2 != 0) ? rows : (rows - 1));
 		int[] array = new int[columns * rows];
@@ -273,8 +273,8 @@ public sealed partial class TileLoader
 	public static int[] FreeTileIdsAround(int centerId)
 	{
 		ViewerState state = AppContext.GetInstance().GetHost();
-		int columns = state.GetSampleCount();
-		int rows = state.GetQuality();
+		int columns = state.GetTileColumns();
+		int rows = state.GetTileRows();
 		columns = ((columns % 2 != 0) ? columns : (columns - 1));
 		rows = ((rows % 2 != 0) ? rows : (rows - 1));
 		List<int> list = new List<int>();

@@ -37,7 +37,7 @@ public sealed class ViewerOptionsForm : Form
 	private System.Windows.Forms.CheckBox masteringCheck;
 	private System.Windows.Forms.GroupBox statusGroup;
 	private System.Windows.Forms.ComboBox attackRateCombo;
-	public System.Windows.Forms.CheckBox showHudCheck;
+	public System.Windows.Forms.CheckBox vsyncCheck;
 	private System.Windows.Forms.Label attackRateLabel;
 	private System.Windows.Forms.Label speedSeparatorLabel;
 	private System.Windows.Forms.NumericUpDown rotateFrameUpDown;
@@ -222,9 +222,9 @@ public sealed class ViewerOptionsForm : Form
 
 		this.unitComboBox.DataSource = this.viewer.LongCodes.ToArray();
 
-		this.unitComboBox.SelectedItem = AppContext.GetInstance().GetState().FrameRateLimit.ToString();
+		this.unitComboBox.SelectedItem = AppContext.GetInstance().GetState().MapId.ToString();
 
-		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().DeviceType;
+		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().Language;
 
 		// Cleared before LoadSettings because LoadSettings manages the flag itself and clears it
 		// again when it finishes.
@@ -367,8 +367,8 @@ public sealed class ViewerOptionsForm : Form
 		// The tint and camera are saved before being overwritten, so that DisablePreview can put
 		// them back. The value from cpb is saved as well, but DisablePreview does not restore it.
 		this.savedCamera.Position = AppContext.Map.Position;
-		this.savedCamera.Scale = this.viewer.ViewState.Tint;
-		this.savedCamera.Geometry = this.viewer.ViewState.Camera;
+		this.savedCamera.Tint = this.viewer.ViewState.Tint;
+		this.savedCamera.Camera = this.viewer.ViewState.Camera;
 
 		this.viewer.ViewState.SetCaptureMouse(true);
 
@@ -404,8 +404,8 @@ public sealed class ViewerOptionsForm : Form
 		// back to the view state.
 		this.autoRefreshCheck.Checked = true;
 
-		this.viewer.ViewState.Tint = this.savedCamera.Scale;
-		this.viewer.ViewState.Camera = this.savedCamera.Geometry;
+		this.viewer.ViewState.Tint = this.savedCamera.Tint;
+		this.viewer.ViewState.Camera = this.savedCamera.Camera;
 	}
 
 	/// <summary>
@@ -423,11 +423,11 @@ public sealed class ViewerOptionsForm : Form
 		this.itemSlotCheck.Checked = AppContext.GetInstance().GetState().ShowTooltips;
 		this.masteringCheck.Checked = AppContext.GetInstance().GetState().SmoothCamera;
 		this.shadowsCheck.Checked = AppContext.GetInstance().GetState().Antialias;
-		this.showHudCheck.Checked = AppContext.GetInstance().GetState().VSync;
+		this.vsyncCheck.Checked = AppContext.GetInstance().GetState().VSync;
 
 		// The stored rate is shown as "x" followed by its position among 0, 2, 4, 8 and 16, the
 		// reverse of the mapping in OnDisplayOptionChanged. Any other value falls back to "x0".
-		string attackRate = "x" + Array.IndexOf(new int[] { 0, 2, 4, 8, 16 }, AppContext.GetInstance().GetState().TextureQuality).ToString();
+		string attackRate = "x" + Array.IndexOf(new int[] { 0, 2, 4, 8, 16 }, AppContext.GetInstance().GetState().FsaaSamples).ToString();
 
 		if (this.attackRateCombo.Items.Contains(attackRate))
 		{
@@ -439,8 +439,8 @@ public sealed class ViewerOptionsForm : Form
 			this.attackRateCombo.SelectedItem = "x0";
 		}
 
-		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().DeviceType;
-		this.lightCombo.SelectedItem = AppContext.GetInstance().GetState().Culture;
+		this.masteringCombo.SelectedItem = AppContext.GetInstance().GetState().Language;
+		this.lightCombo.SelectedItem = AppContext.GetInstance().GetState().Edition;
 
 		// Maps the enum to the localized combo text. Values other than these three leave the
 		// selection unchanged.
@@ -511,20 +511,20 @@ public sealed class ViewerOptionsForm : Form
 
 		// VSync is toggled only when the HUD check actually differs from the stored value, so a
 		// repeat event does not flip it back.
-		if (AppContext.GetInstance().GetState().VSync != this.showHudCheck.Checked)
+		if (AppContext.GetInstance().GetState().VSync != this.vsyncCheck.Checked)
 		{
 			this.viewer.ToggleVSync();
 		}
 
-		AppContext.GetInstance().GetState().VSync = this.showHudCheck.Checked;
+		AppContext.GetInstance().GetState().VSync = this.vsyncCheck.Checked;
 
 		string masteringVersion = (string)this.masteringCombo.SelectedItem;
 
 		// A change of version also relabels this form, resets caches and rebuilds the option and
 		// command menu texts from the localization tables.
-		if (AppContext.GetInstance().GetState().DeviceType != masteringVersion)
+		if (AppContext.GetInstance().GetState().Language != masteringVersion)
 		{
-			AppContext.GetInstance().GetState().DeviceType = (string)this.masteringCombo.SelectedItem;
+			AppContext.GetInstance().GetState().Language = (string)this.masteringCombo.SelectedItem;
 
 			this.UpdateLabels();
 
@@ -580,7 +580,7 @@ public sealed class ViewerOptionsForm : Form
 				break;
 		}
 
-		AppContext.GetInstance().GetState().TextureQuality = attackRate;
+		AppContext.GetInstance().GetState().FsaaSamples = attackRate;
 
 		int quality = 0;
 
@@ -601,7 +601,7 @@ public sealed class ViewerOptionsForm : Form
 
 		AppContext.GetInstance().GetState().ShadingQuality = (RenderQuality)quality;
 
-		AppContext.GetInstance().GetState().Culture = (string)lightCombo.SelectedItem;
+		AppContext.GetInstance().GetState().Edition = (string)lightCombo.SelectedItem;
 	}
 
 	/// <summary>
@@ -614,15 +614,15 @@ public sealed class ViewerOptionsForm : Form
 			this.DisablePreview();
 		}
 
-		this.viewer.ViewState.SetSampleCount((int)this.moveUpDown.Value);
-		this.viewer.ViewState.SetQuality((int)this.rotateFrameUpDown.Value);
+		this.viewer.ViewState.SetTileColumns((int)this.moveUpDown.Value);
+		this.viewer.ViewState.SetTileRows((int)this.rotateFrameUpDown.Value);
 
-		int unitId;
+		int areaId;
 
 		// A unit text that does not parse is ignored.
-		if (int.TryParse((string)this.unitComboBox.SelectedItem, out unitId))
+		if (int.TryParse((string)this.unitComboBox.SelectedItem, out areaId))
 		{
-			AppContext.Map.WarpToArea(unitId);
+			AppContext.Map.WarpToArea(areaId);
 		}
 	}
 
@@ -797,9 +797,9 @@ public sealed class ViewerOptionsForm : Form
 	{
 		e.DrawBackground();
 
-		ComboBox cmb = (ComboBox)sender;
+		ComboBox comboBox = (ComboBox)sender;
 
-		string itemText = e.Index > -1 ? cmb.Items[e.Index].ToString() : cmb.Text; 
+		string itemText = e.Index > -1 ? comboBox.Items[e.Index].ToString() : comboBox.Text; 
 
 		using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(e.ForeColor))
 		{
@@ -899,7 +899,7 @@ public sealed class ViewerOptionsForm : Form
 		this.itemSlotCheck.Text = AppContext.GetInstance().Localization.Entries["s221"].GetText();
 		this.masteringCheck.Text = AppContext.GetInstance().Localization.Entries["s222"].GetText();
 		this.shadowsCheck.Text = AppContext.GetInstance().Localization.Entries["s219"].GetText();
-		this.showHudCheck.Text = AppContext.GetInstance().Localization.Entries["s220"].GetText();
+		this.vsyncCheck.Text = AppContext.GetInstance().Localization.Entries["s220"].GetText();
 
 		this.attackRateLabel.Text = AppContext.GetInstance().Localization.Entries["s223"].GetText();
 
@@ -965,7 +965,7 @@ public sealed class ViewerOptionsForm : Form
 		this.masteringLabel = new System.Windows.Forms.Label();
 		this.itemSlotCheck = new System.Windows.Forms.CheckBox();
 		this.attackRateCombo = new System.Windows.Forms.ComboBox();
-		this.showHudCheck = new System.Windows.Forms.CheckBox();
+		this.vsyncCheck = new System.Windows.Forms.CheckBox();
 		this.attackRateLabel = new System.Windows.Forms.Label();
 		this.speedSeparatorLabel = new System.Windows.Forms.Label();
 		this.rotateFrameUpDown = new System.Windows.Forms.NumericUpDown();
@@ -1120,7 +1120,7 @@ public sealed class ViewerOptionsForm : Form
 		this.statusGroup.Controls.Add(this.masteringLabel);
 		this.statusGroup.Controls.Add(this.itemSlotCheck);
 		this.statusGroup.Controls.Add(this.attackRateCombo);
-		this.statusGroup.Controls.Add(this.showHudCheck);
+		this.statusGroup.Controls.Add(this.vsyncCheck);
 		this.statusGroup.Controls.Add(this.attackRateLabel);
 		this.statusGroup.Controls.Add(this.shadowsCheck);
 		this.statusGroup.Controls.Add(this.masteringCheck);
@@ -1229,15 +1229,15 @@ public sealed class ViewerOptionsForm : Form
 		// 
 		// showHudCheck
 		// 
-		this.showHudCheck.AutoSize = true;
-		this.showHudCheck.Location = new System.Drawing.Point(6, 84);
-		this.showHudCheck.Name = "cboxWinSnap";
-		this.showHudCheck.Size = new System.Drawing.Size(95, 16);
-		this.showHudCheck.TabIndex = 73;
-		this.showHudCheck.Text = "윈도우 스냅 끄기";
-		this.showHudCheck.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-		this.showHudCheck.UseVisualStyleBackColor = true;
-		this.showHudCheck.CheckedChanged += new System.EventHandler(this.OnDisplayOptionChanged);
+		this.vsyncCheck.AutoSize = true;
+		this.vsyncCheck.Location = new System.Drawing.Point(6, 84);
+		this.vsyncCheck.Name = "cboxWinSnap";
+		this.vsyncCheck.Size = new System.Drawing.Size(95, 16);
+		this.vsyncCheck.TabIndex = 73;
+		this.vsyncCheck.Text = "윈도우 스냅 끄기";
+		this.vsyncCheck.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+		this.vsyncCheck.UseVisualStyleBackColor = true;
+		this.vsyncCheck.CheckedChanged += new System.EventHandler(this.OnDisplayOptionChanged);
 		// 
 		// attackRateLabel
 		// 

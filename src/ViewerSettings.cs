@@ -25,21 +25,21 @@ public sealed class ViewerSettings
 
 	public bool Antialias;
 
-	public int TextureQuality;
+	public int FsaaSamples;
 
 	public bool VSync;
 
 	public bool ShowStatistics;
 
-	public int FrameRateLimit;
+	public int MapId;
 
-	public float MouseSensitivity;
+	public float PositionX;
 
-	public float ZoomFactor;
+	public float PositionZ;
 
-	private string document = string.Empty;
+	private string directoryPrefix = string.Empty;
 
-	public string RecentFile = string.Empty;
+	public string DataFolder = string.Empty;
 
 	public int WindowWidth = 1296;
 
@@ -47,11 +47,11 @@ public sealed class ViewerSettings
 
 	public bool AllowResize = true;
 
-	public string DeviceType = string.Empty;
+	public string Language = string.Empty;
 
 	public string RendererName = string.Empty;
 
-	public string Culture = string.Empty;
+	public string Edition = string.Empty;
 
 	public int MultisampleCount = 32;
 
@@ -73,14 +73,14 @@ public sealed class ViewerSettings
 	/// The adapter-based renderer default is set before LoadSettings, so a value stored in the file
 	/// takes precedence over it.
 	/// </summary>
-	public ViewerSettings(string str)
+	public ViewerSettings(string directoryPrefix)
 	{
-		this.document = str;
+		this.directoryPrefix = directoryPrefix;
 
 		ManagementClass manageClass = new ManagementClass("Win32_VideoController");
 		ManagementObjectCollection manageCollection = manageClass.GetInstances();
 
-		string display = string.Empty;
+		string adapterName = string.Empty;
 
 		// Only the last adapter enumerated is kept, so on a machine with several adapters the last
 		// one reported decides the defaults.
@@ -88,22 +88,22 @@ public sealed class ViewerSettings
 		{
 			Logger.GetInstance().Write(Logger.LogLevel.Message, "Config", string.Format("Graphic card detected: {0}", manageObject["Name"].ToString()), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118857369), 69);
 
-			display = manageObject["Name"].ToString();
+			adapterName = manageObject["Name"].ToString();
 		}
 
 		manageCollection.Dispose();
 		manageClass.Dispose();
 
 		// Any adapter name not matched below falls through to the final else branch.
-		if (display == StringDecoder.LookupString(-1118857424) || display == StringDecoder.LookupString(-1118857467) || display == StringDecoder.LookupString(-1118857462) || display == StringDecoder.LookupString(-1118857441))
+		if (adapterName == StringDecoder.LookupString(-1118857424) || adapterName == StringDecoder.LookupString(-1118857467) || adapterName == StringDecoder.LookupString(-1118857462) || adapterName == StringDecoder.LookupString(-1118857441))
 		{
 			AppContext.CurrentLabel = StringDecoder.LookupString(-1118843770);
 		}
-		else if (display == StringDecoder.LookupString(-1118857244))
+		else if (adapterName == StringDecoder.LookupString(-1118857244))
 		{
 			AppContext.CurrentLabel = StringDecoder.LookupString(-1118843722);
 		}
-		else if (display == StringDecoder.LookupString(-1118857239))
+		else if (adapterName == StringDecoder.LookupString(-1118857239))
 		{
 			AppContext.CurrentLabel = StringDecoder.LookupString(-1118843764);
 		}
@@ -124,23 +124,23 @@ public sealed class ViewerSettings
 		// A stored device type is kept only if it is one of these three values. Anything else,
 		// including empty, is replaced by the adapter-derived default, and an unknown adapter gets
 		// the same value as the last matched one.
-		if (this.DeviceType != StringDecoder.LookupString(-1118842518) && this.DeviceType != StringDecoder.LookupString(-1118845052) && this.DeviceType != StringDecoder.LookupString(-1118845045))
+		if (this.Language != StringDecoder.LookupString(-1118842518) && this.Language != StringDecoder.LookupString(-1118845052) && this.Language != StringDecoder.LookupString(-1118845045))
 		{
-			if (display == StringDecoder.LookupString(-1118857424) || display == StringDecoder.LookupString(-1118857467) || display == StringDecoder.LookupString(-1118857462) || display == StringDecoder.LookupString(-1118857441))
+			if (adapterName == StringDecoder.LookupString(-1118857424) || adapterName == StringDecoder.LookupString(-1118857467) || adapterName == StringDecoder.LookupString(-1118857462) || adapterName == StringDecoder.LookupString(-1118857441))
 			{
-				this.DeviceType = StringDecoder.LookupString(-1118842518);
+				this.Language = StringDecoder.LookupString(-1118842518);
 			}
-			else if (display == StringDecoder.LookupString(-1118857244))
+			else if (adapterName == StringDecoder.LookupString(-1118857244))
 			{
-				this.DeviceType = StringDecoder.LookupString(-1118845052);
+				this.Language = StringDecoder.LookupString(-1118845052);
 			}
-			else if (display == StringDecoder.LookupString(-1118857239))
+			else if (adapterName == StringDecoder.LookupString(-1118857239))
 			{
-				this.DeviceType = StringDecoder.LookupString(-1118845045);
+				this.Language = StringDecoder.LookupString(-1118845045);
 			}
 			else
 			{
-				this.DeviceType = StringDecoder.LookupString(-1118845045);
+				this.Language = StringDecoder.LookupString(-1118845045);
 			}
 		}
 	}
@@ -151,7 +151,7 @@ public sealed class ViewerSettings
 	/// </summary>
 	private string FilePath()
 	{
-		return this.document + "Config.xml";
+		return this.directoryPrefix + "Config.xml";
 	}
 	
 	public void LoadSettings()
@@ -186,7 +186,7 @@ public sealed class ViewerSettings
 			{
 				if (node.Name.Equals(StringDecoder.LookupString(-1118857269)))
 				{
-					this.RecentFile = this.ReadString(node, StringDecoder.LookupString(-1118857250), this.RecentFile);
+					this.DataFolder = this.ReadString(node, StringDecoder.LookupString(-1118857250), this.DataFolder);
 				}
 				
 				if (node.Name.Equals(StringDecoder.LookupString(-1118845623)))
@@ -204,9 +204,9 @@ public sealed class ViewerSettings
 					this.WindowHeight = this.ReadInt(node, StringDecoder.LookupString(-1118859235), this.WindowHeight);
 					this.IsFullscreen = this.ReadBool(node, StringDecoder.LookupString(-1118856950), this.IsFullscreen);
 					
-					this.DeviceType = this.ReadString(node, StringDecoder.LookupString(-1118857601), this.DeviceType);
+					this.Language = this.ReadString(node, StringDecoder.LookupString(-1118857601), this.Language);
 					this.RendererName = this.ReadString(node, StringDecoder.LookupString(-1118857664), this.RendererName);
-					this.Culture = this.ReadString(node, StringDecoder.LookupString(-1118857647), this.Culture);
+					this.Edition = this.ReadString(node, StringDecoder.LookupString(-1118857647), this.Edition);
 				}
 				
 				if (node.Name.Equals(StringDecoder.LookupString(-1118838616)))
@@ -228,7 +228,7 @@ public sealed class ViewerSettings
 						}
 						else if (name == StringDecoder.LookupString(-1118857725))
 						{
-							this.TextureQuality = this.ReadInt(xmlNode, StringDecoder.LookupString(-1118857598), this.TextureQuality);
+							this.FsaaSamples = this.ReadInt(xmlNode, StringDecoder.LookupString(-1118857598), this.FsaaSamples);
 							// The stored integer is cast without a range check.
 							this.ShadingQuality = (RenderQuality)this.ReadInt(xmlNode, StringDecoder.LookupString(-1118857577), (int)this.ShadingQuality);
 							this.VSync = this.ReadBool(xmlNode, StringDecoder.LookupString(-1118856862), this.VSync);
@@ -264,7 +264,7 @@ public sealed class ViewerSettings
 		xml.AppendChild(root);
 		
 		XmlElement node = xml.CreateElement(StringDecoder.LookupString(-1118857269));
-		node.SetAttribute(StringDecoder.LookupString(-1118857250), this.RecentFile);
+		node.SetAttribute(StringDecoder.LookupString(-1118857250), this.DataFolder);
 
 		root.AppendChild(node);
 		
@@ -277,8 +277,8 @@ public sealed class ViewerSettings
 			node.SetAttribute(StringDecoder.LookupString(-1118857291), StringDecoder.LookupString(-1118857343));
 		}
 		
-		node.SetAttribute(StringDecoder.LookupString(-1118857647), this.Culture);
-		node.SetAttribute(StringDecoder.LookupString(-1118857601), this.DeviceType);
+		node.SetAttribute(StringDecoder.LookupString(-1118857647), this.Edition);
+		node.SetAttribute(StringDecoder.LookupString(-1118857601), this.Language);
 		node.SetAttribute(StringDecoder.LookupString(-1118857664), this.RendererName);
 		node.SetAttribute(StringDecoder.LookupString(-1118857328), this.Left.ToString());
 		node.SetAttribute(StringDecoder.LookupString(-1118857627), this.Top.ToString());
@@ -307,7 +307,7 @@ public sealed class ViewerSettings
 
 		subnode = xml.CreateElement(StringDecoder.LookupString(-1118857725));
 		
-		subnode.SetAttribute(StringDecoder.LookupString(-1118857598), this.TextureQuality.ToString());
+		subnode.SetAttribute(StringDecoder.LookupString(-1118857598), this.FsaaSamples.ToString());
 		subnode.SetAttribute(StringDecoder.LookupString(-1118857577), ((int)this.ShadingQuality).ToString());
 		subnode.SetAttribute(StringDecoder.LookupString(-1118856862), this.VSync ? StringDecoder.LookupString(-1118856722) : StringDecoder.LookupString(-1118856934));
 		subnode.SetAttribute(StringDecoder.LookupString(-1118856842), this.ShowTooltips ? StringDecoder.LookupString(-1118856722) : StringDecoder.LookupString(-1118856934));

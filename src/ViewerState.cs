@@ -91,8 +91,8 @@ public sealed partial class ViewerState
 
 	private CommandRouter.CommandState settings;
 	private bool initialized;
-	private int quality;
-	private int sampleCount;
+	private int tileRows;
+	private int tileColumns;
 	private bool wireframe;
 	private bool showGrid;
 
@@ -116,7 +116,7 @@ public sealed partial class ViewerState
 	private bool needsRedraw;
 	private bool needsRelayout;
 	private float timeScale;
-	private EntryEditorForm currentMode;
+	private EntryEditorForm entryEditor;
 	private bool showLegend;
 	private bool showRuler;
 	private bool showCompass;
@@ -206,10 +206,10 @@ public sealed partial class ViewerState
 	public void SetSettings(CommandRouter.CommandState value) { settings = value; }
 	public bool GetInitialized() { return initialized; }
 	public void SetInitialized(bool value) { initialized = value; }
-	public int GetQuality() { return quality; }
-	public void SetQuality(int value) { quality = value; }
-	public int GetSampleCount() { return sampleCount; }
-	public void SetSampleCount(int value) { sampleCount = value; }
+	public int GetTileRows() { return tileRows; }
+	public void SetTileRows(int value) { tileRows = value; }
+	public int GetTileColumns() { return tileColumns; }
+	public void SetTileColumns(int value) { tileColumns = value; }
 	public bool GetWireframe() { return wireframe; }
 	public void SetWireframe(bool value) { wireframe = value; }
 	public bool GetShowGrid() { return showGrid; }
@@ -264,8 +264,8 @@ public sealed partial class ViewerState
 	public void SetNeedsRelayout(bool value) { needsRelayout = value; }
 	public float GetTimeScale() { return timeScale; }
 	public void SetTimeScale(float value) { timeScale = value; }
-	public EntryEditorForm GetCurrentMode() { return currentMode; }
-	public void SetCurrentMode(EntryEditorForm value) { currentMode = value; }
+	public EntryEditorForm GetEntryEditor() { return entryEditor; }
+	public void SetEntryEditor(EntryEditorForm value) { entryEditor = value; }
 	public bool GetShowLegend() { return showLegend; }
 	public void SetShowLegend(bool value) { showLegend = value; }
 	public bool GetShowRuler() { return showRuler; }
@@ -285,7 +285,7 @@ public sealed partial class ViewerState
 
 	public ViewerState() {
 		// The texture cache is created here; ReleaseTextures fails if it is later set to null.
-		SetSettings(new CommandRouter.CommandState()); SetNeedsRedraw(false); SetSampleCount(3); SetQuality(3);
+		SetSettings(new CommandRouter.CommandState()); SetNeedsRedraw(false); SetTileColumns(3); SetTileRows(3);
 		Tint = new Vector3(1, 1, 1);
 		IsVisible = true; IsLocked = false; IsDirty = false; IsAnimating = false; IsRotating = false; IsPaused = false; IsLooping = false;
 		Mode = 0; PlayCount = 0; PlayIndex = 0;

@@ -44,19 +44,19 @@ namespace Fendavio
 
 			// When no valid data folder is stored, known locations are tried in order, then the
 			// user is asked. The result is saved straight away.
-			if (AppContext.GetInstance().GetState().RecentFile == string.Empty || !Directory.Exists(AppContext.GetInstance().GetState().RecentFile))
+			if (AppContext.GetInstance().GetState().DataFolder == string.Empty || !Directory.Exists(AppContext.GetInstance().GetState().DataFolder))
 			{
 				if (Directory.Exists(StringDecoder.LookupString(-1118840018)))
 				{
-					AppContext.GetInstance().GetState().RecentFile = StringDecoder.LookupString(-1118840013);
+					AppContext.GetInstance().GetState().DataFolder = StringDecoder.LookupString(-1118840013);
 				}
 				else if (Directory.Exists(StringDecoder.LookupString(-1118840006)))
 				{
-					AppContext.GetInstance().GetState().RecentFile = StringDecoder.LookupString(-1118839840);
+					AppContext.GetInstance().GetState().DataFolder = StringDecoder.LookupString(-1118839840);
 				}
 				else if (Directory.Exists(StringDecoder.LookupString(-1118839861)))
 				{
-					AppContext.GetInstance().GetState().RecentFile = StringDecoder.LookupString(-1118839881);
+					AppContext.GetInstance().GetState().DataFolder = StringDecoder.LookupString(-1118839881);
 				}
 				else
 				{
@@ -69,7 +69,7 @@ namespace Fendavio
 					{
 						if (Directory.Exists(fbd.SelectedPath + StringDecoder.LookupString(-1118840283)))
 						{
-							AppContext.GetInstance().GetState().RecentFile = fbd.SelectedPath + StringDecoder.LookupString(-1118840279);
+							AppContext.GetInstance().GetState().DataFolder = fbd.SelectedPath + StringDecoder.LookupString(-1118840279);
 						}
 						else
 						{
@@ -81,7 +81,7 @@ namespace Fendavio
 				AppContext.GetInstance().GetState().SaveSettings();
 			}
 
-			AppContext.DataDirectory = AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118840166);
+			AppContext.DataDirectory = AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118840166);
 
 			if (Directory.Exists(StringDecoder.LookupString(-1118839442)))
 			{
@@ -114,7 +114,7 @@ namespace Fendavio
 				AppContext.EnabledKeys.Add(Path.GetFileName(f), true);
 			}
 
-			Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839545), string.Format(StringDecoder.LookupString(-1118839544), AppContext.GetInstance().GetState().RecentFile), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 153);
+			Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118839545), string.Format(StringDecoder.LookupString(-1118839544), AppContext.GetInstance().GetState().DataFolder), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 153);
 
 			// If the enabled key list holds one particular file name, the default placed-piece key
 			// is switched.
@@ -142,7 +142,7 @@ namespace Fendavio
 			AppContext.GetInstance().GetState().SaveSettings();
 			// A multisample count above 0 needs a new viewport, because the designer-created one
 			// has none.
-			if (AppContext.GetInstance().GetState().TextureQuality > 0)
+			if (AppContext.GetInstance().GetState().FsaaSamples > 0)
 			{
 				RecreateGlView();
 			}
@@ -177,27 +177,27 @@ namespace Fendavio
 				found.Dispose();
 				mos.Dispose();
 
-				string culture = AppContext.GetInstance().GetState().Culture;
+				string culture = AppContext.GetInstance().GetState().Edition;
 				// If the stored culture is not one of the four known values, it is derived from
 				// the detected game variant.
 				if (culture == string.Empty || (culture != StringDecoder.LookupString(-1118839653) && culture != StringDecoder.LookupString(-1118838943) && culture != StringDecoder.LookupString(-1118838921) && culture != StringDecoder.LookupString(-1118838969)))
 				{
-					switch (Utl.DetectEdition(AppContext.GetInstance().GetState().RecentFile))
+					switch (Utl.DetectEdition(AppContext.GetInstance().GetState().DataFolder))
 					{
 						case GameEdition.Original:
-							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118839653);
+							AppContext.GetInstance().GetState().Edition = StringDecoder.LookupString(-1118839653);
 							break;
 
 						case GameEdition.Expansion:
-							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838943);
+							AppContext.GetInstance().GetState().Edition = StringDecoder.LookupString(-1118838943);
 							break;
 
 						case GameEdition.Remaster:
-							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838921);
+							AppContext.GetInstance().GetState().Edition = StringDecoder.LookupString(-1118838921);
 							break;
 
 						case GameEdition.Enhanced:
-							AppContext.GetInstance().GetState().Culture = StringDecoder.LookupString(-1118838969);
+							AppContext.GetInstance().GetState().Edition = StringDecoder.LookupString(-1118838969);
 							break;
 					}
 				}
@@ -249,7 +249,7 @@ namespace Fendavio
 
 				Utl.TextBuilder.SetMeasureGraphics(CreateGraphics());
 
-				string sound = AppContext.GetInstance().GetState().RecentFile + StringDecoder.LookupString(-1118838905);
+				string sound = AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118838905);
 				ViewState.Player = new SoundPlayer(sound);
 
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118838894), StringDecoder.LookupString(-1118839197), StringDecoder.LookupString(-1118840405), StringDecoder.LookupString(-1118839310), 289);
@@ -334,7 +334,7 @@ namespace Fendavio
 			Controls.Remove(GlView);
 			(GlView as Component).Dispose();
 			GlView = null;
-			GlView = new ShaderViewport(new GraphicsMode(new ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().TextureQuality));
+			GlView = new ShaderViewport(new GraphicsMode(new ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().FsaaSamples));
 			GlView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			GlView.BackColor = Color.Black;
 			GlView.Location = new Point(0, 0);
@@ -363,7 +363,7 @@ namespace Fendavio
 			Controls.Remove(GlView);
 			(GlView as Component).Dispose();
 			GlView = null;
-			GlView = new ShaderViewport(new OpenTK.Graphics.GraphicsMode(new OpenTK.Graphics.ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().TextureQuality), OpenTK.Graphics.GraphicsContextFlags.Debug | OpenTK.Graphics.GraphicsContextFlags.Embedded);
+			GlView = new ShaderViewport(new OpenTK.Graphics.GraphicsMode(new OpenTK.Graphics.ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().FsaaSamples), OpenTK.Graphics.GraphicsContextFlags.Debug | OpenTK.Graphics.GraphicsContextFlags.Embedded);
 			GlView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			GlView.BackColor = Color.Black;
 			GlView.Location = new Point(0, 0);
@@ -409,7 +409,7 @@ namespace Fendavio
 				ResolutionDialog = new ResolutionDialog(this);
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846667), StringDecoder.LookupString(-1118846714), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 395);
 
-				ViewState.SetCurrentMode(EntryEditor);
+				ViewState.SetEntryEditor(EntryEditor);
 
 				IntPtr procAddress = GetProcAddress(StringDecoder.LookupString(-1118846491));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846523), StringDecoder.LookupString(-1118846506), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 400);
@@ -1773,7 +1773,7 @@ namespace Fendavio
 
 					case 5:
 						ViewState.SetDetailLevel(DetailLevel.Level3);
-						if (AppContext.GetInstance().GetState().Culture == StringDecoder.LookupString(-1118838969))
+						if (AppContext.GetInstance().GetState().Edition == StringDecoder.LookupString(-1118838969))
 						{
 							if (tileX < 8 && tileY < 8)
 							{
@@ -1795,7 +1795,7 @@ namespace Fendavio
 						ViewState.SetDetailLevel(DetailLevel.Level6);
 						if (tileX < 8 && tileY < 8)
 						{
-							if (AppContext.GetInstance().GetState().Culture == StringDecoder.LookupString(-1118838969))
+							if (AppContext.GetInstance().GetState().Edition == StringDecoder.LookupString(-1118838969))
 							{
 								ViewState.Tool = EditTool.Tool51;
 							}
@@ -1860,7 +1860,7 @@ namespace Fendavio
 						}
 						else if (tileX >= 8 && tileY >= 8)
 						{
-							if (AppContext.GetInstance().GetState().Culture == StringDecoder.LookupString(-1118838969))
+							if (AppContext.GetInstance().GetState().Edition == StringDecoder.LookupString(-1118838969))
 							{
 								ViewState.Tool = EditTool.Tool61;
 							}
@@ -1881,7 +1881,7 @@ namespace Fendavio
 						break;
 
 					case 10:
-						if (AppContext.GetInstance().GetState().Culture == StringDecoder.LookupString(-1118838921))
+						if (AppContext.GetInstance().GetState().Edition == StringDecoder.LookupString(-1118838921))
 						{
 							ViewState.SetDetailLevel(DetailLevel.Level2);
 							ViewState.Tool = EditTool.Tool6;

@@ -42,7 +42,7 @@ namespace AlreLia.Tests
 
             public TextScope()
             {
-                this.Settings.DeviceType = "ko";
+                this.Settings.Language = "ko";
                 AppContext.GetInstance().SetState(this.Settings);
                 AppContext.GetInstance().Localization = this.Texts;
             }
@@ -102,12 +102,12 @@ namespace AlreLia.Tests
                 Localization localization = new Localization();
                 localization.Entries["s208"] = new Localization.CacheEntry(new Dictionary<string, string> { { "ja", "低" }, { "ko", "낮음" } });
 
-                settings.DeviceType = "ja";
+                settings.Language = "ja";
                 Assert.Equal("低", localization.Entries["s208"].GetText());
                 // The options form only changes DeviceType and reads the same entry again.
-                settings.DeviceType = "ko";
+                settings.Language = "ko";
                 Assert.Equal("낮음", localization.Entries["s208"].GetText());
-                settings.DeviceType = "zh";
+                settings.Language = "zh";
                 Assert.Equal(string.Empty, localization.Entries["s208"].GetText());
             }
             finally
@@ -168,7 +168,7 @@ namespace AlreLia.Tests
             using (TextScope scope = new TextScope())
             {
                 scope.Texts.Entries["s208"] = new Localization.CacheEntry(new Dictionary<string, string>());
-                scope.Settings.TextureQuality = 8;
+                scope.Settings.FsaaSamples = 8;
                 form.LoadSettings(new ViewerState());
                 Assert.Equal("x3", rates.SelectedItem);
             }
