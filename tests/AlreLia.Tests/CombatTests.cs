@@ -101,7 +101,7 @@ namespace AlreLia.Tests
             HitResolver.RollOutcome(sword, HitResolver.PieceFlagMask.WeaponLow);
             HitResolver.RollOutcome(armor, HitResolver.PieceFlagMask.ArmorLow);
 
-            // Level 1 reads 2 from StepOffsetsA for a weapon and 1 from StepOffsetsB for armour.
+            // Level 1 reads 2 from WeaponLevelBonuses for a weapon and 1 from ArmorLevelBonuses for armour.
             Assert.Equal("+2", sword.Description);
             Assert.Equal("+1", armor.Description);
         }

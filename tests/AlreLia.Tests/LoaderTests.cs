@@ -7,7 +7,7 @@ namespace AlreLia.Tests
 {
     // Every loader resolves its file through hidden strings (ResourcePathResolver formats ids and
     // suffixes with StringDecoder.LookupString), so these tests start behind that point: on the
-    // bytes a loader decodes, on tables as Levels.cmc() would have left them, and on the objects
+    // bytes a loader decodes, on tables as Levels.LoadTables() would have left them, and on the objects
     // the loaders build.
     public class LoaderTests
     {

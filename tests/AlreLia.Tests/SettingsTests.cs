@@ -104,7 +104,7 @@ namespace AlreLia.Tests
 
                 settings.Language = "ja";
                 Assert.Equal("低", localization.Entries["s208"].GetText());
-                // The options form only changes DeviceType and reads the same entry again.
+                // The options form only changes Language and reads the same entry again.
                 settings.Language = "ko";
                 Assert.Equal("낮음", localization.Entries["s208"].GetText());
                 settings.Language = "zh";
