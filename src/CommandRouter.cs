@@ -436,8 +436,8 @@ public sealed partial class CommandRouter
 		string edition = AppContext.GetInstance().GetState().Edition;
 		foreach (WarpRegion region in WarpRegions)
 		{
-			// Restricted regions take part only in one view mode; in any other mode they are
-			// skipped as if absent.
+			// Restricted regions take part only in one edition (GetState().Edition); under any other
+			// they are skipped as if absent.
 			if (region.Restricted && edition != StringDecoder.LookupString(-1118838969))
 			{
 				continue;
@@ -586,7 +586,7 @@ public sealed partial class CommandRouter
 	{
 		PlacedPiece piece = null;
 		ChatMessage notFound;
-		// Codes equal to the menu's default height or width are reserved and refused with a
+		// Codes equal to the default primary or secondary model id are reserved and refused with a
 		// message before the cache is looked up.
 		if (code == MenuItem.DefaultPrimaryModelId || code == MenuItem.DefaultSecondaryModelId)
 		{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The program's text tables. Each entry holds one text per language; the language is the
-/// current ViewerSettings.DeviceType, so after a language change the same entries give the texts
+/// current ViewerSettings.Language, so after a language change the same entries give the texts
 /// of the new language without reloading. The tables' contents come from a source that is not
 /// part of this source tree, so they start empty.
 /// </summary>
@@ -16,7 +16,7 @@ public sealed class Localization
     {
         private readonly Dictionary<string, string> texts;
 
-        /// <param name="texts">Text by language (a ViewerSettings.DeviceType value).</param>
+        /// <param name="texts">Text by language (a ViewerSettings.Language value).</param>
         public CacheEntry(Dictionary<string, string> texts)
         {
             this.texts = texts;
@@ -63,7 +63,7 @@ public sealed class Localization
     public Dictionary<int, CacheEntry> ItemNames = new Dictionary<int, CacheEntry>();
 
     /// <summary>
-    /// Text the overlay hands to its text builder before the slot labels.
+    /// Font name the overlay sets on its text builder (TextBuilder.SetFontName) for the slot labels.
     /// </summary>
     public CacheEntry SlotLabelFont = new CacheEntry(new Dictionary<string, string>());
 

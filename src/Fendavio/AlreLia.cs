@@ -21,7 +21,7 @@ namespace Fendavio
 	{
 		/// <summary>
 		/// Startup order matters. Settings are loaded before the data folder check, and that folder
-		/// feeds Buffer, the key tables, the music copy and the sound path. Everything inside the
+		/// feeds DataDirectory, the key tables, the music copy and the sound path. Everything inside the
 		/// second try is logged and skipped on failure, leaving the form partly set up.
 		/// </summary>
 		public AlreLia()
@@ -178,7 +178,7 @@ namespace Fendavio
 				mos.Dispose();
 
 				string culture = AppContext.GetInstance().GetState().Edition;
-				// If the stored culture is not one of the four known values, it is derived from
+				// If the stored Edition is not one of the four known values, it is derived from
 				// the detected game variant.
 				if (culture == string.Empty || (culture != StringDecoder.LookupString(-1118839653) && culture != StringDecoder.LookupString(-1118838943) && culture != StringDecoder.LookupString(-1118838921) && culture != StringDecoder.LookupString(-1118838969)))
 				{
@@ -326,7 +326,7 @@ namespace Fendavio
 
 		/// <summary>
 		/// Replaces the viewport with a new one so that a different multisample count
-		/// (TextureQuality) takes effect. A new control has none of the old handlers, so every
+		/// (FsaaSamples) takes effect. A new control has none of the old handlers, so every
 		/// event is wired again here and must match InitializeComponent.
 		/// </summary>
 		public void RecreateGlView()
@@ -413,7 +413,7 @@ namespace Fendavio
 
 				IntPtr procAddress = GetProcAddress(StringDecoder.LookupString(-1118846491));
 				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846523), StringDecoder.LookupString(-1118846506), StringDecoder.LookupString(-1118839111), StringDecoder.LookupString(-1118839310), 400);
-				// wglGetProcAddress returns zero when the function is unavailable, so info stays
+				// wglGetProcAddress returns zero when the function is unavailable, so wglExtensions stays
 				// empty and swap-interval control is skipped.
 				if (procAddress != IntPtr.Zero)
 				{
@@ -616,7 +616,7 @@ namespace Fendavio
 					{
 						// The click is converted into placement-panel coordinates by shifting it
 						// relative to the panel's right-aligned position and dividing by the UI
-						// scale boy.
+						// scale (AppContext.Map.Scale).
 						Point pt = new Point((int)((e.X - AppContext.Map.Bounds.Right + AppContext.Panels[PanelId.Placement].ContentBounds.Width) / AppContext.Map.Scale), (int)(e.Y / AppContext.Map.Scale));
 						((PlacementScreen)AppContext.Panels[PanelId.Placement]).QuickMove(pt);
 					}
@@ -770,7 +770,7 @@ namespace Fendavio
 				return;
 			}
 
-			// The wheel handlers further down only act on whole notches, because toggle is 0 until
+			// The wheel handlers further down only act on whole notches, because wheelDelta is 0 until
 			// 120 units have accumulated.
 			int wheelDelta = AccumulateWheelDelta(e.Delta);
 

@@ -52,8 +52,9 @@ namespace Fendavio
 		}
 
 		/// <summary>
-		/// A text image uploaded as a GL texture. cil is the texture name, cim and cin the texture
-		/// size in pixels, Width and Height the size of the text inside it.
+		/// A text image uploaded as a GL texture. TextureId is the texture name,
+		/// TextureWidth and TextureHeight the texture size in pixels, Width and Height the size of
+		/// the text inside it.
 		/// </summary>
 		public class TextureInfo
 		{

@@ -96,7 +96,7 @@ namespace Fendavio
 			public void AddCandidateListClosedHandler(CandidateEventHandler handler) { candidateListClosed += handler; }
 
 			/// <summary>
-			/// Cancels the open composition and holds back the IME events until ckc.
+			/// Cancels the open composition and holds back the IME events until ResumeIme.
 			/// </summary>
 			public void SuspendIme()
 			{
@@ -106,7 +106,7 @@ namespace Fendavio
 			}
 
 			/// <summary>
-			/// Lets the IME events through again after ckd.
+			/// Lets the IME events through again after SuspendIme.
 			/// </summary>
 			public void ResumeIme()
 			{

@@ -8,7 +8,7 @@ namespace Fendavio
 	/// <summary>
 	/// Screenshot form shown by the B key: one of four output sizes is chosen and the save button
 	/// writes the picture through AlreLia.SaveScreenshotFile, which reads the choice from
-	/// aad-aag. Closing only hides the form, so the same instance is shown again.
+	/// size720Radio..viewSizeRadio. Closing only hides the form, so the same instance is shown again.
 	/// </summary>
 	public sealed class ResolutionDialog : Form
 	{

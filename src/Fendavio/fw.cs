@@ -1,7 +1,7 @@
 namespace Fendavio
 {
 	/// <summary>
-	/// Edition of the game whose data folder is in use; each has its own culture setting.
+	/// Edition of the game whose data folder is in use; each has its own ViewerSettings.Edition value.
 	/// </summary>
 	public enum GameEdition
 	{
