@@ -268,10 +268,10 @@ public sealed partial class CommandRouter
 				break;
 			case CommandKind.OpenEditor:
 				AppContext.Panels[PanelId.TileSelection].SetEnabled(false);
-				(AppContext.Panels[PanelId.TextureEditor] as TextureEditorScreen).SetEnabled(true);
+				AppContext.Panels[PanelId.TextureEditor].SetEnabled(true);
 				break;
 			case CommandKind.CloseEditor:
-				(AppContext.Panels[PanelId.TextureEditor] as TextureEditorScreen).SetEnabled(false);
+				AppContext.Panels[PanelId.TextureEditor].SetEnabled(false);
 				AppContext.Panels[PanelId.TileSelection].SetEnabled(true);
 				(AppContext.Panels[PanelId.TileSelection] as TileSelectionPanel).LoadTile(command.Value);
 				break;

@@ -73,9 +73,6 @@ public sealed partial class Logger
     {
       return;
     }
-
-    var currentThread = System.Threading.Thread.CurrentThread;
-    var threadId = currentThread.ManagedThreadId;
   }
 
   /// <summary>

@@ -55,10 +55,10 @@ public sealed class LoginDialog : DialogScreen
         passwordLabel.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Pressed, 62102, new Rectangle(0, 68, 189, 30), 256, 256);
         // Both fields forward candidate changes and closes to the shared candidate-list panel,
         // which must already be in AppContext.Panels.
-        usernameBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        usernameBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
-        passwordBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        passwordBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        usernameBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        usernameBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        passwordBox.GetTextBox().AddCandidatesChangedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        passwordBox.GetTextBox().AddCandidateListClosedHandler(new Fendavio.Utl.ImeTextBox.CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
     }
 
 

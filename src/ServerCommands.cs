@@ -21,7 +21,7 @@ internal sealed class ServerCommands {
     public static void SendPing() {
         // A ping is the five-byte header alone, with no payload.
         byte[] packet = new byte[5];
-        TelegraphBase.WriteHeaderData(packet, (byte) 5, (byte) 0);
+        TelegraphBase.WriteHeaderData(packet, 5, 0);
         CursorSet.GetInstance().Connection.Send(packet);
     }
     public static void SendRefresh(SocketPacket packet, int receivedSize) {

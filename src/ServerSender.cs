@@ -16,7 +16,7 @@ internal static class ServerSender {
         // Five header bytes, then the name as UTF-16, two bytes per character; a 16-character name
         // gives 37 bytes.
         var packet = new byte[5 + 2 * name.Length];
-        TelegraphBase.WriteHeaderData(packet, (byte) 1, (byte) 5);
+        TelegraphBase.WriteHeaderData(packet, 1, 5);
         Encoding.Unicode.GetBytes(name, 0, name.Length, packet, 5);
         client.Send(packet);
     }

@@ -332,7 +332,7 @@ namespace Fendavio
 		public void RecreateGlView()
 		{
 			Controls.Remove(GlView);
-			(GlView as Component).Dispose();
+			GlView.Dispose();
 			GlView = null;
 			GlView = new ShaderViewport(new GraphicsMode(new ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().FsaaSamples));
 			GlView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
@@ -361,9 +361,9 @@ namespace Fendavio
 		public void RecreateGlViewDebug()
 		{
 			Controls.Remove(GlView);
-			(GlView as Component).Dispose();
+			GlView.Dispose();
 			GlView = null;
-			GlView = new ShaderViewport(new OpenTK.Graphics.GraphicsMode(new OpenTK.Graphics.ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().FsaaSamples), OpenTK.Graphics.GraphicsContextFlags.Debug | OpenTK.Graphics.GraphicsContextFlags.Embedded);
+			GlView = new ShaderViewport(new GraphicsMode(new ColorFormat(32), 24, 0, AppContext.GetInstance().GetState().FsaaSamples), GraphicsContextFlags.Debug | GraphicsContextFlags.Embedded);
 			GlView.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			GlView.BackColor = Color.Black;
 			GlView.Location = new Point(0, 0);
@@ -551,7 +551,7 @@ namespace Fendavio
 		{
 			Display.GetTextureAtlas().Release();
 			Display.GetInstance().ObjectRegistry.Clear();
-			((ViewportScreen)AppContext.Panels[PanelId.Splash]).IsEnabled();
+			AppContext.Panels[PanelId.Splash].IsEnabled();
 		}
 
 		/// <summary>
@@ -612,7 +612,7 @@ namespace Fendavio
 					ViewState.IsGridVisible = false;
 
 					// a right click without moving opens the placement menu
-					if (contextMenuLocation.X == e.X && contextMenuLocation.Y == e.Y && ((ViewportScreen)AppContext.Panels[PanelId.Placement]).IsEnabled())
+					if (contextMenuLocation.X == e.X && contextMenuLocation.Y == e.Y && AppContext.Panels[PanelId.Placement].IsEnabled())
 					{
 						// The click is converted into placement-panel coordinates by shifting it
 						// relative to the panel's right-aligned position and dividing by the UI
@@ -736,13 +736,13 @@ namespace Fendavio
 						// Right-drag pans the map position along the camera heading. Otherwise it
 						// rotates the camera at 0.2 degrees per pixel.
 						int cameraDegrees = (int)ViewState.Camera.GetDegrees(); // camera angle in degrees
-						float x = AppContext.Map.Position.X + (float)deltaX * 1f * Display.Trig.Cos(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Sin(cameraDegrees);
-						float z = AppContext.Map.Position.Z + (float)deltaX * 1f * Display.Trig.Sin(cameraDegrees) + (float)deltaY * 1f * Display.Trig.Cos(cameraDegrees);
+						float x = AppContext.Map.Position.X + deltaX * Display.Trig.Cos(cameraDegrees) + deltaY * Display.Trig.Sin(cameraDegrees);
+						float z = AppContext.Map.Position.Z + deltaX * Display.Trig.Sin(cameraDegrees) + deltaY * Display.Trig.Cos(cameraDegrees);
 						AppContext.Map.SetPosition(x, z);
 					}
 					else
 					{
-						ViewState.Camera.SetDegrees(ViewState.Camera.GetDegrees() + ((float)deltaX * (0.2f)));
+						ViewState.Camera.SetDegrees(ViewState.Camera.GetDegrees() + deltaX * 0.2f);
 					}
 				}
 
@@ -753,7 +753,7 @@ namespace Fendavio
 				if (!ViewState.GetUseDepthTest() || ViewState.GetCaptureMouse())
 				{
 					// Middle-drag zooms by one unit per pixel of vertical movement.
-					ViewState.Scale += (float)deltaY * 1f;
+					ViewState.Scale += deltaY;
 				}
 			}
 		}
@@ -791,7 +791,7 @@ namespace Fendavio
 			// The item list consumes the wheel when it is under the cursor. The HUD still gets the
 			// event, but nothing after it does.
 			bool eaten = false;
-			if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(e.Location))
+			if (AppContext.Panels[PanelId.ItemList].IsEnabled() && AppContext.Panels[PanelId.ItemList].ContainsPoint(e.Location))
 			{
 				if (wheelDelta < 0)
 				{
@@ -814,7 +814,7 @@ namespace Fendavio
 				return;
 			}
 
-			if (((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.AttributePoints]).ContainsPoint(e.Location))
+			if (AppContext.Panels[PanelId.AttributePoints].IsEnabled() && AppContext.Panels[PanelId.AttributePoints].ContainsPoint(e.Location))
 			{
 				AttributePointsScene scene = (AttributePointsScene)AppContext.Panels[PanelId.AttributePoints];
 				scene.OnMouseWheelAdjust(scene.TransformToAbsoluteMousePos(e.Location), wheelDelta);
@@ -1030,7 +1030,7 @@ namespace Fendavio
 
 			ResizeViewport(width, height);
 
-			Bitmap bmp = null;
+			Bitmap bmp;
 			if (!ViewState.GetCaptureMouse())
 			{
 				bmp = GlView.CaptureFramebuffer(width, height, StageLayers, ViewState);
@@ -1076,7 +1076,7 @@ namespace Fendavio
 			{
 				for (int i = 0; i < steps; i++)
 				{
-					audioManager.SeekTo((int)(volume - ((float)volume / (float)steps) * i));
+					audioManager.SeekTo((int)(volume - ((float)volume / steps) * i));
 					Thread.Sleep(100);
 				}
 			}
@@ -1173,7 +1173,7 @@ namespace Fendavio
 
 				case Keys.Up:
 					eaten = false;
-					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
+					if (AppContext.Panels[PanelId.ItemList].IsEnabled() && AppContext.Panels[PanelId.ItemList].ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
 						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
@@ -1190,7 +1190,7 @@ namespace Fendavio
 
 				case Keys.Down:
 					eaten = false;
-					if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled() && ((ViewportScreen)AppContext.Panels[PanelId.ItemList]).ContainsPoint(ViewState.CursorPosition))
+					if (AppContext.Panels[PanelId.ItemList].IsEnabled() && AppContext.Panels[PanelId.ItemList].ContainsPoint(ViewState.CursorPosition))
 					{
 						eaten = true;
 						ItemListScreen itemList = (ItemListScreen)AppContext.Panels[PanelId.ItemList];
@@ -1208,26 +1208,26 @@ namespace Fendavio
 				case Keys.A:
 					// A/D strafe and W/S move 3 units along the camera heading. The angle is turned
 					// from degrees into radians before Math.Sin and Math.Cos.
-					float x = AppContext.Map.Position.X - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					float z = AppContext.Map.Position.Z - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					float x = AppContext.Map.Position.X - (3.0f * (float)Math.Cos(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					float z = AppContext.Map.Position.Z - (3.0f * (float)Math.Sin(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.D:
-					x = AppContext.Map.Position.X + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X + (3.0f * (float)Math.Cos(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Sin(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.W:
-					x = AppContext.Map.Position.X + (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.Position.Z - (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X + (3.0f * (float)Math.Sin(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z - (3.0f * (float)Math.Cos(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.SetPosition(x, z);
 					break;
 
 				case Keys.S:
-					x = AppContext.Map.Position.X - (3.0f * (float)Math.Sin((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
-					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Cos((double)MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					x = AppContext.Map.Position.X - (3.0f * (float)Math.Sin(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
+					z = AppContext.Map.Position.Z + (3.0f * (float)Math.Cos(MathHelper.DegreesToRadians((double)ViewState.Camera.GetDegrees())));
 					AppContext.Map.SetPosition(x, z);
 					break;
 
@@ -1253,7 +1253,7 @@ namespace Fendavio
 
 				case Keys.Delete:
 					DialogScreen infoPanel = AppContext.Panels[PanelId.Help];
-					infoPanel.SetEnabled(!((ViewportScreen)infoPanel).IsEnabled());
+					infoPanel.SetEnabled(!infoPanel.IsEnabled());
 					break;
 
 				case Keys.Insert:
@@ -1627,11 +1627,11 @@ namespace Fendavio
 							for (int i = ResourceCache.ActiveSounds.Count - 1; i >= 0; i--)
 							{
 								SecondarySoundBuffer buffer = ResourceCache.ActiveSounds[i];
-								// Any status other than 1 is treated as finished, so the buffer is
+								// Any status other than Playing is treated as finished, so the buffer is
 								// stopped and disposed before it leaves the shared list. The lock
 								// keeps other users of ActiveSounds from seeing a half-removed
 								// entry.
-								if (buffer.Status != 1)
+								if (buffer.Status != (int)BufferStatus.Playing)
 								{
 									buffer.Stop();
 									buffer.Dispose();
@@ -1653,7 +1653,7 @@ namespace Fendavio
 			catch (ThreadAbortException)
 			{
 				audioManager.StopMusic();
-				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846258), string.Format(StringDecoder.LookupString(-1118846241), new object[0]), StringDecoder.LookupString(-1118846218), StringDecoder.LookupString(-1118839310), 1994);
+				Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118846258), string.Format(StringDecoder.LookupString(-1118846241)), StringDecoder.LookupString(-1118846218), StringDecoder.LookupString(-1118839310), 1994);
 			}
 		}
 
