@@ -3,7 +3,6 @@ using OpenTK;
 
 public sealed partial class Display
 {
-    // METHODS
     /// <summary>
     /// Creates the single Display with its texture atlas, object registry and entry table. The
     /// entry table reads its tile tables while it is built.
@@ -18,7 +17,7 @@ public sealed partial class Display
     }
 
     /// <summary>
-    /// The single Display made by ckn.
+    /// The single Display made by Initialize.
     /// </summary>
     public static Display GetInstance()
     {
@@ -49,7 +48,6 @@ public sealed partial class Display
         get { return this.objectRegistry; }
     }
 
-    // NESTED CLASSES
     public static partial class Trig
     {
         /// <summary>

@@ -3,23 +3,18 @@ using OpenTK;
 
 public sealed partial class Display
 {
-    // VARIABLES
     public static Vector3 DefaultTint = new Vector3(1, 1, 1);
 
-    // CONSTRUCTORS
     private Display() { }
 
-    // NESTED CLASSES
     public static partial class Trig
     {
-        // VARIABLES
         public static float[] SinDegrees;
         public static float[] CosDegrees;
         public static float[] TanDegrees;
         public static int[] Buckets;
         public static float[] Weights;
 
-        // CONSTRUCTORS
         static Trig()
         {
             // Sine and cosine take whole degrees 0 to 359; wrap angles first.
@@ -45,7 +40,6 @@ public sealed partial class Display
         }
     }
 
-    // VARIABLES
     private static Display instance;
     private TextureAtlas textureAtlas;
     private ObjectRegistry objectRegistry;

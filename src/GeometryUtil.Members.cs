@@ -22,7 +22,7 @@ public sealed partial class GeometryUtil
     /// Builds the bounding volume of a mesh as placed: the mesh's box is turned by the placement's
     /// rotation (degrees, Y then X then Z, as BuildTransform does for placed pieces), stretched by
     /// its Scale and moved to its Position. nearPoints and farPoints keep the corner offsets from
-    /// the position at scale one, so amg can rescale the volume later.
+    /// the position at scale one, so SetScale can rescale the volume later.
     /// </summary>
     public static Camera Create(MeshData mesh, SpatialState placement)
     {

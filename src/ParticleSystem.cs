@@ -61,7 +61,7 @@ public sealed partial class ParticleSystem {
 		public int Seed;
 
 		/// <summary>
-		/// listIndex is used as the emitter count; every emitter shares the same colour, settings
+		/// Makes emitterCount emitters; every emitter shares the same colour, settings
 		/// and random source.
 		/// </summary>
 		public EmitterGroup(int emitterCount, float[] partsColor, ParticleSystem.EmitterSettings emitterSettings, RandomSource random) {

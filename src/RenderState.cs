@@ -4,7 +4,7 @@ using OpenTK.Graphics.OpenGL;
 
 /// <summary>
 /// Texture binding by resource id. Loaded textures are kept in ResourceCache.PageIndex (resource
-/// id to GL texture name); AppContext.SelectedIndex holds the GL texture last bound here, and
+/// id to GL texture name); AppContext.BoundTextureId holds the GL texture last bound here, and
 /// binding the texture that is still bound is skipped unless forced. Every GL call must come from
 /// the thread that owns the GL context; other threads hand their requests over as RenderCommands.
 /// </summary>
@@ -26,7 +26,7 @@ internal static class RenderState
 
 	/// <summary>
 	/// Runs a command. Preload loads its textures at once, so it must come from the GL thread;
-	/// agg only queues them, under the PageIndex sync root, to be loaded by the next bind.
+	/// Queued only queues them, under the PageIndex sync root, to be loaded by the next bind.
 	/// </summary>
 	public static void Submit(RenderCommand command)
 	{
@@ -122,7 +122,7 @@ internal static class RenderState
 	}
 
 	/// <summary>
-	/// The skip asks GL for the bound texture rather than trusting AppContext.SelectedIndex alone,
+	/// The skip asks GL for the bound texture rather than trusting AppContext.BoundTextureId alone,
 	/// because text drawing and the atlas loader bind textures directly with GL.BindTexture.
 	/// </summary>
 	private static void Bind(int texture, bool force)
