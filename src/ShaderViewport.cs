@@ -60,8 +60,7 @@ GL.RenderbufferStorage(RenderbufferTarget.Renderbuffer, RenderbufferStorage.Dept
 GL.FramebufferRenderbuffer(FramebufferTarget.Framebuffer, FramebufferAttachment.DepthAttachment, RenderbufferTarget.Renderbuffer, depthBuffer);
 RenderScene(MDL, true);
 Bitmap bitmap = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-System.Drawing.Imaging.BitmapData bitmapData = (null);
-bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), System.Drawing.Imaging.ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 GL.ReadBuffer(ReadBufferMode.ColorAttachment0);
 GL.PixelStore(PixelStoreParameter.PackAlignment, 4);
 // Pixels are read as BGRA straight into the bitmap memory, which matches the byte order of 32bpp
@@ -140,15 +139,15 @@ Display.GetTextureAtlas().ApplyRenderState(61029, true, false);
 Display.GetTextureAtlas().ApplyRenderState(61032, true, false);
 Display.GetTextureAtlas().ApplyRenderState(61033, true, false);
 Display.GetTextureAtlas().ApplyRenderState(61035, true, false);
-Display.GetTextureAtlas().AddCharMappingAlt((int)59998);
+Display.GetTextureAtlas().AddCharMappingAlt(59998);
 Display.GetTextureAtlas().LoadAtlasTextures();
 int width = base.Width;
 int height = base.Height;
 // The width is capped at a 16 by 9 ratio before panels are resized; a 1920 by 900 control gives a
 // panel width of 1600.
-if ((float)width / (float)height > 1.77778f)
+if ((float)width / height > 1.77778f)
 {
-width = (int)((float)height * 1.77778f);
+width = (int)(height * 1.77778f);
 }
 foreach (KeyValuePair<PanelId, DialogScreen> kvp in AppContext.Panels)
 {
@@ -173,9 +172,9 @@ textureHeight = 2048;
 GL.Viewport(AppContext.Map.Bounds);
 GL.ClearColor(Color.Black);
 GL.Clear(ClearBufferMask.ColorBufferBit);
-// When adc is true the depth buffer is cleared and models are drawn; otherwise only the cached
-// preview texture is redrawn as a full-screen quad, so the models are only rendered into that
-// texture on the adc pass.
+// When drawModels is true the depth buffer is cleared and models are drawn; otherwise only the
+// cached preview texture is redrawn as a full-screen quad, so the models are only rendered into
+// that texture on the drawModels pass.
 if (drawModels)
 {
 GL.Clear(ClearBufferMask.DepthBufferBit);
@@ -192,11 +191,11 @@ GL.TexCoord2(0, 0);
 GL.Vertex2(-1f, -1f);
 // Texture coordinates are scaled by viewport size over texture size so only the copied region
 // shows; for example, a width of 800 in a texture of 1024 gives 0.78125.
-GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)textureWidth, 0f);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / textureWidth, 0f);
 GL.Vertex2(1f, -1f);
-GL.TexCoord2((float)AppContext.Map.Bounds.Width / (float)textureWidth, (float)AppContext.Map.Bounds.Height / (float)textureHeight);
+GL.TexCoord2((float)AppContext.Map.Bounds.Width / textureWidth, (float)AppContext.Map.Bounds.Height / textureHeight);
 GL.Vertex2(1f, 1f);
-GL.TexCoord2(0f, (float)AppContext.Map.Bounds.Height / (float)textureHeight);
+GL.TexCoord2(0f, (float)AppContext.Map.Bounds.Height / textureHeight);
 GL.Vertex2(-1f, 1f);
 GL.End();
 if (D.GetInitialized())
@@ -369,7 +368,8 @@ D.GetTextureCache().Remove("mdlPreview");
 int previewTexture;
 GL.GenTextures(1, out previewTexture);
 // The texture is a copy of the framebuffer region of the viewport, sized up to the clamped sizes
-// adk by adl, and RenderScene draws it as the backdrop on the next call with adc false.
+// textureWidth by textureHeight, and RenderScene draws it as the backdrop on the next call with
+// drawModels false.
 GL.BindTexture(TextureTarget.Texture2D, previewTexture);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
 GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
@@ -396,76 +396,76 @@ int rippleX = 32;
 int rippleY = 28;
 GL.Material(MaterialFace.Front, MaterialParameter.AmbientAndDiffuse, new Vector4(1f, 1f, 1f, 0.7f));
 GL.Material(MaterialFace.Front, MaterialParameter.Emission, new Vector4(0.4f, 0.4f, 0.4f, 1f));
-// The water grid has adu plus three points per side; for adu of 20 that is 23 by 23, spaced 3.2 in
-// X and 4 in Y.
-Vector3[] points = new Vector3[(0 + (gridSize + 3)) * (0 + (gridSize + 3))];
-for (int i = 0; i < (int)gridSize + 3; i++)
+// The water grid has gridSize plus three points per side; for gridSize of 20 that is 23 by 23,
+// spaced 3.2 in X and 4 in Y.
+Vector3[] points = new Vector3[(gridSize + 3) * (gridSize + 3)];
+for (int i = 0; i < gridSize + 3; i++)
 {
-for (int j = 0; j < (int)gridSize + 3; j++)
+for (int j = 0; j < gridSize + 3; j++)
 {
-// Height is a sine ripple of the distance from the point (adv, adw) with a wavelength of 14 units,
-// amplitude 6, and phase advanced by 0.12 per frame through D's frame count.
+// Height is a sine ripple of the distance from the point (rippleX, rippleY) with a wavelength of 14
+// units, amplitude 6, and phase advanced by 0.12 per frame through D's frame count.
 float height = (float)Math.Sin((float)Math.Sqrt(Math.Abs((rippleX - j * 3.2f) * (rippleX - j * 3.2f)) + Math.Abs((rippleY - i * 3.2f) * (rippleY - i * 3.2f))) / 14f * 3.1416 * 2.0 + (double)(D.GetFrameCount() * 0.12f)) * 6f;
-points[j + i * ((int)gridSize + 3)] = new Vector3((float)j * 3.2f, (float)i * 4f, height);
+points[j + i * (gridSize + 3)] = new Vector3(j * 3.2f, i * 4f, height);
 }
 }
 // Two face normals are stored per grid cell, one for each triangle of the cell.
-Vector3[] faceNormals = new Vector3[(0 + (gridSize + 2)) * (0 + (gridSize + 2)) * 2];
-for (int i = 0; i < (int)gridSize + 2; i++)
+Vector3[] faceNormals = new Vector3[(gridSize + 2) * (gridSize + 2) * 2];
+for (int i = 0; i < gridSize + 2; i++)
 {
-for (int j = 0; j < (int)gridSize + 2; j++)
+for (int j = 0; j < gridSize + 2; j++)
 {
-faceNormals[j * 2 + i * ((0 + (gridSize + 2)) * 2)] = new GeometryUtil.Plane(points[j + 1 + i * ((int)gridSize + 3)], points[j + i * ((int)gridSize + 3)], points[j + (i + 1) * ((int)gridSize + 3)]).Normal;
-faceNormals[j * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)] = new GeometryUtil.Plane(points[j + (i + 1) * ((int)gridSize + 3)], points[j + 1 + (i + 1) * ((int)gridSize + 3)], points[j + 1 + i * ((int)gridSize + 3)]).Normal;
+faceNormals[j * 2 + i * ((gridSize + 2) * 2)] = new GeometryUtil.Plane(points[j + 1 + i * (gridSize + 3)], points[j + i * (gridSize + 3)], points[j + (i + 1) * (gridSize + 3)]).Normal;
+faceNormals[j * 2 + 1 + i * ((gridSize + 2) * 2)] = new GeometryUtil.Plane(points[j + (i + 1) * (gridSize + 3)], points[j + 1 + (i + 1) * (gridSize + 3)], points[j + 1 + i * (gridSize + 3)]).Normal;
 }
 }
 // Heights are flattened by a third and raised by 15 only after face normals are taken, so the
 // normals keep the steeper unscaled ripple.
-for (int n = 0; n < (int)gridSize + 3; n++)
+for (int n = 0; n < gridSize + 3; n++)
 {
-for (int i = 0; i < (int)gridSize + 3; i++)
+for (int i = 0; i < gridSize + 3; i++)
 {
-points[i + n * ((int)gridSize + 3)].Z = points[i + n * ((int)gridSize + 3)].Z / 3f + 15f;
+points[i + n * (gridSize + 3)].Z = points[i + n * (gridSize + 3)].Z / 3f + 15f;
 }
 }
 // Each vertex normal sums the six face normals around it and is then normalized; the grid is one
 // cell smaller per side than the face grid so every neighbour exists.
-Vector3[] vertexNormals = new Vector3[(0 + (gridSize + 1)) * (0 + (gridSize + 1))];
-for (int i = 0; i < (int)gridSize + 1; i++)
+Vector3[] vertexNormals = new Vector3[(gridSize + 1) * (gridSize + 1)];
+for (int i = 0; i < gridSize + 1; i++)
 {
-for (int j = 0; j < (int)gridSize + 1; j++)
+for (int j = 0; j < gridSize + 1; j++)
 {
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + i * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + 1 + i * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[j * 2 + 1 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)] += faceNormals[(j + 1) * 2 + (i + 1) * ((0 + (gridSize + 2)) * 2)];
-vertexNormals[j + i * ((int)gridSize + 1)].Normalize();
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[j * 2 + 1 + i * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[(j + 1) * 2 + i * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[(j + 1) * 2 + 1 + i * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[j * 2 + (i + 1) * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[j * 2 + 1 + (i + 1) * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)] += faceNormals[(j + 1) * 2 + (i + 1) * ((gridSize + 2) * 2)];
+vertexNormals[j + i * (gridSize + 1)].Normalize();
 // The normal is turned by 15 degrees about the Z axis, with an identity scale.
 Matrix4 turn = Matrix4.CreateFromAxisAngle(new Vector3(0f, 0f, 1f), MathHelper.DegreesToRadians(15f)) * Matrix4.CreateScale(1f, 1f, 1f);
-vertexNormals[j + i * ((int)gridSize + 1)] = Vector3.TransformVector(vertexNormals[j + i * ((int)gridSize + 1)], turn);
+vertexNormals[j + i * (gridSize + 1)] = Vector3.TransformVector(vertexNormals[j + i * (gridSize + 1)], turn);
 }
 }
-// Only adu by adu cells are drawn, each as two triangles, leaving the outer border rows used
-// solely for normals.
-for (int n = 0; n < (int)gridSize; n++)
+// Only gridSize by gridSize cells are drawn, each as two triangles, leaving the outer border rows
+// used solely for normals.
+for (int n = 0; n < gridSize; n++)
 {
 GL.Begin(BeginMode.Triangles);
-for (int i = 0; i < (int)gridSize; i++)
+for (int i = 0; i < gridSize; i++)
 {
-GL.Normal3(vertexNormals[i + 1 + (n + 1) * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + 1 + (n + 1) * ((int)gridSize + 3)]);
-GL.Normal3(vertexNormals[i + 1 + n * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + 1 + n * ((int)gridSize + 3)]);
-GL.Normal3(vertexNormals[i + n * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + n * ((int)gridSize + 3)]);
-GL.Normal3(vertexNormals[i + n * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + n * ((int)gridSize + 3)]);
-GL.Normal3(vertexNormals[i + (n + 1) * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + (n + 1) * ((int)gridSize + 3)]);
-GL.Normal3(vertexNormals[i + 1 + (n + 1) * ((int)gridSize + 1)]);
-GL.Vertex3(points[i + 1 + (n + 1) * ((int)gridSize + 3)]);
+GL.Normal3(vertexNormals[i + 1 + (n + 1) * (gridSize + 1)]);
+GL.Vertex3(points[i + 1 + (n + 1) * (gridSize + 3)]);
+GL.Normal3(vertexNormals[i + 1 + n * (gridSize + 1)]);
+GL.Vertex3(points[i + 1 + n * (gridSize + 3)]);
+GL.Normal3(vertexNormals[i + n * (gridSize + 1)]);
+GL.Vertex3(points[i + n * (gridSize + 3)]);
+GL.Normal3(vertexNormals[i + n * (gridSize + 1)]);
+GL.Vertex3(points[i + n * (gridSize + 3)]);
+GL.Normal3(vertexNormals[i + (n + 1) * (gridSize + 1)]);
+GL.Vertex3(points[i + (n + 1) * (gridSize + 3)]);
+GL.Normal3(vertexNormals[i + 1 + (n + 1) * (gridSize + 1)]);
+GL.Vertex3(points[i + 1 + (n + 1) * (gridSize + 3)]);
 }
 GL.End();
 }
@@ -486,13 +486,13 @@ int mesX = 0;
 TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Blacksmith], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f - (float)512 * AppContext.Map.BasePixelSizeY);
+GL.Vertex2((-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f - 512f * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 1);
-GL.Vertex2((float)(364 + mesX) * AppContext.Map.BasePixelSizeX, 1f - (float)512 * AppContext.Map.BasePixelSizeY);
+GL.Vertex2((364 + mesX) * AppContext.Map.BasePixelSizeX, 1f - 512f * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 0);
-GL.Vertex2((float)(364 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
+GL.Vertex2((364 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
 GL.TexCoord2(0, 0);
-GL.Vertex2((float)(-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
+GL.Vertex2((-148 + mesX) * AppContext.Map.BasePixelSizeX, 1f);
 GL.End();
 }
 else
@@ -501,9 +501,9 @@ int mesX = -10;
 TextureAtlas.BindTextureHandle(Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.Default], 0);
 GL.Begin(BeginMode.Quads);
 GL.TexCoord2(0, 1);
-GL.Vertex2((double)((-202 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - (float)512 * AppContext.Map.BasePixelSizeY);
+GL.Vertex2((double)((-202 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - 512f * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 1);
-GL.Vertex2((double)((310 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - (float)512 * AppContext.Map.BasePixelSizeY);
+GL.Vertex2((double)((310 + mesX) * AppContext.Map.BasePixelSizeX), 0.91 - 512f * AppContext.Map.BasePixelSizeY);
 GL.TexCoord2(1, 0);
 GL.Vertex2((double)((310 + mesX) * AppContext.Map.BasePixelSizeX), 0.91);
 GL.TexCoord2(0, 0);
@@ -515,7 +515,7 @@ SavedViewport[1] = AppContext.Map.Bounds.Y;
 SavedViewport[2] = AppContext.Map.Bounds.Width;
 SavedViewport[3] = AppContext.Map.Bounds.Height;
 // The panels are drawn with texture mode replace, then modulate is restored after them.
-GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 7681.0f);
+GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
 AppContext.Panels[PanelId.Hud].OnRender(D, 1f);
 if (((ViewportScreen)AppContext.Panels[PanelId.Equipment]).IsEnabled())
 {
@@ -525,7 +525,7 @@ OverlayRenderer.DrawChatBar(AppContext.Map.Bounds, D);
 FrameUpdater.DrawPanels(D);
 // Where the name and title lines start (lineY) is not in the source: they start halfway up the view.
 OverlayRenderer.DrawStatusOverlay(SavedViewport, SavedViewport[3] / 2f, D);
-GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448.0f);
+GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Modulate);
 GL.MatrixMode(MatrixMode.Projection);
 if (D.IsLocked)
 {
@@ -558,8 +558,8 @@ GL.Clear(ClearBufferMask.ColorBufferBit | ClearBufferMask.DepthBufferBit);
 GL.ClearColor(Color.Black);
 // These are the size of one pixel in normalized device coordinates, where the viewport spans two
 // units.
-float pixelWidth = 1f / (float)AppContext.Map.Bounds.Width * 2f;
-float pixelHeight = 1f / (float)AppContext.Map.Bounds.Height * 2f;
+float pixelWidth = 1f / AppContext.Map.Bounds.Width * 2f;
+float pixelHeight = 1f / AppContext.Map.Bounds.Height * 2f;
 Utl.TextBuilder text = new Utl.TextBuilder("ff");
 text.SetFontSize(24f);
 text.SetColor(new Vector4(0.9f, 0.8f, 0f, 1f));
