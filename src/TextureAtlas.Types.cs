@@ -2,7 +2,7 @@ public sealed partial class TextureAtlas
 {
 	/// <summary>
 	/// Key of an atlas texture in TextureIds. The values are the slots LoadAtlasTextures fills
-	/// (TextureIds.Add((TextureSlot)n, ...)); each name is the screen that draws from that
+	/// (TextureIds.Add(slot, ...)); each name is the screen that draws from that
 	/// texture, matched by the texture's size and the regions the screen reads from it.
 	/// </summary>
 	public enum TextureSlot

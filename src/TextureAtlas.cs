@@ -31,7 +31,7 @@ public sealed partial class TextureAtlas
 		for (int i = 0; i < 256; i++)
 		{
 			// Lookup table of i/256 for every byte value, so 255 maps to 0.99609375, never 1.0.
-			TextureAtlas.Fractions[i] = (float)i / 256f;
+			TextureAtlas.Fractions[i] = i / 256f;
 		}
 	}
 
@@ -51,7 +51,7 @@ public sealed partial class TextureAtlas
 
 	public static void BindTextureHandle(int textureId, TextureAtlas.TextureHandle handle)
 	{
-		// Skips the bind when the id equals AppContext.SelectedIndex; the handle argument is not
+		// Skips the bind when the id equals AppContext.BoundTextureId; the handle argument is not
 		// used.
 		if (textureId == AppContext.BoundTextureId)
 		{
@@ -137,14 +137,14 @@ public sealed partial class TextureAtlas
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		// Every ExtractRegion here assumes a 256-pixel-wide source; the destination rectangle must
 		// match the width and height passed to ExtractRegion or the upload reads past the buffer.
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 113, 0, 143, 184, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 113, 72, 143, 184, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 80, 113, 104, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 152, 113, 104, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 179, 184, 82, 93, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 59, 82, 93, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 16, 27, 93, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 82, 59, 27, 93, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 283, 29, 5, 80, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 72, 5, 80, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 287, 50, 109, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 109, 59, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 109, 147, 72, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 0, 147, 72, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)0, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 113, 0, 143, 184, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 113, 72, 143, 184, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 80, 113, 104, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 152, 113, 104, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 179, 184, 82, 93, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 59, 82, 93, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 16, 27, 93, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 82, 59, 27, 93, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 283, 29, 5, 80, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 72, 5, 80, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 287, 50, 109, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 109, 59, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 109, 147, 72, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 109, 0, 147, 72, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.Default, texture);
 		array = null;
 		// The second atlas is built only in one application state. When either of its resources is
 		// missing, slot 1 still gets an entry of 0, the GL default texture, so lookups of slot 1
@@ -164,13 +164,13 @@ public sealed partial class TextureAtlas
 				// Whole 256x256 images are uploaded directly, without ExtractRegion, so each such
 				// resource must be exactly 256*256*4 bytes.
 				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 20, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 148, 84, (TextureAtlas.SpriteTransform)0, false));
-				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 148, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 84, 148, 84, (TextureAtlas.SpriteTransform)0, false));
-				this.TextureIds.Add((TextureAtlas.TextureSlot)1, texture);
+				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 148, 84, TextureAtlas.SpriteTransform.None, false));
+				GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 148, 256, 148, 84, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 84, 148, 84, TextureAtlas.SpriteTransform.None, false));
+				this.TextureIds.Add(TextureAtlas.TextureSlot.Blacksmith, texture);
 			}
 			else
 			{
-				this.TextureIds.Add((TextureAtlas.TextureSlot)1, 0);
+				this.TextureIds.Add(TextureAtlas.TextureSlot.Blacksmith, 0);
 			}
 			array = null;
 			pixels = null;
@@ -186,7 +186,7 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)2, texture);
+		this.TextureIds.Add(TextureAtlas.TextureSlot.LoginPanel, texture);
 		array = null;
 		array = ViewerFileLoader.ExpandPixelData(64300);
 		pixels = ViewerFileLoader.ExpandPixelData(64301);
@@ -199,11 +199,11 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 95, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 95, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 0, 161, 45, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 161, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 45, 161, 45, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 322, 256, 29, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 90, 29, 45, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)7, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 95, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 95, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 0, 161, 45, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 161, 256, 161, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 45, 161, 45, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 322, 256, 29, 45, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 95, 90, 29, 45, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.EditorBackground, texture);
 		array = null;
 		pixels = null;
 		GL.GenTextures(1, out texture);
@@ -215,7 +215,7 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
 		// Blank 16x16 texture for slot 8; LoadIconBitmap later fills it from disk.
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 16, 16, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank16);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)8, texture);
+		this.TextureIds.Add(TextureAtlas.TextureSlot.PaletteTest, texture);
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
@@ -226,7 +226,7 @@ public sealed partial class TextureAtlas
 		// Blank 256x256 texture for slot 9; LoadIconBitmap later paints it as a 16x16 grid of
 		// swatches.
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank256);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)9, texture);
+		this.TextureIds.Add(TextureAtlas.TextureSlot.ColorPalette, texture);
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
@@ -238,24 +238,24 @@ public sealed partial class TextureAtlas
 		array = ViewerFileLoader.ExpandPixelData(62005);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		pixels = ViewerFileLoader.ExpandPixelData(62006);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62007);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 192, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 192, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 88, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 192, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 192, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 88, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62008);
 		// Transform 3 mirrors this strip horizontally before the upload.
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, (TextureAtlas.SpriteTransform)3, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 190, 0, 44, 56, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 13, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 155, 65, 27, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 78, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 182, 65, 27, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, TextureAtlas.SpriteTransform.MirrorHorizontal, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 190, 0, 44, 56, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 13, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 155, 65, 27, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 78, 444, 65, 27, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 191, 182, 65, 27, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62002);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 40, 600, 34, 165, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 160, 0, 34, 165, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 40, 600, 34, 165, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 160, 0, 34, 165, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(59900);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 0, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 128, 128, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 0, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 128, 128, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(59932);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 128, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 128, 128, 128, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)6, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 384, 128, 128, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 128, 128, 128, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.AttributeScreen, texture);
 		array = null;
 		pixels = null;
 		GL.GenTextures(1, out texture);
@@ -265,21 +265,21 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62006);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 146, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 56, 44, 56, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 146, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 512, 44, 56, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 56, 44, 56, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62004);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ViewerFileLoader.ExpandPixelData(62007);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 256, 256, 64, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 192, 256, 64, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 256, 256, 64, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 192, 256, 64, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62008);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 320, 256, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 120, 256, 128, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 320, 256, 128, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 120, 256, 128, TextureAtlas.SpriteTransform.None, false));
 		// The same 256x120 region of 62008 is placed again here unmirrored; slot 6 received its
 		// mirrored copy.
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 44, 448, 256, 120, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 120, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62002);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)3, texture);
+		this.TextureIds.Add(TextureAtlas.TextureSlot.PlacementPanel, texture);
 		array = null;
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
@@ -292,15 +292,15 @@ public sealed partial class TextureAtlas
 		array = ViewerFileLoader.ExpandPixelData(62011);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ViewerFileLoader.ExpandPixelData(62012);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 76, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 436, 44, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 212, 76, 44, 76, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 76, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 436, 44, 76, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 212, 76, 44, 76, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62013);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ViewerFileLoader.ExpandPixelData(62002);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)4, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 600, 40, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 66, 40, 40, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.Interface, texture);
 		array = null;
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
@@ -313,11 +313,11 @@ public sealed partial class TextureAtlas
 		array = ViewerFileLoader.ExpandPixelData(62501);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ViewerFileLoader.ExpandPixelData(62502);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 71, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 71, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 168, 109, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 71, 168, 109, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)5, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 132, 512, 168, 71, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 0, 168, 71, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 600, 168, 109, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 88, 71, 168, 109, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.PlacementScreen, texture);
 		array = null;
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
@@ -326,16 +326,16 @@ public sealed partial class TextureAtlas
 		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62020);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 59, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 197, 44, 59, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 59, 20, 197, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 59, 20, 197, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 256, 20, 188, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 210, 59, 20, 188, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 444, 190, 137, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 59, 190, 137, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 190, 444, 110, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 216, 110, 40, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 59, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 44, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 197, 44, 59, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 59, 20, 197, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 190, 59, 20, 197, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 280, 256, 20, 188, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 210, 59, 20, 188, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 444, 190, 137, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 59, 190, 137, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 190, 444, 110, 40, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 216, 110, 40, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(62021);
 		// One 256x77 strip is stamped five times at rows 59, 136, 213, 290 and 367 (77 apart), so
 		// the five copies fill rows 59 to 443 without overlap.
-		pixels = TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 77, (TextureAtlas.SpriteTransform)0, false);
+		pixels = TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 77, TextureAtlas.SpriteTransform.None, false);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 59, 256, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 136, 256, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 213, 256, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
@@ -343,13 +343,13 @@ public sealed partial class TextureAtlas
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 367, 256, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		// A second 24x77 piece fills columns 256 to 279 beside each strip copy at the same five
 		// rows.
-		pixels = TextureAtlas.ExtractRegion(array, 256, 0, 77, 24, 77, (TextureAtlas.SpriteTransform)0, false);
+		pixels = TextureAtlas.ExtractRegion(array, 256, 0, 77, 24, 77, TextureAtlas.SpriteTransform.None, false);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 59, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 136, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 213, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 290, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 367, 24, 77, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
-		this.TextureIds.Add((TextureAtlas.TextureSlot)11, texture);
+		this.TextureIds.Add(TextureAtlas.TextureSlot.NewWinBMes02, texture);
 		array = null;
 		pixels = null;
 		GL.GenTextures(1, out texture);
@@ -367,12 +367,12 @@ public sealed partial class TextureAtlas
 		array = ViewerFileLoader.ExpandPixelData(62200);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 256, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		array = ViewerFileLoader.ExpandPixelData(62002);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 478, 328, 33, 33, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 33, 33, 33, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 356, 373, 156, 66, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 156, 66, (TextureAtlas.SpriteTransform)0, false));
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 458, 328, 18, 30, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 133, 18, 30, (TextureAtlas.SpriteTransform)0, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 478, 328, 33, 33, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 33, 33, 33, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 356, 373, 156, 66, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 156, 66, TextureAtlas.SpriteTransform.None, false));
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 458, 328, 18, 30, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 133, 18, 30, TextureAtlas.SpriteTransform.None, false));
 		array = ViewerFileLoader.ExpandPixelData(61499);
-		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 498, 498, 14, 14, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 14, 14, (TextureAtlas.SpriteTransform)0, false));
-		this.TextureIds.Add((TextureAtlas.TextureSlot)10, texture);
+		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 498, 498, 14, 14, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 14, 14, TextureAtlas.SpriteTransform.None, false));
+		this.TextureIds.Add(TextureAtlas.TextureSlot.Hud, texture);
 		array = null;
 		pixels = null;
 	}
@@ -396,7 +396,7 @@ public sealed partial class TextureAtlas
 		}
 		System.Drawing.Rectangle rect = new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height);
 		System.Drawing.Imaging.BitmapData bitmapData = bitmap.LockBits(rect, System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
-		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[(TextureAtlas.TextureSlot)8]);
+		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.PaletteTest]);
 		// Scan0 is uploaded as 16 rows of 64 bytes in BGRA order; locking as 32-bit ARGB converts
 		// any file format to that layout.
 		GL.TexSubImage2D(TextureTarget.Texture2D, 0, 0, 0, 16, 16, OpenTK.Graphics.OpenGL.PixelFormat.Bgra, PixelType.UnsignedByte, bitmapData.Scan0);
@@ -406,7 +406,7 @@ public sealed partial class TextureAtlas
 		System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, array, 0, 1024);
 		bitmap.UnlockBits(bitmapData);
 		bitmap.Dispose();
-		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[(TextureAtlas.TextureSlot)9]);
+		GL.BindTexture(TextureTarget.Texture2D, Display.GetTextureAtlas().TextureIds[TextureAtlas.TextureSlot.ColorPalette]);
 		for (int i = 0; i < 256; i++)
 		{
 			byte[] pixels = new byte[324];
@@ -430,108 +430,108 @@ public sealed partial class TextureAtlas
 	{
 		// Selects slot 10 ahead of the upload, which goes to whatever texture is then bound to
 		// Texture2D.
-		RenderState.BindTexture((TextureAtlas.TextureSlot)10);
+		RenderState.BindTexture(TextureAtlas.TextureSlot.Hud);
 		int resourceId = 0;
 		switch (AppContext.GetInstance().GetHost().Tool)
 		{
-		case (EditTool)1:
+		case EditTool.Tool1:
 			resourceId = 61002;
 			break;
-		case (EditTool)2:
+		case EditTool.Tool2:
 			resourceId = 61006;
 			break;
-		case (EditTool)3:
+		case EditTool.Tool3:
 			resourceId = 61019;
 			break;
-		case (EditTool)6:
+		case EditTool.Tool6:
 			resourceId = 61001;
 			break;
-		case (EditTool)7:
+		case EditTool.Tool7:
 			resourceId = 61003;
 			break;
-		case (EditTool)11:
+		case EditTool.Tool11:
 			resourceId = 61004;
 			break;
-		case (EditTool)12:
+		case EditTool.Tool12:
 			resourceId = 61005;
 			break;
-		case (EditTool)13:
+		case EditTool.Tool13:
 			resourceId = 61008;
 			break;
-		case (EditTool)14:
+		case EditTool.Tool14:
 			resourceId = 61007;
 			break;
-		case (EditTool)16:
+		case EditTool.Tool16:
 			resourceId = 61015;
 			break;
-		case (EditTool)17:
+		case EditTool.Tool17:
 			resourceId = 61014;
 			break;
-		case (EditTool)21:
+		case EditTool.Tool21:
 			resourceId = 61020;
 			break;
-		case (EditTool)22:
+		case EditTool.Tool22:
 			resourceId = 61021;
 			break;
-		case (EditTool)24:
+		case EditTool.Tool24:
 			resourceId = 61023;
 			break;
-		case (EditTool)23:
+		case EditTool.Tool23:
 			resourceId = 61022;
 			break;
-		case (EditTool)31:
+		case EditTool.Tool31:
 			resourceId = 61011;
 			break;
-		case (EditTool)36:
+		case EditTool.Tool36:
 			resourceId = 61009;
 			break;
-		case (EditTool)37:
+		case EditTool.Tool37:
 			resourceId = 61010;
 			break;
-		case (EditTool)38:
+		case EditTool.Tool38:
 			resourceId = 61016;
 			break;
-		case (EditTool)41:
+		case EditTool.Tool41:
 			resourceId = 61017;
 			break;
-		case (EditTool)46:
-		case (EditTool)47:
+		case EditTool.Tool46:
+		case EditTool.Tool47:
 			resourceId = 61012;
 			break;
-		case (EditTool)48:
+		case EditTool.Tool48:
 			resourceId = 61028;
 			break;
-		case (EditTool)51:
-		case (EditTool)52:
+		case EditTool.Tool51:
+		case EditTool.Tool52:
 			resourceId = 61013;
 			break;
-		case (EditTool)53:
+		case EditTool.Tool53:
 			resourceId = 61027;
 			break;
-		case (EditTool)56:
+		case EditTool.Tool56:
 			resourceId = 61018;
 			break;
-		case (EditTool)61:
-		case (EditTool)62:
+		case EditTool.Tool61:
+		case EditTool.Tool62:
 			resourceId = 61026;
 			break;
-		case (EditTool)63:
+		case EditTool.Tool63:
 			resourceId = 61029;
 			break;
-		case (EditTool)64:
+		case EditTool.Tool64:
 			resourceId = 61032;
 			break;
-		case (EditTool)66:
+		case EditTool.Tool66:
 			resourceId = 61024;
 			break;
-		case (EditTool)67:
+		case EditTool.Tool67:
 			resourceId = 61025;
 			break;
-		case (EditTool)68:
-		case (EditTool)71:
+		case EditTool.Tool68:
+		case EditTool.Tool71:
 			resourceId = 61033;
 			break;
-		case (EditTool)72:
+		case EditTool.Tool72:
 			resourceId = 61035;
 			break;
 		}
@@ -553,9 +553,10 @@ public sealed partial class TextureAtlas
 	public static byte[] ExtractRegion(byte[] array, int widthInPixel, int x, int y, int width, int height, TextureAtlas.SpriteTransform texType, bool safeMode)
 	{
 		// Output is always tightly packed RGBA, width*height*4 bytes. For a transform value other
-		// than 0, 2 or 3 the buffer is returned all zero, and a transform of 3 ignores safeMode.
+		// than None, FlipVertical or MirrorHorizontal the buffer is returned all zero, and
+		// MirrorHorizontal ignores safeMode.
 		byte[] region = new byte[width * height * 4];
-		if ((int)texType == 0)
+		if (texType == TextureAtlas.SpriteTransform.None)
 		{
 			if (safeMode)
 			{
@@ -582,7 +583,7 @@ public sealed partial class TextureAtlas
 				}
 			}
 		}
-		else if ((int)texType == 3)
+		else if (texType == TextureAtlas.SpriteTransform.MirrorHorizontal)
 		{
 			for (int m = 0; m < height; m++)
 			{
@@ -595,7 +596,7 @@ public sealed partial class TextureAtlas
 				}
 			}
 		}
-		else if ((int)texType == 2)
+		else if (texType == TextureAtlas.SpriteTransform.FlipVertical)
 		{
 			if (safeMode)
 			{
