@@ -51,7 +51,7 @@ public sealed class OverlayRenderer
             float x = 0.005f, y = 0.02f;
             Utl.TextBuilder info = new Utl.TextBuilder();
             info.Position = new OpenTK.Vector3(-1, -1 + 60 * y, 0);
-            info.SetFontSize((float)12);
+            info.SetFontSize(12f);
             info.SetScaleX(x);
             info.SetScaleY(y);
             info.SetColor(new OpenTK.Vector4(1, 0.5f, 0, 1));
@@ -79,8 +79,8 @@ public sealed class OverlayRenderer
                 info.SetColor(new OpenTK.Vector4(1f, 0.3f, 0f, 1f));
                 // The fade uses only the whole-second part of the remaining span. Alpha stays 1
                 // until under a second is left, then falls linearly: 400 ms left gives 0.4.
-                info.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
-                info.SetFontSize((float)10);
+                info.SetAlpha(span.Seconds >= 1 ? 1 : span.Milliseconds / 1000f);
+                info.SetFontSize(10f);
                 Utl.DrawText(item.Text, info, state.Textures);
             }
             OpenTK.Graphics.OpenGL.GL.PopMatrix();
@@ -113,7 +113,7 @@ public sealed class OverlayRenderer
                 System.TimeSpan span = state.GetLastSaveTime().AddSeconds(5) - now;
                 // Same fade as the notice: full alpha until the last second of the 5-second
                 // window, then milliseconds/1000.
-                text.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                text.SetAlpha(span.Seconds >= 1 ? 1 : span.Milliseconds / 1000f);
                 text.SetTextColor(Utl.TextColor.Info);
                 // (viewWidth/2)*pw lands on the horizontal centre. Integer halving leaves odd
                 // widths half a pixel left.
@@ -130,10 +130,10 @@ public sealed class OverlayRenderer
                     // icon, so it must be the width of the truncated text.
                     float width = Utl.DrawText(AppContext.GetInstance().GetSession().ShortName.Length > 10 ? AppContext.GetInstance().GetSession().ShortName.Substring(0, 10)
                         : AppContext.GetInstance().GetSession().ShortName, text, state.Textures);
-                    // 8448 is GL_MODULATE, so the icon texture is multiplied by the colour below
-                    // and takes the text's current alpha. Line 126 restores GL_REPLACE (7681) so
+                    // Modulate multiplies the icon texture by the colour below, so it takes the
+                    // text's current alpha. The TexEnv call after the quad restores Replace so
                     // later text draws unaffected.
-                    OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 8448);
+                    OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, (int)OpenTK.Graphics.OpenGL.TextureEnvMode.Modulate);
                     OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, text.GetColor().W);
                     RenderState.BindTexture(TextureAtlas.TextureSlot.TagIcon);
                     OpenTK.Graphics.OpenGL.GL.Begin(OpenTK.Graphics.OpenGL.PrimitiveType.Quads);
@@ -153,7 +153,7 @@ public sealed class OverlayRenderer
                     OpenTK.Graphics.OpenGL.GL.Vertex2(text.Position.X - (18 * AppContext.Map.Offset + width / 2) * pw,
                         text.Position.Y + (2 * AppContext.Map.Offset) * ph);
                     OpenTK.Graphics.OpenGL.GL.End();
-                    OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, 7681);
+                    OpenTK.Graphics.OpenGL.GL.TexEnv(OpenTK.Graphics.OpenGL.TextureEnvTarget.TextureEnv, OpenTK.Graphics.OpenGL.TextureEnvParameter.TextureEnvMode, (int)OpenTK.Graphics.OpenGL.TextureEnvMode.Replace);
                     OpenTK.Graphics.OpenGL.GL.Color4(1f, 1f, 1f, 1f);
                     lineY += 16 * AppContext.Map.Offset;
                 }
@@ -163,7 +163,7 @@ public sealed class OverlayRenderer
                 System.TimeSpan span = state.GetLastUpdateTime().AddSeconds(5) - now;
                 // Same last-second fade for the title, based on the last update time rather than
                 // the save time.
-                text.SetAlpha(span.Seconds >= 1 ? 1 : 1 * (span.Milliseconds / 1000f));
+                text.SetAlpha(span.Seconds >= 1 ? 1 : span.Milliseconds / 1000f);
                 text.SetTextColor(Utl.TextColor.Highlight);
                 text.Position = new OpenTK.Vector3(-1f + (viewWidth / 2) * pw, -1 + (int)lineY * ph, 0);
                 Utl.DrawText(state.TitleText, text, state.Textures);
@@ -419,19 +419,19 @@ public sealed class OverlayRenderer
         if (state.GetUseShadows())
         {
             int x_width = bounds.Width;
-            // pa scales layout to a 600-pixel reference height. ph is one pixel of the 128*pa-high
-            // strip, so a 600-high window gives a 128-pixel strip and ph = 1/64.
+            // scale fits layout to a 600-pixel reference height. ph is one pixel of the
+            // 128*scale-high strip, so a 600-high window gives a 128-pixel strip and ph = 1/64.
             float scale = bounds.Height / 600f, pw = 1f / x_width * 2, ph = 1f / (int)(128 * scale) * 2;
             if (scale == 0) return;
 
             OpenTK.Graphics.OpenGL.GL.PushMatrix();
             RenderState.BindTexture(62000, false, true, false);
             OpenTK.Graphics.OpenGL.GL.LoadIdentity();
-            // The strip starts 2 pixels below the window bottom and is 128*pa pixels tall.
+            // The strip starts 2 pixels below the window bottom and is 128*scale pixels tall.
             OpenTK.Graphics.OpenGL.GL.Viewport(bounds.X, -2, x_width, (int)(128.0f * scale));
             RenderState.BindTexture(62001, false, true, false);
 
-            // Moves the origin so the right-hand 256*pa pixels of the strip hold the badge.
+            // Moves the origin so the right-hand 256*scale pixels of the strip hold the badge.
             OpenTK.Graphics.OpenGL.GL.Translate((x_width - 256 * scale) * pw, 0, 0);
             System.Drawing.PointF[] badgeCoords = new System.Drawing.PointF[4];
             MovementController session = AppContext.GetInstance().GetSession();
@@ -530,7 +530,7 @@ public sealed class OverlayRenderer
                     text.SetDrop(Utl.DropResult.Shadow);
                     int slotIndex = AppContext.GetInstance().GetSession().Phase;
                     // Each display mode owns four consecutive phases: mode 1 covers phases 4..7.
-                    // Only a phase inside that range gets the marker, in column phase % 4, 32*pa
+                    // Only a phase inside that range gets the marker, in column phase % 4, 32*scale
                     // pixels apart.
                     if ((state.GetDisplayMode() * 4) <= slotIndex)
                         if (slotIndex < (state.GetDisplayMode() + 1) * 4)
@@ -545,7 +545,7 @@ public sealed class OverlayRenderer
                     text.SetFontSize((float)(int)(9 * scale));
                     text.SetColor(new OpenTK.Vector4(1f, 0.9f, 0.8f, 0.7f));
                     text.SetOutlineColor(new OpenTK.Vector4(0f, 0f, 0f, 0.7f));
-                    // Four slot labels are always drawn, 22*pa pixels right of each marker column.
+                    // Four slot labels are always drawn, 22*scale pixels right of each marker column.
                     for (int i = 0; i < 4; i++)
                     {
                         text.Position = new OpenTK.Vector3(-1f + ((int)((145 + 32 * i) * scale)) * pw, 1f - ((int)(51 * scale)) * ph, 0);
@@ -598,7 +598,7 @@ public sealed class OverlayRenderer
                         catch
                         {
                         }
-                        // lL accumulates drawn widths so each segment continues where the last
+                        // drawnWidth accumulates drawn widths so each segment continues where the last
                         // ended.
                         drawnWidth += Utl.DrawDisplayListText(strings[i], text, state.displayLists, false);
                     }
@@ -608,7 +608,7 @@ public sealed class OverlayRenderer
             {
                 text.SetShadow(true);
                 int x = (int)(160 * scale);
-                // At most five entries are shown, newest at the bottom, each older one 12*pa
+                // At most five entries are shown, newest at the bottom, each older one 12*scale
                 // pixels higher.
                 for (int i = 0, index = state.Overlays.Count - 1; i < 5 && index >= 0; i++, index--)
                 {

@@ -63,7 +63,7 @@ internal sealed class SpriteRenderer
 			{
 				// fade runs from 1 at birth to 0 at lifetime, e.g. age 30 of lifetime 120 gives
 				// 0.75, so the start colour weighs 75% and the end colour 25%.
-				float fade = (emitter.Segments[index].Age < emitter.Owner.Model.Phase) ? (1f - (float)emitter.Segments[index].Age / (float)emitter.Owner.Model.Phase) : 0f;
+				float fade = (emitter.Segments[index].Age < emitter.Owner.Model.Phase) ? (1f - (float)emitter.Segments[index].Age / emitter.Owner.Model.Phase) : 0f;
 				float red = emitter.Owner.Model.TintTop.R * fade + emitter.Owner.Model.TintBottom.R * (1f - fade);
 				float green = emitter.Owner.Model.TintTop.G * fade + emitter.Owner.Model.TintBottom.G * (1f - fade);
 				float blue = emitter.Owner.Model.TintTop.B * fade + emitter.Owner.Model.TintBottom.B * (1f - fade);
@@ -113,7 +113,7 @@ internal sealed class SpriteRenderer
 							Vector3.Dot(ref screenDirection, ref screenUp, out screenAngle);
 							// Angle between the projected direction and screen up, in degrees; the
 							// cross-product sign below widens it to the full 0-360 range.
-							screenAngle = (float)Math.Acos((double)(screenAngle / screenDirection.Length)) * 57.29578f;
+							screenAngle = (float)Math.Acos(screenAngle / screenDirection.Length) * 57.29578f;
 							Vector3 normal;
 							Vector3.Cross(ref screenUp, ref screenDirection, out normal);
 							float normalSign;
@@ -158,7 +158,7 @@ internal sealed class SpriteRenderer
 						horizontal.NormalizeFast();
 						float pitch;
 						Vector3.Dot(ref emitter.Segments[index].Velocity, ref horizontal, out pitch);
-						pitch = (float)Math.Acos((double)(pitch / emitter.Segments[index].Velocity.Length)) * 57.29578f;
+						pitch = (float)Math.Acos(pitch / emitter.Segments[index].Velocity.Length) * 57.29578f;
 						Vector3 sideAxis = new Vector3(horizontal.Z, 0f, -horizontal.X);
 						Vector3 crossAxis;
 						Vector3.Cross(ref emitter.Segments[index].Velocity, ref horizontal, out crossAxis);
@@ -173,7 +173,7 @@ internal sealed class SpriteRenderer
 						Vector3.Dot(ref forwardAxis, ref horizontal, out heading);
 						// heading is already unit length, so the dot product is the cosine
 						// directly.
-						heading = (float)Math.Acos((double)heading) * 57.29578f;
+						heading = (float)Math.Acos(heading) * 57.29578f;
 						Vector3 upAxis = Vector3.UnitY;
 						Vector3.Cross(ref forwardAxis, ref horizontal, out crossAxis);
 						Vector3.Dot(ref crossAxis, ref upAxis, out crossSign);

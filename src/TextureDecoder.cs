@@ -64,24 +64,23 @@ public sealed class TextureDecoder
                 char r, g, b, a;
                 if (resourceId >= 60000)
                 {
-                    b = g = r = a = (char)0;
                     r = (char)(data[i + 1] & 0xF0);
                     // Each 4-bit nibble is scaled by 16, so 0xF becomes 0xF0.
                     g = (char)((data[i + 1] & 0xF) * 0x10);
-                    b = (char)(data[i + 0] & 0xF0);
-                    a = (char)((data[i + 0] & 0xF) * 0x10);
+                    b = (char)(data[i] & 0xF0);
+                    a = (char)((data[i] & 0xF) * 0x10);
                 }
                 else
                 {
-                    int i1 = (data[i + 0] & 0x80) >> 7;
-                    int j1 = (data[i + 0] & 0x40) >> 6;
-                    int k1 = (data[i + 0] & 0x20) >> 5;
-                    int l1 = data[i + 0] & 0x01;
+                    int i1 = (data[i] & 0x80) >> 7;
+                    int j1 = (data[i] & 0x40) >> 6;
+                    int k1 = (data[i] & 0x20) >> 5;
+                    int l1 = data[i] & 0x01;
                     int i2 = (data[i + 1] & 0x80) >> 7;
                     int k2 = (data[i + 1] & 0x02) >> 1;
                     int l2 = data[i + 1] & 0x01;
                     b = (char)((k2 << 7) + (l2 << 6) + (i1 << 5) + (j1 << 4));
-                    a = (char)((data[i + 0] & 0x1E) << 3);
+                    a = (char)((data[i] & 0x1E) << 3);
                     g = (char)((data[i + 1] & (0x7C + (k1 << 1) + l1)) << 1);
                     // Red stays at 0xFF unless the top bit of the second byte is clear.
                     r = (char)0xFF;
