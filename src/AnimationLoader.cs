@@ -29,112 +29,105 @@ internal sealed class AnimationLoader
         // Bone count
         int boneCount = (array[3] << 8) + array[2];
         // Header: 4 bytes, then per bone 4 bytes of child counts and a 2-byte child list region,
-        // then 4-byte rotation offsets; root positions follow at num3.
+        // then 4-byte rotation offsets; root positions follow at rootOffset.
         int rotationBase = boneCount * 6 + 4;
         int rootOffset = rotationBase + (boneCount * 4);
         int[] childCounts = new int[boneCount];
         int[] rotationOffsets = new int[boneCount + 1];
         animation.BoneRotations = new Quaternion[boneCount, frameCount];
 
-        try
+        int j = 4;
+        for (int k = 0; k < boneCount; k++)
         {
-            int j = 4;
-            for (int k = 0; k < boneCount; k++)
-            {
-                childCounts[k] = array[j] + (array[j + 1] << 8);
-                j += 4;
-            }
+            childCounts[k] = array[j] + (array[j + 1] << 8);
+            j += 4;
+        }
 
-            // Bone 0 is always the root; children are attached by index, so a parent must be added
-            // before its children.
-            Animation.AnimationBone rootBone = new Animation.AnimationBone(0, frameCount);
-            animation.Bones.Add(0, rootBone);
-            j += 2;
-            if (boneCount > 1)
+        // Bone 0 is always the root; children are attached by index, so a parent must be added
+        // before its children.
+        Animation.AnimationBone rootBone = new Animation.AnimationBone(0, frameCount);
+        animation.Bones.Add(0, rootBone);
+        j += 2;
+        if (boneCount > 1)
+        {
+            for (int k = 0; k < childCounts.Length; k++)
             {
-                for (int k = 0; k < childCounts.Length; k++)
+                if (childCounts[k] != 0)
                 {
-                    if (childCounts[k] != 0)
+                    for (int l = 0; l < childCounts[k]; l++)
                     {
-                        for (int l = 0; l < childCounts[k]; l++)
-                        {
-                            // Bone being affected
-                            int childIndex = array[j + (l * 2)] + (array[j + (l * 2) + 1] << 8);
-                            Animation.AnimationBone bone = new Animation.AnimationBone(childIndex, frameCount);
-                            bone.Parent = animation.Bones[k];
-                            animation.Bones.Add(childIndex, bone);
-                        }
-                        j += childCounts[k] * 2;
+                        // Bone being affected
+                        int childIndex = array[j + (l * 2)] + (array[j + (l * 2) + 1] << 8);
+                        Animation.AnimationBone bone = new Animation.AnimationBone(childIndex, frameCount);
+                        bone.Parent = animation.Bones[k];
+                        animation.Bones.Add(childIndex, bone);
                     }
-                }
-            }
-
-            // Making sense of the frame positions for each bone
-            j = boneCount * 6 + 4;
-            for (int i2 = 0; i2 < boneCount; i2++)
-            {
-                // Rotation-block offsets are 24-bit values relative to i; the extra entry marks
-                // the file end as the last block's limit.
-                rotationOffsets[i2] = rotationBase + array[j++] + (array[j++] << 8) + (array[j++] << 16);
-                j++;
-            }
-            rotationOffsets[boneCount] = array.Length;
-
-            // Loads every vertex reference for this animation
-            animation.RootPositions = new float[frameCount, 3];
-            j = rootOffset;
-            for (int i3 = 0; i3 < frameCount; i3++)
-            {
-                for (int m = 0; m < 3; m++)
-                {
-                    animation.RootPositions[i3, m] = System.BitConverter.ToSingle(array, j + (m * 4));
-                }
-                
-                // The 13th byte of a root record is a repeat count that fills following frames
-                // with the same position; counts overrunning the frame count throw.
-                int repeatCount = array[j + 12];
-                // If the frame has multiple frame uses of data, repeat the same vertex over and over in the array
-                while (repeatCount-- > 1)
-                {
-                    for (int m = 0; m < 3; m++)
-                    {
-                        animation.RootPositions[i3 + 1, m] = animation.RootPositions[i3, m];
-                    }
-                    i3++;
-                }
-                j += 13;
-            }
-
-            // Bone movement throughout frames
-            for (int i4 = 0; i4 < boneCount; i4++)
-            {
-                int frame = 0;
-                while (j < rotationOffsets[i4 + 1])
-                {
-                    float[] components = new float[4];
-                    for (int num7 = 0; num7 < 4; num7++)
-                    {
-                        components[num7] = System.BitConverter.ToSingle(array, j + (num7 * 4));
-                    }
-                    // X, Y and Z are negated to flip handedness; W is kept.
-                    animation.BoneRotations[i4, frame] = new Quaternion(-components[0], -components[1], -components[2], components[3]);
-                    int repeat = 1;
-                    int sourceFrame = frame;
-                    // The 17th byte repeats the rotation over that many frames, so records can be
-                    // fewer than frames.
-                    while (repeat < array[j + 16])
-                    {
-                        animation.BoneRotations[i4, ++frame] = animation.BoneRotations[i4, sourceFrame];
-                        repeat++;
-                    }
-                    j += 17;
-                    frame++;
+                    j += childCounts[k] * 2;
                 }
             }
         }
-        catch
+
+        // Making sense of the frame positions for each bone
+        j = rotationBase;
+        for (int i2 = 0; i2 < boneCount; i2++)
         {
-            throw;
+            // Rotation-block offsets are 24-bit values relative to rotationBase; the extra entry
+            // marks the file end as the last block's limit.
+            rotationOffsets[i2] = rotationBase + array[j++] + (array[j++] << 8) + (array[j++] << 16);
+            j++;
+        }
+        rotationOffsets[boneCount] = array.Length;
+
+        // Loads every vertex reference for this animation
+        animation.RootPositions = new float[frameCount, 3];
+        j = rootOffset;
+        for (int i3 = 0; i3 < frameCount; i3++)
+        {
+            for (int m = 0; m < 3; m++)
+            {
+                animation.RootPositions[i3, m] = System.BitConverter.ToSingle(array, j + (m * 4));
+            }
+            
+            // The 13th byte of a root record is a repeat count that fills following frames
+            // with the same position; counts overrunning the frame count throw.
+            int repeatCount = array[j + 12];
+            // If the frame has multiple frame uses of data, repeat the same vertex over and over in the array
+            while (repeatCount-- > 1)
+            {
+                for (int m = 0; m < 3; m++)
+                {
+                    animation.RootPositions[i3 + 1, m] = animation.RootPositions[i3, m];
+                }
+                i3++;
+            }
+            j += 13;
+        }
+
+        // Bone movement throughout frames
+        for (int i4 = 0; i4 < boneCount; i4++)
+        {
+            int frame = 0;
+            while (j < rotationOffsets[i4 + 1])
+            {
+                float[] components = new float[4];
+                for (int num7 = 0; num7 < 4; num7++)
+                {
+                    components[num7] = System.BitConverter.ToSingle(array, j + (num7 * 4));
+                }
+                // X, Y and Z are negated to flip handedness; W is kept.
+                animation.BoneRotations[i4, frame] = new Quaternion(-components[0], -components[1], -components[2], components[3]);
+                int repeat = 1;
+                int sourceFrame = frame;
+                // The 17th byte repeats the rotation over that many frames, so records can be
+                // fewer than frames.
+                while (repeat < array[j + 16])
+                {
+                    animation.BoneRotations[i4, ++frame] = animation.BoneRotations[i4, sourceFrame];
+                    repeat++;
+                }
+                j += 17;
+                frame++;
+            }
         }
         return animation;
     }
@@ -166,7 +159,6 @@ internal sealed class AnimationLoader
             {
                 data[148 + j] = array[j];
             }
-            return;
         }
     }
 }

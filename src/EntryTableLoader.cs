@@ -37,9 +37,9 @@ internal sealed class EntryTableLoader : XorKeyBase {
 					}
 					entryId = int.Parse(fields[0]);
 					sectionId = int.Parse(fields[1]);
-				} catch (Exception value) {
+				} catch (Exception exception) {
 					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), string.Format(StringDecoder.LookupString(-1118843375), StringDecoder.LookupString(-1118842989)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 61);
-					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), value.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 62);
+					Logger.GetInstance().Write(Logger.LogLevel.Fatal, StringDecoder.LookupString(-1118843392), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843277), 62);
 					throw;
 				}
 				FrameSet frameSet = SectionReader.LoadSection(sectionId);
@@ -64,10 +64,8 @@ internal sealed class EntryTableLoader : XorKeyBase {
 		dictionary[12660] = SectionReader.LoadSection(791);
 		dictionary[12661] = SectionReader.LoadSection(792);
 		dictionary[12662] = SectionReader.LoadSection(793);
-		FrameSet value = FrameSet.CreateIdleFrames();
-		dictionary.Add(4560, value);
-		FrameSet value2 = FrameSet.CreateWalkFrames();
-		dictionary.Add(3360, value2);
+		dictionary.Add(4560, FrameSet.CreateIdleFrames());
+		dictionary.Add(3360, FrameSet.CreateWalkFrames());
 		dictionary.Add(10724, SectionReader.LoadSection(100));
 		dictionary.Add(12724, SectionReader.LoadSection(600));
 		dictionary.Add(10653, SectionReader.LoadSection(54));

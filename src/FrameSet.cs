@@ -38,7 +38,7 @@ public sealed class FrameSet :IdentifiedItem {
 	}
 
 	public override string ToString() {
-		return string.Format(StringDecoder.LookupString(-1118840850), (object)this.Id2.ToString(StringDecoder.LookupString(-1118842173)));
+		return string.Format(StringDecoder.LookupString(-1118840850), this.Id2.ToString(StringDecoder.LookupString(-1118842173)));
 	}
 
 	/// <summary>

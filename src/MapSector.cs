@@ -22,7 +22,7 @@ public sealed class MapSector
         sectorId = id;
         // Sector id digits give the grid cell, 640 units each: id 1203 gives X = 12 * 640 = 7680,
         // Z = 3 * 640 = 1920.
-        origin = new Vector3((id % 10000 / 100) * 64 * 10, 0.0f, (id % 100) * 64 * 10);
+        origin = new Vector3((id % 10000 / 100) * AppContext.WorldMap.SectorSize, 0.0f, (id % 100) * AppContext.WorldMap.SectorSize);
     }
 
     private static System.Random random = new Random();

@@ -55,7 +55,7 @@ internal sealed class MaterialLoader
             values[i] = System.BitConverter.ToSingle(array, i * 4);
         }
         
-        // Tint and blend are eight bytes right after the floats; num keeps advancing through each
+        // Tint and blend are eight bytes right after the floats; offset keeps advancing through each
         // later field.
         Color4 tint = new Color4(array[offset++], array[offset++], array[offset++], array[offset++]);
         Color4 blend = new Color4(array[offset++], array[offset++], array[offset++], array[offset++]);
@@ -81,7 +81,7 @@ internal sealed class MaterialLoader
             // Transparent color key
             key = array[offset];
         }
-        int[] indices = null;
+        int[] indices;
         if (format == ColorFormat.Secondary)
         {
             indices = [array[offset++] + (array[offset++] << 8), array[offset++] + (array[offset++] << 8)];
@@ -110,7 +110,7 @@ internal sealed class MaterialLoader
         int cellHeight = ((alphaMode != AlphaMode.Opaque) ? 2 : 1);
         for (int j = 0; j < 5; j++)
         {
-            int column = (packedCells & (7 << (j * 6))) >> (j * 6 + 0);
+            int column = (packedCells & (7 << (j * 6))) >> (j * 6);
             int row = (packedCells & (7 << (j * 6 + 3))) >> (j * 6 + 3);
             // Cells are 1/8 of the atlas; the 0.5-texel offset and the 1/256 shrink keep sampling
             // inside a cell. Colour-keyed cells are two cells wide, non-opaque ones two tall.

@@ -39,7 +39,7 @@ internal sealed class MeshPartTableLoader
         }
         int previousOffset = 0;
         int recordCount = 0;
-        // dictionary2 records each record's length as the gap to the next offset in ascending key
+        // recordLengths records each record's length as the gap to the next offset in ascending key
         // order; the last runs to the end of the file. It is not read afterwards.
         foreach (KeyValuePair<int, int> keyValuePair in recordOffsets)
         {

@@ -32,7 +32,7 @@ internal static class ModelLoader
         MeshData mesh = new MeshData(id);
         // Number of vertices
         int vertexCount = (array[5] << 8) + array[4];
-        // Number of faces
+        // Number of submeshes
         int submeshCount = (array[13] << 8) + array[12];
         mesh.Positions = new Vector3[vertexCount];
         mesh.Normals = new Vector3[vertexCount];
@@ -185,7 +185,6 @@ internal static class ModelLoader
             System.Array.Copy(data, dest, data.Length - 72);
             dest[26684] = 47;
             System.Array.Copy(new byte[] { 6, 185, 105, 192, 234, 197, 104, 65, 104, 33, 45, 191, 0, 0, 128, 63, 225, 39, 164, 63, 100, 238, 106, 65, 171, 154, 43, 193, 0, 0, 128, 63, 25, 96, 116, 65, 184, 53, 114, 65, 146, 108, 11, 193, 0, 0, 128, 63, 79, 178, 112, 64, 98, 17, 105, 65, 67, 61, 5, 191, 0, 0, 128, 63, 0, 44, 132, 192, 94, 20, 109, 62, 247, 146, 228, 191, 199, 88, 136, 64, 217, 168, 210, 65, 202, 224, 52, 64 }, 0, dest, dest.Length - 88, 88);
-            data = null;
             data = dest;
         }
     }

@@ -13,7 +13,7 @@ internal sealed class ParticleEmitter : ActorBase
 	}
 
 	/// <summary>
-	/// Emits a number of particles each call equal to the integer part of Params[7]. The fractional
+	/// Emits a number of particles each call equal to the integer part of Values[7]. The fractional
 	/// part gives a chance of one extra, compared against RandomSource.Next(11). Example: 2.3 emits 2, or 3
 	/// when 3 &gt; Next(11).
 	/// </summary>
@@ -86,9 +86,9 @@ internal sealed class ParticleEmitter : ActorBase
 			{
 				divisorZ = 1;
 			}
-			vector.X += Owner.Model.Speed / (float)divisorX / 2f;
-			vector.Y += Owner.Model.Speed / (float)divisorY / 2f;
-			vector.Z += Owner.Model.Speed / (float)divisorZ / 2f;
+			vector.X += Owner.Model.Speed / divisorX / 2f;
+			vector.Y += Owner.Model.Speed / divisorY / 2f;
+			vector.Z += Owner.Model.Speed / divisorZ / 2f;
 		}
 		if (Owner.Shape == WorldObject.PartShape.DISPERSE)
 		{
@@ -133,8 +133,8 @@ internal sealed class ParticleEmitter : ActorBase
 				// before the sine.
 				int spreadX = (Owner.Model.Offset.X < 180f) ? ((int)Owner.Model.Offset.X / 2) : ((int)Owner.Model.Offset.X - 180);
 				int spreadZ = (Owner.Model.Offset.Z < 180f) ? ((int)Owner.Model.Offset.Z / 2) : ((int)Owner.Model.Offset.Z - 180);
-				float velocityX = Owner.Model.Offset.Y * Display.Trig.Sin(spreadX) / (float)divisorX;
-				float velocityZ = Owner.Model.Offset.Y * Display.Trig.Sin(spreadZ) / (float)divisorZ;
+				float velocityX = Owner.Model.Offset.Y * Display.Trig.Sin(spreadX) / divisorX;
+				float velocityZ = Owner.Model.Offset.Y * Display.Trig.Sin(spreadZ) / divisorZ;
 				this.Segments[index].Velocity = new Vector3(velocityX, Owner.Model.Offset.Y, velocityZ) / 2f;
 			}
 			else if (Owner.Model.Indices[4] == 3)
@@ -154,9 +154,9 @@ internal sealed class ParticleEmitter : ActorBase
 				{
 					divisorZ = 1;
 				}
-				float velocityX = Owner.Model.Offset.X / (float)divisorX;
-				float velocityY = Owner.Model.Offset.Y / (float)divisorY;
-				float velocityZ = Owner.Model.Offset.Z / (float)divisorZ;
+				float velocityX = Owner.Model.Offset.X / divisorX;
+				float velocityY = Owner.Model.Offset.Y / divisorY;
+				float velocityZ = Owner.Model.Offset.Z / divisorZ;
 				this.Segments[index].Velocity = new Vector3(velocityX, velocityY, velocityZ);
 			}
 			else
@@ -195,10 +195,9 @@ internal sealed class ParticleEmitter : ActorBase
 			return;
 		}
 		int? endStep = base.GetPlan()?.Steps;
-		int progress = this.Progress;
 		// At the plan's end step, an owner with positive depth is marked active and this tick's
 		// motion update is skipped.
-		if (endStep.GetValueOrDefault() == progress && endStep.HasValue && Owner.Depth > 0)
+		if (endStep.GetValueOrDefault() == this.Progress && endStep.HasValue && Owner.Depth > 0)
 		{
 			this.IsActive = true;
 			return;
@@ -262,7 +261,7 @@ internal sealed class ItemTableLoader : XorKeyBase
 		string tablePath;
 		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118843841), out tablePath))
 		{
-			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843893), string.Format(StringDecoder.LookupString(-1118843466), (object)StringDecoder.LookupString(-1118843841)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 37);
+			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843893), string.Format(StringDecoder.LookupString(-1118843466), StringDecoder.LookupString(-1118843841)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 37);
 			throw new FileNotFoundException();
 		}
 		byte[] data = File.ReadAllBytes(tablePath);
@@ -362,7 +361,7 @@ internal sealed class ItemTableLoader : XorKeyBase
 			}
 			catch (Exception exception)
 			{
-				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843745), string.Format(StringDecoder.LookupString(-1118843040), (object)StringDecoder.LookupString(-1118843841), (object)id.ToString(StringDecoder.LookupString(-1118842046))), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 129);
+				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843745), string.Format(StringDecoder.LookupString(-1118843040), StringDecoder.LookupString(-1118843841), id.ToString(StringDecoder.LookupString(-1118842046))), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 129);
 				Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843745), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843876), 130);
 				throw;
 			}
@@ -386,7 +385,7 @@ internal sealed class SpeciesTableLoader : XorKeyBase
 		string tablePath;
 		if (!ResourcePathResolver.TryResolvePath(StringDecoder.LookupString(-1118843051), out tablePath))
 		{
-			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843103), string.Format(StringDecoder.LookupString(-1118843466), (object)StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 19);
+			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843103), string.Format(StringDecoder.LookupString(-1118843466), StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 19);
 			throw new FileNotFoundException();
 		}
 		byte[] data = File.ReadAllBytes(tablePath);
@@ -434,7 +433,7 @@ internal sealed class SpeciesTableLoader : XorKeyBase
 				}
 				catch (Exception exception)
 				{
-					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842932), string.Format(StringDecoder.LookupString(-1118842915), (object)StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 78);
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842932), string.Format(StringDecoder.LookupString(-1118842915), StringDecoder.LookupString(-1118843051)), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 78);
 					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842932), exception.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 79);
 					throw;
 				}
@@ -447,7 +446,7 @@ internal sealed class SpeciesTableLoader : XorKeyBase
 				}
 				catch (Exception exception2)
 				{
-					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843006), string.Format(StringDecoder.LookupString(-1118843040), (object)StringDecoder.LookupString(-1118843051), (object)key.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 94);
+					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843006), string.Format(StringDecoder.LookupString(-1118843040), StringDecoder.LookupString(-1118843051), key.ToString()), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 94);
 					Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118843006), exception2.ToString(), StringDecoder.LookupString(-1118844239), StringDecoder.LookupString(-1118843086), 95);
 				}
 			}

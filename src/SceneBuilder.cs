@@ -10,7 +10,7 @@ internal sealed class SceneBuilder
 	public SceneBuilder()
 	{
 	}
-	//プリムからchip生成
+	// Makes actors from the frame set's entries.
 	public static void AddEntities(List<ActorBase> actors, FrameSet frameSet, MeshData mesh, Matrix4[] transforms, ref Vector3 origin, int frame, Vector3 source, Vector3 direction, Vector3 target, float targetHeight, int channel)
 	{
 		for (int index = 0; index < frameSet.Frames.Length; index++)
@@ -33,7 +33,7 @@ internal sealed class SceneBuilder
 				// 0xffff marks an entry without a sound.
 				if (entity.SoundId != 0xffff)
 				{
-					AudioManager.PlaySound3D(entity.SoundId, spawnPoint, Convert.ToInt32(channel), -870);
+					AudioManager.PlaySound3D(entity.SoundId, spawnPoint, channel, -870);
 				}
 				ActorBase actor;
 				// Line-format models become beam actors; every other format becomes a particle
@@ -76,7 +76,7 @@ internal sealed class SceneBuilder
 			WorldObject entity = plan.Targets[index];
 			if (entity.SoundId != 0xffff)
 			{
-				AudioManager.PlaySound3D(entity.SoundId, plan.Target, Convert.ToInt32(channel), -870);
+				AudioManager.PlaySound3D(entity.SoundId, plan.Target, channel, -870);
 			}
 			ActorBase actor;
 			if (entity.Model.Kind == ColorFormat.Secondary)
@@ -101,7 +101,7 @@ internal sealed class SceneBuilder
 			{
 				if (entity.SoundId != 0xffff)
 				{
-					AudioManager.PlaySound3D(entity.SoundId, position, Convert.ToInt32(channel), -870);
+					AudioManager.PlaySound3D(entity.SoundId, position, channel, -870);
 				}
 				ActorBase actor;
 				if (entity.Model.Kind == ColorFormat.Secondary)

@@ -46,8 +46,8 @@ internal sealed class SectionReader {
 			}
 			int startBone = array[offset++] + (array[offset++] << 8);
 			WorldObject.PartKind kind = (WorldObject.PartKind)(array[offset++] + (array[offset++] << 8));
-			// The offset is moved forward inside the call, so the three floats come from num,
-			// num+4 and num+8; the next line then moves past the last one.
+			// The offset is moved forward inside the call, so the three floats come from
+			// offset, offset+4 and offset+8; the next line then moves past the last one.
 			Vector3 position = new Vector3(BitConverter.ToSingle(array, offset), BitConverter.ToSingle(array, offset += 4), BitConverter.ToSingle(array, offset += 4));
 			offset += 4;
 			WorldObject.PartShape shape = (WorldObject.PartShape)(array[offset++] + (array[offset++] << 8));

@@ -143,7 +143,7 @@ public sealed partial class TileLoader
 			int row = i / 4;
 			ItemModel leftGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			leftGridModel.SetRotation(new Vector3(1f, 1f, 1f));
-			leftGridModel.SetPosition(new Vector3((float)(-185 - column * 40), 0f, (float)(4 - row * 40)));
+			leftGridModel.SetPosition(new Vector3(-185 - column * 40, 0f, 4 - row * 40));
 			this.viewer.ViewState.Nodes.Add(leftGridModel);
 		}
 		// 6 markers in a 2-column by 3-row grid; e.g. i = 3 gives column 1, row 1, position (290,
@@ -154,7 +154,7 @@ public sealed partial class TileLoader
 			int row2 = i / 2;
 			ItemModel rightGridModel = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
 			rightGridModel.SetRotation(new Vector3(1f, 1f, 1f));
-			rightGridModel.SetPosition(new Vector3((float)(250 + column2 * 40), 0f, (float)(-34 - row2 * 40)));
+			rightGridModel.SetPosition(new Vector3(250 + column2 * 40, 0f, -34 - row2 * 40));
 			this.viewer.ViewState.Nodes.Add(rightGridModel);
 		}
 		ItemModel firstMarker = ViewerFileLoader.LoadModelFile(AppContext.GetInstance().GetState().DataFolder + StringDecoder.LookupString(-1118856541), false, this.viewer.ViewState, true);
@@ -313,8 +313,7 @@ public sealed partial class TileLoader
 
 	public void EnqueueRequest(TileLoader.LoadRequest request)
 	{
-		Queue<TileLoader.LoadRequest> syncRoot = this.requestQueue;
-		lock (syncRoot)
+		lock (this.requestQueue)
 		{
 			this.requestQueue.Enqueue(request);
 		}
@@ -334,10 +333,8 @@ public sealed partial class TileLoader
 				{
 					for (int i = 0; i < count; i++)
 					{
-						Queue<TileLoader.LoadRequest> syncRoot;
 						TileLoader.LoadRequest obj;
-						syncRoot = this.requestQueue;
-						lock (syncRoot)
+						lock (this.requestQueue)
 						{
 							obj = this.requestQueue.Dequeue();
 						}

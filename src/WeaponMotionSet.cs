@@ -137,16 +137,12 @@ public sealed class WeaponMotionSet
 			string[] array = current.Value.GetMotionNames();
 			for (int i = 0; i < array.Length; i++)
 			{
-				string item = array[i];
-				list.Add(string.Format(StringDecoder.LookupString(-1118840737), current.Key.ToString(), item));
+				list.Add(string.Format(StringDecoder.LookupString(-1118840737), current.Key.ToString(), array[i]));
 			}
 		}
 		foreach (KeyValuePair<int, Animation> current2 in this.emotions)
 		{
-			List<string> target = list;
-			string format = StringDecoder.LookupString(-1118839944);
-			int key = current2.Key;
-			target.Add(string.Format(format, key.ToString()));
+			list.Add(string.Format(StringDecoder.LookupString(-1118839944), current2.Key.ToString()));
 		}
 		return list.ToArray();
 	}

@@ -44,7 +44,7 @@ internal sealed class ZoneLoader
         int baseId = id * 1000;
         // The last four decimal digits of id give the grid cell: e.g. id 1203 puts the sector
         // origin at (12 * 640, 3 * 640) = (7680, 1920).
-        Vector2 sectorOrigin = new Vector2(id % 10000 / 100 * 640, id % 100 * 640);
+        Vector2 sectorOrigin = new Vector2(id % 10000 / 100 * AppContext.WorldMap.SectorSize, id % 100 * AppContext.WorldMap.SectorSize);
         // Block info
         int i = 16;
         // 256 four-byte entries from offset 16 form a 16x16 grid of 40-unit cells; the +20 centres
