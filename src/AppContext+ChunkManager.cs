@@ -9,8 +9,8 @@ public sealed partial class AppContext
     public sealed partial class ChunkManager
     {
         /// <summary>
-        /// Two flags per chunk slot, 4,194,304 entries each; the index from the map callback must
-        /// stay within that range.
+        /// One collision flag per cell, CellsPerSide by CellsPerSide (4,194,304 entries), row by
+        /// row along z; ChunkDirty has the same size and is not used.
         /// </summary>
         public bool[]                                                   CollisionFlags = new bool[4194304],
                                                                         ChunkDirty  = new bool[4194304];

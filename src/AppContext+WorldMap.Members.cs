@@ -24,7 +24,7 @@ public sealed partial class AppContext
         private int zone;
 
         /// <summary>
-        /// Size of the whole client area, as last passed to bpq(width, height).
+        /// Size of the whole client area, as last passed to SetViewSize(width, height).
         /// </summary>
         public Size ClientSize;
 
@@ -145,7 +145,7 @@ public sealed partial class AppContext
         public void SetViewSize(int width, int height)
         {
             this.ClientSize = new Size(width, height);
-            if ((float)width / (float)height > MaxAspect)
+            if ((float)width / height > MaxAspect)
             {
                 int viewWidth = (int)(height * MaxAspect);
                 this.Bounds = new Rectangle((width - viewWidth) / 2, 0, viewWidth, height);
@@ -155,8 +155,8 @@ public sealed partial class AppContext
                 this.Bounds = new Rectangle(0, 0, width, height);
             }
 
-            this.AspectRatio = (float)this.Bounds.Width / (float)this.Bounds.Height;
-            this.Scale = (float)this.Bounds.Height / 600f;
+            this.AspectRatio = (float)this.Bounds.Width / this.Bounds.Height;
+            this.Scale = this.Bounds.Height / 600f;
             this.Offset = this.Scale;
             this.PixelSizeX = 2f / this.Bounds.Width;
             this.PixelSizeY = 2f / this.Bounds.Height;
@@ -195,8 +195,8 @@ public sealed partial class AppContext
 
         /// <summary>
         /// Projects a world point to window coordinates of the view (x from the left, y from the
-        /// bottom, z depth) with the current GL matrices, which are kept in Angles (model-view) and
-        /// Multipliers (projection).
+        /// bottom, z depth) with the current GL matrices, which are kept in ModelviewMatrix and
+        /// ProjectionMatrix.
         /// </summary>
         public void Project(ref Vector3 point, out double[] screen)
         {

@@ -42,7 +42,8 @@ public sealed partial class AppContext
 																	new List<WanderingActor>();
 
         /// <summary>
-        /// Angles and Multipliers each have 16 slots, the same count as ChunkManager's tables.
+        /// ModelviewMatrix and ProjectionMatrix each have 16 slots, the same count as ChunkManager's
+        /// directionSteps.
         /// </summary>
         public                      double[]                         ModelviewMatrix            = new double[16];
         public                      double[]                         Samples;

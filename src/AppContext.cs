@@ -49,7 +49,7 @@ public sealed partial class AppContext
     private OptionsData options;
 
     /// <summary>
-    /// Minus one in SelectedIndex means nothing is selected.
+    /// Minus one in BoundTextureId means no texture is bound.
     /// </summary>
     public static      int                                                   FrameCount    = 0,
                                                                                BoundTextureId = -1;
@@ -119,7 +119,8 @@ public sealed partial class AppContext
 
         help.Title = StringDecoder.LookupString(-1118845849);
         help.ScaleWithViewport = true;
-        // The array holds exactly 15 entries; the last one joins two strings around CursorSet.bha.
+        // The array holds exactly 15 entries; the last one joins two strings around
+        // CursorSet.VersionText.
         help.Footnotes = new String[15] { StringDecoder.LookupString(-1118845844), StringDecoder.LookupString(-1118845831), StringDecoder.LookupString(-1118845891), StringDecoder.LookupString(-1118845719), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845777), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845083), StringDecoder.LookupString(-1118845071), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845101), StringDecoder.LookupString(-1118845150), StringDecoder.LookupString(-1118845785), StringDecoder.LookupString(-1118845172), StringDecoder.LookupString(-1118844981) + (CursorSet.VersionText) + StringDecoder.LookupString(-1118845022) };
 
         Panels.Add(PanelId.Help, help);
@@ -141,11 +142,9 @@ public sealed partial class AppContext
         // Makes one entry for each key 0 through 27, so the localization table must contain all 28
         // keys or the indexer throws KeyNotFoundException.
         equipment.Options = new String[28];
+        for (int i = 0; i < 28; i++)
         {
-            for (int i = 0; i < 28; i++)
-            {
-                equipment.Options[i] = GetInstance().Localization.OptionTexts[i.ToString(StringDecoder.LookupString(-1118840505))].GetText();
-            }
+            equipment.Options[i] = GetInstance().Localization.OptionTexts[i.ToString(StringDecoder.LookupString(-1118840505))].GetText();
         }
         equipment.Margin = 1;
         equipment.BaseOffset = 1;
@@ -156,8 +155,8 @@ public sealed partial class AppContext
         equipment.Anchoring = AnchorMode.Relative;
         equipment.ScaleWithViewport = true;
         equipment.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-        // A new builder replaces the default Sync before alignment is set, while debugInfo above
-        // changes its existing Sync in place.
+        // A new builder replaces the default TextBuilder before alignment is set, while debugInfo
+        // above changes its existing TextBuilder in place.
         equipment.TextBuilder = new Fendavio.Utl.TextBuilder();
         equipment.TextBuilder.SetAlignment(Fendavio.Utl.TextAlignment.Left);
         Panels.Add(PanelId.Equipment, equipment);
@@ -239,7 +238,7 @@ public sealed partial class AppContext
         login.isDraggable = false;
         // Gives vertical centring as a fraction of the 600 base height; for a 241-pixel-high view
         // this is 120.5 / 600, about 0.2.
-        login.AnchorPoint.Y = ((float)login.ViewBounds.Height / 2f) / 600f;
+        login.AnchorPoint.Y = (login.ViewBounds.Height / 2f) / 600f;
         login.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
         GetInstance().GetHost().Viewer.Controls.Add(login.ContentPanel);
         Panels.Add(PanelId.Login, login);
@@ -277,8 +276,8 @@ public sealed partial class AppContext
     #region Culture-specific
 
     /// <summary>
-    /// Gives ActiveKeys only for three device-type strings and null for any other value, including
-    /// a null DeviceType; callers must check for null.
+    /// Gives ActiveKeys only for three language strings and null for any other value, including
+    /// a null Language; callers must check for null.
     /// </summary>
     public static Dictionary<string, bool> SelectKeySet()
     {
