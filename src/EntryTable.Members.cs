@@ -5,7 +5,6 @@ public sealed partial class EntryTable
 {
     public sealed partial class EntryIndexes
     {
-        // METHODS
         /// <summary>
         /// The tile with this number; throws KeyNotFoundException for a number the tables do not
         /// hold.

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 
 public sealed partial class EntryTable
 {
-    // NESTED CLASSES
     public sealed class TileData
     {
-        // VARIABLES
         public TileData(int major, int minor)
         {
             Major = major;
@@ -21,7 +19,6 @@ public sealed partial class EntryTable
         /// </summary>
         public List<TileData.SubEntry> Children = new List<TileData.SubEntry>(5);
 
-        // NESTED CLASSES
         public sealed class SubEntry
         {
             public SubEntry(int subId, string subLabel)
@@ -40,17 +37,13 @@ public sealed partial class EntryTable
     /// </summary>
     public sealed partial class EntryIndexes
     {
-        // CONSTRUCTORS
         public EntryIndexes() { ViewerFileLoader.LoadEntryTables(out this.tiles, out this.subEntries); }
 
-        // VARIABLES
         private Dictionary<int, TileData.SubEntry> subEntries;
         private Dictionary<int, TileData> tiles;
     }
 
-    // CONSTRUCTORS
     public EntryTable() { }
 
-    // VARIABLES
     public EntryTable.EntryIndexes Index = new EntryTable.EntryIndexes();
 }

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The game's data tables, loaded once at start-up: cmc() reads the item, species, zone and
-/// animation tables, apd() the mesh-part table.
+/// The game's data tables, loaded once at start-up: LoadTables() reads the item, species, zone and
+/// animation tables, LoadMeshParts() the mesh-part table.
 /// </summary>
 internal sealed class Levels
 {

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// アイテム小物
+/// A small item.
 /// </summary>
 public class MapEntry : IdentifiedItem
 {

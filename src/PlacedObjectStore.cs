@@ -23,7 +23,7 @@ public sealed class PlacedObjectStore
 
 	/// <summary>
 	/// Entries without a name are skipped. An entry is used only if its tag is the default value or
-	/// equals the current culture, and only if its name resolves to a cached page.
+	/// equals the current game variant (Edition), and only if its name resolves to a cached page.
 	/// </summary>
 	public static void LoadObjects()
 	{

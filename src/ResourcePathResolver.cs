@@ -55,9 +55,9 @@ internal sealed partial class ResourcePathResolver {
 	}
 
 	/// <summary>
-	/// Despite the parameter name this takes a file name. A mode-specific directory wins only when
-	/// the current mode matches and that mode's key set holds the name; otherwise the common key
-	/// set is tried. Returns false with a null path when nothing matches.
+	/// A language-specific directory wins only when the current language matches and that
+	/// language's key set holds the name; otherwise the common key set is tried. Returns false
+	/// with a null path when nothing matches.
 	/// </summary>
 	public static bool TryResolvePath(string fileName, out string filePath) {
 		if (AppContext.GetInstance().GetState().Language == StringDecoder.LookupString(-1118842518) && AppContext.ActiveKeys.ContainsKey(fileName)) {

@@ -156,7 +156,7 @@ public sealed class SceneStateStore
 								CombatRules.SetState(cursor.Unit, kind, categoryIndex);
 							}
 
-							// Hovered items are equipped rather than put on the grid. A ring reads
+							// Items saved as equipped are equipped again, not put on the grid. A ring reads
 							// its saved side, and other items use the slot implied by their flags.
 							if (hovered)
 							{
@@ -175,7 +175,7 @@ public sealed class SceneStateStore
 							}
 							else
 							{
-								// Non-hovered items are moved out first, then placed at their
+								// Unequipped items are moved out first, then placed at their
 								// saved cell.
 								placement.MoveTo(cursor, null, true);
 								placement.PlaceAt(cursor, x, y, mode, false, null);
@@ -318,7 +318,7 @@ public sealed class SceneStateStore
 			item.SetAttribute(StringDecoder.LookupString(-1118857176), cursor.position.X.ToString());
 			item.SetAttribute(StringDecoder.LookupString(-1118857209), cursor.position.Y.ToString());
 
-			// For a ring, the slot attribute records left or right only when it is hovered,
+			// For a ring, the slot attribute records left or right only when it is equipped,
 			// matching the ring branch in LoadState.
 			if (cursor.Unit.Source.Flags == ActorFlags.Ring)
 			{

@@ -51,8 +51,8 @@ public sealed partial class WorldObject : IdentifiedItem
         // The material must supply at least three values, or the position read below fails.
         SpriteFrame frame = MaterialLoader.LoadMaterial(id);
         // Builds an object straight from a material number: the id is offset by 1000, the position
-        // comes from the frame's first three values, the seed from its phase, and the limit is
-        // 65535.
+        // comes from the frame's first three values, the step count from its phase, and the sound
+        // id is 65535 (none).
         return new WorldObject(1000 + id, frame, 0, 0, WorldObject.PartKind.Material, new Vector3(frame.Values[0], frame.Values[1], frame.Values[2]), WorldObject.PartShape.Billboard, 0f, 0, WorldObject.PartKind.Material, Vector3.Zero, 0, 0, 0, 0, frame.Phase, 0f, 65535);
     }
 }
