@@ -74,7 +74,7 @@ public partial class ActorBase {
     private ActionPlan plan;
 
     /// <summary>
-    /// The owner's Seed is the step count until Prepare replaces it.
+    /// The owner's StepCount is the step count until Prepare replaces it.
     /// </summary>
     public ActorBase(WorldObject owner, OpenTK.Vector3 startPosition,
         OpenTK.Vector3 endPosition,

@@ -10,8 +10,8 @@ public sealed partial class AudioManager {
 
     /// <summary>
     /// Sound ids a button plays on press (ButtonControl.ClickSound, cast to int for PlaySound).
-    /// 61441 is the interface click, the id also played on picking up and dropping items; aev,
-    /// the buttons' default, is the obfuscated name of the same sound.
+    /// 61441 is the interface click, the id also played on picking up and dropping items; Click,
+    /// the buttons' default, names the same sound.
     /// </summary>
     public enum SoundId {
         MenuSelect = 61441,

@@ -303,7 +303,7 @@ internal sealed partial class CombatRules
 		int chance = (int)((float)CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
 		if (CombatRules.random.Next(100) < chance)
 		{
-			// An unmatched category still returns true, with effect 0.
+			// An unmatched element still returns true, with effect 0.
 			switch (tooltip.Element)
 			{
 				case DamageKind.Fire:

@@ -19,7 +19,7 @@ public sealed partial class CursorState {
     public bool isVisible = true;
 
     /// <exception cref="System.ArgumentNullException">
-    ///     Thrown when <paramref name="mob" /> is null
+    ///     Thrown when <paramref name="item" /> is null
     ///     .
     /// </exception>
     public CursorState(ItemTooltip item) {

@@ -38,7 +38,7 @@ public sealed class ItemTooltip
 
     /// <summary>
     /// Rebuilds Description after the level or element changed: the bonus of the level, read from
-    /// HitResolver.StepOffsetsA for weapons and StepOffsetsB for armour, then the element's bonus
+    /// HitResolver.WeaponLevelBonuses for weapons and ArmorLevelBonuses for armour, then the element's bonus
     /// chance, scale and range for the current stack count, read from the CombatRules tables.
     /// </summary>
     public void BuildText()

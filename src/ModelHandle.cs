@@ -1,5 +1,5 @@
 /// <summary>
-/// A cached model: its mesh (as Texture) and the animation played on it, which may be null.
+/// A cached model: its mesh and the animation played on it, which may be null.
 /// </summary>
 public sealed class ModelHandle : IdentifiedItem
 {

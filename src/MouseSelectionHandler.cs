@@ -114,7 +114,7 @@ public sealed class MouseSelectionHandler
             UpdatePlacement(point);
             ViewportScreen screen = actionTarget as ViewportScreen;
             // When a piece crosses into another panel, the copy left behind in the previous panel
-            // is removed before lastState is updated.
+            // is removed before sourcePanel is updated.
             if (sourcePanel != screen.Id)
             {
                 (AppContext.Panels[sourcePanel] as ActionTarget).RemovePiece(previous);

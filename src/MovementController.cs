@@ -494,7 +494,7 @@ public sealed partial class MovementController : MotionController
         {
             return false;
         }
-        // Searches the session slots by reference. A hovered item found in no slot throws.
+        // Searches the session slots by reference. An equipped item found in no slot throws.
         foreach (KeyValuePair<PlacementScreen.SlotFlag, CursorState> pair in AppContext.GetInstance().GetSession().Slots)
         {
             if (cursor == pair.Value)
