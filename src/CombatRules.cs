@@ -300,7 +300,7 @@ internal sealed partial class CombatRules
 	{
 		// Bonus chance is 80% of the charge step, truncated, e.g. 4 stacks: 19 * 0.8 = 15.2, so
 		// 15%.
-		int chance = (int)((float)CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
+		int chance = (int)(CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
 		if (CombatRules.random.Next(100) < chance)
 		{
 			// An unmatched element still returns true, with effect 0.

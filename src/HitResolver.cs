@@ -92,8 +92,7 @@ public sealed partial class HitResolver {
             // At levels 0 to 3 a mid stone never fails: 6 in 10 rolls raise by one, the other 4
             // raise by two.
             if (item.LevelOffset <= 3) {
-                int chance = 6;
-                if (random.Next(10) < chance) {
+                if (random.Next(10) < 6) {
                     item.LevelOffset++;
                     item.BuildText();
                     return HitResolver.PieceFlagResult.RaisedOne;
@@ -117,18 +116,15 @@ public sealed partial class HitResolver {
             }
         }
         if ((mask & (HitResolver.PieceFlagMask.ArmorHigh | HitResolver.PieceFlagMask.WeaponHigh)) != 0) {
-            int chance;
             // At levels 0 to 3 a high stone always raises: first 2 in 10 give +1, then half the
             // rest give +2, else +3, so overall 20% +1, 40% +2, 40% +3.
             if (item.LevelOffset <= 3) {
-                chance = 2;
-                if (random.Next(10) < chance) {
+                if (random.Next(10) < 2) {
                     item.LevelOffset++;
                     item.BuildText();
                     return HitResolver.PieceFlagResult.RaisedOne;
                 }
-                chance = 5;
-                if (random.Next(10) < chance) {
+                if (random.Next(10) < 5) {
                     item.LevelOffset += 2;
                     item.BuildText();
                     return HitResolver.PieceFlagResult.RaisedTwo;
@@ -143,8 +139,7 @@ public sealed partial class HitResolver {
                 // On a passed table roll, 7 in 10 give +1 and 3 in 10 give +2; a failed roll drops
                 // the level by one.
                 if (random.Next(100) < rate) {
-                    rate = 7;
-                    if (random.Next(10) < rate) {
+                    if (random.Next(10) < 7) {
                         item.LevelOffset++;
                         item.BuildText();
                         return HitResolver.PieceFlagResult.RaisedOne;

@@ -292,12 +292,12 @@ public sealed class ItemModel
     /// </summary>
     private void UpdateWeaponRendering()
     {
-        this.SetFlags(0);
+        this.SetFlags(ItemFlags.None);
         foreach (ItemModel child in this.Children)
         {
             this.SetFlags((ItemFlags)((int)this.GetFlags() | (int)child.GetItemType()));
         }
-        if (this.GetState() == 0)
+        if (this.GetState() == ItemState.Idle)
         {
             foreach (ModelPart modelPart in this.Parts)
             {
@@ -350,7 +350,7 @@ public sealed class ItemModel
     {
         // Key selects the PartIndexMap list for the removed item type: glove, shield, or any other
         // weapon, with separate keys for the default and other variants.
-        int key = 0;
+        int key;
         if (type == EnumItemType.GLOVE)
         {
             key = 16;

@@ -190,20 +190,20 @@ public sealed class MouseSelectionHandler
                         {
                             if (actionTarget.TrySwap(local, absolute, GetSelectedUnit(), candidates[0]))
                             {
-                                AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                                AudioManager.PlayEffect((int)AudioManager.SoundId.MenuSelect, AppContext.GetInstance().GetHost());
                                 return;
                             }
                         }
                         else if (actionTarget.TryPlace(local, GetSelectedUnit()))
                         {
-                            AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                            AudioManager.PlayEffect((int)AudioManager.SoundId.MenuSelect, AppContext.GetInstance().GetHost());
                             CancelSelection();
                             return;
                         }
                     }
                     else if (candidateCount == 1 && actionTarget.ReleasePiece(candidates[0]))
                     {
-                        AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                        AudioManager.PlayEffect((int)AudioManager.SoundId.MenuSelect, AppContext.GetInstance().GetHost());
                         BeginSelection(absolute, candidates[0]);
                         return;
                     }
@@ -249,7 +249,7 @@ public sealed class MouseSelectionHandler
                     // While dragging, the target piece's label is shown only for labelled hit
                     // pieces or effect pieces that overlap exactly one piece.
                     if (((HitResolver.FlagFromCode(GetSelectedUnit().Unit.Source.Id) & HitResolver.PieceFlagMask.Labeled) != 0
-                        || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != 0) && candidateCount == 1)
+                        || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != CombatRules.SkillFlags.None) && candidateCount == 1)
                     {
                         labelLayout = hoveredTarget.GetLabelLayout(candidates[0], AppContext.Map.PixelSizeX, AppContext.Map.PixelSizeY);
                         return;
@@ -398,7 +398,7 @@ public sealed class MouseSelectionHandler
         // in HandleMouseMove.
         if (!IsSelecting()
             || (HitResolver.FlagFromCode(GetSelectedUnit().Unit.Source.Id) & HitResolver.PieceFlagMask.Labeled) != 0
-            || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != 0)
+            || CombatRules.ToFlag(GetSelectedUnit().Unit.Source.Id) != CombatRules.SkillFlags.None)
         {
             if (candidateCount == 1)
             {

@@ -369,7 +369,7 @@ public sealed partial class MovementController : MotionController
 
         // Flips between the two item variants and refreshes the item list only while it is enabled.
         SetVariant(GetVariant() == ItemVariant.First ? ItemVariant.Second : ItemVariant.First);
-        if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled())
+        if (AppContext.Panels[PanelId.ItemList].IsEnabled())
         {
             AppContext.Panels[PanelId.ItemList].OnEnter();
         }

@@ -102,7 +102,7 @@ public class PlacedPiece :IdentifiedItem {
 			// An unknown prefix is logged and then rejected with an ArgumentException, so callers
 			// never get a partial id.
 			Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118841312)
-				, string.Format(StringDecoder.LookupString(-1118841295), (object)s)
+				, string.Format(StringDecoder.LookupString(-1118841295), s)
 				, StringDecoder.LookupString(-1118841100), StringDecoder.LookupString(-1118841138), 256);
 			throw new ArgumentException();
 		}
@@ -121,7 +121,7 @@ public class PlacedPiece :IdentifiedItem {
 	/// suffix, so id 0x0102 ends in index 3.
 	/// </summary>
 	public static string FormatCode(int id) {
-		string prefix = null;
+		string prefix;
 		EntryCategory category = (EntryCategory)(id >> 8);
 		int index = id & 255;
 
