@@ -300,10 +300,10 @@ internal sealed partial class CombatRules
 	{
 		// Bonus chance is 80% of the charge step, truncated, e.g. 4 stacks: 19 * 0.8 = 15.2, so
 		// 15%.
-		int chance = (int)((float)CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
+		int chance = (int)(CombatRules.ChargeSteps[tooltip.StackCount] * 0.8f);
 		if (CombatRules.random.Next(100) < chance)
 		{
-			// An unmatched category still returns true, with effect 0.
+			// An unmatched element still returns true, with effect 0.
 			switch (tooltip.Element)
 			{
 				case DamageKind.Fire:

@@ -369,7 +369,7 @@ public sealed partial class MovementController : MotionController
 
         // Flips between the two item variants and refreshes the item list only while it is enabled.
         SetVariant(GetVariant() == ItemVariant.First ? ItemVariant.Second : ItemVariant.First);
-        if (((ViewportScreen)AppContext.Panels[PanelId.ItemList]).IsEnabled())
+        if (AppContext.Panels[PanelId.ItemList].IsEnabled())
         {
             AppContext.Panels[PanelId.ItemList].OnEnter();
         }
@@ -494,7 +494,7 @@ public sealed partial class MovementController : MotionController
         {
             return false;
         }
-        // Searches the session slots by reference. A hovered item found in no slot throws.
+        // Searches the session slots by reference. An equipped item found in no slot throws.
         foreach (KeyValuePair<PlacementScreen.SlotFlag, CursorState> pair in AppContext.GetInstance().GetSession().Slots)
         {
             if (cursor == pair.Value)
