@@ -35,7 +35,7 @@ public sealed class SpriteFrame
         // height.
         int w = (this.Mode == AlphaMode.Opaque || this.Mode == AlphaMode.Blended) ? 1 : 2;
         int h = (this.Mode == AlphaMode.Opaque) ? 1 : 2;
-        // Converts the grid cell (somX, sompart) to normalized UVs on a 256-pixel sheet: cell 1
+        // Converts the grid cell (cellX, cellY) to normalized UVs on a 256-pixel sheet: cell 1
         // gives (1/8*255+0.5)/256 ≈ 0.1265; size is w/8 minus one texel.
         this.UvRect = new RectangleF((cellX / 8f * 255f + 0.5f) / 256f,
             (cellY / 8f * 255f + 0.5f) / 256f,

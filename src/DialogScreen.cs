@@ -72,7 +72,7 @@ public class DialogScreen : ViewportScreen
         switch (this.Id)
         {
             case PanelId.DebugInfo:
-                // DialogButtonWindow is null unless ButtonSet is OK or YesNo, so this comparison
+                // dialogButtons is null unless ButtonSet is OK or YesNo, so this comparison
                 // needs one of those sets on a DebugInfo dialog. The OK set has no second button.
                 if (button == this.dialogButtons[0])
                 {
@@ -138,7 +138,7 @@ public class DialogScreen : ViewportScreen
         int x = 5;
         int width = this.ViewBounds.Width - 10;
         // The list starts lower when a title is present. Only this start is scaled by zoom, while
-        // the row height num2 is not.
+        // the row height rowHeight is not.
         int y = (int)((this.Title == string.Empty ? 15 : 45) * zoom);
         int rowHeight = 12 + this.BaseOffset + this.ExtraOffset;
         for (int index1 = 0; index1 < this.optionButtons.Length; ++index1)

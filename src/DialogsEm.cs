@@ -38,7 +38,7 @@ public sealed class CandidateListScreen : DialogScreen
     public CandidateListScreen(PanelId id, Size size, MessageBoxButtons buttons, DockMode dock)
       : base(id, size, buttons, dock)
     {
-        // Sync is replaced by a plain builder with zero line spacing. The per-row height computed
+        // TextBuilder is replaced by a plain builder with zero line spacing. The per-row height computed
         // in OnRender depends on this even spacing.
         this.TextBuilder = new Utl.TextBuilder();
         this.TextBuilder.LineSize = 0;
@@ -52,7 +52,7 @@ public sealed class CandidateListScreen : DialogScreen
         // Throws if the sender is not a TextEditor.
         TextEditor editor = (TextEditor)sender;
         this._selectedIndex = e.SeletedIndex;
-        // _ListMax is used as a divisor in OnRender, so an empty candidate list hides the dialog
+        // _candidateCount is used as a divisor in OnRender, so an empty candidate list hides the dialog
         // instead of enabling it.
         this._candidateCount = e.candidates.Length;
         this.candidateText = string.Empty;
@@ -103,7 +103,7 @@ public sealed class CandidateListScreen : DialogScreen
         this.TextBuilder.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
         Size textSize = Utl.MeasureText(this.candidateText, this.TextBuilder);
         // Each row's height is the measured text height divided by the number of candidates. The
-        // highlight quad spans from row _SelIndex to the next row, shaded from the top colour to
+        // highlight quad spans from row _selectedIndex to the next row, shaded from the top colour to
         // the bottom colour.
         int rowHeight = textSize.Height / this._candidateCount;
         int topMargin = 20 + this.TextBuilder.Padding;

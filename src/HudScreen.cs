@@ -91,7 +91,7 @@ public sealed class HudScreen : DialogScreen
 
     if (caption == StringDecoder.LookupString(-1118858287))
     {
-      // While Binder.buk() holds and neither Attack nor Skill is set in the current
+      // While Binder.IsBound() holds and neither Attack nor Skill is set in the current
       // motion, the click goes to the session and the button's own toggle state stays as it is. In
       // any other case only the button flips.
       if (AppContext.GetInstance().GetSession().Binder.IsBound() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
@@ -163,7 +163,7 @@ public sealed class HudScreen : DialogScreen
     Mouse.HandleMouseDown(button, CursorSet.GetInstance().MousePosition);
     if (button == MouseButtons.Left)
     {
-      // mouseCords is a struct copy, so this shift only changes the local value used for the
+      // location is a struct copy, so this shift only changes the local value used for the
       // compass test.
       location.X -= borderOffset;
       location.Y += borderOffset;
@@ -354,12 +354,12 @@ public sealed class HudScreen : DialogScreen
     GL.TexCoord2(0.6962890625, 0.5009765625);
     GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.PixelSizeX, Display.Trig.Buckets[45] * AppContext.Map.PixelSizeY);
     GL.End();
-    // Scaling by box, rotating, then scaling by 1 / box keeps the rotated needle from being
-    // stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
+    // Scaling by AspectRatio, rotating, then scaling by 1 / AspectRatio keeps the rotated needle
+    // from being stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
     GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
     GL.Rotate((double)AppContext.GetInstance().GetHost().Camera.GetDegrees(), new Vector3d(0d, 0d, 1d));
     GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
-    // The needle length follows Map.Offset; with Offset 2 it is 103 units before the Gain scale.
+    // The needle length follows Map.Offset; with Offset 2 it is 103 units before the PixelSizeY scale.
     float needleLength = 51.5f * AppContext.Map.Offset;
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.50097656f, 0.7001953f);
@@ -514,7 +514,7 @@ public sealed class HudScreen : DialogScreen
     float markerSize = 4.5f * AppContext.Map.Offset;
     GL.Translate(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeY, 0f);
     GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
-    // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same box scale pair as
+    // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same AspectRatio scale pair as
     // the needle to avoid shear.
     GL.Rotate((double)(AppContext.GetInstance().GetHost().ZoomLevel - 180f), new Vector3d(0d, 0d, 1d));
     GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
@@ -693,8 +693,8 @@ public sealed class HudScreen : DialogScreen
       textBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
       textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
       textBuilder.SetStyle(1);
-      // This looks up the current tool's numeric id as a key in cat. An id missing from cat throws
-      // KeyNotFoundException.
+      // This looks up the current tool's numeric id as a key in ToolNames. An id missing from
+      // ToolNames throws KeyNotFoundException.
       Utl.DrawText(AppContext.GetInstance().Localization.ToolNames[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText(), textBuilder, AppContext.GetInstance().GetHost().Textures);
     }
   }

@@ -81,7 +81,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
             return false;
         }
         // The previous state is read before CompleteMove runs, since that call may change
-        // lastState.
+        // sourcePanel.
         PanelId previousState = AppContext.MainPanel.Mouse.sourcePanel;
         selection.CompleteMove(origin, target, item);
         // The move returns true even when placing the item fails; in that case the item is simply
@@ -214,7 +214,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                     GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
                 }
                 string damageLabel = string.Empty;
-                // The damage label stays empty unless CategoryIndex is above 0 and the type is one
+                // The damage label stays empty unless StackCount is above 0 and the type is one
                 // of the four listed kinds.
                 if (item.Unit.StackCount > 0)
                 {

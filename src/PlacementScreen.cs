@@ -257,7 +257,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     }
 
     /// <summary>
-    /// A successful drop attaches the piece only when the handler's last state is not Host.
+    /// A successful drop attaches the piece only when the handler's source panel is not this panel's Id.
     /// </summary>
     bool ActionTarget.TryPlace(Point point, CursorState piece)
     {

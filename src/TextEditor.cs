@@ -247,7 +247,8 @@ public sealed partial class TextEditor : UiElement
         {
             if (segments[i] == string.Empty) continue;
             if (i > 0) style = styleRuns[i - 1].StyleIndex;
-            // Each segment starts where the previous one ended; cfz returns the width it drew.
+            // Each segment starts where the previous one ended; DrawDisplayListText returns the width
+            // it drew.
             textBuilder.Position.X += advance * scaleX;
             textBuilder.SetColor(ChatMessage.TextColors[style]);
             advance = Utl.DrawDisplayListText(segments[i], textBuilder, AppContext.GetInstance().GetHost().displayLists, false);
@@ -309,8 +310,8 @@ public sealed partial class TextEditor : UiElement
     {
         base.OnLeave();
 
-        // Content is copied from the text box between the ckd and ckc calls on leave, which throws
-        // away any IME composition text that was merged in.
+        // Content is copied from the text box between the SuspendIme and ResumeIme calls on leave,
+        // which throws away any IME composition text that was merged in.
         textBox.SuspendIme();
         Content = textBox.Text;
         textBox.ResumeIme();

@@ -53,7 +53,7 @@ public sealed class TextureEditorScreen : DialogScreen
         ContentPanel.Controls.Add(PaletteNameEditor.GetTextBox());
 
         palette = ViewerFileLoader.LoadPaletteTable();
-        // The initial selection is palette entry 0, since iIndexY starts at 0.
+        // The initial selection is palette entry 0, since selectedIndex starts at 0.
         selectedColor = System.Drawing.Color.FromArgb(palette[selectedIndex]);
         paletteData = new byte[1024];
     }
@@ -222,7 +222,7 @@ public sealed class TextureEditorScreen : DialogScreen
         previewRect.Height = PreviewBounds.Height * NormalizeY;
 
         paletteRect.X = -1.0f + (PaletteBounds.X * NormalizeX);
-        // Uses Bottom, so pal.Y is the lower clip edge and pal.Height extends upward.
+        // Uses Bottom, so paletteRect.Y is the lower clip edge and paletteRect.Height extends upward.
         paletteRect.Y = 1.0f - (PaletteBounds.Bottom * NormalizeY);
         paletteRect.Width = PaletteBounds.Width * NormalizeX;
         paletteRect.Height = PaletteBounds.Height * NormalizeY;
@@ -285,7 +285,7 @@ public sealed class TextureEditorScreen : DialogScreen
         GL.Color4(1.0f, 1.0f, 1.0f, 0.8f);
         GL.LineWidth(1.0f * AppContext.Map.Scale);
         GL.Begin(PrimitiveType.LineLoop);
-        // Outline around the selected 8-pixel picker cell at (tmpX, tmpY). The -1 and -2 insets
+        // Outline around the selected 8-pixel picker cell at (selectedColumn, selectedRow). The -1 and -2 insets
         // keep it inside the neighbouring cells.
         GL.Vertex2(-1.0f + (PixelBounds.X       + 8 *  selectedColumn)        * NormalizeX, 1.0f - (PixelBounds.Y + 8 * (selectedRow + 1)  - 2) * NormalizeY);
         GL.Vertex2(-1.0f + (PixelBounds.X       + 8 * (selectedColumn + 1) - 1) * NormalizeX, 1.0f - (PixelBounds.Y + 8 * (selectedRow + 1)  - 2) * NormalizeY);

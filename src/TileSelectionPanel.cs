@@ -85,7 +85,7 @@ public sealed class TileSelectionPanel : DialogScreen
     }
 
     /// <summary>
-    /// An accessor of zero is ignored and leaves the previously loaded tile in place.
+    /// A tileId of zero is ignored and leaves the previously loaded tile in place.
     /// </summary>
     public void LoadTile(int tileId)
     {

@@ -157,7 +157,7 @@ public class ViewportScreen
     }
 
     /// <summary>
-    /// Called by Localization.cav() after the language is applied; panels that show localized
+    /// Called by Localization.ApplyTranslation() after the language is applied; panels that show localized
     /// texts override it to take them again.
     /// </summary>
     public virtual void OnTranslationApplied()

@@ -20,8 +20,8 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
     private ItemTooltip _selectedTally = null;
     private int _scrollOffset = 0;
     /// <summary>
-    /// Absolute index into EntityTallies of the chosen entry; -1 means none, and the next List pass
-    /// then picks the first visible row.
+    /// Absolute index into EntityTallies of the chosen entry; -1 means none, and the next DrawList
+    /// pass then picks the first visible row.
     /// </summary>
     private int _chosenIndex = -1;
     /// <summary>
@@ -539,7 +539,7 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
 
                 if (cursor != null)
                 {
-                    // When no slot was hit, rr stays the default empty rectangle.
+                    // When no slot was hit, slotBounds stays the default empty rectangle.
                     cursor.bounds = slotBounds;
                     return;
                 }

@@ -89,8 +89,8 @@ internal static class ResourceCache
 
     /// <summary>
     /// Builds one piece per level entry, keyed by entry Id, plus a default piece under
-    /// MenuItem.DefaultWidth. A duplicate Id, or an entry Id equal to DefaultWidth, makes Add throw
-    /// ArgumentException.
+    /// MenuItem.DefaultSecondaryModelId. A duplicate Id, or an entry Id equal to
+    /// DefaultSecondaryModelId, makes Add throw ArgumentException.
     /// </summary>
     private static Dictionary<int, PlacedPiece> BuildEntries()
     {
@@ -253,8 +253,8 @@ internal static class ResourceCache
         if (Levels.TryGetSpecies(id, out lookup)) {
             try {
                 MeshData mesh = ModelLoader.LoadModel(lookup.Column, false);
-                // This uses apd where TryGetPage uses apc, so the two paths can build the holder
-                // differently.
+                // This uses ReloadStageMotions where TryGetPage uses GetStageMotions, so the two paths
+                // can build the holder differently.
                 Holder holder = Levels.ReloadStageMotions(id, lookup.Row);
                 int baseVariant;
                 Levels.GetZone(id / 10, out baseVariant);
@@ -473,7 +473,7 @@ public sealed partial class ButtonControl : UiElement
 
     public ButtonControl(string name, string text, System.Drawing.RectangleF area, DialogScreen owner, ButtonControl.ClickHandler onClick = null, ButtonControl[] groupMembers = null) : base(name, area)
     {
-        // These resets repeat the field defaults. Layout and Text are then overwritten from the
+        // These resets repeat the field defaults. Owner and Text are then overwritten from the
         // arguments below.
         this.clickHandlers = null;
         this.Owner = null;
