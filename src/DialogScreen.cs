@@ -109,23 +109,23 @@ public class DialogScreen : ViewportScreen
                 this.dialogButtons = new ButtonControl[1];
                 // Centred 64x32 button placed 20 pixels above the bottom edge. For a width of 200,
                 // x = (200 - 64) / 2 = 68.
-                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 64) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((this.ViewBounds.Width - 64) / 2, this.ViewBounds.Height - 32 - 20, 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
                 this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
                 this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.dialogButtons[0]);
+                this.Items.Add(this.dialogButtons[0]);
                 break;
             case MessageBoxButtons.YesNo:
                 this.dialogButtons = new ButtonControl[2];
                 // The Yes/No pair is centred as a 150-wide group with the second button 100 pixels
                 // to the right. For a width of 250, the buttons sit at x = 50 and x = 150.
-                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.dialogButtons[0] = new ButtonControl(StringDecoder.LookupString(-1118859189), string.Empty, new RectangleF((this.ViewBounds.Width - 150) / 2, this.ViewBounds.Height - 32 - 20, 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
                 this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 0.0f, 64f, 32f), 256, 256);
                 this.dialogButtons[0].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 0.0f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.dialogButtons[0]);
-                this.dialogButtons[1] = new ButtonControl(StringDecoder.LookupString(-1118859182), string.Empty, new RectangleF((float)((this.ViewBounds.Width - 150) / 2 + 100), (float)(this.ViewBounds.Height - 32 - 20), 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
+                this.Items.Add(this.dialogButtons[0]);
+                this.dialogButtons[1] = new ButtonControl(StringDecoder.LookupString(-1118859182), string.Empty, new RectangleF((this.ViewBounds.Width - 150) / 2 + 100, this.ViewBounds.Height - 32 - 20, 64f, 32f), this, new ButtonControl.ClickHandler(this.OnButtonClick), null);
                 this.dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Normal, 62400, new RectangleF(96f, 32f, 64f, 32f), 256, 256);
                 this.dialogButtons[1].AddSpriteRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, 62400, new RectangleF(160f, 32f, 64f, 32f), 256, 256);
-                this.Items.Add((UiElement)this.dialogButtons[1]);
+                this.Items.Add(this.dialogButtons[1]);
                 break;
         }
         // Options must be set before initialization. Assigning them later adds no buttons, and
@@ -134,7 +134,6 @@ public class DialogScreen : ViewportScreen
             return;
         float zoom = this.ScaleWithViewport ? this.Zoom : 1f;
         this.optionButtons = new ButtonControl[this.Options.Length];
-        int index = 0;
         int x = 5;
         int width = this.ViewBounds.Width - 10;
         // The list starts lower when a title is present. Only this start is scaled by zoom, while
@@ -145,12 +144,12 @@ public class DialogScreen : ViewportScreen
         {
             // The DebugInfo host passes the array itself as the button group, so those option buttons
             // share one group. The row index is formatted into the button's name.
-            this.optionButtons[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), (object)index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), (object)this.Options[index1]), new RectangleF((float)x, (float)(y + index), (float)width, (float)rowHeight), this, new ButtonControl.ClickHandler(this.OnButtonClick), this.Id == PanelId.DebugInfo ? this.optionButtons : null);
+            this.optionButtons[index1] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), index1.ToString(StringDecoder.LookupString(-1118840505))), string.Format(StringDecoder.LookupString(-1118846193), this.Options[index1]), new RectangleF(x, y, width, rowHeight), this, new ButtonControl.ClickHandler(this.OnButtonClick), this.Id == PanelId.DebugInfo ? this.optionButtons : null);
             this.optionButtons[index1].ClickSound = AudioManager.SoundId.MenuSelect;
             this.optionButtons[index1].TextPlacement = ButtonControl.TextPlacementMode.Center;
             this.optionButtons[index1].SetAlignment(this.TextBuilder.GetAlignment());
             this.optionButtons[index1].TextMesh.Padding = this.BaseOffset;
-            this.Items.Add((UiElement)this.optionButtons[index1]);
+            this.Items.Add(this.optionButtons[index1]);
             y += rowHeight;
         }
     }
@@ -167,8 +166,8 @@ public class DialogScreen : ViewportScreen
         this.ContentBounds.X += xDelta;
         this.ContentBounds.Y += yDelta;
         // Viewport dimensions of zero would divide by zero here.
-        this.AnchorPoint.X += (float)xDelta / (float)this.ViewportBounds.Width;
-        this.AnchorPoint.Y += (float)yDelta / (float)this.ViewportBounds.Height;
+        this.AnchorPoint.X += (float)xDelta / this.ViewportBounds.Width;
+        this.AnchorPoint.Y += (float)yDelta / this.ViewportBounds.Height;
     }
 
     /// <summary>
@@ -183,8 +182,8 @@ public class DialogScreen : ViewportScreen
             X = mousePos.X - this.ContentBounds.X,
             Y = mousePos.Y - (this.ViewportBounds.Height - (this.ContentBounds.Height + this.ContentBounds.Y))
         };
-        point.X = (int)((float)point.X / (float)this.ContentBounds.Width * this.ViewBounds.Width);
-        point.Y = (int)((float)point.Y / (float)this.ContentBounds.Height * this.ViewBounds.Height);
+        point.X = (int)((float)point.X / this.ContentBounds.Width * this.ViewBounds.Width);
+        point.Y = (int)((float)point.Y / this.ContentBounds.Height * this.ViewBounds.Height);
         return point;
     }
 
@@ -226,7 +225,7 @@ public class DialogScreen : ViewportScreen
         }
         Utl.TextBuilder textBuilder = new Utl.TextBuilder();
         // The size is truncated to whole points. At zoom 1.5 the result is (int)13.5 = 13.
-        textBuilder.SetFontSize((float)(int)(this.ScaleWithViewport ? 9f * this.Zoom : 10f));
+        textBuilder.SetFontSize((int)(this.ScaleWithViewport ? 9f * this.Zoom : 10f));
         textBuilder.SetStyle(0);
         textBuilder.SetMargin(this.Margin);
         textBuilder.SetScaleX(this.ContentNormalizeX);
@@ -237,7 +236,7 @@ public class DialogScreen : ViewportScreen
             textBuilder.SetAlignment(Utl.TextAlignment.Center);
             // The title is centred horizontally, 30 zoomed pixels below the top. ContentNormalize
             // converts pixels into the -1..1 range, with one pixel equal to 2 / size.
-            textBuilder.Position = new Vector3(-1f + (float)(this.ContentBounds.Width / 2) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
+            textBuilder.Position = new Vector3(-1f + (this.ContentBounds.Width / 2) * this.ContentNormalizeX, 1f - (int)(30f * this.EffectiveZoom) * this.ContentNormalizeY, 0.0f);
             Utl.DrawText(this.Title, textBuilder, view.Textures);
         }
         if (this.Options != null)
@@ -286,13 +285,12 @@ public class DialogScreen : ViewportScreen
         GL.Vertex2(-1f + 4f * this.ContentNormalizeX, 1f - 4f * this.ContentNormalizeY);
         GL.End();
         GL.Enable(EnableCap.Texture2D);
-        // When alpha is below 1, mode 8448 (GL_MODULATE) lets the vertex colour's alpha fade the
-        // frame texture. The mode is reset to 7681 (GL_REPLACE) at the end, only on this same
-        // condition.
-        if ((double)alpha != 1.0)
+        // When alpha is below 1, Modulate lets the vertex colour's alpha fade the frame texture.
+        // Replace is restored at the end, only on this same condition.
+        if (alpha != 1f)
         {
             GL.Color4(1f, 1f, 1f, alpha);
-            GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 8448f);
+            GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Modulate);
         }
         RenderState.BindTexture(62400, false, true, false);
         GL.Begin(PrimitiveType.Quads);
@@ -402,8 +400,8 @@ public class DialogScreen : ViewportScreen
         // The colour is reset to opaque white so later textured draws are not tinted.
         GL.Color4(1f, 1f, 1f, 1f);
         GL.MatrixMode(MatrixMode.Modelview);
-        if ((double)alpha == 1.0)
+        if (alpha == 1f)
             return;
-        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, 7681f);
+        GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
     }
 }

@@ -99,7 +99,7 @@ public sealed class CandidateListScreen : DialogScreen
         this.TextBuilder.Position = new Vector3(-1f + (int)(10f * AppContext.Map.Scale) * this.ContentNormalizeX, 1f - (int)(20f * AppContext.Map.Scale) * this.ContentNormalizeY, 0.0f);
         this.TextBuilder.SetScaleX(this.ContentNormalizeX);
         this.TextBuilder.SetScaleY(this.ContentNormalizeY);
-        this.TextBuilder.SetFontSize((float)(int)(9f * AppContext.Map.Scale));
+        this.TextBuilder.SetFontSize((int)(9f * AppContext.Map.Scale));
         this.TextBuilder.SetColor(new Vector4(1f, 1f, 1f, 0.6f));
         Size textSize = Utl.MeasureText(this.candidateText, this.TextBuilder);
         // Each row's height is the measured text height divided by the number of candidates. The
@@ -136,7 +136,7 @@ public sealed class SplashScreen : DialogScreen
     {
         this.skipButton = new ButtonControl(StringDecoder.LookupString(-1118859193), string.Empty, new RectangleF(252.8428f, 449.74957f, 39.130436f, 39.06511f), this, new ButtonControl.ClickHandler(this.SkipButton_Clicked), null);
         this.skipButton.AddAnimatedRegion(ButtonControl.RegionLayer.Default, ButtonControl.ButtonState.Selected, TextureAtlas.TextureSlot.NewWinBMes02, new RectangleF(54.5f, 664.5f, 39f, 39f), 512, 1024);
-        this.Items.Add((UiElement)this.skipButton);
+        this.Items.Add(this.skipButton);
     }
 
     private void SkipButton_Clicked(ButtonControl button)

@@ -99,8 +99,7 @@ public sealed class HudScreen : DialogScreen
         AppContext.GetInstance().GetSession().ToggleActiveState();
         return;
       }
-      ButtonControl toggle = ToggleButton;
-      toggle.SetActive(!toggle.IsActive());
+      ToggleButton.SetActive(!ToggleButton.IsActive());
     }
     else if (caption == StringDecoder.LookupString(-1118858333))
     {
@@ -109,10 +108,8 @@ public sealed class HudScreen : DialogScreen
     }
     else if (caption == StringDecoder.LookupString(-1118858315))
     {
-      // The cast assumes the item list panel is a ViewportScreen. Any other type throws
-      // InvalidCastException.
       DialogScreen itemList = AppContext.Panels[PanelId.ItemList];
-      itemList.SetEnabled(!((ViewportScreen)itemList).IsEnabled());
+      itemList.SetEnabled(!itemList.IsEnabled());
     }
     else if (caption == StringDecoder.LookupString(-1118858361))
     {
@@ -152,7 +149,7 @@ public sealed class HudScreen : DialogScreen
     // This keeps the compass hit area at a fixed 181 pixels into that 256-pixel strip, so it moves
     // with the right edge the way the buttons do.
     compassArea.X = ViewBounds.Width - 256 + 181;
-    TitleLabel.bounds.Width = (float)(ViewBounds.Width - 348);
+    TitleLabel.bounds.Width = ViewBounds.Width - 348;
   }
 
   public override void HandleMouseDown(MouseButtons button, Point location)
@@ -329,7 +326,7 @@ public sealed class HudScreen : DialogScreen
     HelpButton.Draw(ViewScaleX, ViewScaleY, 1f);
     CloseButton.Draw(ViewScaleX, ViewScaleY, 1f);
     DrawHudText();
-    ((EquipmentBar)(object)AppContext.Panels[PanelId.QuickBar]).OnRender(state, elapsed);
+    ((EquipmentBar)AppContext.Panels[PanelId.QuickBar]).OnRender(state, elapsed);
     // The selection rectangle draws last so it stays above everything else in the HUD.
     Mouse.DrawSelection();
   }
@@ -597,7 +594,7 @@ public sealed class HudScreen : DialogScreen
   {
     textBuilder.SetScaleX(AppContext.Map.PixelSizeX);
     textBuilder.SetScaleY(AppContext.Map.PixelSizeY);
-    textBuilder.SetFontSize((float)Display.Trig.Buckets[9]);
+    textBuilder.SetFontSize(Display.Trig.Buckets[9]);
     // Coordinates show only while no right panel is open and fog is on. Tools missing from the
     // switch keep a zero offset.
     if (ActiveRightPanel == null && AppContext.GetInstance().GetHost().GetUseFog())

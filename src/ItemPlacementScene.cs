@@ -190,7 +190,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
                 ConfirmDialog confirm = AppContext.Panels[PanelId.Confirm] as ConfirmDialog;
                 // While the confirm dialog is open, its source item is drawn faded by the time
                 // scale using Modulate, and the mode is set back to Replace right after the quad.
-                if (((ViewportScreen)AppContext.Panels[PanelId.Confirm]).IsEnabled() && item == confirm.SourceUnit)
+                if (AppContext.Panels[PanelId.Confirm].IsEnabled() && item == confirm.SourceUnit)
                 {
                     GL.Color4(1f, 1f, 1f, 1f - state.GetTimeScale() * 0.5f);
                     GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Modulate);
@@ -209,7 +209,7 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
 
                 GL.End();
 
-                if (((ViewportScreen)AppContext.Panels[PanelId.Confirm]).IsEnabled() && item == confirm.SourceUnit)
+                if (AppContext.Panels[PanelId.Confirm].IsEnabled() && item == confirm.SourceUnit)
                 {
                     GL.TexEnv(TextureEnvTarget.TextureEnv, TextureEnvParameter.TextureEnvMode, (float)TextureEnvMode.Replace);
                 }
@@ -271,12 +271,11 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
         int count = 0;
         if (ItemPlacementScene.MapWindowBounds.Contains(location))
         {
-            List<CursorState> items = this.PlacedItems;
-            for (int j = 0; j < items.Count; j++)
+            for (int j = 0; j < this.PlacedItems.Count; j++)
             {
-                if (items[j] != item && items[j].bounds.IntersectsWith(area))
+                if (this.PlacedItems[j] != item && this.PlacedItems[j].bounds.IntersectsWith(area))
                 {
-                    found[count] = items[j];
+                    found[count] = this.PlacedItems[j];
                     count++;
                 }
             }
@@ -299,18 +298,17 @@ public sealed class ItemPlacementScene : DialogScreen, IPieceHighlighter, Action
     int IPieceHighlighter.FindPiecesAt(Point location, CursorState[] found)
     {
         int count = 0;
-        List<CursorState> items = this.PlacedItems;
-        for (int j = 0; j < items.Count; j++)
+        for (int j = 0; j < this.PlacedItems.Count; j++)
         {
-            if (items[j].bounds.Contains(location))
+            if (this.PlacedItems[j].bounds.Contains(location))
             {
-                items[j].isSelected = true;
-                found[0] = items[j];
+                this.PlacedItems[j].isSelected = true;
+                found[0] = this.PlacedItems[j];
                 count++;
             }
             else
             {
-                items[j].isSelected = false;
+                this.PlacedItems[j].isSelected = false;
             }
         }
         return count;

@@ -67,9 +67,6 @@ public sealed class MessageButtonsDialog : DialogScreen
             textBuilder.SetWordWrap(true);
             textBuilder.SetShadow(true);
 
-            // Half the text width, used to centre each row: addx = Width / 2 - Width(k) / 2.
-            float half = 0.5f;
-
             int offsetY = 0;
 
             // Each row sits below the previous one by that row's texture height, so the rows stack
@@ -84,12 +81,12 @@ public sealed class MessageButtonsDialog : DialogScreen
 
                 Fendavio.Utl.TextureInfo texture = Fendavio.Utl.BuildTextTexture(Options[i], textBuilder, AppContext.GetInstance().GetHost().Textures);
 
-                int offsetX = textBuilder.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(texture.Width * half) : 0;
+                int offsetX = textBuilder.GetAlignment() == Fendavio.Utl.TextAlignment.Center ? ViewBounds.Width / 2 - (int)(texture.Width * 0.5f) : 0;
 
                 // For DebugInfo the whole option array is passed in as a group, so the buttons
                 // can act together; other hosts pass null.
                 optionButtons[i] = new ButtonControl(string.Format(StringDecoder.LookupString(-1118859214), i.ToString(StringDecoder.LookupString(-1118840505))), string.Empty,
-                    new RectangleF(offsetX, (int)((int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + offsetY), texture.Width, texture.Height), this, OnButtonClick, Id == PanelId.DebugInfo ? optionButtons : null);
+                    new RectangleF(offsetX, (int)(60f * (ScaleWithViewport ? Zoom : 1.0f)) + offsetY, texture.Width, texture.Height), this, OnButtonClick, Id == PanelId.DebugInfo ? optionButtons : null);
 
                 // The text texture holds three stacked copies of the row: Normal at 0, Hover at
                 // one height, Pressed at two heights; Selected reuses the Pressed strip.

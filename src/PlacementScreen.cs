@@ -118,13 +118,11 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         float y;
         DropResult anchor;
 
-        // An equipped (hovered) piece is labelled under its equipment slot rectangle rather than
+        // An equipped piece is labelled under its equipment slot rectangle rather than
         // under its own bounds.
         if (piece.isEquipped)
         {
-            int bottom = 0;
-
-            bottom = Layout[SlotForFlag(piece.Unit.Source.Flags)].Bottom;
+            int bottom = Layout[SlotForFlag(piece.Unit.Source.Flags)].Bottom;
 
             // The cast truncates to whole pixels before scaling, which keeps label rows
             // pixel-aligned. The 4 px and 8 px offsets push the label below the slot or the piece
@@ -168,14 +166,12 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
             }
             else
             {
-                List<CursorState> list = pieces;
-
-                for (int i = 0; i < list.Count; i++)
-                    if (list[i] != dragged
-                        && list[i].kind == ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer
-                        && list[i].bounds.IntersectsWith(area))
+                for (int i = 0; i < pieces.Count; i++)
+                    if (pieces[i] != dragged
+                        && pieces[i].kind == ((PlacementScreen)(AppContext.Panels[PanelId.Placement])).currentLayer
+                        && pieces[i].bounds.IntersectsWith(area))
                     {
-                        targets[count] = list[i];
+                        targets[count] = pieces[i];
                         count++;
                     }
             }
@@ -226,21 +222,19 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
     {
         int count = 0;
 
-        List<CursorState> list = pieces;
-
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < pieces.Count; i++)
         {
             // Equipped pieces are hit-tested on every page, while grid pieces are hit-tested only
             // on the current page.
-            if (list[i].bounds.Contains(point) && (list[i].isEquipped || list[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentLayer))
+            if (pieces[i].bounds.Contains(point) && (pieces[i].isEquipped || pieces[i].kind == ((PlacementScreen)AppContext.Panels[PanelId.Placement]).currentLayer))
             {
-                list[i].isSelected = true;
-                selection[0] = list[i];
+                pieces[i].isSelected = true;
+                selection[0] = pieces[i];
                 count++;
             }
             else
             {
-                list[i].isSelected = false;
+                pieces[i].isSelected = false;
             }
         }
 
@@ -370,7 +364,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                 {
                     AppContext.GetInstance().GetSession().TryUnequip(piece);
                     PlaceAt(piece, spot.X, spot.Y, mode, true, null);
-                    AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                    AudioManager.PlayEffect((int)AudioManager.SoundId.MenuSelect, AppContext.GetInstance().GetHost());
                     return;
                 }
             }
@@ -402,7 +396,7 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
 
                 if (equipped)
                 {
-                    AudioManager.PlayEffect(61441, AppContext.GetInstance().GetHost());
+                    AudioManager.PlayEffect((int)AudioManager.SoundId.MenuSelect, AppContext.GetInstance().GetHost());
                     return;
                 }
                 else if ((piece.Unit.Source.Flags & SlottedFlags) == 0 && piece.Unit.HandleAction())
@@ -820,16 +814,16 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
                     }
                     GL.Begin(PrimitiveType.Quads);
                     GL.TexCoord2(u, v);
-                    GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
+                    GL.Vertex2(-1 + piece.bounds.X * NormalizeX, 1 - piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v);
-                    GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Bottom * NormalizeY);
+                    GL.TexCoord2(u + piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v);
+                    GL.Vertex2(-1 + piece.bounds.Right * NormalizeX, 1 - piece.bounds.Bottom * NormalizeY);
 
-                    GL.TexCoord2(u + (float)piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v + (float)piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
-                    GL.Vertex2(-1 + (float)piece.bounds.Right * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
+                    GL.TexCoord2(u + piece.Unit.Source.Sprite.CellSize.Width * 32 * 0.00390625f, v + piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
+                    GL.Vertex2(-1 + piece.bounds.Right * NormalizeX, 1 - piece.bounds.Y * NormalizeY);
 
-                    GL.TexCoord2(u, v + (float)piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
-                    GL.Vertex2(-1 + (float)piece.bounds.X * NormalizeX, 1 - (float)piece.bounds.Y * NormalizeY);
+                    GL.TexCoord2(u, v + piece.Unit.Source.Sprite.CellSize.Height * 32 * 0.00390625f);
+                    GL.Vertex2(-1 + piece.bounds.X * NormalizeX, 1 - piece.bounds.Y * NormalizeY);
 
                     GL.End();
 

@@ -75,7 +75,7 @@ public sealed partial class TextEditor : UiElement
     public override void OnUpdate()
     {
         base.OnUpdate();
-        textBuilder.SetFontSize((float)(int)(9 * AppContext.Map.Scale));
+        textBuilder.SetFontSize((int)(9 * AppContext.Map.Scale));
         textBuilder.SetScaleX(Owner.ContentNormalizeX);
         textBuilder.SetScaleY(Owner.ContentNormalizeY);
         MeasureCharacters();

@@ -65,8 +65,8 @@ public sealed class TextureEditorScreen : DialogScreen
         SaveButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 135, 80, 35), 256, 256);
         ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Normal, 64301, new Rectangle(95, 172, 80, 35), 256, 256);
         ReloadButton.AddSpriteRegion(ButtonControl.RegionLayer.Base, ButtonControl.ButtonState.Highlighted, 64301, new Rectangle(175, 172, 80, 35), 256, 256);
-        PaletteNameEditor.GetTextBox().AddCandidatesChangedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
-        PaletteNameEditor.GetTextBox().AddCandidateListClosedHandler(new CandidateEventHandler(((CandidateListScreen)(object)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
+        PaletteNameEditor.GetTextBox().AddCandidatesChangedHandler(new CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidatesChanged));
+        PaletteNameEditor.GetTextBox().AddCandidateListClosedHandler(new CandidateEventHandler(((CandidateListScreen)AppContext.Panels[PanelId.CandidateList]).OnCandidateListClosed));
         TextureAtlas.LoadIconBitmap();
     }
 
@@ -104,7 +104,6 @@ public sealed class TextureEditorScreen : DialogScreen
         try
         {
             bitmap.Save("customizations\\palettes\\materialDefault.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
-            bitmapData = null;
         }
         finally
         {

@@ -221,8 +221,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         GL.Vertex2(-1, 1);
         GL.End();
 
-        ViewMode mode = _viewMode;
-        if (mode == ViewMode.Default)
+        if (_viewMode == ViewMode.Default)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.0009765625f, 0.62060547f);

@@ -110,26 +110,26 @@ internal static class ResourceCache
                 MeshData mesh = ModelLoader.LoadModel(value.OriginX, false);
                 switch (category)
                 {
-                    case (EntryCategory)30:
+                    case EntryCategory.Attack:
                     {
                         MeshData firstMesh = ModelLoader.LoadModel(value.OriginY, false);
                         MeshData secondMesh = ModelLoader.LoadModel(value.Delay, false);
                         piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second, firstMesh, secondMesh);
                         break;
                     }
-                    case (EntryCategory)31:
+                    case EntryCategory.Attack2:
                     {
                         MeshData firstMesh = ModelLoader.LoadModel(value.OriginY, false);
                         piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First, firstMesh, null);
                         break;
                     }
-                    case (EntryCategory)32:
+                    case EntryCategory.Attack3:
                     {
                         MeshData secondMesh = ModelLoader.LoadModel(value.Delay, false);
                         piece = new VariantEntry(value.Id, value.Name, mesh, value.Size, config, EntryFlags.Second, null, secondMesh);
                         break;
                     }
-                    case (EntryCategory)33:
+                    case EntryCategory.Capture:
                     {
                         MeshData firstMesh = ModelLoader.LoadModel(value.OriginY, false);
                         MeshData secondMesh = ModelLoader.LoadModel(value.Delay, false);
@@ -149,24 +149,24 @@ internal static class ResourceCache
                         piece = new VariantPiece(value.Id, value.Name, mesh, value.Size, config, flags, firstMesh, firstAltMesh, secondMesh, secondAltMesh);
                         break;
                     }
-                    case (EntryCategory)40:
-                    case (EntryCategory)50:
-                    case (EntryCategory)60:
-                    case (EntryCategory)70:
-                    case (EntryCategory)80:
+                    case EntryCategory.Die:
+                    case EntryCategory.Bomb:
+                    case EntryCategory.StartEnd:
+                    case EntryCategory.Current:
+                    case EntryCategory.StartEnd2:
                     {
                         ViewProjectionSet projections = Levels.GetAttachmentViews(value.Id);
                         piece = new ExtendedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second, projections);
                         break;
                     }
-                    case (EntryCategory)0:
-                    case (EntryCategory)10:
-                    case (EntryCategory)11:
-                    case (EntryCategory)35:
-                    case (EntryCategory)36:
-                    case (EntryCategory)37:
-                    case (EntryCategory)100:
-                    case (EntryCategory)101:
+                    case EntryCategory.Stand:
+                    case EntryCategory.Walk:
+                    case EntryCategory.Sleep:
+                    case EntryCategory.Move2:
+                    case EntryCategory.Move3:
+                    case EntryCategory.Move:
+                    case EntryCategory.Special:
+                    case EntryCategory.Special2:
                     {
                         piece = new PlacedPiece(value.Id, value.Name, mesh, value.Size, config, EntryFlags.First | EntryFlags.Second);
                         break;
@@ -179,7 +179,7 @@ internal static class ResourceCache
             }
             catch (System.Exception ex)
             {
-                Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842680), string.Format(StringDecoder.LookupString(-1118842663), (object)value.Id.ToString(StringDecoder.LookupString(-1118842046)), (object)value.Name), StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 156);
+                Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842680), string.Format(StringDecoder.LookupString(-1118842663), value.Id.ToString(StringDecoder.LookupString(-1118842046)), value.Name), StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 156);
                 Logger.GetInstance().Write(Logger.LogLevel.Error, StringDecoder.LookupString(-1118842080), ex.Message, StringDecoder.LookupString(-1118842039), StringDecoder.LookupString(-1118842389), 157);
             }
             // This runs after a caught failure too, so callers must expect null values in Entries.
@@ -318,11 +318,11 @@ internal static class ResourceCache
                 // The animation is optional. When no animation id is found, the model holds null.
                 Animation animation = Levels.TryGetAnimationId(id, out animationId) ? AnimationLoader.LoadAnimation(animationId) : null;
                 model = new ModelHandle(id, null, mesh, animation);
-                Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842317), string.Format(StringDecoder.LookupString(-1118842364), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 369);
+                Logger.GetInstance().Write(Logger.LogLevel.Info, StringDecoder.LookupString(-1118842317), string.Format(StringDecoder.LookupString(-1118842364), id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 369);
             }
             catch
             {
-                Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118842193), string.Format(StringDecoder.LookupString(-1118842192), (object)id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 374);
+                Logger.GetInstance().Write(Logger.LogLevel.Warning, StringDecoder.LookupString(-1118842193), string.Format(StringDecoder.LookupString(-1118842192), id.ToString(StringDecoder.LookupString(-1118842173))), StringDecoder.LookupString(-1118842166), StringDecoder.LookupString(-1118842389), 374);
                 return false;
             }
             finally
@@ -800,7 +800,7 @@ public sealed partial class ButtonControl : UiElement
             this.TextMesh.SetScaleY(this.Owner.ContentNormalizeY);
             // Text size is 9 scaled by the display factor when following the viewport, and a fixed
             // 10 otherwise.
-            this.TextMesh.SetFontSize((float)(this.Owner.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10));
+            this.TextMesh.SetFontSize(this.Owner.ScaleWithViewport ? (int)(9f * AppContext.Map.Scale) : 10);
             Fendavio.Utl.DrawDisplayListText(this.Text, this.TextMesh, AppContext.GetInstance().GetHost().displayLists, false);
             // Restores white colour and Replace mode so that later draws are not tinted by the
             // settings above.
