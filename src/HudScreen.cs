@@ -91,7 +91,7 @@ public sealed class HudScreen : DialogScreen
 
     if (caption == StringDecoder.LookupString(-1118858287))
     {
-      // While Binder.buk() holds and neither Attack nor Skill is set in the current
+      // While Binder.IsBound() holds and neither Attack nor Skill is set in the current
       // motion, the click goes to the session and the button's own toggle state stays as it is. In
       // any other case only the button flips.
       if (AppContext.GetInstance().GetSession().Binder.IsBound() && (AppContext.GetInstance().GetSession().GetCurrentMotion() & (MotionController.MotionKind.Attack | MotionController.MotionKind.Skill)) == 0)
@@ -99,8 +99,7 @@ public sealed class HudScreen : DialogScreen
         AppContext.GetInstance().GetSession().ToggleActiveState();
         return;
       }
-      ButtonControl toggle = ToggleButton;
-      toggle.SetActive(!toggle.IsActive());
+      ToggleButton.SetActive(!ToggleButton.IsActive());
     }
     else if (caption == StringDecoder.LookupString(-1118858333))
     {
@@ -109,10 +108,8 @@ public sealed class HudScreen : DialogScreen
     }
     else if (caption == StringDecoder.LookupString(-1118858315))
     {
-      // The cast assumes the item list panel is a ViewportScreen. Any other type throws
-      // InvalidCastException.
       DialogScreen itemList = AppContext.Panels[PanelId.ItemList];
-      itemList.SetEnabled(!((ViewportScreen)itemList).IsEnabled());
+      itemList.SetEnabled(!itemList.IsEnabled());
     }
     else if (caption == StringDecoder.LookupString(-1118858361))
     {
@@ -152,7 +149,7 @@ public sealed class HudScreen : DialogScreen
     // This keeps the compass hit area at a fixed 181 pixels into that 256-pixel strip, so it moves
     // with the right edge the way the buttons do.
     compassArea.X = ViewBounds.Width - 256 + 181;
-    TitleLabel.bounds.Width = (float)(ViewBounds.Width - 348);
+    TitleLabel.bounds.Width = ViewBounds.Width - 348;
   }
 
   public override void HandleMouseDown(MouseButtons button, Point location)
@@ -163,7 +160,7 @@ public sealed class HudScreen : DialogScreen
     Mouse.HandleMouseDown(button, CursorSet.GetInstance().MousePosition);
     if (button == MouseButtons.Left)
     {
-      // mouseCords is a struct copy, so this shift only changes the local value used for the
+      // location is a struct copy, so this shift only changes the local value used for the
       // compass test.
       location.X -= borderOffset;
       location.Y += borderOffset;
@@ -329,7 +326,7 @@ public sealed class HudScreen : DialogScreen
     HelpButton.Draw(ViewScaleX, ViewScaleY, 1f);
     CloseButton.Draw(ViewScaleX, ViewScaleY, 1f);
     DrawHudText();
-    ((EquipmentBar)(object)AppContext.Panels[PanelId.QuickBar]).OnRender(state, elapsed);
+    ((EquipmentBar)AppContext.Panels[PanelId.QuickBar]).OnRender(state, elapsed);
     // The selection rectangle draws last so it stays above everything else in the HUD.
     Mouse.DrawSelection();
   }
@@ -354,12 +351,12 @@ public sealed class HudScreen : DialogScreen
     GL.TexCoord2(0.6962890625, 0.5009765625);
     GL.Vertex2(-Display.Trig.Buckets[41] * AppContext.Map.PixelSizeX, Display.Trig.Buckets[45] * AppContext.Map.PixelSizeY);
     GL.End();
-    // Scaling by box, rotating, then scaling by 1 / box keeps the rotated needle from being
-    // stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
+    // Scaling by AspectRatio, rotating, then scaling by 1 / AspectRatio keeps the rotated needle
+    // from being stretched by the non-square aspect. Without the pair, the needle would skew as it turns.
     GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
     GL.Rotate((double)AppContext.GetInstance().GetHost().Camera.GetDegrees(), new Vector3d(0d, 0d, 1d));
     GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
-    // The needle length follows Map.Offset; with Offset 2 it is 103 units before the Gain scale.
+    // The needle length follows Map.Offset; with Offset 2 it is 103 units before the PixelSizeY scale.
     float needleLength = 51.5f * AppContext.Map.Offset;
     GL.Begin(PrimitiveType.Quads);
     GL.TexCoord2(0.50097656f, 0.7001953f);
@@ -514,7 +511,7 @@ public sealed class HudScreen : DialogScreen
     float markerSize = 4.5f * AppContext.Map.Offset;
     GL.Translate(-1f + (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeX, 1f - (20 + Display.Trig.Buckets[48]) * AppContext.Map.PixelSizeY, 0f);
     GL.Scale(1f, AppContext.Map.AspectRatio, 1f);
-    // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same box scale pair as
+    // The marker turns with ZoomLevel, offset by 180 degrees. It uses the same AspectRatio scale pair as
     // the needle to avoid shear.
     GL.Rotate((double)(AppContext.GetInstance().GetHost().ZoomLevel - 180f), new Vector3d(0d, 0d, 1d));
     GL.Scale(1f, 1f / AppContext.Map.AspectRatio, 1f);
@@ -597,7 +594,7 @@ public sealed class HudScreen : DialogScreen
   {
     textBuilder.SetScaleX(AppContext.Map.PixelSizeX);
     textBuilder.SetScaleY(AppContext.Map.PixelSizeY);
-    textBuilder.SetFontSize((float)Display.Trig.Buckets[9]);
+    textBuilder.SetFontSize(Display.Trig.Buckets[9]);
     // Coordinates show only while no right panel is open and fog is on. Tools missing from the
     // switch keep a zero offset.
     if (ActiveRightPanel == null && AppContext.GetInstance().GetHost().GetUseFog())
@@ -693,8 +690,8 @@ public sealed class HudScreen : DialogScreen
       textBuilder.SetColor(new Vector4(1f, 1f, 1f, 1f));
       textBuilder.SetOutlineColor(new Vector4(0f, 0f, 0f, 1f));
       textBuilder.SetStyle(1);
-      // This looks up the current tool's numeric id as a key in cat. An id missing from cat throws
-      // KeyNotFoundException.
+      // This looks up the current tool's numeric id as a key in ToolNames. An id missing from
+      // ToolNames throws KeyNotFoundException.
       Utl.DrawText(AppContext.GetInstance().Localization.ToolNames[((int)AppContext.GetInstance().GetHost().Tool).ToString(StringDecoder.LookupString(-1118840505))].GetText(), textBuilder, AppContext.GetInstance().GetHost().Textures);
     }
   }

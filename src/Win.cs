@@ -20,8 +20,8 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
     private ItemTooltip _selectedTally = null;
     private int _scrollOffset = 0;
     /// <summary>
-    /// Absolute index into EntityTallies of the chosen entry; -1 means none, and the next List pass
-    /// then picks the first visible row.
+    /// Absolute index into EntityTallies of the chosen entry; -1 means none, and the next DrawList
+    /// pass then picks the first visible row.
     /// </summary>
     private int _chosenIndex = -1;
     /// <summary>
@@ -221,8 +221,7 @@ public sealed class ItemListScreen : DialogScreen, IPieceHighlighter
         GL.Vertex2(-1, 1);
         GL.End();
 
-        ViewMode mode = _viewMode;
-        if (mode == ViewMode.Default)
+        if (_viewMode == ViewMode.Default)
         {
             GL.Begin(PrimitiveType.Quads);
             GL.TexCoord2(0.0009765625f, 0.62060547f);
@@ -539,7 +538,7 @@ public sealed partial class EquipmentBar : DialogScreen, IPieceHighlighter
 
                 if (cursor != null)
                 {
-                    // When no slot was hit, rr stays the default empty rectangle.
+                    // When no slot was hit, slotBounds stays the default empty rectangle.
                     cursor.bounds = slotBounds;
                     return;
                 }
