@@ -365,7 +365,7 @@ public sealed class ViewerOptionsForm : Form
 		this.previewActive = true;
 
 		// The tint and camera are saved before being overwritten, so that DisablePreview can put
-		// them back. The value from cpb is saved as well, but DisablePreview does not restore it.
+		// them back. The map position is saved as well, but DisablePreview does not restore it.
 		this.savedCamera.Position = AppContext.Map.Position;
 		this.savedCamera.Tint = this.viewer.ViewState.Tint;
 		this.savedCamera.Camera = this.viewer.ViewState.Camera;
@@ -509,7 +509,7 @@ public sealed class ViewerOptionsForm : Form
 
 		AppContext.GetInstance().GetState().ShowTooltips = this.itemSlotCheck.Checked;
 
-		// VSync is toggled only when the HUD check actually differs from the stored value, so a
+		// VSync is toggled only when the VSync check actually differs from the stored value, so a
 		// repeat event does not flip it back.
 		if (AppContext.GetInstance().GetState().VSync != this.vsyncCheck.Checked)
 		{
@@ -1227,7 +1227,7 @@ public sealed class ViewerOptionsForm : Form
 		this.attackRateCombo.Text = "x0";
 		this.attackRateCombo.SelectedIndexChanged += new System.EventHandler(this.OnDisplayOptionChanged);
 		// 
-		// showHudCheck
+		// vsyncCheck
 		// 
 		this.vsyncCheck.AutoSize = true;
 		this.vsyncCheck.Location = new System.Drawing.Point(6, 84);

@@ -121,7 +121,7 @@ public sealed class ViewerSettings
 		// Push the possibly file-overridden renderer back into the shared context.
 		AppContext.CurrentLabel = this.RendererName;
 
-		// A stored device type is kept only if it is one of these three values. Anything else,
+		// A stored language is kept only if it is one of these three values. Anything else,
 		// including empty, is replaced by the adapter-derived default, and an unknown adapter gets
 		// the same value as the last matched one.
 		if (this.Language != StringDecoder.LookupString(-1118842518) && this.Language != StringDecoder.LookupString(-1118845052) && this.Language != StringDecoder.LookupString(-1118845045))
