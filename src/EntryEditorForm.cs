@@ -258,12 +258,10 @@ public sealed class EntryEditorForm : Form
             PlacedPiece piece;
             if (ResourceCache.Entries.TryGetValue(code, out piece))
             {
-                int srcX = 0;
-                int srcY = 0;
                 // The sheet is laid out as 8 cells of 32 px per row. The Y value is inverted
                 // because the bitmap is flipped. For example, Rows 10 with a height of 1 gives
                 // srcX 64 and srcY (7 - 1) * 32 = 192.
-                srcX = (piece.Sprite.Rows % 8) * 32; srcY = (7 - ((piece.Sprite.Rows / 8) + (piece.Sprite.CellSize.Height - 1))) * 32;
+                int srcX = (piece.Sprite.Rows % 8) * 32; int srcY = (7 - ((piece.Sprite.Rows / 8) + (piece.Sprite.CellSize.Height - 1))) * 32;
                 // Centres the cell block in the panel. The result is negative when the block is
                 // wider than the panel.
                 int panelPosW = (previewPanel.Width - (piece.Sprite.CellSize.Width * 32)) / 2;

@@ -115,9 +115,9 @@ public sealed class ViewerOptionsForm : Form
 
 			// A VariantEntry adds its primary and secondary variants, and a VariantPiece adds all
 			// four variant and slot pairs; any variant that returns null is skipped.
-			if ((object)item.Value is VariantEntry)
+			if (item.Value is VariantEntry)
 			{
-				VariantEntry variantEntry = (object)item.Value as VariantEntry;
+				VariantEntry variantEntry = item.Value as VariantEntry;
 
 				MeshData primaryModel = variantEntry.SelectVariant(ItemVariant.Primary);
 
@@ -135,9 +135,9 @@ public sealed class ViewerOptionsForm : Form
 					this.pieceIdsByModel.Add(secondaryModel.GetSize(), item.Value.Id);
 				}
 			}
-			else if ((object)item.Value is VariantPiece)
+			else if (item.Value is VariantPiece)
 			{
-				VariantPiece variantPiece = (object)item.Value as VariantPiece;
+				VariantPiece variantPiece = item.Value as VariantPiece;
 
 				MeshData primaryFirstModel = variantPiece.SelectVariant(ItemVariant.Primary, SlotIndex.First);
 
@@ -524,7 +524,7 @@ public sealed class ViewerOptionsForm : Form
 		// command menu texts from the localization tables.
 		if (AppContext.GetInstance().GetState().Language != masteringVersion)
 		{
-			AppContext.GetInstance().GetState().Language = (string)this.masteringCombo.SelectedItem;
+			AppContext.GetInstance().GetState().Language = masteringVersion;
 
 			this.UpdateLabels();
 
@@ -547,12 +547,12 @@ public sealed class ViewerOptionsForm : Form
 
 		// Every placed piece and placed item runs BuildText again after a change to the calculation
 		// settings.
-		foreach (CursorState cursorState in ((PlacementScreen)(object)AppContext.Panels[PanelId.Placement]).pieces)
+		foreach (CursorState cursorState in ((PlacementScreen)AppContext.Panels[PanelId.Placement]).pieces)
 		{
 			cursorState.Unit.BuildText();
 		}
 
-		foreach (CursorState cursorState in ((ItemPlacementScene)(object)AppContext.Panels[PanelId.ItemPlacement]).PlacedItems)
+		foreach (CursorState cursorState in ((ItemPlacementScene)AppContext.Panels[PanelId.ItemPlacement]).PlacedItems)
 		{
 			cursorState.Unit.BuildText();
 		}
@@ -582,24 +582,24 @@ public sealed class ViewerOptionsForm : Form
 
 		AppContext.GetInstance().GetState().FsaaSamples = attackRate;
 
-		int quality = 0;
+		RenderQuality quality = RenderQuality.Low;
 
 		// Quality is found by comparing against localized text, so it depends on UpdateLabels
 		// having filled the combo in the same language. Text that matches none of them stores Low.
 		if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s208"].GetText())
 		{
-			quality = 0;
+			quality = RenderQuality.Low;
 		}
 		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s209"].GetText())
 		{
-			quality = 1;
+			quality = RenderQuality.Medium;
 		}
 		else if ((string)cameraPatternCombo.SelectedItem == AppContext.GetInstance().Localization.Entries["s210"].GetText())
 		{
-			quality = 2;
+			quality = RenderQuality.High;
 		}
 
-		AppContext.GetInstance().GetState().ShadingQuality = (RenderQuality)quality;
+		AppContext.GetInstance().GetState().ShadingQuality = quality;
 
 		AppContext.GetInstance().GetState().Edition = (string)lightCombo.SelectedItem;
 	}
@@ -631,9 +631,7 @@ public sealed class ViewerOptionsForm : Form
 	/// </summary>
 	private void OnFormKeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 	{
-		Keys keyCode = e.KeyCode;
-
-		if (keyCode == Keys.O)
+		if (e.KeyCode == Keys.O)
 		{
 			this.Hide();
 		}
@@ -783,7 +781,7 @@ public sealed class ViewerOptionsForm : Form
 	private void OnModelComboKeyPress(object sender, System.Windows.Forms.KeyPressEventArgs e)
 	{
 		// Marks Enter and Escape as handled so the combo box does not beep.
-		if (e.KeyChar == '\r' || e.KeyChar == 27)
+		if (e.KeyChar == '\r' || e.KeyChar == (char)Keys.Escape)
 		{
 			// 띠링 소리 방지
 			e.Handled = true;
