@@ -282,11 +282,11 @@ public sealed partial class AppContext
     public static Dictionary<string, bool> SelectKeySet()
     {
         // Throws NullReferenceException if SetState has not been called.
-        string deviceType = GetInstance().GetState().Language;
+        string language = GetInstance().GetState().Language;
 
-        if (deviceType == StringDecoder.LookupString(-1118842518)
-            || deviceType == StringDecoder.LookupString(-1118845052)
-            || deviceType == StringDecoder.LookupString(-1118845045))
+        if (language == StringDecoder.LookupString(-1118842518)
+            || language == StringDecoder.LookupString(-1118845052)
+            || language == StringDecoder.LookupString(-1118845045))
         {
             return ActiveKeys;
         }

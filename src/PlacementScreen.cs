@@ -287,11 +287,11 @@ public sealed partial class PlacementScreen : DialogScreen, IPieceHighlighter, A
         }
         // Read before CompleteMove runs, so the attach check below uses the state from the moment
         // of the drop.
-        PanelId lastState = AppContext.MainPanel.Mouse.sourcePanel;
+        PanelId sourcePanel = AppContext.MainPanel.Mouse.sourcePanel;
 
         handler.CompleteMove(cursor, source, target);
 
-        if (TryAutoPlace(target, point) && lastState != Id)
+        if (TryAutoPlace(target, point) && sourcePanel != Id)
         {
             Attach(target);
         }

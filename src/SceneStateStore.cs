@@ -133,7 +133,7 @@ public sealed class SceneStateStore
 						{
 							CursorState cursor = new CursorState(new ItemTooltip(piece));
 
-							bool hovered = this.ReadBool(child, StringDecoder.LookupString(-1118857128), false);
+							bool equipped = this.ReadBool(child, StringDecoder.LookupString(-1118857128), false);
 							int x = this.ReadInt(child, StringDecoder.LookupString(-1118857176), 0);
 							int y = this.ReadInt(child, StringDecoder.LookupString(-1118857209), 0);
 							CursorState.PlacementMode mode = (CursorState.PlacementMode)this.ReadInt(child, StringDecoder.LookupString(-1118857194), 0);
@@ -158,7 +158,7 @@ public sealed class SceneStateStore
 
 							// Items saved as equipped are equipped again, not put on the grid. A ring reads
 							// its saved side, and other items use the slot implied by their flags.
-							if (hovered)
+							if (equipped)
 							{
 								placement.AttachIfNotNull(cursor);
 

@@ -177,10 +177,10 @@ namespace Fendavio
 				found.Dispose();
 				mos.Dispose();
 
-				string culture = AppContext.GetInstance().GetState().Edition;
+				string edition = AppContext.GetInstance().GetState().Edition;
 				// If the stored Edition is not one of the four known values, it is derived from
 				// the detected game variant.
-				if (culture == string.Empty || (culture != StringDecoder.LookupString(-1118839653) && culture != StringDecoder.LookupString(-1118838943) && culture != StringDecoder.LookupString(-1118838921) && culture != StringDecoder.LookupString(-1118838969)))
+				if (edition == string.Empty || (edition != StringDecoder.LookupString(-1118839653) && edition != StringDecoder.LookupString(-1118838943) && edition != StringDecoder.LookupString(-1118838921) && edition != StringDecoder.LookupString(-1118838969)))
 				{
 					switch (Utl.DetectEdition(AppContext.GetInstance().GetState().DataFolder))
 					{
