@@ -111,11 +111,10 @@ internal static class RenderState
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		AppContext.BoundTextureId = texture;
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		// 9729 is GL_LINEAR and 9728 GL_NEAREST; 33071 is GL_CLAMP_TO_EDGE and 10497 GL_REPEAT.
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, linear ? 9729 : 9728);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, linear ? 9729 : 9728);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, clamp ? 33071 : 10497);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, clamp ? 33071 : 10497);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, linear ? (int)TextureMagFilter.Linear : (int)TextureMagFilter.Nearest);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, linear ? (int)TextureMinFilter.Linear : (int)TextureMinFilter.Nearest);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, clamp ? (int)TextureWrapMode.ClampToEdge : (int)TextureWrapMode.Repeat);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, clamp ? (int)TextureWrapMode.ClampToEdge : (int)TextureWrapMode.Repeat);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, pixels);
 		ResourceCache.PageIndex[id] = texture;
 		return texture;

@@ -48,8 +48,8 @@ int depthBuffer = 0;
 GL.GenTextures(1, out colorTexture);
 GL.BindTexture(TextureTarget.Texture2D, colorTexture);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9728);
-GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9728);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Nearest);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Nearest);
 GL.TexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, width, height, 0, PixelFormat.Rgba, PixelType.UnsignedByte, IntPtr.Zero);
 GL.GenFramebuffers(1, out framebuffer);
 GL.BindFramebuffer(FramebufferTarget.Framebuffer, framebuffer);
@@ -228,7 +228,7 @@ GL.PolygonMode(MaterialFace.Back, PolygonMode.Line);
 }
 GL.Enable(EnableCap.Fog);
 GL.Fog(FogParameter.FogColor, new[] { 1f, 0.6f, 0.4f, 1f });
-GL.Fog(FogParameter.FogMode, 9729);
+GL.Fog(FogParameter.FogMode, (int)FogMode.Linear);
 GL.Hint(HintTarget.FogHint, HintMode.Nicest);
 GL.Fog(FogParameter.FogStart, 0f);
 GL.Fog(FogParameter.FogEnd, 650f);
@@ -372,8 +372,8 @@ GL.GenTextures(1, out previewTexture);
 // drawModels false.
 GL.BindTexture(TextureTarget.Texture2D, previewTexture);
 GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
 GL.CopyTexImage2D(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, AppContext.Map.Bounds.X, 0, textureWidth, textureHeight, 0);
 D.GetTextureCache().Add("mdlPreview", previewTexture);
 }

@@ -130,10 +130,10 @@ public sealed partial class TextureAtlas
 		// Rows of RGBA bytes are always a multiple of 4 bytes, so an alignment of 4 never pads
 		// rows of these odd widths such as 113 or 143.
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		// 9729 is GL_LINEAR; 33071 further below is GL_CLAMP_TO_EDGE. Linear minification needs no
-		// mipmaps, so a single level is enough for the texture to be complete.
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+		// Linear minification needs no mipmaps, so a single level is enough for the texture to be
+		// complete.
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		// Every ExtractRegion here assumes a 256-pixel-wide source; the destination rectangle must
 		// match the width and height passed to ExtractRegion or the upload reads past the buffer.
@@ -158,8 +158,8 @@ public sealed partial class TextureAtlas
 				GL.GenTextures(1, out texture);
 				GL.BindTexture(TextureTarget.Texture2D, texture);
 				GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+				GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 				GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 				// Whole 256x256 images are uploaded directly, without ExtractRegion, so each such
 				// resource must be exactly 256*256*4 bytes.
@@ -181,10 +181,10 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		this.TextureIds.Add(TextureAtlas.TextureSlot.LoginPanel, texture);
 		array = null;
@@ -193,10 +193,10 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 256, 0, 95, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(pixels, 256, 0, 0, 95, 256, TextureAtlas.SpriteTransform.None, false));
@@ -209,20 +209,20 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		// Blank 16x16 texture for slot 8; LoadIconBitmap later fills it from disk.
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 16, 16, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank16);
 		this.TextureIds.Add(TextureAtlas.TextureSlot.PaletteTest, texture);
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		// Blank 256x256 texture for slot 9; LoadIconBitmap later paints it as a 16x16 grid of
 		// swatches.
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 256, 256, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank256);
@@ -230,10 +230,10 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62005);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
@@ -261,8 +261,8 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62006);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 44, 256, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 44, 0, 44, 256, TextureAtlas.SpriteTransform.None, false));
@@ -284,8 +284,8 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62010);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
@@ -305,8 +305,8 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62500);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
@@ -322,8 +322,8 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 1024, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512x1024);
 		array = ViewerFileLoader.ExpandPixelData(62020);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 59, PixelFormat.Rgba, PixelType.UnsignedByte, TextureAtlas.ExtractRegion(array, 256, 0, 0, 256, 59, TextureAtlas.SpriteTransform.None, false));
@@ -355,10 +355,10 @@ public sealed partial class TextureAtlas
 		GL.GenTextures(1, out texture);
 		GL.BindTexture(TextureTarget.Texture2D, texture);
 		GL.PixelStore(PixelStoreParameter.UnpackAlignment, 4);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, 9729);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, 33071);
-		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, 33071);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMagFilter, (int)TextureMagFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureMinFilter, (int)TextureMinFilter.Linear);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapS, (int)TextureWrapMode.ClampToEdge);
+		GL.TexParameter(TextureTarget.Texture2D, TextureParameterName.TextureWrapT, (int)TextureWrapMode.ClampToEdge);
 		GL.TexImage2D<byte>(TextureTarget.Texture2D, 0, PixelInternalFormat.Rgba, 512, 512, 0, PixelFormat.Rgba, PixelType.UnsignedByte, blank512);
 		array = ViewerFileLoader.ExpandPixelData(62000);
 		GL.TexSubImage2D<byte>(TextureTarget.Texture2D, 0, 0, 0, 256, 256, PixelFormat.Rgba, PixelType.UnsignedByte, array);
